@@ -1,0 +1,13 @@
+/// <summary>
+/// Pairs a character id with its collection status: none, look or have.
+/// </summary>
+public class CharacterCollectionUnit
+{
+	public CharacterCollectionUnit()
+	{
+	}
+
+	//--------------------------------------------------
+	public CharaId CharaId{ get; set; }
+	public CharacterCollection.nStatus Status{ get; set; }
+}

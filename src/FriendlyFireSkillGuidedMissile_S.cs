@@ -1,0 +1,13 @@
+using UnityEngine;
+using Mirabex.Data;
+using MirabexConstansValue;
+
+public class FriendlyFireSkillGuidedMissile_S : FriendlyFireSkillGuidedMissile
+{
+    protected override void OnInit()
+    {
+        // The damage factor must be set before base.OnInit runs.
+        DamageFactor = 0.4f;
+        base.OnInit();
+    }
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+using Mirabex.Data;
+using MirabexConstansValue;
+
+public class FriendlyFireSkillLaserVertical_M : FriendlyFireSkillLaserVertical
+{
+    protected override void OnInit()
+    {
+        // The damage factor must be set before base.OnInit runs.
+        DamageFactor = 1;
+        base.OnInit();
+    }
+}

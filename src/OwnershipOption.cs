@@ -1,0 +1,9 @@
+/// <summary>
+/// Fixed is 0, the default value.
+/// </summary>
+public enum OwnershipOption
+{
+	Fixed,
+	Takeover,
+	Request
+}

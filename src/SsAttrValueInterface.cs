@@ -1,0 +1,8 @@
+/// <summary>
+/// Clone returns the same interface type.
+/// </summary>
+public interface SsAttrValueInterface
+{
+	SsAttrValueInterface Clone();
+
+}

@@ -1,0 +1,52 @@
+namespace User
+{
+	public class UserDeck
+	{
+		public UserDeck ()
+		{
+			Deck[] deckList = new Deck[6];
+			// Builds slots 0 to 5 from DeckId.Deck1 onward, indexed by the deck's own number.
+			for (DeckId deckId=DeckId.Deck1; (int)deckId<6; deckId++) {
+				Deck deck = new Deck ();
+				deck.DeckId = deckId;
+
+				if (deckId == DeckId.Deck1) {
+					deck.SlotId1 = 1;
+					deck.SlotId2 = 2;
+					deck.SlotId3 = 3;
+				} else {
+					deck.SlotId1 = 0;
+					deck.SlotId2 = 0;
+					deck.SlotId3 = 0;
+				}
+				deckList [(int)deckId] = deck;
+			}
+
+			DeckList = deckList;
+		}
+		public Deck[] DeckList { get; set; }
+		
+		public Deck get (DeckId deckId)
+		{
+			// Only decks 1 to 5 are looked up; any other id gives null.
+			if (1 <= (int)deckId && (int)deckId < 6) {
+				foreach(Deck deck in DeckList) {
+					if (deck.DeckId == deckId) {
+						return deck;
+					}
+				}
+			}
+			return null;
+		}
+		
+		/// <summary>
+		/// Indexes by deckId-1, which is not the index the constructor used to store the decks.
+		/// </summary>
+		public void set (DeckId deckId, int slotId_1, int slotId_2, int slotId_3)
+		{
+			DeckList [(int)deckId - 1].SlotId1 = slotId_1;
+			DeckList [(int)deckId - 1].SlotId2 = slotId_2;
+			DeckList [(int)deckId - 1].SlotId3 = slotId_3;
+		}
+	}
+}
