@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using JsonFx.Json;
-using Mirabex.Data;
+using static Mirabex.Data;
 
 /// <summary>
 /// ブルートゥースコネクター

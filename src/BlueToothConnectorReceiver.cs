@@ -1,5 +1,5 @@
 using UnityEngine;
-using Mirabex.Data;
+using static Mirabex.Data;
 
 /// <summary>
 /// Added to the connector's GameObject in BlueToothConnector.Start, so exactly one exists per

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Mirabex;
-using Mirabex.Data;
+using static Mirabex.Data;
 
 /// <summary>
 /// Host-side phase tracker. Each Start method moves to a new phase only while a link is up, and

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Mirabex;
-using Mirabex.Data;
+using static Mirabex.Data;
 
 /// <summary>
 /// Single front end for both roles. Every call is passed to the server or client state depending on

@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Mirabex.Data.Static;
+using static Mirabex.Data;
 
 /// <summary>
 /// Scene-wide camera switcher; the first instance to wake becomes the singleton and later ones

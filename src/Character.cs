@@ -1,7 +1,7 @@
 using UnityEngine;
 using JsonFx.Json;
 using System.Collections.Generic;
-using Mirabex.Data;
+using static Mirabex.Data;
 
 /// <summary>
 /// プレイヤー キャラクター データ

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System;
 using System.Linq;
 using Mirabex.Screen.Quest;
-using Mirabex.Data;
+using static Mirabex.Data;
 
 /// <summary>
 /// Detail panel for one Character. Every setter checks for the CharaInfo prefab first, so a missing

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using JsonFx.Json;
-using Mirabex.Data;
+using static Mirabex.Data;
 using UnityEngine;
 
 

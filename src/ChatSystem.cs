@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using JsonFx.Json;
-using Mirabex.Data;
+using static Mirabex.Data;
 using Mirabex;
 
 /// <summary>

@@ -2,7 +2,7 @@
 /// 統合演出制御
 ///
 using UnityEngine;
-using Mirabex.Data;
+using static Mirabex.Data;
 
 /// <summary>
 /// Money fields are held as config; only exp is computed here.

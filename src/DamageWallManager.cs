@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Mirabex.Data.Static;
+using static Mirabex.Data;
 
 public class DamageWallManager : MonoBehaviour
 {

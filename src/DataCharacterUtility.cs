@@ -1,6 +1,6 @@
 using UnityEngine;
 using JsonFx.Json;
-using Mirabex.Data;
+using static Mirabex.Data;
 using EazyTuneParam;
 
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Mirabex.Data.Static;
+using static Mirabex.Data;
 
 /// <summary>
 /// デバッグマネージャー

@@ -1,7 +1,7 @@
 /// <summary>
 /// デッキ
 /// </summary>
-using Mirabex.Data;
+using static Mirabex.Data;
 
 public class Deck
 {

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Mirabex.Data.Static;
+using static Mirabex.Data;
 
 public class DropItemManager {
 

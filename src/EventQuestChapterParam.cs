@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Mirabex.Data;
+using static Mirabex.Data;
 
 public class EventQuestChapterParam
 {

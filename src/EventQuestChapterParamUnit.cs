@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using JsonFx.Json;
-using Mirabex.Data;
+using static Mirabex.Data;
 
 
 /// <summary>

@@ -2,7 +2,7 @@
 /// フレンド情報
 /// </summary>
 using UnityEngine;
-using Mirabex.Data;
+using static Mirabex.Data;
 
 public class Friend
 {

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using System.Linq;
 using System.Collections.Generic;
-using Mirabex.Data;
+using static Mirabex.Data;
 using MirabexConstansValue;
 
 /// <summary>

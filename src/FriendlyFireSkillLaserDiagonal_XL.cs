@@ -1,5 +1,5 @@
 using UnityEngine;
-using Mirabex.Data;
+using static Mirabex.Data;
 using MirabexConstansValue;
 
 public class FriendlyFireSkillLaserDiagonal_XL : FriendlyFireSkillLaserDiagonal

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Mirabex.Data;
+using static Mirabex.Data;
 using MirabexConstansValue;
 
 /// <summary>

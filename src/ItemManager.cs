@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Toolbox;
 using UnityEngine;
-using Mirabex.Data.Static;
+using static Mirabex.Data;
 
 public class ItemManager : MonoBehaviour {
 

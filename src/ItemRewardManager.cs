@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Mirabex.Data;
+using static Mirabex.Data;
 
 /// <summary>
 /// 報酬マネージャー.

@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using Mirabex.Data;
-using Mirabex.Data.Static;
+using static Mirabex.Data;
 using UnityEngine;
 
 // iBa(i)raki(us) UIのユーティリティクラスを定義

@@ -1,8 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-using Mirabex.Data.Static;
-using Mirabex.Data;
+using static Mirabex.Data;
 
 /// <summary>
 /// Drives one monster's per-frame state machine: idle, damage, launch legs, bounces, death, reward

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System;
-using Mirabex.Data;
+using static Mirabex.Data;
 using Toolbox.Data;
 
 /// <summary>

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Mirabex.Data.Static;
+using static Mirabex.Data;
 
 public class MultiTankaController:TankaControllerBase
 {

@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using Mirabex.Data;
+using static Mirabex.Data;
 using UnityEngine;
 
 public class MultiTurnController : MonoBehaviour {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System;
-using Mirabex.Data;
+using static Mirabex.Data;
 
 /// <summary>
 /// Turn manager for multiplayer. The current player comes from the Bluetooth sync state, not from a

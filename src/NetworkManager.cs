@@ -10,8 +10,7 @@ using TouchScript.Gestures.TransformGestures;
 using TouchScript.Behaviors;
 using MultiLobby;
 using OutGameStatus;
-using Mirabex.Data;
-using Mirabex.Data.Static;
+using static Mirabex.Data;
 
 /// <summary>
 /// ネットワークマネージャ クラス.

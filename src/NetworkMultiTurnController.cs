@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Mirabex.Message;
-using Mirabex.Data;
+using static Mirabex.Data;
 
 public class NetworkMultiTurnController : MonoBehaviour {
 

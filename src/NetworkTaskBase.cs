@@ -3,7 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using JsonFx.Json;
-using Mirabex.Data;
+using static Mirabex.Data;
 
 public class NetworkTaskBase
 {

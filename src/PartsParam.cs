@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Mirabex.Data.Static;
+using static Mirabex.Data;
 
 /// <summary>
 /// Part parameters indexed two ways; nothing here keeps the two dictionaries in step.

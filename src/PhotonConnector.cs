@@ -5,7 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 using System;
-using Mirabex.Data;
+using static Mirabex.Data;
 
 
 /// <summary>

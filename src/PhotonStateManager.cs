@@ -1,4 +1,4 @@
-using Mirabex.Data;
+using static Mirabex.Data;
 using UnityEngine;
 
 

@@ -1,5 +1,5 @@
 using System;
-using Mirabex.Data;
+using static Mirabex.Data;
 using SimpleJSON;
 public class PresentBox
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
-using Mirabex.Data;
-using Mirabex.Data.Static;
+using static Mirabex.Data;
 
 public class QuestChapterParam
 {

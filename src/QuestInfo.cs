@@ -1,4 +1,4 @@
-using Mirabex.Data;
+using static Mirabex.Data;
 
 /// <summary>
 /// Selected quest for the current play; defaults are non-solo and quest 0.

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Mirabex.Data;
-using Mirabex.Data.Static;
+using static Mirabex.Data;
 using System.Linq;
 
 public class QuestParam

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
-using Mirabex.Data;
-using Mirabex.Data.Static;
+using static Mirabex.Data;
 
 /// <summary>
 /// Debug quest picker: lists solo and event quest IDs in pages of DropDownNum entries and starts

@@ -1,8 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using Mirabex.Data;
-using Mirabex.Data.Static;
+using static Mirabex.Data;
 using Toolbox.Photon;
 using CommonDataTable;
 

@@ -3,9 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
-using Mirabex.Data;
+using static Mirabex.Data;
 using Mirabex.Data.App;
-using Mirabex.Data.Static;
 
 /// <summary>
 /// バトル画面のメインクラス

@@ -3,8 +3,7 @@ using Globalization.ForSupporter;
 using System.Collections.Generic;
 using System.Collections;
 using System.Linq;
-using Mirabex.Data;
-using Mirabex.Data.Static;
+using static Mirabex.Data;
 
 public partial class ScreenBattle : ScreenControllerBase
 {

@@ -1,8 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Mirabex.Data;
-using Mirabex.Data.Static;
+using static Mirabex.Data;
 
 public partial class ScreenBattle : ScreenControllerBase
 {

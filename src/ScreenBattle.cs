@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using ExitGames.Client.Photon;
-using Mirabex.Data;
+using static Mirabex.Data;
 
 public partial class ScreenBattle : ScreenControllerBase
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Mirabex.Data;
-using Mirabex.Data.Static;
+using static Mirabex.Data;
 
 /// <summary>
 /// Plays the selected quest's opening story, then starts the battle or goes back to the quest list.

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
-using Mirabex.Data;
+using static Mirabex.Data;
 using UnityEngine;
 
 public class ScreenComposeConfirm : ScreenControllerBase {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using Mirabex.Data;
+using static Mirabex.Data;
 
 /// <summary>
 /// ScreenComposeEffectの制御クラス

@@ -2,8 +2,7 @@ using UnityEngine;
 using System;
 using System.IO;
 using System.Collections.Generic;
-using Mirabex.Data;
-using Mirabex.Data.Static;
+using static Mirabex.Data;
 using System.Linq;
 
 ///////////////////////////////////////////////////////////////////////////////////////////////////

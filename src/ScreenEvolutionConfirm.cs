@@ -3,10 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using System.Linq;
-using Mirabex.Data;
+using static Mirabex.Data;
 using Commands;
 using Response;
-using Mirabex;
 using TaskQueue;
 
 public class ScreenEvolutionConfirm : ScreenControllerBase

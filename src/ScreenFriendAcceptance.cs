@@ -1,8 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using Mirabex.Data.Static;
-using Mirabex.Data;
+using static Mirabex.Data;
 using System;
 
 /// <summary>

@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using Garbeza.SecureValue;
-using Mirabex.Data;
+using static Mirabex.Data;
 
 public class ScreenFriendInvitation
 	:ScreenControllerBase

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Mirabex.Data;
+using static Mirabex.Data;
 
 
 public class ScreenFriendInvitationList : ScreenControllerBase

@@ -1,5 +1,4 @@
-using Mirabex.Data;
-using Mirabex.Data.Static;
+using static Mirabex.Data;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,8 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Mirabex;
-using Mirabex.Data;
-using Mirabex.Data.Static;
+using static Mirabex.Data;
 
 /// <summary>
 /// Rank-up result screen: plays the ResultUtsuwa animation, then ResultLvUp with the new limits,

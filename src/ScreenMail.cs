@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Mirabex;
-using Mirabex.Data;
+using static Mirabex.Data;
 
 /// <summary>
 /// Support mail screen: opens a mail pre-filled with the player ID and shows the send result in a

@@ -1,5 +1,5 @@
 using JsonFx.Json;
-using Mirabex.Data;
+using static Mirabex.Data;
 using System;
 using System.Collections;
 using System.Collections.Generic;

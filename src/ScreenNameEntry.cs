@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Mirabex.AppIntegration;
-using Mirabex.Data;
+using static Mirabex.Data;
 using Mirabex.View;
 using UnityEngine;
 

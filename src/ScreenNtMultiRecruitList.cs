@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Mirabex.Data;
+using static Mirabex.Data;
 using JsonFx.Json;
 using System;
 using Common.Define;

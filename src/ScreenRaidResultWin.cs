@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-using Mirabex.Data;
+using static Mirabex.Data;
 
 /// <summary>
 /// Result screen after a won raid: fades in, then counts up earned points, helper points, total

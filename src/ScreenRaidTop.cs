@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Mirabex.Data;
+using static Mirabex.Data;
 
 public class ScreenRaidTop : ScreenControllerBase
 {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Mirabex.Data;
+using static Mirabex.Data;
 
 /// <summary>
 /// Sample screen that moves to another screen on tap.

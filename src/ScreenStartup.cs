@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
-using Mirabex.Data;
-using Mirabex.Data.Static;
+using static Mirabex.Data;
 
 /// <summary>
 /// UnityAPI依存処理を収容したクラス

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Mirabex.Data;
+using static Mirabex.Data;
 
 /// <summary>
 /// Account takeover input screen: the player enters a user ID and takeover code, the server checks

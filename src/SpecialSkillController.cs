@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Mirabex.Data.Static;
+using static Mirabex.Data;
 using UnityEngine;
 
 /// <summary>

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Mirabex.Data;
+using static Mirabex.Data;
 
 /// <summary>
 /// Debug cutscene player: lists story events, plays or stops the chosen one and shows a state log.

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-using Mirabex.Data;
+using static Mirabex.Data;
 
 /// <summary>
 /// フォントサンプル画面

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Mirabex.Data.Static;
+using static Mirabex.Data;
 using System;
 
 /// <summary>

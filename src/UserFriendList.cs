@@ -2,7 +2,7 @@
 /// フレンドリスト
 /// </summary>
 using UnityEngine;
-using Mirabex.Data;
+using static Mirabex.Data;
 
 public class UserFriendList
 {

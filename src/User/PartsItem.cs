@@ -1,4 +1,4 @@
-using Mirabex.Data.Static;
+using static Mirabex.Data;
 
 namespace User
 {

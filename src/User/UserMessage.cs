@@ -1,6 +1,6 @@
 namespace User
 {
-	using Mirabex.Data.Static;
+	using static Mirabex.Data;
 
 	/// <summary>
 	/// The list is never set here, so both getters give or dereference null until it is filled

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Mirabex.Data.Static;
+using static Mirabex.Data;
 
 namespace User
 {

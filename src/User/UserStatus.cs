@@ -1,5 +1,5 @@
 using System;
-using Mirabex.Data.Static;
+using static Mirabex.Data;
 
 namespace User
 {

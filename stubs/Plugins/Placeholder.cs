@@ -1,0 +1,1 @@
+// Stand-ins for outside plug-ins: placeholder until the vendor folders land.
