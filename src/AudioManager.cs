@@ -3,11 +3,6 @@ using System.Diagnostics;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using BattleCommandData;
-using BridgeData;
-using CutsceneData;
-using FormationData;
-using DreamData;
 
 /// <summary>
 /// Keeps music, effect and voice volumes per category, plays sounds through AudioController, and

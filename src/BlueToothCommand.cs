@@ -1,5 +1,4 @@
 using UnityEngine;
-using R2;
 
 /// <summary>
 /// Wireless send commands called by the client state on the client and server sides.

@@ -2,10 +2,8 @@ using UnityEngine;
 using System.Collections;
 using System.Diagnostics;
 using Mirabex;
-using Mirabex.Physics;
 using User;
 using System.Collections.Generic;
-using Galvitia;
 
 public class BootSystem : MonoBehaviour, IManager
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using System.Linq;
-using Mirabex.Screen.Quest;
 using static Mirabex.Data;
 
 /// <summary>

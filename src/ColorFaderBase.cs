@@ -1,7 +1,6 @@
 #region USING
 
 using UnityEngine;
-using XUINotify;
 
 #endregion
 

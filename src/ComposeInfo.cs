@@ -1,7 +1,6 @@
 using UnityEngine;
 using JsonFx.Json;
 using static Mirabex.Data;
-using Mirabex.Utility;
 
 /// <summary>
 /// 統合結果

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using System.Reflection;
-using SMGarbeza;
 
 [RequireComponent(typeof(MirabexCutsceneAction))]
 public class Garbeza2DCutscene : MonoBehaviour {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Toolbox;
+using static Toolbox;
 
 /// <summary>
 /// Wraps a UILabel created or found in Awake; each setter stores its value and pushes it to the

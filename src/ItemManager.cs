@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using Toolbox;
+using static Toolbox;
 using UnityEngine;
 using static Mirabex.Data;
 
@@ -503,11 +503,11 @@ public class ItemManager : MonoBehaviour {
 
         GameObject attackPlayer;
 
-        if (PhotonConnector.IsMultiplay)
+        if (Toolbox.PhotonConnector.IsMultiplay)
         {
             attackPlayer = NetworkMultiTurnManager.GetInstance().GetAttackPlayer();
         }
-        else if (BlueToothConnector.IsMultiplay)
+        else if (Toolbox.BlueToothConnector.IsMultiplay)
         {
             attackPlayer = MultiTurnManager.GetInstance().GetAttackPlayer();
         }
@@ -591,10 +591,10 @@ public class ItemManager : MonoBehaviour {
 
         GameObject attackPlayer;
 
-        if (PhotonConnector.IsMultiplay) {
+        if (Toolbox.PhotonConnector.IsMultiplay) {
             attackPlayer = NetworkMultiTurnManager.GetInstance().GetAttackPlayer();
         }
-        else if (BlueToothConnector.IsMultiplay) {
+        else if (Toolbox.BlueToothConnector.IsMultiplay) {
             attackPlayer = MultiTurnManager.GetInstance().GetAttackPlayer();
         } else {
             attackPlayer = TurnManager.GetInstance().GetAttackPlayer();
@@ -998,7 +998,7 @@ public class ItemManager : MonoBehaviour {
 
     private GameObject InstantiateItem(string modelName,Vector3d position) {
 
-        GameObject item = (GameObject)ObjectManager.CreateObject (modelName);
+        GameObject item = (GameObject)Toolbox.ObjectManager.CreateObject (modelName);
         item.transform.parent = Container.ScreenBattle.transform;
         // Names are unique per manager through itemSpawnCount; dictionary keys rely on this.
         item.name = modelName + "_" + this.itemSpawnCount;
@@ -1118,9 +1118,9 @@ public class ItemManager : MonoBehaviour {
             // 0 は自分へ発動
             if ((int)bean.ItemData.ItemEffectiveRange == 0) {
                 BasicCharacterData data = null;
-                if (PhotonConnector.IsMultiplay) {
+                if (Toolbox.PhotonConnector.IsMultiplay) {
                     data = NetworkMultiTurnManager.GetInstance ().GetAttackPlayerData ();
-                } else if (BlueToothConnector.IsMultiplay) {
+                } else if (Toolbox.BlueToothConnector.IsMultiplay) {
                     data = MultiTurnManager.GetInstance ().GetAttackPlayerData ();
                 } else {
                     data = TurnManager.GetInstance ().GetAttackPlayerData ();
@@ -1133,11 +1133,11 @@ public class ItemManager : MonoBehaviour {
                     data.Turn = data.Turn + value;
                 }
             }
-            if (PhotonConnector.IsMultiplay) {
+            if (Toolbox.PhotonConnector.IsMultiplay) {
                 NetworkMultiTurnManager.GetInstance ().ShowSpecialTurn ();
                 NetworkMultiTurnManager.GetInstance ().LightAttackPlayerIcon(false);
                 NetworkMultiTurnManager.GetInstance ().ShowKiaiGauge (false);			
-            } else if (BlueToothConnector.IsMultiplay) {
+            } else if (Toolbox.BlueToothConnector.IsMultiplay) {
                 MultiTurnManager.GetInstance ().ShowSpecialTurn ();
                 MultiTurnManager.GetInstance ().LightAttackPlayerIcon(false);
                 MultiTurnManager.GetInstance ().ShowKiaiGauge (false);
@@ -1155,10 +1155,10 @@ public class ItemManager : MonoBehaviour {
 
             int attackPlayerIndex = 0;
 
-            if (PhotonConnector.IsMultiplay) {
+            if (Toolbox.PhotonConnector.IsMultiplay) {
                 attackPlayerIndex = NetworkMultiTurnManager.GetInstance ().GetCurrentPlayerIndex();
                 num += NetworkMultiTurnManager.GetInstance ().GetCurrentTurn ();
-            } else if (BlueToothConnector.IsMultiplay) {
+            } else if (Toolbox.BlueToothConnector.IsMultiplay) {
                 attackPlayerIndex = MultiTurnManager.GetInstance ().GetCurrentPlayerIndex();
                 num += MultiTurnManager.GetInstance ().GetCurrentTurn ();
             } else {

@@ -2,8 +2,6 @@
 
 using UnityEngine;
 using System.Collections.Generic;
-using XUINotify;
-using XUI;
 
 #endregion
 

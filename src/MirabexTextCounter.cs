@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using N2BattleUi;
 
 /// <summary>
 /// テキストのカウンター

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System;
 using static Mirabex.Data;
-using Toolbox.Data;
 
 /// <summary>
 /// Singleton holding the shared multiplayer battle state: the common seed, the wall-direction

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Alleto.Toolbox;
 
 /// <summary>
 /// マルチ用プレイヤー制御クラス

@@ -1,6 +1,5 @@
 #region USING
 using UnityEngine;
-using XUINotify;
 #endregion //USING
 //------------------------------------------------------------------------
 /// <summary>

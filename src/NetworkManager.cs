@@ -4,12 +4,9 @@ using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
-using SWNetwork;
 using TouchScript.Gestures;
 using TouchScript.Gestures.TransformGestures;
 using TouchScript.Behaviors;
-using MultiLobby;
-using OutGameStatus;
 using static Mirabex.Data;
 
 /// <summary>

@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using static Mirabex.Data;
-using Mirabex.Manager;
-using Mirabex.Component;
 
 
 /// <summary>

@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using static Mirabex.Data;
-using Toolbox.Photon;
-using CommonDataTable;
 
 public partial class ScreenBattle : ScreenControllerBase
 {

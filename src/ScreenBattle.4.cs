@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using static Mirabex.Data;
-using Mirabex.Data.App;
 
 /// <summary>
 /// バトル画面のメインクラス

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Globalization.ForSupporter;
 using System.Collections.Generic;
 using System.Collections;
 using System.Linq;

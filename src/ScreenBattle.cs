@@ -54,6 +54,7 @@ public partial class ScreenBattle : ScreenControllerBase
         BattleFriendComboText,
         BattleFriendlyFireSkillIcon,
         BattleGlobalStatusText,
+        HammerEff,
         tutorialWindow
     }
 
@@ -84,23 +85,58 @@ public partial class ScreenBattle : ScreenControllerBase
         Koume,
         Man5,
         Man6,
-        Last2
+        Last2,
+        Kyouteki,
+        UraBantyou,
     }
 
+    /// <summary>
+    /// Numbering starts at 1, so Fire = 1, Water = 2 and so on up to Dark = 5, and 0 is not a valid
+    /// attribute.
+    /// </summary>
     public enum Attribute
     {
     	Non = -1,
-    	Fire = 0,
+    	Fire = 1,
 		Water,
 		Grass,
 		Light,
-		Dark
+		Dark,
+		Wood = Grass,
     }
 
+    /// <summary>
+    /// Each member's ToString() is the key into ShopPartsRootDictionary, so the names must match
+    /// the loaded shop prefabs.
+    /// </summary>
     public enum ShopPrefabName
     {
         ShopBg,
-        ShopUnit
+        ShopUnit,
+		HomeBg,
+		HomeTitle,
+		ShopList,
+		ShopTopList,
+		NewsWindow2,
+		TapBlocker,
+		KakinStop,
+    }
+
+    public enum GaugeColor {
+        None = -1,
+        Red,
+        Yellow,
+        Green,
+        Blue,
+        Purple,
+    }
+
+    public enum TextField{
+        EnemyDamage,        // 敵もらうダメージ
+        EnemyTurn,          // ターン数
+        FriendshipCombo,    // 友情コンボ発動!
+        TimeCount,          // 時間制限
+        GlobalStatus        // グロバルステータス発動!(ムルティ様デバフ)
     }
 
     public const float TANKA_GAUGE_FRAME = 100.0f;

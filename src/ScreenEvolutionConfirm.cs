@@ -4,9 +4,6 @@ using System.Collections.Generic;
 using System;
 using System.Linq;
 using static Mirabex.Data;
-using Commands;
-using Response;
-using TaskQueue;
 
 public class ScreenEvolutionConfirm : ScreenControllerBase
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Garbeza.SecureValue;
 using static Mirabex.Data;
 
 public class ScreenFriendInvitation

@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Toolbox;
+using static Toolbox;
 using Data = Mirabex.Data;
 
 public class ScreenHome : ScreenControllerBase
@@ -93,11 +93,11 @@ public class ScreenHome : ScreenControllerBase
 			Data.UserStatus.TutorialProgress = 14;
 
             //無力するデリゲートを削除しておく
-            TaskSuspendWatcher.RemoveSuspendAction(Data.SetKPIConnectionOnSuspend);
+            Toolbox.TaskSuspendWatcher.RemoveSuspendAction(Data.SetKPIConnectionOnSuspend);
         }
 
         //引き抜き情報を破棄しておく
-        TaskSuspendWatcher.RemoveSuspendAction(Data.CancelPullState);
+        Toolbox.TaskSuspendWatcher.RemoveSuspendAction(Data.CancelPullState);
 		
 		// The prefabs must be created and registered in PartsRootDictionary before any step below.
 		// Every Show and Set method silently does nothing when its key is missing.
@@ -164,11 +164,11 @@ public class ScreenHome : ScreenControllerBase
 		}
 		
         //Register TapGesture
-        TapEffectManager.SubscribeToGesture();
+        Toolbox.TapEffectManager.SubscribeToGesture();
 		
 		this.isInit = true;
 		
-		SaveLoadManager.RemoveSaveData();
+		Toolbox.SaveLoadManager.RemoveSaveData();
 		
 		UIManager.FlushBackScreenList();
 		

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Mirabex.AppIntegration;
 using static Mirabex.Data;
-using Mirabex.View;
 using UnityEngine;
 
 public class ScreenNameEntry : ScreenControllerBase

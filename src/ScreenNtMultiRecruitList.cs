@@ -5,7 +5,6 @@ using System.Linq;
 using static Mirabex.Data;
 using JsonFx.Json;
 using System;
-using Common.Define;
 
 public class ScreenNtMultiRecruitList : ScreenControllerBase
 {

@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
-using Cyretra;
 
 /// <summary>
 /// Privacy policy screen: shows the policy text in a scrolling window over a tap blocker, and

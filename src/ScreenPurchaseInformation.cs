@@ -5,7 +5,6 @@ using System.Linq;
 
 using UnityEngine;
 
-using Cyretra;
 
 /// <summary>
 /// Purchase information screen: shows paid and free currency counts in a message box, loads the

@@ -1,4 +1,3 @@
-using GarbezaUtil.UIUtil;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Extensions;
 
 /// <summary>
 /// Shakes this object sideways for a fixed number of frames after a hit, then snaps it back to a

@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using Mirabex.Physics;
 using UnityEngine;
-using Extensions;
 
 /// <summary>
 /// Barrier that drops in from above, wobbles, absorbs damage, swaps model at half strength and is

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Toolbox;
+using static Toolbox;
 
 /// <summary>
 /// Keeps the boss shields: their GameObjects and HP info keyed by slot number 0 to 3, and the enemy
@@ -60,7 +60,7 @@ public class ShieldManager : MonoBehaviour {
         for (int i = 0; i < num; i++) {
             Shield shield = new Shield();
             shield.SetParameter(max);
-            var item16 = ObjectManager.CreateObject("Item16_01") as GameObject;
+            var item16 = Toolbox.ObjectManager.CreateObject("Item16_01") as GameObject;
             item16.name = "Shield" + i.ToString();
             item16.transform.parent = Container.ScreenBattle.transform;
             item16.transform.position = new Vector3(0.0f, 10.0f, 0.0f);
@@ -102,7 +102,7 @@ public class ShieldManager : MonoBehaviour {
 
         Shield shield = new Shield();
         shield.SetParameter(hp);
-        var item16 = ObjectManager.CreateObject("Item16_02") as GameObject;
+        var item16 = Toolbox.ObjectManager.CreateObject("Item16_02") as GameObject;
         item16.name = "Shield" + no.ToString();
         item16.transform.parent = Container.ScreenBattle.transform;
         item16.transform.position = position;

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using static Mirabex.Data;
 using UnityEngine;
-using Window;
 
 public class TankaController : TankaControllerBase
 {

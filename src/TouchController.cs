@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Toolbox;
+using static Toolbox;
 
 /**
  * タッチ処理クラス
@@ -74,12 +74,12 @@ public class TouchController : MonoBehaviour {
 		style.fontSize = 20;
 
 		if (Container.Arrow1 == null) {
-			Container.Arrow1 = ObjectManager.CreateObject("e0100a") as GameObject;
+			Container.Arrow1 = Toolbox.ObjectManager.CreateObject("e0100a") as GameObject;
 			Container.Arrow1.transform.parent = Container.ScreenBattle.transform;
 			Container.Arrow1.SetActive(false);
 		}
 		if (Container.Arrow2 == null) {
-			Container.Arrow2 = ObjectManager.CreateObject("e0101a") as GameObject;
+			Container.Arrow2 = Toolbox.ObjectManager.CreateObject("e0101a") as GameObject;
 			Container.Arrow2.transform.parent = Container.ScreenBattle.transform;
 			Container.Arrow2.SetActive(false);
 		}
@@ -95,17 +95,17 @@ public class TouchController : MonoBehaviour {
 		}
 		
 		// 通信対戦
-		if (PhotonConnector.IsMultiplay) {
+		if (Toolbox.PhotonConnector.IsMultiplay) {
 			// データが無い場合何も無し
-			if (PhotonStateManager.MultiplayBattleSyncData == null || PhotonStateManager.MultiplayBattleSyncData.BattleCharacters.Count < 1) {
+			if (Toolbox.PhotonStateManager.MultiplayBattleSyncData == null || Toolbox.PhotonStateManager.MultiplayBattleSyncData.BattleCharacters.Count < 1) {
 				return;
-			} else if (!PhotonStateManager.IsPlayerMe) {
+			} else if (!Toolbox.PhotonStateManager.IsPlayerMe) {
 				return;
 			}
-		} else if (BlueToothConnector.IsMultiplay) {
-			if (BlueToothStateManager.MultiplayBattleSyncData == null || BlueToothStateManager.MultiplayBattleSyncData.BattleCharacters.Count < 1) {
+		} else if (Toolbox.BlueToothConnector.IsMultiplay) {
+			if (Toolbox.BlueToothStateManager.MultiplayBattleSyncData == null || Toolbox.BlueToothStateManager.MultiplayBattleSyncData.BattleCharacters.Count < 1) {
 				return;
-			} else if (!BlueToothStateManager.IsPlayerMe) {
+			} else if (!Toolbox.BlueToothStateManager.IsPlayerMe) {
 				return;
 			}
 		}
@@ -133,9 +133,9 @@ public class TouchController : MonoBehaviour {
 		
 		// 操作キャラクタの取得
 		GameObject player = null;
-		if (PhotonConnector.IsMultiplay) {
+		if (Toolbox.PhotonConnector.IsMultiplay) {
 			player = NetworkMultiTurnManager.GetInstance().GetAttackPlayer();
-		} else if (BlueToothConnector.IsMultiplay) {
+		} else if (Toolbox.BlueToothConnector.IsMultiplay) {
 			player = MultiTurnManager.GetInstance().GetAttackPlayer();
 		} else {
 			player = TurnManager.GetInstance().GetAttackPlayer();
@@ -148,7 +148,7 @@ public class TouchController : MonoBehaviour {
 		
 		// AUTOの場合（キャラは射出しない）
 		if ((GameConst.IsAutoMode) 
-		    && !BlueToothConnector.IsMultiplay && !PhotonConnector.IsMultiplay) {
+		    && !Toolbox.BlueToothConnector.IsMultiplay && !Toolbox.PhotonConnector.IsMultiplay) {
 			// テスト用キャラ設定（操作状態）
 			PlayerController mpc = UserDataManager.GetInstance().GetController(player.name);
 			if (mpc.GetMyState() == (int)PlayerState.Pull_ready_wait) {
@@ -194,12 +194,12 @@ public class TouchController : MonoBehaviour {
 
 				// メンヒプルボタン無効
 				Container.MenchiController.DisableMenchiStart();
-				if (PhotonConnector.IsMultiplay) {
+				if (Toolbox.PhotonConnector.IsMultiplay) {
 					NetworkMultiPlayerController ntmpc = UserDataManager.GetInstance().GetNtMultiController(player.name);
 					if (ntmpc.GetMyState() != (int)PlayerState.Pull_ready_wait) {
 						return;
 					}
-				} else if (BlueToothConnector.IsMultiplay) {
+				} else if (Toolbox.BlueToothConnector.IsMultiplay) {
 					MultiPlayerController mpc = UserDataManager.GetInstance().GetMultiController(player.name);
 					if (mpc.GetMyState() != (int)PlayerState.Pull_ready_wait) {
 						return;
@@ -237,9 +237,9 @@ public class TouchController : MonoBehaviour {
 			// 引っ張り矢印ゲームオブジェクトの取得
 			if (currentArrow == null) {
 				BasicCharacterData bcd = null;
-				if (PhotonConnector.IsMultiplay) {
+				if (Toolbox.PhotonConnector.IsMultiplay) {
 					bcd = NetworkMultiTurnManager.GetInstance().GetAttackPlayerData();
-				} else if (BlueToothConnector.IsMultiplay) {
+				} else if (Toolbox.BlueToothConnector.IsMultiplay) {
 					bcd = MultiTurnManager.GetInstance().GetAttackPlayerData();
 				} else {
 					bcd = TurnManager.GetInstance().GetAttackPlayerData();	
@@ -299,13 +299,13 @@ public class TouchController : MonoBehaviour {
 
 				// マルチ
 				// 他プレイヤーに引っ張り情報送信
-				if (PhotonConnector.IsMultiplay) {
+				if (Toolbox.PhotonConnector.IsMultiplay) {
 					// endSend must be true before the coroutine starts, or its loop exits at once
 					// without sending.
 					endSend = true;
 					playerEulerAngles = templocalEulerAngles;
 					StartCoroutine("SendTouchData");
-				} else if (BlueToothConnector.IsMultiplay) {
+				} else if (Toolbox.BlueToothConnector.IsMultiplay) {
 					endSend = true;
 					playerEulerAngles = templocalEulerAngles;
 					StartCoroutine("SendTouchData");
@@ -443,9 +443,9 @@ public class TouchController : MonoBehaviour {
 		currentArrow = null;
 
 		// 通信対戦時はデータを送信する
-		if (PhotonConnector.IsMultiplay) {
+		if (Toolbox.PhotonConnector.IsMultiplay) {
 			SendReleaseDataNT();
-		} else if (BlueToothConnector.IsMultiplay) {
+		} else if (Toolbox.BlueToothConnector.IsMultiplay) {
 			SendReleaseData();
 		}
 
@@ -541,25 +541,25 @@ public class TouchController : MonoBehaviour {
 		}
 		while (endSend) {
 			// マルチの場合は情報を送信
-			if (PhotonConnector.IsMultiplay) {
+			if (Toolbox.PhotonConnector.IsMultiplay) {
 				// The master tags its data Local and the client tags it Remote, so the receiver
 				// can tell whose aim it is.
-				int dataType = PhotonConnector.IsClient ? (int)MultiLocalRemote.Remote : (int)MultiLocalRemote.Local;	// マスタはローカル、クライアントはリモート
+				int dataType = Toolbox.PhotonConnector.IsClient ? (int)MultiLocalRemote.Remote : (int)MultiLocalRemote.Local;	// マスタはローカル、クライアントはリモート
 				int status = (int)MultiReleaseStatus.Hold;	// 移動中
 				MultiplayBattlePlayerTouchData data = new MultiplayBattlePlayerTouchData(dataType, status, playerEulerAngles);
-				if (PhotonConnector.IsServer) {
-					PhotonStateManager.StartServerBattleSendTouch(data);
+				if (Toolbox.PhotonConnector.IsServer) {
+					Toolbox.PhotonStateManager.StartServerBattleSendTouch(data);
 				} else {
-					PhotonStateManager.StartClientBattleSendTouch(data);
+					Toolbox.PhotonStateManager.StartClientBattleSendTouch(data);
 				}
-			} else if (BlueToothConnector.IsMultiplay) {
-				int dataType = BlueToothConnector.IsClient ? (int)MultiLocalRemote.Remote : (int)MultiLocalRemote.Local;	// マスタはローカル、クライアントはリモート
+			} else if (Toolbox.BlueToothConnector.IsMultiplay) {
+				int dataType = Toolbox.BlueToothConnector.IsClient ? (int)MultiLocalRemote.Remote : (int)MultiLocalRemote.Local;	// マスタはローカル、クライアントはリモート
 				int status = (int)MultiReleaseStatus.Hold;	// 移動中
 				MultiplayBattlePlayerTouchData data = new MultiplayBattlePlayerTouchData(dataType, status, playerEulerAngles);
-				if (BlueToothConnector.IsServer) {
-					BlueToothStateManager.StartServerBattleSendTouch(data);
+				if (Toolbox.BlueToothConnector.IsServer) {
+					Toolbox.BlueToothStateManager.StartServerBattleSendTouch(data);
 				} else {
-					BlueToothStateManager.StartClientBattleSendTouch(data);
+					Toolbox.BlueToothStateManager.StartClientBattleSendTouch(data);
 				}
 			}
 			// Aim updates go out every 0.1 seconds until endSend is cleared by
@@ -581,7 +581,7 @@ public class TouchController : MonoBehaviour {
 		ntmpc.StopCountDown();
 		// 座標データ送信停止
 		StopCoroutineSendTouchData();
-		int dataType = PhotonConnector.IsClient ? (int)MultiLocalRemote.Remote :  (int)MultiLocalRemote.Local;	// マスタはローカル、クライアントはリモート
+		int dataType = Toolbox.PhotonConnector.IsClient ? (int)MultiLocalRemote.Remote :  (int)MultiLocalRemote.Local;	// マスタはローカル、クライアントはリモート
 		int status = (int)MultiReleaseStatus.Release;	// 射出状態
 		MultiplayBattlePlayerTouchData data = new MultiplayBattlePlayerTouchData(dataType, status, playerEulerAngles);
 		// 跳弾情報取得
@@ -600,10 +600,10 @@ public class TouchController : MonoBehaviour {
 				data.SetBounceData(result.Intersection, result.Refraction, (int)result.BounceTarget, (int)result.Direction);
 			}
 		}
-		if (PhotonConnector.IsServer) {
-			PhotonStateManager.StartServerBattleSendTouch(data);
+		if (Toolbox.PhotonConnector.IsServer) {
+			Toolbox.PhotonStateManager.StartServerBattleSendTouch(data);
 		} else {
-			PhotonStateManager.StartClientBattleSendTouch(data);
+			Toolbox.PhotonStateManager.StartClientBattleSendTouch(data);
 		}
 		// After sending the release, the turn waits for the launched player to stop.
 		Container.Turn.SendMessage("ChangeStateToWaitPlayerStop");
@@ -622,7 +622,7 @@ public class TouchController : MonoBehaviour {
 		mpc.StopCountDown();
 		// 座標データ送信停止
 		StopCoroutineSendTouchData();
-		int dataType = BlueToothConnector.IsClient ? (int)MultiLocalRemote.Remote :  (int)MultiLocalRemote.Local;	// マスタはローカル、クライアントはリモート
+		int dataType = Toolbox.BlueToothConnector.IsClient ? (int)MultiLocalRemote.Remote :  (int)MultiLocalRemote.Local;	// マスタはローカル、クライアントはリモート
 		int status = (int)MultiReleaseStatus.Release;	// 射出状態
 		MultiplayBattlePlayerTouchData data = new MultiplayBattlePlayerTouchData(dataType, status, playerEulerAngles);
 		// 跳弾情報取得
@@ -640,10 +640,10 @@ public class TouchController : MonoBehaviour {
 				data.SetBounceData(result.Intersection, result.Refraction, (int)result.BounceTarget, (int)result.Direction);
 			}
 		}
-		if (BlueToothConnector.IsServer) {
-			BlueToothStateManager.StartServerBattleSendTouch(data);
+		if (Toolbox.BlueToothConnector.IsServer) {
+			Toolbox.BlueToothStateManager.StartServerBattleSendTouch(data);
 		} else {
-			BlueToothStateManager.StartClientBattleSendTouch(data);
+			Toolbox.BlueToothStateManager.StartClientBattleSendTouch(data);
 		}
 		// After sending the release, the turn waits for the launched player to stop.
 		Container.Turn.SendMessage("ChangeStateToWaitPlayerStop");
@@ -682,9 +682,9 @@ public class TouchController : MonoBehaviour {
 		// The arrow for a received aim is created and shown once, then reused by later updates.
 		if (currentArrow == null) {
             BasicCharacterData bcd = null;
-            if (PhotonConnector.IsMultiplay) {
+            if (Toolbox.PhotonConnector.IsMultiplay) {
                 bcd = NetworkMultiTurnManager.GetInstance().GetAttackPlayerData();
-            } else if (BlueToothConnector.IsMultiplay) {
+            } else if (Toolbox.BlueToothConnector.IsMultiplay) {
                 bcd = MultiTurnManager.GetInstance().GetAttackPlayerData();
             } else {
                 bcd = TurnManager.GetInstance().GetAttackPlayerData();	
@@ -706,17 +706,17 @@ public class TouchController : MonoBehaviour {
 		// Hold keeps Update idle so local touches do not override the aim being shown.
 		status.ChangeStatus(TouchState.Hold);
 		
-		if (PhotonConnector.IsMultiplay) {
+		if (Toolbox.PhotonConnector.IsMultiplay) {
 			mPlayer = NetworkMultiTurnManager.GetInstance().GetAttackPlayer();
-		} else if (BlueToothConnector.IsMultiplay) {
+		} else if (Toolbox.BlueToothConnector.IsMultiplay) {
 			mPlayer = MultiTurnManager.GetInstance().GetAttackPlayer();
 		} else {
 			mPlayer = TurnManager.GetInstance().GetAttackPlayer();
 		}
 		PlayerControllerBase mpc = null;
-		if (PhotonConnector.IsMultiplay) {
+		if (Toolbox.PhotonConnector.IsMultiplay) {
 			mpc = UserDataManager.GetInstance().GetNtMultiController(mPlayer.name);
-		} else if (BlueToothConnector.IsMultiplay) {
+		} else if (Toolbox.BlueToothConnector.IsMultiplay) {
 			mpc = UserDataManager.GetInstance().GetMultiController(mPlayer.name);
 		} else {
 			mpc = UserDataManager.GetInstance().GetController(mPlayer.name);

@@ -3,13 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using static Mirabex.Data;
-using Mirabex.Data.QuestRunningData;
-using Mirabex.Revision;
-using Mirabex.Utils;
-using Mirabex.Network;
-using Mirabex.Test;
-using Mirabex.Parser;
-using Mirabex.Data.Card;
 public class TurnController : MonoBehaviour {
 
 	private TurnStatus turnStatus = null;

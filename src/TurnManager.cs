@@ -1,5 +1,5 @@
 using UnityEngine;
-using Toolbox;
+using static Toolbox;
 using System.Collections.Generic;
 
 /// <summary>

@@ -3,7 +3,6 @@
 ========================================================================*/
 using System.Security.Cryptography;
 using LitJson;
-using GaiaDefines;
 
 /// <summary>
 /// Member names are lowercase, so name-based string matching must use these spellings exactly.
