@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using QuestMapParamUnit;
+using static QuestMapParamUnit;
 
 /// <summary>
 /// エリアの情報.

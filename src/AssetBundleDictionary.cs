@@ -330,7 +330,7 @@ public class AssetBundleDictionary
                 default: break;
             }
         }
-        else if (SystemSetting.GetPlatform() == PlatformType.windows)
+        else if (SystemSetting.GetPlatform() == PlatformType.pc)
         {
 
             // （以下、テクスチャ解像度が対象です。）

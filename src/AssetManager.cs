@@ -203,7 +203,7 @@ public class AssetManager : MonoBehaviour, IManager
 	/// </summary>
 	/// <param name="callback">完了時に実行されるコールバック.</param>
 	/// <returns>アセットマネージャーの処理要求.</returns>
-	public AssetManagerRequest DownloadIndex(System.Action callback)
+	public AssetManagerRequest DownloadIndex(System.Action callback = null)
 	{
 		AssetManagerRequest request = new AssetManagerRequest();
 		StartCoroutine(DownloadIndexCoroutine(request, callback));

@@ -1,4 +1,4 @@
-using QuestMapParamUnit;
+using static QuestMapParamUnit;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 
+namespace Mirabex
+{
 /// <summary>
 /// CharacterList is null until assigned.
 /// </summary>
@@ -38,4 +40,5 @@ public class CharacterCollection
 		}
 		return null;
 	}
+}
 }

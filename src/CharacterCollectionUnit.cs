@@ -9,5 +9,5 @@ public class CharacterCollectionUnit
 
 	//--------------------------------------------------
 	public CharaId CharaId{ get; set; }
-	public CharacterCollection.nStatus Status{ get; set; }
+	public Mirabex.CharacterCollection.nStatus Status{ get; set; }
 }

@@ -14,7 +14,7 @@ public class CharacterLevelupExpParam
 		// Fills every rarity from N up to but not including _MAX for levels 1 through MaxLevel, so
 		// SetParam and GetParam never miss a key in that range.
 		for (int i = 1; i <= MaxLevel; ++i) {
-			for (RarityId k = RarityId.N; k < RarityId._MAX; ++k) {
+			for (RarityId k = RarityId.N; k < RarityId.Max; ++k) {
 				CharacterLevelupExpParamUnit a = new CharacterLevelupExpParamUnit();
 				List.Add(GetKey(k, i), a);
 			}

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using JsonFx.Json;
 using static Mirabex.Data;
-using Mirabex;
 
 /// <summary>
 /// Photon.MonoBehaviour supplies the photonView used for the RPC calls, so a PhotonView must sit on

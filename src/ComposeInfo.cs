@@ -2,6 +2,8 @@ using UnityEngine;
 using JsonFx.Json;
 using static Mirabex.Data;
 
+namespace Mirabex
+{
 /// <summary>
 /// 統合結果
 /// </summary>
@@ -62,4 +64,5 @@ public class ComposeInfo
 	/// 素材キャラ
 	/// </summary>
 	public Character SourceCharacter{ get; set; }
+}
 }

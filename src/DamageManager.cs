@@ -22,7 +22,7 @@ public class DamageManager  {
 	/// </summary>
 	private float CalcKillerCoefficient(Ability attacker,int targetAttach)
 	{
-		if(attacker!=null&&attacker.TargetAttach!=TargetAttach.none&&((int)attacker.TargetAttach)==targetAttach){
+		if(attacker!=null&&attacker.TargetAttach!=Attach.none&&((int)attacker.TargetAttach)==targetAttach){
 			switch(attacker.Type){
 			case Ability.nType.killer:
 				return 1.5f;

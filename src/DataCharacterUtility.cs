@@ -1,7 +1,6 @@
 using UnityEngine;
 using JsonFx.Json;
 using static Mirabex.Data;
-using EazyTuneParam;
 
 
 public class DataCharacterUtility

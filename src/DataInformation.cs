@@ -1,6 +1,8 @@
 using System;
 
 
+namespace Mirabex
+{
 [System.Serializable]
 public class DataInformation {
 
@@ -22,4 +24,5 @@ public class DataInformation {
         get;
         set;
     }
+}
 }

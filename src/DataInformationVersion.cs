@@ -1,5 +1,7 @@
 using System;
 
+namespace Mirabex
+{
 [System.Serializable]
 public class DataInformationVersion
 {
@@ -19,4 +21,5 @@ public class DataInformationVersion
 	{
 		get;set;
 	}
+}
 }

@@ -1,5 +1,7 @@
 using System;
 
+namespace Mirabex
+{
 public class DataPaymentLogManager
 {
 	public DataPaymentLogManager()
@@ -13,6 +15,7 @@ public class DataPaymentLogManager
 	public DataPaymentLog[] DataList{ get; set; }
 	public int PageNow{ get; set; }
 	public int PageMax{ get; set; }
+}
 }
 
 public class DataPaymentLog

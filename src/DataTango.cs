@@ -3,6 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using JsonFx.Json;
 
+namespace Mirabex
+{
 public class DataTango
 {
 	/// <summary>
@@ -115,4 +117,5 @@ public class DataTango
 		}
 		return TankaDataList [id];
 	}
+}
 }

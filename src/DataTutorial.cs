@@ -6,12 +6,12 @@ using System.Collections.Generic;
 /// </summary>
 public class DataTutorial
 {
-	public Dictionary<int, int> SelectCharaIdList {	get; set; }
-	public int Slot2_CharaId { get; set; }
-	public int Slot3_CharaId { get; set; }
-	public int Slot4_CharaId { get; set; }
+	public static Dictionary<int, int> SelectCharaIdList {	get; set; }
+	public static int Slot2_CharaId { get; set; }
+	public static int Slot3_CharaId { get; set; }
+	public static int Slot4_CharaId { get; set; }
 
-	public DataTutorial ()
+	static DataTutorial ()
 	{
 		// Keys are slot numbers 1 to 3.
 		SelectCharaIdList = new Dictionary<int, int> ();

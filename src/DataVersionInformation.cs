@@ -1,6 +1,8 @@
 using UnityEngine;
 using System;
 
+namespace Mirabex
+{
 public class DataVersionInformation
 {
 	//クライアントのバージョン情報
@@ -61,4 +63,5 @@ public class DataVersionInformation
 		}
 		return false;
 	}
+}
 }

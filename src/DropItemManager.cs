@@ -76,7 +76,7 @@ public class DropItemManager {
 		switch(bean.DropItemType){
 		case DropItemType.character:
 			// Characters of SR rarity and above count as gold, lower ones as silver.
-			if(CharacterParamList.List[(CharaId)bean.DropItemParam].RarityId >= RarityId.SR){
+			if(Static.CharacterParamList.List[(CharaId)bean.DropItemParam].RarityId >= RarityId.SR){
 				goldNum++;
 				if(ScreenBattle.Instance){
 					ScreenBattle.Instance.SetMainMenuItemText(goldNum,3);

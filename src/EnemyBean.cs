@@ -1,4 +1,4 @@
-using QuestMapParamUnit;
+using static QuestMapParamUnit;
 using UnityEngine;
 
 //Zakoとしてリポップさせる際に、モデル名と位置を返却するクラス.enemy、Shieldの双方で利用する.

@@ -1,5 +1,5 @@
 using UnityEngine;
-using QuestMapParamUnit;
+using static QuestMapParamUnit;
 
 /// <summary>
 /// 敵リキャスト情報格納.

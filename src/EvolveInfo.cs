@@ -1,6 +1,8 @@
 using UnityEngine;
 using JsonFx.Json;
 
+namespace Mirabex
+{
 /// <summary>
 /// 統合結果
 /// </summary>
@@ -23,4 +25,5 @@ public class EvolveInfo
 	/// エラーメッセージ
 	/// </summary>
 	public string ErrorMessage{ get; set; }
+}
 }

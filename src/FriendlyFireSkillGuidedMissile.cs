@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Linq;
 using System.Collections.Generic;
 using static Mirabex.Data;
-using MirabexConstansValue;
 
 /// <summary>
 /// Support skill that fires a pool of missiles, each aimed at an enemy chosen by a per-missile stat

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using static Mirabex.Data;
-using MirabexConstansValue;
 
 /// <summary>
 /// A laser that hits enemies near the two diagonals through the holder on the XZ plane.

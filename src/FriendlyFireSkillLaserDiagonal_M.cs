@@ -1,6 +1,5 @@
 using UnityEngine;
 using static Mirabex.Data;
-using MirabexConstansValue;
 
 public class FriendlyFireSkillLaserDiagonal_M : FriendlyFireSkillLaserDiagonal
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using static Mirabex.Data;
-using MirabexConstansValue;
 
 /// <summary>
 /// A laser that hits a band along Z centered on the holder's X position.
@@ -21,7 +20,7 @@ public abstract class FriendlyFireSkillLaserVertical: AFriendlyFireSkillLaser
         foreach (EnemyBean bean in enemyBeanList)
         {
             // Only the X distance counts, so the laser reaches any depth.
-            if (Mathf.Abs(bean.Position.x - Holder.transform.position.x) <= LaserWidth)
+            if (Mathf.Abs((float)bean.Position.x - Holder.transform.position.x) <= LaserWidth)
             {
                 SendDamageToEnemy(bean);
             }

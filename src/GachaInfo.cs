@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 
+namespace Mirabex
+{
 public class GachaInfo
 {
 	/// <summary>
@@ -164,6 +166,7 @@ public class GachaInfo
     public string OmakePopupText { get; set; }
     public string OmakePopupImage { get; set; }
 }						
+}
 
 public class GachaSchedule
 {
@@ -178,7 +181,7 @@ public class GachaSchedule
 	/// <summary>
 	/// ガチャの種類
 	/// </summary>
-	public GachaInfo.nGachaType GachaType {
+	public Mirabex.GachaInfo.nGachaType GachaType {
 		get; set;
 	}
 

@@ -31,7 +31,7 @@ public class Garbeza2DCutsceneCharaTracer : MonoBehaviour {
 	public Vector3 GetDefaultPos(Garbeza2DCutscene.eCharaPosition dir) {
 		Vector3 pos = transform.localPosition;
 		// These match the resting ends of the slides: -140 on the left, 128 on the right.
-		pos.x = (dir == Garbeza2DCutscene.eCharaPosition.Left) ? -140 : 128;
+		pos.x = (dir == Garbeza2DCutscene.eCharaPosition.Top) ? -140 : 128;
 		return pos;
 	}
 
@@ -140,7 +140,7 @@ public class Garbeza2DCutsceneCharaTracer : MonoBehaviour {
 
 		default:
 			// Any other direction does not move. From and to are the same resting position.
-			posFrom = (target == Garbeza2DCutscene.eCharaPosition.Left) ? -140 : 128;
+			posFrom = (target == Garbeza2DCutscene.eCharaPosition.Top) ? -140 : 128;
 			posTo = posFrom;
 			break;
 		}

@@ -19,7 +19,7 @@ public class GarbezaMoviePlay : MonoBehaviour {
 
 		// Mobile platforms load the .mp4 version of the movie and every other platform loads the
 		// .ogg version.
-		string movieFileNameFull = movieFileName + ((SystemSetting.GetPlatform()==PlatformType.iPhonePlayer||SystemSetting.GetPlatform()==PlatformType.android)?".mp4":".ogg");
+		string movieFileNameFull = movieFileName + ((SystemSetting.GetPlatform()==PlatformType.ios||SystemSetting.GetPlatform()==PlatformType.android)?".mp4":".ogg");
 
 		// The dictionary lookup must find the name with its extension; handle is used without a
 		// null check.

@@ -25,7 +25,7 @@ public static class SceneTypeExtention
 	{
 		// Game scenes are the enum values strictly above None up to and including Achievement, so
 		// any new game scene has to be declared in that range.
-		if( scene_type > SceneType.None && scene_type <= SceneType.Achievement )
+		if( scene_type > SceneType.None && scene_type <= SceneType.Raid )
 		{
 			return true;
 		}

@@ -241,7 +241,7 @@ public class GarbezaUIDebugMenu : MonoBehaviour
         // open.
         StartCoroutine(Toolbox.NetworkManager.Connect(delegate(NetworkTaskBase.EndCode ret)
         {
-            if (ret == NetworkTaskBase.EndCode.ok)
+            if (ret == NetworkTaskBase.EndCode.Success)
             {
                 GarbezaUIDebug.Instance.SetVisibleMenu(false);
                 Toolbox.SceneManager.ChangeScene("Battle");
@@ -376,7 +376,7 @@ public class GarbezaUIDebugMenu : MonoBehaviour
         // The scene changes only when the quest start request ends ok.
         StartCoroutine(Toolbox.NetworkManager.Connect(delegate(NetworkTaskBase.EndCode ret)
         {
-            if (ret == NetworkTaskBase.EndCode.ok)
+            if (ret == NetworkTaskBase.EndCode.Success)
             {
                 Toolbox.SceneManager.ChangeScene("Battle");
             }
@@ -4384,7 +4384,7 @@ public class GarbezaUIDebugMenu : MonoBehaviour
             play.PlayCutsceneMovie("movie_test", delegate
             {
                 GarbezaUIUtility.SafeDestroy(goMovie);
-            });
+            }, false);
         }
     }
 

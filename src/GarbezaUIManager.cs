@@ -231,7 +231,7 @@ public class GarbezaUIManager : MonoBehaviour, IManager {
 
 		foreach (string name in Layers2D.Keys) {
 			// DebugGUI is never disabled, so the error screen stays tappable while input is off.
-			if (name != GarbezaUIValues.Layer2DNames.DebugGUI.ToString()) {
+			if (name != "DebugGUI") {
 				SetEventReceiver(name, flag);
 			}
 		}
@@ -644,7 +644,7 @@ public class GarbezaUIManager : MonoBehaviour, IManager {
 		SetBackScreen(null, null, fade, false);
 	}
 
-	public void SetBackScreen(System.Action endFunc, System.Action startFunc, bool fade, bool slide) {
+	public void SetBackScreen(System.Action endFunc, System.Action startFunc = null, bool fade = false, bool slide = false) {
 		if (0 < m_backScreenName.Count) {
 			// Setting this before SetNextScreen stops SetScreen from pushing the current screen
 			// onto the history, so going back never re-adds the screen being left.
@@ -784,7 +784,7 @@ public class GarbezaUIManager : MonoBehaviour, IManager {
         {
             // refs #5301 ゲーム中に DebugGUI レイヤー内のオブジェクトが削除されたら
             //            エラー画面を表示できないので削除対象から除外する
-            DestroyPanel(key, key == GarbezaUIValues.Layer2DNames.DebugGUI.ToString() ? false : bForce);
+            DestroyPanel(key, key == "DebugGUI" ? false : bForce);
 		}
 	}
 	

@@ -258,7 +258,7 @@ public static class GarbezaUIUtility
 	/**
 	 * 親に子を登録する.
 	 */ 
-	public static GameObject AddChild(GameObject parent, GameObject prefab = null)
+	public static GameObject AddChild(this GameObject parent, GameObject prefab = null)
 	{
 		GameObject go;
 		
@@ -481,7 +481,7 @@ public static class GarbezaUIUtility
 		return ret;
 	}
 	
-	public static Transform FindChildRecursively(Transform parent, string targetName)
+	public static Transform FindChildRecursively(this Transform parent, string targetName)
 	{
  		Transform targetTransform = null;
 		

@@ -1028,7 +1028,7 @@ public class GlobalMenuFactory : MonoBehaviour
         }
         DeleteBoxMaxPopup();
         // Opens the character box on the batch tab, with box menu as the back target.
-        Mirabex.Data.UserStatus.SelectedBoxMenuIndex = (int)BoxMenuTab.Batch;
+        Mirabex.Data.UserStatus.SelectedBoxMenuIndex = (int)ScreenBoxMenu.SelectedBoxMenu.Sale;
         string[] beforeScreen = new string[]{"ScreenBoxMenu"};
         Toolbox.UIManager.SetBackScreenList(beforeScreen);
         Toolbox.UIManager.BackScreenState = true;
@@ -1046,7 +1046,7 @@ public class GlobalMenuFactory : MonoBehaviour
         }
         DeleteBoxMaxPopup();
         // Same route as selling, but on the batch combine tab.
-        Mirabex.Data.UserStatus.SelectedBoxMenuIndex = (int)BoxMenuTab.BatchCombine;
+        Mirabex.Data.UserStatus.SelectedBoxMenuIndex = (int)ScreenBoxMenu.SelectedBoxMenu.Compose;
         string[] beforeScreen = new string[]{"ScreenBoxMenu"};
         Toolbox.UIManager.SetBackScreenList(beforeScreen);
         Toolbox.UIManager.BackScreenState = true;

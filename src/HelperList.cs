@@ -1,5 +1,7 @@
 using System;
 
+namespace Mirabex
+{
 /// <summary>
 /// 助っ人キャラ一覧
 /// </summary>
@@ -36,4 +38,5 @@ public class HelperList {
 		}
 		return null;
 	}
+}
 }

@@ -60,7 +60,7 @@ public class InterruptionManager
     public bool IsBossMap()
     {
         // 現在のマップの次のマップを確認
-        SelectQuestInfo info = Mirabex.Data.SelectQuestInfo;
+        Mirabex.SelectQuestInfo info = Mirabex.Data.SelectQuestInfo;
 
         for(int mapCount = 0; mapCount < info.GetMapCount(); mapCount++)
         {
@@ -109,7 +109,7 @@ public class InterruptionManager
     public void RestoreDropItem()
     {
         QuestId selectQuestId = Mirabex.Data.UserStatus.SelectQuestId;
-        SelectQuestInfo info = Mirabex.Data.SelectQuestInfo;
+        Mirabex.SelectQuestInfo info = Mirabex.Data.SelectQuestInfo;
 
         // シルバー宝箱数
         int silverBoxNum = 0;

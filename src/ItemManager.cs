@@ -641,7 +641,7 @@ public class ItemManager : MonoBehaviour {
     /// </summary>
     private List<BasicItemData> CreateItemData() {
 
-        ItemParamUnit[] items = ItemParam.DataList;
+        ItemParamUnit[] items = Static.ItemParam.DataList;
         List<BasicItemData> list = new List<BasicItemData>();
 
         foreach (ItemParamUnit unit in items) {
@@ -658,7 +658,7 @@ public class ItemManager : MonoBehaviour {
     /// </summary>
     private BasicItemData CreateItemData(int id) {
 
-        ItemParamUnit[] items = ItemParam.DataList;
+        ItemParamUnit[] items = Static.ItemParam.DataList;
 
         foreach (ItemParamUnit unit in items) {
 

@@ -30,7 +30,7 @@ public class MapFade
 	/// </summary>
 	public bool OnInitialize(GameObject aRootObject, string aShaderKeyword = null) {
 		List<MaterialShaderSet> list = new List<MaterialShaderSet>();
-		ShaderUtil.CollectMaterials(aRootObject, ref list, null);
+		ShaderUtil.CollectMaterials(aRootObject, ref list);
 		return _Initialize(ref list, aShaderKeyword);
 	}
 

@@ -27,6 +27,14 @@ public class MirabexBundleIconSprite : MonoBehaviour
 	}
 
 	/// <summary>
+	/// Icon sizes, handed to SetIconFromCharacter as its render offset: 0 keeps the default queue.
+	/// </summary>
+	public static class IconSize
+	{
+		public const int Size120 = 0;
+	}
+
+	/// <summary>
 	/// Shared by every icon; created once on the "GameSystem" object and reused, so Init returns
 	/// early after the first success.
 	/// </summary>

@@ -98,7 +98,7 @@ public class MirabexCutsceneFade : MonoBehaviour {
         }
 	}
 
-    public void Fade(bool inFlag, float range, System.Action finishFunc = null) {
+    public void Fade(bool inFlag, float range = 1.0f, System.Action finishFunc = null) {
         fadeStartTime = Time.realtimeSinceStartup;
         fadeDirection = inFlag;
         fadeRange = range;

@@ -39,7 +39,7 @@ public class MirabexUIPartsRootManager : MonoBehaviour {
         }
     }
 
-    public void SetActive(bool state)
+    public void SetActive(bool state = true)
     {
         gameObject.SetActive(state);
     }

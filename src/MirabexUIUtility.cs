@@ -5,7 +5,7 @@ using static Mirabex.Data;
 using UnityEngine;
 
 // iBa(i)raki(us) UIのユーティリティクラスを定義
-public class MirabexUIUtility {
+public static class MirabexUIUtility {
 	//Public Method
 
 	// SSファイルからUIパーツを読み込みインスタンスを生成
@@ -88,7 +88,7 @@ public class MirabexUIUtility {
 	}
 
 	// 文字列に含まれる数値（List配置番号等）を抽出する
-	public static int ExtractNameToInt(string str){
+	public static int ExtractNameToInt(this string str){
 		// string中の数値以外を除去
 		var replaceStr = Regex.Replace(str,@"[^\d]",string.Empty);
 		// 抽出した数値をintに変換
@@ -296,8 +296,8 @@ public class MirabexUIUtility {
             );
         }else{
             // バージョンアップ判定
-        if (isVersionup && ((Application.platform == RuntimePlatform.IPhonePlayer && DataVersionInformation.Client > 0 && DataVersionInformation.Client < 999 && (DataVersionInformation.Client-100) >= SystemParam.ClientRevision)
-            || (DataVersionInformation.ClientNew > 0 && DataVersionInformation.ClientNew > SystemParam.ClientRevision))
+        if (isVersionup && ((Application.platform == RuntimePlatform.IPhonePlayer && DataVersionInformation.Client > 0 && DataVersionInformation.Client < 999 && (DataVersionInformation.Client-100) >= Static.SystemParam.ClientRevision)
+            || (DataVersionInformation.ClientNew > 0 && DataVersionInformation.ClientNew > Static.SystemParam.ClientRevision))
                 )
             {
                 UserStatus.isVisitedNotice = false;
@@ -403,6 +403,6 @@ public class MirabexUIUtility {
     public static void OpenAppStore()
     {
         // The store link is always the google_play_url parameter, whatever the platform.
-        Application.OpenURL(ServerSystemParam.getParam(ServerSystemParam.Type.google_play_url));
+        Application.OpenURL(Static.ServerSystemParam.getParam(ServerSystemParam.Type.google_play_url));
     }
 }

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 
+namespace Mirabex
+{
 public class MissionList {
 	public Mission[] List;
 
@@ -45,4 +47,5 @@ public class MissionList {
         }
         return List.Length;
     }
+}
 }

@@ -213,7 +213,7 @@ public class ModelResoueceManager : MonoBehaviour
         if (texturename.Length > 0)
         {
 
-			DBBundleList bundleList = Toolbox.AssetManager.Dictionary;
+			AssetBundleDictionary bundleList = Toolbox.AssetManager.Dictionary;
 			string[] allbundles = bundleList.GetAllBundleNames();
 
 			foreach( string s in allbundles )
@@ -254,7 +254,7 @@ public class ModelResoueceManager : MonoBehaviour
 		// Rebuilt from scratch on each call, so repeated setups do not duplicate entries.
 		MotionBundleList.Clear();
 		
-		DBBundleList bundleList = Toolbox.AssetManager.Dictionary;
+		AssetBundleDictionary bundleList = Toolbox.AssetManager.Dictionary;
 		string[] allbundles = bundleList.GetAllBundleNames();
 
 		foreach( string s in allbundles )

@@ -16,7 +16,7 @@ public class ModelViewerUtil{
 		if(_modelTypeEvent == null){
 			return false;
 		}
-		if(_modelTypeEvent.mModelType == ModelViewerModelTypeEvent.eModelType.ModelType_Player){
+		if(_modelTypeEvent.mModelType == ModelViewerModelTypeEvent.nModelType.Character){
 			return true;
 		}
 		return false;

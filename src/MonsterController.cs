@@ -138,7 +138,7 @@ public class MonsterController : MonsterControllerBase {
                 else if (myParameter is BossData && StageManager.GetInstance().IsLastStage())
 				{
                     QuestId questId = UserStatus.SelectQuestId;
-                    QuestParamUnit quest = QuestParam.getQuestParam(questId);
+                    QuestParamUnit quest = Static.QuestParam.getQuestParam(questId);
                     Toolbox.ItemRewardManager.InitializeBossReward(transform,quest.SpreadMoney,SelectQuestInfo.SpreadDropItemList,MonsterDataManager.GetInstance ().GetMapEnemyInfo (gameObject.name));
                     if (angerEffect != null)
                     {
@@ -164,7 +164,7 @@ public class MonsterController : MonsterControllerBase {
 			// frame even though the object is destroyed only at the end of this case.
 			myStatus.ChangeStatus(StateName.StandbyTutorialBossDrop);
             QuestId questId2 = UserStatus.SelectQuestId;
-            QuestParamUnit quest2 = QuestParam.getQuestParam(questId2);
+            QuestParamUnit quest2 = Static.QuestParam.getQuestParam(questId2);
             Toolbox.ItemRewardManager.InitializeBossReward(transform, quest2.SpreadMoney, SelectQuestInfo.SpreadDropItemList, MonsterDataManager.GetInstance().GetMapEnemyInfo(gameObject.name));
             if (angerEffect != null)
             {

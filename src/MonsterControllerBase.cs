@@ -163,7 +163,7 @@ public abstract class MonsterControllerBase : MonoBehaviour {
             SendDamage(speed, myParameter.EnemyAttackTurn.GetCurrentAttackPower(), bean.EnemyBean.ModelName);
         }
 
-        if (bounceBean.BounceTarget == BounceTarget.Nothing)
+        if (bounceBean.BounceTarget == BounceTarget.Stage)
             BattleAudioManager.Play(BattleAudioManager.BattleSE.Bound);
 
         //現在のポジションから反射接触位置と反射ベクトルを足した位置
@@ -196,7 +196,7 @@ public abstract class MonsterControllerBase : MonoBehaviour {
                 // The check compares this object's name with its own parameter name, not with
                 // kvp.Key, so the result is the same for every entry. Whether a monster is listed
                 // depends only on its IDLE state.
-                if (!transform.name.Equals(myParameter.Name) && controller.GetMyState() == MonsterStatus.IDLE) {
+                if (!transform.name.Equals(myParameter.Name) && controller.GetMyState() == EnemyState.Idle) {
                     list.Add(MonsterModelManager.GetInstance().GetEnemyModelBean(kvp.Key).Body);
                 }
             }
@@ -205,7 +205,7 @@ public abstract class MonsterControllerBase : MonoBehaviour {
             Dictionary<string, MultiMonsterController> dict = MonsterDataManager.GetInstance().GetMultiControllerDictionary();
             foreach (KeyValuePair<string, MultiMonsterController> kvp in dict) {
                 MultiMonsterController controller = kvp.Value;
-                if (!transform.name.Equals(myParameter.Name) && controller.GetMyState() == MonsterStatus.IDLE) {
+                if (!transform.name.Equals(myParameter.Name) && controller.GetMyState() == EnemyState.Idle) {
                     list.Add(MonsterModelManager.GetInstance().GetEnemyModelBean(kvp.Key).Body);
                 }
             }
@@ -214,7 +214,7 @@ public abstract class MonsterControllerBase : MonoBehaviour {
             Dictionary<string, MonsterController> dict = MonsterDataManager.GetInstance().GetControllerDictionary();
             foreach (KeyValuePair<string, MonsterController> kvp in dict) {
                 MonsterController controller = kvp.Value;
-                if (!transform.name.Equals(myParameter.Name) && controller.GetMyState() == MonsterStatus.IDLE) {
+                if (!transform.name.Equals(myParameter.Name) && controller.GetMyState() == EnemyState.Idle) {
                     list.Add(MonsterModelManager.GetInstance().GetEnemyModelBean(kvp.Key).Body);
                 }
             }
@@ -329,7 +329,7 @@ public abstract class MonsterControllerBase : MonoBehaviour {
         }
 
         //スラストで吹っ切れて移動する状態に遷移
-        myStatus.ChangeStatus(MonsterStatus.THRUST_MOVE);
+        myStatus.ChangeStatus(EnemyState.ThrustMove);
     }
     
     //スロー疾走
@@ -344,7 +344,7 @@ public abstract class MonsterControllerBase : MonoBehaviour {
     private void ChangeStateToAerialDamage() {
         if (myStatus.IsAvailableDamage()) {
             animPlayer.CrossFade(AnimationNameEnemy.Damage, 0.1f); //ダメージモーション
-            myStatus.ChangeStatus(MonsterStatus.AERIAL_DAMAGE);//エアリアル攻撃を受けている状態に遷移
+            myStatus.ChangeStatus(EnemyState.AerialDamageUp);//エアリアル攻撃を受けている状態に遷移
         }
     }
 
@@ -360,7 +360,7 @@ public abstract class MonsterControllerBase : MonoBehaviour {
         transform.position = new Vector3(transform.position.x, 0f, transform.position.z);
 
         yield return new WaitForSeconds(0.5f);//落下エフェクト時間が終わるまで待つ
-        myStatus.ChangeStatus(MonsterStatus.IDLE);
+        myStatus.ChangeStatus(EnemyState.Idle);
         yield return new WaitForSeconds(0.3f);
         // Once the fall ends, the attacking player is told to continue its special move. The turn
         // manager is chosen by play mode.
@@ -385,21 +385,21 @@ public abstract class MonsterControllerBase : MonoBehaviour {
     private IEnumerator CheckThrowState() {
         // This polls every 0.1 s and has no timeout. It resumes attack movement only when the
         // status becomes THROW_FIRE_BOTTLE_FIN.
-        while (myStatus.GetCurrentStatus() != MonsterStatus.THROW_FIRE_BOTTLE_FIN) {
+        while (myStatus.GetCurrentStatus() != EnemyState.ThrowWait) {
             yield return new WaitForSeconds(0.1f);
         }
-        myStatus.ChangeStatus(MonsterStatus.ATTACK_MOVE);
+        myStatus.ChangeStatus(EnemyState.Move);
     }
 
     /// <summary>
     /// 攻撃する前にまずは停止
     /// </summary>
     private void StartMenchi() {
-        myStatus.ChangeStatus(MonsterStatus.MENCHI);
+        myStatus.ChangeStatus(EnemyState.Menchi);
     }
 
     private void ChangeStateToAngerReady() {
-        myStatus.ChangeStatus(MonsterStatus.ANGER_READY);
+        myStatus.ChangeStatus(EnemyState.AngerReady);
 
         // The effect is created once and reused, then parented just above the monster and kept
         // hidden until shown elsewhere.
@@ -419,7 +419,7 @@ public abstract class MonsterControllerBase : MonoBehaviour {
         // After 2.7 s, the status goes back to idle and the turn advances only if the anger
         // animation is still playing.
         if (animPlayer.IsPlaying(AnimationNameEnemy.Anger)) {//怒りモーション中
-            myStatus.ChangeStatus(MonsterStatus.IDLE);
+            myStatus.ChangeStatus(EnemyState.Idle);
             Container.Turn.SendMessage("ChangeStateToTurnWait");
         }
     }
@@ -428,7 +428,7 @@ public abstract class MonsterControllerBase : MonoBehaviour {
     /// ボスの逃げ処理
     /// </summary>
     private void BossRunAway() {
-        myStatus.ChangeStatus(MonsterStatus.RUN_AWAY);
+        myStatus.ChangeStatus(EnemyState.Reversal);
         animPlayer.CrossFade(AnimationNameEnemy.Reversal, 0.1f);
     }
 
@@ -440,7 +440,7 @@ public abstract class MonsterControllerBase : MonoBehaviour {
         //四捨五入が速度より先に来たら強制停止しなければならない
         if (myStatus.IsEnabledStop() && speed <= 1) {
             logger.Log("停止処理を実行");
-            myStatus.ChangeStatus(MonsterStatus.IDLE);
+            myStatus.ChangeStatus(EnemyState.Idle);
             speed = 0;
             downForceController.SetSpeed(speed);
             bounce.ClearTemporaryReflectionEnemyBean();
@@ -489,7 +489,7 @@ public abstract class MonsterControllerBase : MonoBehaviour {
         if (data.Ability == null)
             return false;
 
-        if (data.Ability.TargetAttach == AttachID.AttachOfNone)
+        if (data.Ability.TargetAttach == Attach.none)
             return false;
 
         // The enum is compared as an int, so AttachID values must share a numbering with
@@ -528,8 +528,8 @@ public abstract class MonsterControllerBase : MonoBehaviour {
         BattleAudioManager.Play(BattleAudioManager.BattleSE.Hit);
         //ダメージによる自身の行動変化
         if (IsDead()) {
-            BattleAudioManager.Play((myParameter is BossData) ? BattleAudioManager.BattleSE.BossDied : BattleAudioManager.BattleSE.Died);
-            myStatus.ChangeStatus(MonsterStatus.DEAD);
+            BattleAudioManager.Play((myParameter is BossData) ? BattleAudioManager.BattleSE.BossKnockOut : BattleAudioManager.BattleSE.KnockOut);
+            myStatus.ChangeStatus(EnemyState.DeadReady);
 
             // When a boss dies on the last stage, every other enemy except bosses and Shield units
             // is sent ForceDead. Those targets skip the sound and cascade, so the loop cannot
@@ -547,7 +547,7 @@ public abstract class MonsterControllerBase : MonoBehaviour {
             }
         }
         else {
-            myStatus.ChangeStatus(MonsterStatus.DAMAGE);
+            myStatus.ChangeStatus(EnemyState.DamageReady);
         }
     }
 
@@ -572,8 +572,8 @@ public abstract class MonsterControllerBase : MonoBehaviour {
         BattleAudioManager.Play(damageBean.PlaySE);
         //ダメージによる自身の行動変化
         if (IsDead()) {
-            BattleAudioManager.Play((myParameter is BossData) ? BattleAudioManager.BattleSE.BossDied : BattleAudioManager.BattleSE.Died);
-            myStatus.ChangeStatus(MonsterStatus.DEAD);
+            BattleAudioManager.Play((myParameter is BossData) ? BattleAudioManager.BattleSE.BossKnockOut : BattleAudioManager.BattleSE.KnockOut);
+            myStatus.ChangeStatus(EnemyState.DeadReady);
 
             if (myParameter is BossData) {
                 if (StageManager.GetInstance().IsLastStage()) {
@@ -588,7 +588,7 @@ public abstract class MonsterControllerBase : MonoBehaviour {
             }
         }
         else {
-            myStatus.ChangeStatus(MonsterStatus.DAMAGE);
+            myStatus.ChangeStatus(EnemyState.DamageReady);
         }
     }
 
@@ -615,8 +615,8 @@ public abstract class MonsterControllerBase : MonoBehaviour {
         StartDamageShake();
         //ダメージによる自身の行動変化
         if (IsDead()) {
-            BattleAudioManager.Play((myParameter is BossData) ? BattleAudioManager.BattleSE.BossDied : BattleAudioManager.BattleSE.Died);
-            myStatus.ChangeStatus(MonsterStatus.DEAD);
+            BattleAudioManager.Play((myParameter is BossData) ? BattleAudioManager.BattleSE.BossKnockOut : BattleAudioManager.BattleSE.KnockOut);
+            myStatus.ChangeStatus(EnemyState.DeadReady);
 
             //ボスが倒される場合、他の敵は片っ端から倒してやろうねの会
             if (myParameter is BossData) {
@@ -661,8 +661,8 @@ public abstract class MonsterControllerBase : MonoBehaviour {
 
         //ダメージによる自身の行動変化
         if (IsDead()) {
-            BattleAudioManager.Play((myParameter is BossData) ? BattleAudioManager.BattleSE.BossDied : BattleAudioManager.BattleSE.Died);
-            myStatus.ChangeStatus(MonsterStatus.DEAD);
+            BattleAudioManager.Play((myParameter is BossData) ? BattleAudioManager.BattleSE.BossKnockOut : BattleAudioManager.BattleSE.KnockOut);
+            myStatus.ChangeStatus(EnemyState.DeadReady);
 
             //ボスが倒される場合、他の敵は片っ端から倒してやろうねの会
             if (myParameter is BossData) {
@@ -679,7 +679,7 @@ public abstract class MonsterControllerBase : MonoBehaviour {
         }
         else {
             BattleAudioManager.Play(BattleAudioManager.BattleSE.Hit);
-            myStatus.ChangeStatus(MonsterStatus.THRUST_DAMAGE);
+            myStatus.ChangeStatus(EnemyState.ThrustReady);
             // The model faces the negated forward vector so the victim appears to be struck from
             // the front. The bounce itself is computed along the thrust's forward vector.
             transform.LookAt((Vector3)(-thrustBean.Forward));
@@ -698,7 +698,7 @@ public abstract class MonsterControllerBase : MonoBehaviour {
         }
         // The status is set to DEAD before HP changes and without the death sound or boss handling
         // that the other damage paths run.
-        myStatus.ChangeStatus(MonsterStatus.DEAD);
+        myStatus.ChangeStatus(EnemyState.DeadReady);
 
         //きっと死ぬさ
         myParameter.CurrentHp -= int.MaxValue;
@@ -722,17 +722,17 @@ public abstract class MonsterControllerBase : MonoBehaviour {
         switch (modelBean.MonsterData.EnemyAttackTurn.GetCurrentAttackId()) {
             case EnemyAttackID.Attack:
             default:
-                myStatus.ChangeStatus(MonsterStatus.TARGETING);//ターゲッティング
+                myStatus.ChangeStatus(EnemyState.Targeting);//ターゲッティング
                 if (myParameter.VoiceType > 0) {
                     // パネプロ用
                     Toolbox.AudioManager.PlayVoice("BattleCh" + string.Format("{0:d2}", myParameter.VoiceType) + "_V_01", false);
                 }
                 break;
             case EnemyAttackID.Explode:
-                myStatus.ChangeStatus(MonsterStatus.READY_TO_EXPLODE);//爆発準備に入る
+                myStatus.ChangeStatus(EnemyState.ExplosionReady);//爆発準備に入る
                 break;
             case EnemyAttackID.DamageWall:
-                myStatus.ChangeStatus(MonsterStatus.THROW_FIRE_BOTTLE);//火炎瓶投げる
+                myStatus.ChangeStatus(EnemyState.ThrowStart);//火炎瓶投げる
                 animPlayer.CrossFade(AnimationNameEnemy.Throw, 0.3f);//火炎瓶投げモーション
                 StartCoroutine(ThrowFireBottle());
                 break;
@@ -741,7 +741,7 @@ public abstract class MonsterControllerBase : MonoBehaviour {
                 if (WarpController.Instance.IsActive) {
                     WarpController.Instance.RemoveWarpPoints();
                 }
-                myStatus.ChangeStatus(MonsterStatus.THROW_FIRE_BOTTLE);//火炎瓶投げる
+                myStatus.ChangeStatus(EnemyState.ThrowStart);//火炎瓶投げる
                 animPlayer.CrossFade(AnimationNameEnemy.Throw, 0.3f);//火炎瓶投げモーション
                 StartCoroutine(ThrowWarpPoint());
                 break;
@@ -756,17 +756,17 @@ public abstract class MonsterControllerBase : MonoBehaviour {
             if (Toolbox.PhotonConnector.IsMultiplay) {
                 // In multiplay, random walls come from the play manager so every device picks the
                 // same wall. Single play draws locally.
-                if (wallDirection == (int)AbilityRangeDirection.RandomType) {
+                if (wallDirection == (int)DamageWallDir.Random) {
                     wallDirection = NetworkMultiPlayManager.GetInstance().GetDamageWallDirectionRandomValue();
                 }
             }
             else if (Toolbox.BlueToothConnector.IsMultiplay) {
-                if (wallDirection == (int)AbilityRangeDirection.RandomType) {
+                if (wallDirection == (int)DamageWallDir.Random) {
                     wallDirection = MultiPlayManager.GetInstance().GetDamageWallDirectionRandomValue();
                 }
             }
             else {//シングルプレイならここでランダムに決める
-                if (wallDirection == (int)AbilityRangeDirection.RandomType) {
+                if (wallDirection == (int)DamageWallDir.Random) {
                     // The upper bound is exclusive, so this draws 1 to 4. GetDamageWallPoint sends
                     // unmatched values to the left wall.
                     wallDirection = Random.Range(1, 5);
@@ -801,17 +801,17 @@ public abstract class MonsterControllerBase : MonoBehaviour {
         double posZ = transform.position.z;
 
         if (Toolbox.PhotonConnector.IsMultiplay) {
-            if (wallDirection == (int)AbilityRangeDirection.RandomType) {
+            if (wallDirection == (int)DamageWallDir.Random) {
                 wallDirection = NetworkMultiPlayManager.GetInstance().GetDamageWallDirectionRandomValue();
             }
         }
         else if (Toolbox.BlueToothConnector.IsMultiplay) {
-            if (wallDirection == (int)AbilityRangeDirection.RandomType) {
+            if (wallDirection == (int)DamageWallDir.Random) {
                 wallDirection = MultiPlayManager.GetInstance().GetDamageWallDirectionRandomValue();
             }
         }
         else {//シングルプレイならここでランダムに決める
-            if (wallDirection == (int)AbilityRangeDirection.RandomType) {
+            if (wallDirection == (int)DamageWallDir.Random) {
                 wallDirection = Random.Range(1, 5);
             }
         }
@@ -1049,7 +1049,7 @@ public abstract class MonsterControllerBase : MonoBehaviour {
         // oldForward is passed in but InitBounceBean reads transform.forward, which is the heading
         // toward the target set above.
         InitBounceBean(oldForward);
-        myStatus.ChangeStatus(MonsterStatus.ATTACK_MOVE); //ターゲッティングの戻り先状態を指定
+        myStatus.ChangeStatus(EnemyState.Move); //ターゲッティングの戻り先状態を指定
         // Speed is set again after InitBounceBean so the down-force controller starts from the
         // full parameter speed.
         speed = myParameter.Speed;
@@ -1128,11 +1128,11 @@ public abstract class MonsterControllerBase : MonoBehaviour {
     /// </summary>
     private void FriendlyFire(FriendFireBean bean) {
         //-- ぶつかられた時に行く状態：通常の移動状態（ターゲティング状態で被弾すると、射程位置が固定してしまうことの対策）
-        if (myStatus.GetCurrentStatus() != MonsterStatus.IDLE) {
+        if (myStatus.GetCurrentStatus() != EnemyState.Idle) {
             return;
         }
 
-        myStatus.ChangeStatus(MonsterStatus.FRIENDLY_DAMAGE);
+        myStatus.ChangeStatus(EnemyState.FriendlyFireReady);
         transform.LookAt((Vector3)(new Vector3d(transform.position) + bean.Forward));
         bounceBean = bounce.GetReflection(new Vector3d(transform.position), bean.Forward, GetPlayerBeanList());
         speed = bean.Speed;
@@ -1149,10 +1149,10 @@ public abstract class MonsterControllerBase : MonoBehaviour {
 
         CharacterModelBean characterBean = UserModelManager.GetInstance().GetCharacterModelBean(modelName);
 
-        int attachId = (int)AttachID.AttachOfNone;
+        int attachId = (int)Attach.none;
         // attachId stays AttachOfNone unless this monster's own ability names a target attach
         // type.
-        if (myParameter.Ability != null && myParameter.Ability.TargetAttach != AttachID.AttachOfNone) {
+        if (myParameter.Ability != null && myParameter.Ability.TargetAttach != Attach.none) {
             attachId = (int)myParameter.Ability.TargetAttach;
         }
 
@@ -1185,16 +1185,16 @@ public abstract class MonsterControllerBase : MonoBehaviour {
     protected Vector3d GetDamageWallPoint(int direction) {
         List<Vector3d> points = StageRangeManager.GetInstance().GetStagePointList();
         switch (direction) {
-            case (int)AbilityRangeDirection.LeftType:
+            case (int)DamageWallDir.Left:
             default:
                 // Each wall target is the midpoint of two stage corners. This assumes the list
                 // holds at least four points in a fixed corner order.
                 return (points[0] + points[3]) / 2;
-            case (int)AbilityRangeDirection.RightType:
+            case (int)DamageWallDir.Right:
                 return (points[1] + points[2]) / 2;
-            case (int)AbilityRangeDirection.UpType:
+            case (int)DamageWallDir.Top:
                 return (points[0] + points[1]) / 2;
-            case (int)AbilityRangeDirection.DownType:
+            case (int)DamageWallDir.Bottom:
                 return (points[3] + points[2]) / 2;
         }
     }
@@ -1216,20 +1216,20 @@ public abstract class MonsterControllerBase : MonoBehaviour {
     }
 
     private void ChangeStateToIdle() {
-        myStatus.ChangeStatus(MonsterStatus.IDLE);//それ以外のアクションを起こしていない状態に戻す
+        myStatus.ChangeStatus(EnemyState.Idle);//それ以外のアクションを起こしていない状態に戻す
     }
 
     private void ChangeStateToHitBackReady() {
-        myStatus.ChangeStatus(MonsterStatus.HIT_BACK_READY);
+        myStatus.ChangeStatus(EnemyState.HitBackReady);
     }
 
     private void ChangeStateToMountWait() {
-        myStatus.ChangeStatus(MonsterStatus.MOUNT_WAIT);
+        myStatus.ChangeStatus(EnemyState.MountWait);
         animPlayer.CrossFade(AnimationNameEnemy.Dead, 0.1f);
     }
 
     private void ChangeStateToMountReversal() {
-        myStatus.ChangeStatus(MonsterStatus.MOUNT_REVERSAL);
+        myStatus.ChangeStatus(EnemyState.MountReversal);
         animPlayer.CrossFade(AnimationNameEnemy.Reversal, 0.1f);
     }
 

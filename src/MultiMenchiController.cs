@@ -283,7 +283,7 @@ public class MultiMenchiController : MenchiControllerBase
     {
         var player = MultiTurnManager.GetInstance().GetAttackPlayer();
         var multiController = UserDataManager.GetInstance().GetMultiController(player.name);
-        if (multiController.GetMyState() == MultiPlayerStatus.PULL)
+        if (multiController.GetMyState() == MultiPlayerState.Pull)
         {
             Container.TouchController.SendMessage("CancelPull", player);
         }

@@ -261,7 +261,7 @@ public class MultiMonsterController : MonsterControllerBase
                 if (turnInBounceFlag)
                 {
                     //次の位置がStopEnemyPositionに外に行けば、StopEnemyPositionの停止位置を、自分は今の位置にする
-                    if (this.bounceBean.BounceTarget == BounceTarget.Enemy || this.bounceBean.BounceTarget == BounceTarget.None)
+                    if (this.bounceBean.BounceTarget == BounceTarget.Enemy || this.bounceBean.BounceTarget == BounceTarget.Stage)
                     {
                         this.myStatus.ChangeStatus(MONSTER_STATUS.THRUST_WAIT);
                     }
@@ -296,7 +296,7 @@ public class MultiMonsterController : MonsterControllerBase
                 break;
 
             case MONSTER_STATUS.THRUST_COUNTER_END:
-                if (this.bounceBean.BounceTarget == BounceTarget.None)
+                if (this.bounceBean.BounceTarget == BounceTarget.Stage)
                 {
                     this.myStatus.ChangeStatus(MONSTER_STATUS.THRUST_REBOUND_RUN);
                     base.StartCoroutine(ThrustMove());
@@ -519,7 +519,7 @@ public class MultiMonsterController : MonsterControllerBase
 
         if (IsDead())
         {
-            BattleAudioManager.Play(myParameter is BossData ? BattleAudioManager.BattleSE.BossDown : BattleAudioManager.BattleSE.EnemyDown);
+            BattleAudioManager.Play(myParameter is BossData ? BattleAudioManager.BattleSE.BossKnockOut : BattleAudioManager.BattleSE.KnockOut);
             myStatus.ChangeStatus(MONSTER_STATUS.COMMIT_DEAD);
 
             //ボス最終ステージ時の挙動

@@ -53,57 +53,57 @@ public class MultiPlayerController : PlayerControllerBase
         switch( status )
         {
             // NONE moves to RUN in a single frame. RUN itself does nothing.
-            case (int)PlayerStatus.NONE_STATUS:
+            case (int)MultiPlayerState.Begin:
                 //走り状態にする
-                myStatus.ChangeStatus( PlayerStatus.RUN_STATUS );
+                myStatus.ChangeStatus( MultiPlayerState.StartRun );
                 animPlayer.CrossFade( AnimationNamePlayer.Run, 0.1f );
                 break;
 
-            case (int)PlayerStatus.RUN_STATUS:
+            case (int)MultiPlayerState.StartRun:
                 //生成時は特に何もしない
                 break;
 
-            case (int)PlayerStatus.FLOATING_STATUS:
+            case (int)MultiPlayerState.Run:
                 //映像変更
                 animPlayer.CrossFade( AnimationNamePlayer.Run, 0.1f );
                 break;
 
-            case (int)PlayerStatus.FINISH_BOUND_STATUS:
+            case (int)MultiPlayerState.WaitTurn:
                 animPlayer.CrossFade( AnimationNamePlayer.Idle, 0.3f );
                 this.HideActiveCircle();
                 break;
 
-            case (int)PlayerStatus.DAMAGE_PROC_STATUS:
+            case (int)MultiPlayerState.Damage:
                 if( !animPlayer.IsPlaying( AnimationNamePlayer.Damage ) )
                 {
-                    myStatus.ChangeStatus( PlayerStatus.FINISH_BOUND_STATUS );
+                    myStatus.ChangeStatus( MultiPlayerState.WaitTurn );
                 }
                 break;
 
-            case (int)PlayerStatus.KO_STATUS:
+            case (int)MultiPlayerState.Idle:
                 animPlayer.CrossFade( AnimationNamePlayer.Idle, 0.3f );
                 break;
 
-            case (int)PlayerStatus.PULL_PROC_STATUS:
+            case (int)MultiPlayerState.Pull:
                 animPlayer.CrossFade( AnimationNamePlayer.Pull, 0.3f );
                 break;
 
             //スキル溜め回収の開始
-            case (int)PlayerStatus.START_STORAGE_RETRIEVAL_STATUS:
+            case (int)MultiPlayerState.FriendlyFireReady:
                 // A storage retrieval start turns straight into the start of an end bounce and
                 // restarts down force for downForceSpanFrame frames.
-                myStatus.ChangeStatus( PlayerStatus.START_END_BOUND_STATUS );
+                myStatus.ChangeStatus( MultiPlayerState.FriendlyFire );
 
                 //タッチ中はダウンフォースはかからない
                 downForceController.StartDownForce( downForceSpanFrame );
                 break;
 
             //アイテム使用処理
-            case (int)PlayerStatus.USING_ITEM_STATUS:
+            case (int)MultiPlayerState.ItemUseReady:
                 BattleAudioManager.Play( BattleAudioManager.BattleSE.ItemUse );
                 // Switches to the waiting state at once, so this case runs only once per item. The
                 // state set by tempItemUseState comes back after itemUseWaitFrame.
-                myStatus.ChangeStatus( PlayerStatus.WATING_USING_ITEM_STATUS );
+                myStatus.ChangeStatus( MultiPlayerState.ItemUse );
 
                 //取得アイテム辞書に格納
                 ItemType itemType = bounce.GetTemporaryCapturedItemType();
@@ -129,11 +129,11 @@ public class MultiPlayerController : PlayerControllerBase
                 } );
                 break;
 
-            case (int)PlayerStatus.WATING_USING_ITEM_STATUS:
+            case (int)MultiPlayerState.ItemUse:
                 //何もしない
                 break;
 
-            case (int)PlayerStatus.NORMAL_BOUND_STATUS:
+            case (int)MultiPlayerState.Move:
                 animPlayer.CrossFade( AnimationNamePlayer.Attack1, 0.3f );
 
                 //自身の跳ね返りの移動する位置を計算
@@ -193,7 +193,7 @@ public class MultiPlayerController : PlayerControllerBase
                 {
                     bounce.SaveTemporaryCapturedItem( itemDict );
                     BattleAudioManager.Play( BattleAudioManager.BattleSE.ItemUse );
-                    myStatus.ChangeStatus( PlayerStatus.NORMAL_BOUND_STATUS );
+                    myStatus.ChangeStatus( MultiPlayerState.Move );
 
                     //取得アイテム辞書に格納
                     itemType = bounce.GetTemporaryCapturedItemType();
@@ -245,7 +245,7 @@ public class MultiPlayerController : PlayerControllerBase
                 if( friendFireDict.Count > 0 )
                 {
                     //跳ね返しモード処理
-                    FriendFireMod( friendFireDict, PlayerStatus.NORMAL_BOUND_STATUS );
+                    FriendFireMod( friendFireDict, MultiPlayerState.Move );
                 }
 
                 //減速探索処理
@@ -326,7 +326,7 @@ public class MultiPlayerController : PlayerControllerBase
 
                 break;
                 
-            case (int)PlayerStatus.END_BOUND_STATUS:
+            case (int)MultiPlayerState.FriendlyFireMove:
                 //映像変更
                 animPlayer.CrossFade( AnimationNamePlayer.Run, 0.3f );
 
@@ -341,9 +341,9 @@ public class MultiPlayerController : PlayerControllerBase
                 {
                     // A bounce off an enemy or off nothing leads to reflection. Any other target
                     // just stops at the hit point and stays in the end-bounce state.
-                    if( bounceBean.BounceTarget == BounceTarget.Enemy || bounceBean.BounceTarget == BounceTarget.None )
+                    if( bounceBean.BounceTarget == BounceTarget.Enemy || bounceBean.BounceTarget == BounceTarget.Stage )
                     {
-                        myStatus.ChangeStatus( PlayerStatus.REFLECTION_STATUS );
+                        myStatus.ChangeStatus( MultiPlayerState.FriendlyFireTurnReady );
                     }
 
                     //最後の座標を代入
@@ -356,7 +356,7 @@ public class MultiPlayerController : PlayerControllerBase
 
                 break;
                 
-            case (int)PlayerStatus.START_END_BOUND_STATUS:
+            case (int)MultiPlayerState.FriendlyFire:
                 //映像変更
                 animPlayer.CrossFade( AnimationNamePlayer.Run, 0.3f );
 
@@ -369,7 +369,7 @@ public class MultiPlayerController : PlayerControllerBase
                 //着弾地点があった場合
                 if( isIntersection )
                 {
-                    myStatus.ChangeStatus( PlayerStatus.REFLECTION_STATUS );
+                    myStatus.ChangeStatus( MultiPlayerState.FriendlyFireTurnReady );
 
                     //最後の座標を代入
                     SetPosition( bounceBean.Intersection );
@@ -381,9 +381,9 @@ public class MultiPlayerController : PlayerControllerBase
 
                 break;
                 
-            case (int)PlayerStatus.REFLECTION_STATUS:
+            case (int)MultiPlayerState.FriendlyFireTurnReady:
                 //状態変更
-                myStatus.ChangeStatus( PlayerStatus.END_BOUND_STATUS );
+                myStatus.ChangeStatus( MultiPlayerState.FriendlyFireMove );
 
                 //跳ね返り処理
                 transform.LookAt( (Vector3)( bounceBean.Intersection + bounceBean.Refraction ) );
@@ -392,15 +392,15 @@ public class MultiPlayerController : PlayerControllerBase
                 bounceBean = bounce.GetReflection( new Vector3d( base.transform.position ), new Vector3d( base.transform.forward ), GetEnemyBeanList() );
                 break;
                 
-            case (int)PlayerStatus.END_PROC_STATUS:
-                myStatus.ChangeStatus( PlayerStatus.NORMAL_BOUND_STATUS );
+            case (int)MultiPlayerState.Turn:
+                myStatus.ChangeStatus( MultiPlayerState.Move );
                 break;
                 
-            case (int)PlayerStatus.START_END_PROC_STATUS:
-                myStatus.ChangeStatus( PlayerStatus.START_NORMAL_BOUND_STATUS );
+            case (int)MultiPlayerState.Attack:
+                myStatus.ChangeStatus( MultiPlayerState.FriendlyFire );
                 break;
                 
-            case (int)PlayerStatus.NORMAL_SPECIAL_BOUND_STATUS:
+            case (int)MultiPlayerState.SpecialMove:
                 // When special is locked the normal attack animation plays, but movement still
                 // follows the special path.
                 if( this.isLockSpecialSkill )
@@ -464,7 +464,7 @@ public class MultiPlayerController : PlayerControllerBase
                 {
                     bounce.SaveTemporaryCapturedItem( itemDictS );
                     BattleAudioManager.Play( BattleAudioManager.BattleSE.ItemUse );
-                    myStatus.ChangeStatus( PlayerStatus.NORMAL_SPECIAL_BOUND_STATUS );
+                    myStatus.ChangeStatus( MultiPlayerState.SpecialMove );
 
                     //取得アイテム辞書に格納
                     itemType = bounce.GetTemporaryCapturedItemType();
@@ -502,7 +502,7 @@ public class MultiPlayerController : PlayerControllerBase
                 if( friendFireDict.Count > 0 )
                 {
                     //跳ね返しモード処理
-                    FriendFireMod( friendFireDict, PlayerStatus.NORMAL_SPECIAL_BOUND_STATUS );
+                    FriendFireMod( friendFireDict, MultiPlayerState.SpecialMove );
                 }
 
 
@@ -518,7 +518,7 @@ public class MultiPlayerController : PlayerControllerBase
                     SetPosition( cessationAndHitstopPosition );
 
                     //跳ね返り処理
-                    if( bounceBean.BounceTarget == BounceTarget.None )
+                    if( bounceBean.BounceTarget == BounceTarget.Stage )
                     {
                         //特殊跳ね返り判定
                         DoSpecialTurn();
@@ -539,7 +539,7 @@ public class MultiPlayerController : PlayerControllerBase
                     SetPosition( bounceBean.Intersection );
 
                     //跳ね返り処理
-                    if( bounceBean.BounceTarget == BounceTarget.None )
+                    if( bounceBean.BounceTarget == BounceTarget.Stage )
                     {
                         //特殊跳ね返り判定
                         DoSpecialTurn();
@@ -620,7 +620,7 @@ public class MultiPlayerController : PlayerControllerBase
                 break;
 
             //必殺追加移動状態
-            case (int)PlayerStatus.NORMAL_SPECIAL_BOUND_ADD_STATUS:
+            case (int)MultiPlayerState.SpecialAttackLock:
 
                 //シェイク中
                 if( this.isShakeEffect )
@@ -628,26 +628,26 @@ public class MultiPlayerController : PlayerControllerBase
                     //シェイク終了している場合
                     if( !animPlayer.IsPlaying( AnimationNamePlayer.Special ) )
                     {
-                        myStatus.ChangeStatus( PlayerStatus.NORMAL_SPECIAL_BOUND_ADD_SHAKE_STATUS );
+                        myStatus.ChangeStatus( MultiPlayerState.SpecialAttackLockWait );
                     }
                 }else
                 {
                     //通常攻撃終了している場合
                     if( !animPlayer.IsPlaying( AnimationNamePlayer.Special ) )
                     {
-                        myStatus.ChangeStatus( PlayerStatus.NORMAL_SPECIAL_BOUND_STATUS );
+                        myStatus.ChangeStatus( MultiPlayerState.SpecialMove );
                     }
                 }
 
                 break;
 
             //必殺追加移動待機状態
-            case (int)PlayerStatus.NORMAL_SPECIAL_BOUND_ADD_SHAKE_STATUS:
+            case (int)MultiPlayerState.SpecialAttackLockWait:
 
                 animPlayer.CrossFade( AnimationNamePlayer.Idle, 0.3f );
                 break;
                 
-            case (int)PlayerStatus.WIN_STATUS:
+            case (int)MultiPlayerState.Win:
                 //勝利アニメ
                 if( !animPlayer.IsPlaying( AnimationNamePlayer.Win ) )
                 {
@@ -655,31 +655,31 @@ public class MultiPlayerController : PlayerControllerBase
                 }
                 break;
 
-            case (int)PlayerStatus.WAIT_LOSE_STATUS:
+            case (int)MultiPlayerState.LoseReady:
                 //次の状態で敗北アニメ再生
-                myStatus.ChangeStatus( PlayerStatus.LOSE_STATUS );
+                myStatus.ChangeStatus( MultiPlayerState.Lose );
 
                 //敗北アニメ
                 animPlayer.CrossFade( AnimationNamePlayer.LoseIdle, 0.3f );
                 break;
 
-            case (int)PlayerStatus.LOSE_STATUS:
+            case (int)MultiPlayerState.Lose:
                 //何もしない
                 break;
                 
-            case (int)PlayerStatus.MEMCHI_STATUS:
+            case (int)MultiPlayerState.Menchi:
                 animPlayer.CrossFade( AnimationNamePlayer.Menchi, 0.1f );
                 break;
                 
-            case (int)PlayerStatus.REVERSAL_START_STATUS:
+            case (int)MultiPlayerState.HitBackReady:
                 //ここで待機
-                myStatus.ChangeStatus( PlayerStatus.REVERSAL_WAIT_STATUS );
+                myStatus.ChangeStatus( MultiPlayerState.HitBack );
                 animPlayer.CrossFade( AnimationNamePlayer.Dead, 0.3f );
                 StartCoroutine( ReversalHitBack() );
 
                 break;
 
-            case (int)PlayerStatus.REVERSAL_WAIT_STATUS:
+            case (int)MultiPlayerState.HitBack:
                 //倒れている間は後ろへ下がる
                 if( this.animPlayer.IsPlaying( AnimationNamePlayer.Dead ) )
                 {
@@ -691,10 +691,10 @@ public class MultiPlayerController : PlayerControllerBase
                 }
                 break;
 
-            case (int)PlayerStatus.REVERSAL_RETURN_STATUS:
+            case (int)MultiPlayerState.Reversal:
                 if( !animPlayer.IsPlaying( AnimationNamePlayer.Reversal ) )
                 {
-                    myStatus.ChangeStatus( PlayerStatus.FINISH_BOUND_STATUS );
+                    myStatus.ChangeStatus( MultiPlayerState.WaitTurn );
 
                     //HP確定
                     if( HpManager.GetInstance().IsDead() )
@@ -711,11 +711,11 @@ public class MultiPlayerController : PlayerControllerBase
             //---------------------------------------------------
             //以下は呼ばれていないため
             //---------------------------------------------------
-            case (int)PlayerStatus.DEAD_STATUS:
+            case (int)MultiPlayerState.WaitFrame:
                 //プレイヤーは待機
                 break;
 
-            case (int)PlayerStatus.INVINCIBLE_STATUS:
+            case (int)MultiPlayerState.BondsAction:
                 //何もしない
                 break;
                 
@@ -746,7 +746,7 @@ public class MultiPlayerController : PlayerControllerBase
         animPlayer.CrossFade( AnimationNamePlayer.Reversal, 0.1f );
 
         //止まるまで待機状態
-        myStatus.ChangeStatus( PlayerStatus.REVERSAL_RETURN_STATUS );
+        myStatus.ChangeStatus( MultiPlayerState.Reversal );
     }
 
     /// <summary>
@@ -796,7 +796,7 @@ public class MultiPlayerController : PlayerControllerBase
     {
         // Sets the finish state first so the per-frame switch stops moving the character while the
         // rest of the reset runs.
-        myStatus.ChangeStatus( PlayerStatus.FINISH_BOUND_STATUS );
+        myStatus.ChangeStatus( MultiPlayerState.WaitTurn );
 
         bool isItemLock = false;
 
@@ -902,7 +902,7 @@ public class MultiPlayerController : PlayerControllerBase
         // Stops only the routine last assigned to countDownRoutine. A routine started earlier and
         // then overwritten keeps running.
         StopCoroutine( countDownRoutine );
-        Alleto.SFrame.ScreenBattle.Instance.HideTimeCount();
+        ScreenBattle.Instance.HideTimeCount();
     }
 
     /// <summary>
@@ -919,13 +919,13 @@ public class MultiPlayerController : PlayerControllerBase
         {
             // The label is the seconds left, timeLimit minus timeCount. The first frame shows
             // timeLimit itself, never 0.
-            Alleto.SFrame.ScreenBattle.Instance.SetTimeCount( MultiTurnManager.GetInstance().GetAttackPlayer(), ( timeLimit - timeCount ).ToString() );
+            ScreenBattle.Instance.SetTimeCount( MultiTurnManager.GetInstance().GetAttackPlayer(), ( timeLimit - timeCount ).ToString() );
 
             yield return new WaitForSeconds( 1f );
             timeCount++;
         }
 
-        Alleto.SFrame.ScreenBattle.Instance.HideTimeCount();
+        ScreenBattle.Instance.HideTimeCount();
 
         //メンチ中の場合はメンチ強制解除
         MultiMenchiController menchi = (MultiMenchiController)Container.MenchiController;
@@ -948,26 +948,26 @@ public class MultiPlayerController : PlayerControllerBase
         int type;
         // The message type follows this device's connection role. A client sends MsgType.Client,
         // anything else sends MsgType.Host.
-        if( BlueToothConnector.IsClient )
+        if( Toolbox.BlueToothConnector.IsClient )
         {
-            type = (int)MsgType.Client;
+            type = (int)MultiLocalRemote.Remote;
         }else
         {
-            type = (int)MsgType.Host;
+            type = (int)MultiLocalRemote.Local;
         }
 
         //時間切れ処理は必ず送信する
-        MultiplayBattlePlayerTouchData list = new MultiplayBattlePlayerTouchData( type, (int)AttackType.TimeOver, Vector3d.zero );
+        MultiplayBattlePlayerTouchData list = new MultiplayBattlePlayerTouchData( type, (int)MultiReleaseStatus.TimeOver, Vector3d.zero );
         // The server and client send paths are separate. A device that is neither server nor
         // client falls to the client path.
-        if( BlueToothConnector.IsServer )
+        if( Toolbox.BlueToothConnector.IsServer )
         {
             //残されたタッチデータを送信する
-            BlueToothStateManager.StartServerBattleSendTouch( list );
+            Toolbox.BlueToothStateManager.StartServerBattleSendTouch( list );
         }else
         {
             //残されたタッチデータを送信する
-            BlueToothStateManager.StartClientBattleSendTouch( list );
+            Toolbox.BlueToothStateManager.StartClientBattleSendTouch( list );
         }
 
         //全キャラクター走り状態 を管理している弾道コントローラーの CharacterStop より呼ばれるのを待つ
@@ -1003,7 +1003,7 @@ public class MultiPlayerController : PlayerControllerBase
         //アクティブ円削除
         HideActiveCircle();
 
-        myStatus.ChangeStatus( PlayerStatus.FINISH_BOUND_STATUS );
+        myStatus.ChangeStatus( MultiPlayerState.WaitTurn );
 
         Container.Turn.SendMessage( "WaitAllCharacterStop", gameObject );
     }
@@ -1016,7 +1016,7 @@ public class MultiPlayerController : PlayerControllerBase
     private void Fire()
     {
         //引っ張り状態じゃないときは無効
-        if( myStatus.GetCurrentStatus() != PlayerStatus.PULL_PROC_STATUS )
+        if( myStatus.GetCurrentStatus() != MultiPlayerState.Pull )
         {
             return;
         }
@@ -1029,7 +1029,7 @@ public class MultiPlayerController : PlayerControllerBase
 
             animPlayer.Play( AnimationNamePlayer.Idle );
 
-            myStatus.ChangeStatus( PlayerStatus.KO_STATUS );
+            myStatus.ChangeStatus( MultiPlayerState.Idle );
 
             RunningManager.GetInstance().ReadySpecialAttack = true;
 
@@ -1050,7 +1050,7 @@ public class MultiPlayerController : PlayerControllerBase
     private void FireMod( BounceBean bean )
     {
         //引っ張り状態じゃないときは無効
-        if( myStatus.GetCurrentStatus() != PlayerStatus.PULL_PROC_STATUS )
+        if( myStatus.GetCurrentStatus() != MultiPlayerState.Pull )
         {
             return;
         }
@@ -1063,7 +1063,7 @@ public class MultiPlayerController : PlayerControllerBase
 
             animPlayer.Play( AnimationNamePlayer.Idle );
 
-            myStatus.ChangeStatus( PlayerStatus.KO_STATUS );
+            myStatus.ChangeStatus( MultiPlayerState.Idle );
 
             RunningManager.GetInstance().ReadySpecialAttack = true;
 

@@ -377,7 +377,7 @@ public class MultiTankaController:TankaControllerBase
         
         if (data != null)
         {
-            var charaparam = CharacterParamList.List[(CharaId)data.Id];
+            var charaparam = Static.CharacterParamList.List[(CharaId)data.Id];
             if (charaparam != null)
             {
                 word = charaparam.SkillName;

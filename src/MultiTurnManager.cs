@@ -60,9 +60,9 @@ public class MultiTurnManager : ATurnManagerBase
             {
                 MultiMonsterController monster = cont[item.Key];
 
-                if (monster.GetMyState() != (int)MonsterData.State.Dead &&
-                    monster.GetMyState() != (int)MonsterData.State.Revived &&
-                    monster.GetMyState() != (int)MonsterData.State.ReturnWaitTime)
+                if (monster.GetMyState() != (int)MultiEnemyState.Dead &&
+                    monster.GetMyState() != (int)MultiEnemyState.DeadReady &&
+                    monster.GetMyState() != (int)MultiEnemyState.DeadWait)
                 {
                     return true;
                 }

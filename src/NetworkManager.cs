@@ -452,11 +452,11 @@ public class NetworkManager : MonoBehaviour, IManager{
 	public IEnumerator Connect(System.Action<NetworkTaskBase.EndCode> func = null){
 		// Startup()でnullを渡しているので, 万一,Startup()で問題が生じていたら, ここのnull判定に引っ掛かる.
 		if( this.task == null ) {
-			this.EditorAssert("task isn't Initialize! call Startup()");
+			DebugUtility.Assert(false, "task isn't Initialize! call Startup()");
 		}
 		// Set_Paramennter(_XXXX)で問題が生じていたら, ここのbit判定に引っ掛かる.
 		if( this.isSetParam == false ) {
-			this.EditorAssert("Parametor isn't Initialize! call Set_Paramennter_XXXX()");
+			DebugUtility.Assert(false, "Parametor isn't Initialize! call Set_Paramennter_XXXX()");
 		}
 
 		if(func != null){
@@ -512,10 +512,10 @@ public class NetworkManager : MonoBehaviour, IManager{
 	/// </summary>
 	private void _Check(Type aType, bool aIsSetParam = true) {
 		if (this.task == null) {
-			this.EditorAssert("task isn't Initialize! call Startup()");
+			DebugUtility.Assert(false, "task isn't Initialize! call Startup()");
 		}
 		if (this.taskType != aType) {
-			this.EditorAssert("task isn't Initialize! call Startup()");
+			DebugUtility.Assert(false, "task isn't Initialize! call Startup()");
 		}
 		if (aIsSetParam) {
 			this.isSetParam = aIsSetParam;
@@ -632,10 +632,10 @@ public class NetworkManager : MonoBehaviour, IManager{
 
 		// レイドイベント中の時、
 		if( is_event ){
-			RaidEventParamUnit raidParamData = RaidEventParam.GetAvailableEvent();
+			RaidEventParamUnit raidParamData = Static.RaidEventParam.GetAvailableEvent();
 			if( raidParamData != null ){
 				// 今開始されているレイドイベントと今持っているクエストデータが、同じレイドイベントIDの物か識別
-				EventQuestParamUnit eventParam = EventQuestParam.getQuestParam( (QuestId)quest_mid );
+				QuestParamUnit eventParam = Static.EventQuestParam.getQuestParam( (QuestId)quest_mid );
 				if( (int)eventParam.ChapterId == raidParamData.ChapterId ){
 					// レイドイベント開催中＆自分が参加している＆今からプレイするクエストがそのレイドイベント参加クエストの場合だけ、サーバーに送るように。
 					// サーバーでのボス被ダメージcalc用の固定値を送信。
@@ -706,7 +706,7 @@ public class NetworkManager : MonoBehaviour, IManager{
 	/// <param name="is_event">Is_event.</param>
 	/// <param name="quest_mid">Quest_mid.</param>
 	/// <param name="post">Post.</param>
-	public void SetParam_QuestResult(int is_event, int quest_mid,QuestResultPostData post){
+	public void SetParam_QuestResult(int is_event, int quest_mid,Mirabex.QuestResultPostData post){
 		this._Check(Type.QuestResult);
 
 		//　ランクアップあったらUserStatus.Rankを現在のUserStatus.BeforeRankに

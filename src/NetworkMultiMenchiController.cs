@@ -286,7 +286,7 @@ public class NetworkMultiMenchiController : MenchiControllerBase {
 
 		// ひっぱり状態で他キャラにターンが移った場合は、強制キャンセルする
 		NetworkMultiPlayerController controller = UserDataManager.GetInstance().GetNtMultiController(player.name);
-		if (controller.GetMyState() == (int)PlayerStatus.Pull) {
+		if (controller.GetMyState() == (int)MultiPlayerState.Pull) {
 			Container.TouchController.SendMessage("CancelPull", player);
 		}
 	}

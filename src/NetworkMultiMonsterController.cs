@@ -246,7 +246,7 @@ public class NetworkMultiMonsterController : MonsterControllerBase {
 				if (hasIntersect) {
 					// Only a stop on an enemy or on no target starts a new leg; a player hit keeps
 					// OverMove at the stop point.
-					if (this.bounceBean.BounceTarget == BounceTarget.Enemy || this.bounceBean.BounceTarget == BounceTarget.NonTarget) {
+					if (this.bounceBean.BounceTarget == BounceTarget.Enemy || this.bounceBean.BounceTarget == BounceTarget.Stage) {
 						this.myStatus.ChangeStatus((int)MultiMonsterState.InitOverMove);
 					}
 					this.transform.position = (Vector3)this.bounceBean.Intersection;
@@ -285,7 +285,7 @@ public class NetworkMultiMonsterController : MonsterControllerBase {
 			}
 			//上下降開始
 			case (int)MultiMonsterState.ReadyThrust: {
-				if (this.bounceBean.BounceTarget == BounceTarget.NonTarget) {
+				if (this.bounceBean.BounceTarget == BounceTarget.Stage) {
 					//上下降
 					this.myStatus.ChangeStatus((int)MultiMonsterState.AerialMoving); //YOSEI_UGOKI
 					StartCoroutine(ThrustMove());
@@ -481,7 +481,7 @@ public class NetworkMultiMonsterController : MonsterControllerBase {
 		EnemyDamageTextManager.GetInstance().HideDamageText(this.gameObject.name);
 		BattleAudioManager.Play(BattleAudioManager.BattleSE.Hit);
 		if (this.IsDead()) {
-			BattleAudioManager.Play((this.myParameter is BossData) ? BattleAudioManager.BattleSE.DeadBoss : BattleAudioManager.BattleSE.DeadEnemy);
+			BattleAudioManager.Play((this.myParameter is BossData) ? BattleAudioManager.BattleSE.BossKnockOut : BattleAudioManager.BattleSE.KnockOut);
 			this.myStatus.ChangeStatus((int)MultiMonsterState.CommitDead);
 			// A boss killed on the last stage forces every non-boss enemy to die too.
 			if (this.myParameter is BossData && StageManager.GetInstance().IsLastStage()) {

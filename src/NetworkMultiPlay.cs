@@ -2,6 +2,8 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 
+namespace Mirabex
+{
 /// <summary>
 /// Network multi play.
 /// ルームに入っている時点の全プレイヤー情報を持つ。
@@ -268,4 +270,5 @@ public class NetworkMultiPlay {
 		
 		return dPlayer;
 	}
+}
 }

@@ -126,7 +126,7 @@ public class NetworkMultiPlayerController : PlayerControllerBase
             if (!isFireInGravity && !isSwitchedDownForceGravity && gravity && myParameter.AbilityIds != null)
             {
                 bool isLiner = false;
-                for (int i = 0; i < myParameter.AbilityIds.Count; i++)
+                for (int i = 0; i < myParameter.AbilityIds.Length; i++)
                 {
                     if (myParameter.AbilityIds[i] == 2)
                     {
@@ -270,7 +270,7 @@ public class NetworkMultiPlayerController : PlayerControllerBase
 			if (isB) {
 				// A wall hit keeps the character sliding along the reflected path. Only enemy or
 				// top and bottom hits move it into Reflect.
-				if (bounceBean.BounceTarget == BounceTarget.Enemy || bounceBean.BounceTarget == BounceTarget.Topbottom) {
+				if (bounceBean.BounceTarget == BounceTarget.Enemy || bounceBean.BounceTarget == BounceTarget.Stage) {
 					myStatus.ChangeStatus ((int)States.Reflect);
 				}
 				SetPosition (bounceBean.Intersection);
@@ -332,7 +332,7 @@ public class NetworkMultiPlayerController : PlayerControllerBase
 	            if (!isFireInGravity && !isSwitchedDownForceGravity && gravity3 && myParameter.AbilityIds != null)
 	            {
 	                bool isLiner = false;
-	                for (int i = 0; i < myParameter.AbilityIds.Count; i++)
+	                for (int i = 0; i < myParameter.AbilityIds.Length; i++)
 	                {
 	                    if (myParameter.AbilityIds[i] == 2)
 	                    {
@@ -403,7 +403,7 @@ public class NetworkMultiPlayerController : PlayerControllerBase
 				SetPosition(cessationAndHitstopPosition);
 				// At a special bounce, top and bottom walls turn the character, while an enemy hit
 				// starts the special attack. Any other target only moves the character.
-				if (bounceBean.BounceTarget == BounceTarget.Topbottom) {
+				if (bounceBean.BounceTarget == BounceTarget.Stage) {
 					DoSpecialTurn ();
 				} else if (bounceBean.BounceTarget == BounceTarget.Enemy) {
 					DoSpecialAttack ();
@@ -412,7 +412,7 @@ public class NetworkMultiPlayerController : PlayerControllerBase
 			}else if (isBounce3) {
 				auraController.ShowAura(bounceBean.Intersection,transform.forward);
 				SetPosition (bounceBean.Intersection);
-				if (bounceBean.BounceTarget == BounceTarget.Topbottom) {
+				if (bounceBean.BounceTarget == BounceTarget.Stage) {
 					DoSpecialTurn ();
 				} else if (bounceBean.BounceTarget == BounceTarget.Enemy) {
 					DoSpecialAttack ();
@@ -771,7 +771,7 @@ public class NetworkMultiPlayerController : PlayerControllerBase
 	void Fire ()
 	{
 		// すでに押しているのにアタックを開始した場合は処理を行わないようにする
-		if ((MultiPlayerStatus.States)myStatus.GetCurrentStatus () != MultiPlayerStatus.States.PullReady) {
+		if (myStatus.GetCurrentStatus () != MultiPlayerState.Pull) {
 			return;
 		}
 
@@ -798,7 +798,7 @@ public class NetworkMultiPlayerController : PlayerControllerBase
 	// バウンド攻撃はバウンド位置を確定させないとエフェクトを出せない
 	void FireMod(BounceBean bean) {
 		// すでに押しているのにアタックを開始した場合は処理を行わないようにする
-		if ((MultiPlayerStatus.States)myStatus.GetCurrentStatus () != MultiPlayerStatus.States.PullReady) {
+		if (myStatus.GetCurrentStatus () != MultiPlayerState.Pull) {
 			return;
 		}
 		

@@ -573,8 +573,8 @@ public static class NetworkTaskAnalyser
 	{
 		if(dictionary == null) return;
 
-		SystemParam.ApplicationServer = getValue_string(dictionary, "app");
-		SystemParam.ResourceServer = getValue_string(dictionary, "resource");
+		Static.SystemParam.ApplicationServer = getValue_string(dictionary, "app");
+		Static.SystemParam.ResourceServer = getValue_string(dictionary, "resource");
 	}
 	
 	public static void simpletest(IDictionary dictionary)
@@ -657,13 +657,13 @@ public static class NetworkTaskAnalyser
 				ParamList.Add( data );	
 			}
 			// The list is replaced, not merged; a block without "list" sets DataList to null.
-			UserParam.DataList = ParamList.ToArray();
+			Static.UserParam.DataList = ParamList.ToArray();
 		
 
 		}
 		else
 		{
-			UserParam.DataList = null;
+			Static.UserParam.DataList = null;
 		}
 	}
 
@@ -673,7 +673,7 @@ public static class NetworkTaskAnalyser
 
 		// Characters are cleared even when "list" is absent, leaving the list empty until the next
 		// master reply.
-		CharacterParamList.List.Clear ();
+		Static.CharacterParamList.List.Clear ();
 
 		IDictionary dict_list = getValue_IDictionary(dictionary,"list");
 		if(dict_list != null)
@@ -702,7 +702,7 @@ public static class NetworkTaskAnalyser
 
 						// Throws if any id is not already in AbilityParam, so abilityparam must be
 						// parsed first.
-						data.Abilitys[i] = AbilityParam.DataList[data.AbilityIds[i]];
+						data.Abilitys[i] = Static.AbilityParam.DataList[data.AbilityIds[i]];
 					}
 				}
 				else
@@ -710,7 +710,7 @@ public static class NetworkTaskAnalyser
 					data.AbilityId   = (AbilityId)getValue_int(dict, "ability");
 					// Id 0 maps to the null entry that master_abilityparam adds, so a missing
 					// ability gives a null Ability rather than an exception.
-					data.Ability = AbilityParam.DataList[data.AbilityId];
+					data.Ability = Static.AbilityParam.DataList[data.AbilityId];
 				}
 				data.ReflectType = (ReflectType)getValue_int(dict, "reflect_type");
 				data.AttackStyle = (AttackStyle)getValue_int(dict, "style");  // 攻撃モード
@@ -749,9 +749,9 @@ public static class NetworkTaskAnalyser
 				#region リポジトリからｺﾝﾎﾞデータを取得
 				// The combo lookup is skipped when the combo list is empty; otherwise an id not in
 				// the list throws KeyNotFoundException rather than reaching the null check.
-				if(0 < FriendshipComboParamList.DataList.Count)
+				if(0 < Static.FriendshipComboParamList.DataList.Count)
 				{
-					var friendshipCombo = FriendshipComboParamList.DataList[data.FriendshipCombo.FriendshipComboId];
+					var friendshipCombo = Static.FriendshipComboParamList.DataList[data.FriendshipCombo.FriendshipComboId];
 					
 					if(friendshipCombo !=null)
 					{
@@ -786,10 +786,10 @@ public static class NetworkTaskAnalyser
 					evolveCharaID.Add(data.CharaId);
 				}
 				
-				CharacterParamList.List[data.CharaId] = data;			
+				Static.CharacterParamList.List[data.CharaId] = data;			
 			}
 			
-			if(0 < CharacterParamList.List.Count)
+			if(0 < Static.CharacterParamList.List.Count)
 			{
 				// For each evolved character, the entry with the same EvolveId and a level one
 				// lower gets EvolveCharaId pointing forward. Example: ids 10 (level 1) and 11
@@ -797,20 +797,20 @@ public static class NetworkTaskAnalyser
 				// match is linked.
 				foreach(CharaId id in evolveCharaID)
 				{
-					CharacterParam cParam = CharacterParamList.List[id];
+					CharacterParam cParam = Static.CharacterParamList.List[id];
 					#region 進化前のParamを検索
 					if(1 < (int)cParam.EvolveLevel)
 					{
-						foreach(CharaId tempId in CharacterParamList.List.Keys)
+						foreach(CharaId tempId in Static.CharacterParamList.List.Keys)
 						{
-							CharacterParam cParamEvolveBefore = CharacterParamList.List[tempId];
+							CharacterParam cParamEvolveBefore = Static.CharacterParamList.List[tempId];
 							if(cParam.EvolveId != cParamEvolveBefore.EvolveId) continue;
 							if(cParam.EvolveLevel -1 != cParamEvolveBefore.EvolveLevel) continue;
 							
 							cParamEvolveBefore.EvolveCharaId = cParam.CharaId;
 							// Written back into the list so the change holds even if
 							// CharacterParam is a value type.
-							CharacterParamList.List[cParamEvolveBefore.CharaId] = cParamEvolveBefore;
+							Static.CharacterParamList.List[cParamEvolveBefore.CharaId] = cParamEvolveBefore;
 							break;
 						}
 					}
@@ -823,7 +823,7 @@ public static class NetworkTaskAnalyser
 	{
 		if(dictionary == null) return;
 
-		EnemyParamList.List.Clear ();
+		Static.EnemyParamList.List.Clear ();
 
 		IDictionary dict_list = getValue_IDictionary(dictionary,"list");
 		if(dict_list != null)
@@ -843,7 +843,7 @@ public static class NetworkTaskAnalyser
 				data.Item = getValue_string ( dict ,"drop_item_id");
 				
 				data.AbilityId    = (AbilityId)getValue_int(dict, "ability_id");
-				data.Ability = AbilityParam.DataList[data.AbilityId];
+				data.Ability = Static.AbilityParam.DataList[data.AbilityId];
 				
 				data.DefencePoint     = getValue_int(dict, "defense");
 				data.HitPoint        = getValue_int(dict, "hp");
@@ -879,7 +879,7 @@ public static class NetworkTaskAnalyser
 				// in getValue_float.
 				data.Speed = getValue_float ( dict , "speed" , 100f );
 				
-				EnemyParamList.List[data.EnemyId] = data;			
+				Static.EnemyParamList.List[data.EnemyId] = data;			
 			}
 		}
 	}
@@ -888,7 +888,7 @@ public static class NetworkTaskAnalyser
 	{
 		if(dictionary == null) return;
 		
-		BossParamList.List.Clear ();
+		Static.BossParamList.List.Clear ();
 		
 		IDictionary dict_list = getValue_IDictionary(dictionary,"list");
 		if(dict_list != null)
@@ -908,7 +908,7 @@ public static class NetworkTaskAnalyser
 				data.Item = getValue_string ( dict ,"drop_item_id");
 				
 				data.AbilityId    = (AbilityId)getValue_int(dict, "ability_id");
-				data.Ability = AbilityParam.DataList[data.AbilityId];
+				data.Ability = Static.AbilityParam.DataList[data.AbilityId];
 				
 				data.SpeedClearTurn   = getValue_int(dict, "clear_turn");
 				data.DefencePoint     = getValue_int(dict, "defense");
@@ -945,7 +945,7 @@ public static class NetworkTaskAnalyser
 				data.AttackMotion      = getValue_string(dict, "atk_motion");
 				data.Speed = getValue_float ( dict , "speed" , 100f );
 				
-				BossParamList.List[data.BossId] = data;
+				Static.BossParamList.List[data.BossId] = data;
 			}
 		}	
 	}
@@ -969,12 +969,12 @@ public static class NetworkTaskAnalyser
 				data.Rate = getValue_int(dict, "rate");
 				ParamList.Add( data );	
 			}
-			ItemParam.DataList = ParamList.ToArray();
+			Static.ItemParam.DataList = ParamList.ToArray();
 			
 		}
 		else
 		{
-			ItemParam.DataList = null;
+			Static.ItemParam.DataList = null;
 		}
 	}
 
@@ -986,8 +986,8 @@ public static class NetworkTaskAnalyser
 		}
 
 		
-		PartsParam.DataList.Clear();
-		PartsParam.DataListStr.Clear();
+		Static.PartsParam.DataList.Clear();
+		Static.PartsParam.DataListStr.Clear();
 
 		IDictionary dict_list = getValue_IDictionary(dictionary,"list");
 		if(dict_list != null)
@@ -1005,21 +1005,21 @@ public static class NetworkTaskAnalyser
 				data.MaterialNum = getValue_int(dict, "need_num");
 				// Dictionary.Add throws on a duplicate id or parts_id, so both must be unique
 				// across the list.
-				PartsParam.DataList.Add( key : id, value : data );
-				PartsParam.DataListStr.Add( key : data.IdStr , value : data );
+				Static.PartsParam.DataList.Add( key : id, value : data );
+				Static.PartsParam.DataListStr.Add( key : data.IdStr , value : data );
 			}
 			// Second pass: each part listed in another part's need_list ("a|b" split on '|') is
 			// pointed at that part as its evolution target, with that part's need_num. If several
 			// parts list the same material, the last one visited wins.
-			foreach ( var partsParamUnit in PartsParam.DataList.Values )
+			foreach ( var partsParamUnit in Static.PartsParam.DataList.Values )
 			{
 				var partsIds = partsParamUnit.Material.Split('|');
 				foreach( var s in partsIds )
 				{
-					if(PartsParam.DataListStr.ContainsKey(key:s))
+					if(Static.PartsParam.DataListStr.ContainsKey(key:s))
 					{
-						PartsParam.DataListStr[s].EvolvePartsId = partsParamUnit.Id;
-						PartsParam.DataListStr[s].EvolvePartsNum = partsParamUnit.MaterialNum;
+						Static.PartsParam.DataListStr[s].EvolvePartsId = partsParamUnit.Id;
+						Static.PartsParam.DataListStr[s].EvolvePartsNum = partsParamUnit.MaterialNum;
 					}
 				}
 			}
@@ -1034,7 +1034,7 @@ public static class NetworkTaskAnalyser
 		}
 
 		
-		QuestChapterParam.ChapterInfoList.Clear();
+		Static.QuestChapterParam.ChapterInfoList.Clear();
 		
 		IDictionary dict_list = getValue_IDictionary(dictionary,"list");
 		if(dict_list != null)
@@ -1050,7 +1050,7 @@ public static class NetworkTaskAnalyser
 				data.GachaBannerName   = getValue_string(dict, "gacha_banner_name",string.Empty);
 				
 				// Keyed by chapter id, so a duplicate id keeps the later entry.
-				QuestChapterParam.ChapterInfoList[(int)data.ChapterId] = data;
+				Static.QuestChapterParam.ChapterInfoList[(int)data.ChapterId] = data;
 			}
 		}
 	}
@@ -1063,7 +1063,7 @@ public static class NetworkTaskAnalyser
 		}
 
 
-		QuestParam.ClearList();
+		Static.QuestParam.ClearList();
 
 		IDictionary dict_list = getValue_IDictionary(dictionary,"list");
 		if(dict_list != null)
@@ -1073,7 +1073,7 @@ public static class NetworkTaskAnalyser
 				// Shared builder for normal and event quests; only IsEvent differs between them.
 				QuestParamUnit data = makeQuestparam(dict);
 				data.IsEvent = false;
-				QuestParam.Add(unit:data);
+				Static.QuestParam.Add(data);
 			}
 		}
 	}
@@ -1112,7 +1112,7 @@ public static class NetworkTaskAnalyser
 		}
 
 		
-		EventQuestChapterParam.ChapterInfoList.Clear();
+		Static.EventQuestChapterParam.ChapterInfoList.Clear();
 		
 		IDictionary dict_list = getValue_IDictionary(dictionary,"list");
 		if(dict_list != null)
@@ -1128,7 +1128,7 @@ public static class NetworkTaskAnalyser
 				data.TimeFlag.SetId(getValue_string(dict,"time_flag_id"));
 				data.GachaBannerName   = getValue_string(dict, "gacha_banner_name",string.Empty);
 				
-				EventQuestChapterParam.ChapterInfoList[(int)data.ChapterId] = data;
+				Static.EventQuestChapterParam.ChapterInfoList[(int)data.ChapterId] = data;
 			}
 		}
 	}
@@ -1150,7 +1150,7 @@ public static class NetworkTaskAnalyser
 			{
 				QuestParamUnit data = makeQuestparam(dict);
 				data.IsEvent = true;
-				EventQuestParam.Add(unit:data);
+				Static.EventQuestParam.Add(data);
 			}
 		}
 	}
@@ -1161,12 +1161,12 @@ public static class NetworkTaskAnalyser
 	{
 		if(dictionary == null) return;
 		
-		TimeFlagParam.DataList.Clear();
+		Static.TimeFlagParam.DataList.Clear();
 		
 		var dateStr = getValue_string(dictionary, "server_date");
 		// The timeflag list is cleared and the server time reset before the list is read; a
 		// missing server_date makes DateTime.Parse throw after the clear.
-		TimeFlagParam.Init(DateTime.Parse(dateStr));
+		Static.TimeFlagParam.Init(DateTime.Parse(dateStr));
 		Debug.Log(dateStr);
 		
 		IDictionary dict_list = getValue_IDictionary(dictionary,"list");
@@ -1183,11 +1183,11 @@ public static class NetworkTaskAnalyser
 				// as a weekday name, and anything longer as a full date.
 				if(startDate == "毎日")
 				{
-					data.CheckType = Mirabex.Data.Static.DateTimeFlagParamUnit.nType.everyday;
+					data.CheckType = DateTimeFlagParamUnit.nType.everyday;
 				}
 				else if(startDate.Length < 5)
 				{
-					data.CheckType = Mirabex.Data.Static.DateTimeFlagParamUnit.nType.weekday;
+					data.CheckType = DateTimeFlagParamUnit.nType.weekday;
 					
 					if(0 <= startDate.IndexOf("日"))
 					{
@@ -1231,7 +1231,7 @@ public static class NetworkTaskAnalyser
 				value = getValue_int(dict, "effective_time_minutes");
 				data.EffectiveTime = new TimeSpan(0, value ,0);
 				// Dictionary.Add throws on a duplicate id.
-				TimeFlagParam.DataList.Add(key : getValue_int(dict, "id"),value : data);
+				Static.TimeFlagParam.DataList.Add(key : getValue_int(dict, "id"),value : data);
 			}
 		}
 	}
@@ -1256,7 +1256,7 @@ public static class NetworkTaskAnalyser
 					int next_exp = getValue_int(dict, "next_rare" + (int)rId);
 					int sum_exp  = getValue_int(dict, "sum_rare"  + (int)rId);
 					
-					CharacterLevelupExpParam.SetParam(rarityId : rId, characterLevel : level, exp : next_exp,sumExp : sum_exp);
+					Static.CharacterLevelupExpParam.SetParam(rId, level, next_exp, sum_exp);
 				}
 			}
 		}
@@ -1266,7 +1266,7 @@ public static class NetworkTaskAnalyser
 	{
 		if(dictionary == null) return;
 
-		SellRateParam.List.Clear();
+		Static.SellRateParam.List.Clear();
 
 		IDictionary dict_list = getValue_IDictionary(dictionary,"list");
 		if(dict_list != null)
@@ -1283,11 +1283,11 @@ public static class NetworkTaskAnalyser
 				// keyed "R" + rarity, for example "R3". Duplicate keys make Add throw.
 				if ((int)data.RarityId == 0)
 				{
-					SellRateParam.List.Add(key: data.CharaId,value: data);
+					Static.SellRateParam.List.Add(key: data.CharaId,value: data);
 				}
 				else 
 				{
-					SellRateParam.List.Add(key: "R"+rarity.ToString(),value: data);
+					Static.SellRateParam.List.Add(key: "R"+rarity.ToString(),value: data);
 				}
 			}
 		}
@@ -1301,10 +1301,10 @@ public static class NetworkTaskAnalyser
 		}
 
 
-		AbilityParam.DataList.Clear();
+		Static.AbilityParam.DataList.Clear();
 		// Entry 0 is kept as null so characters and enemies with no ability resolve to null
 		// instead of failing the lookup. A server row with id 0 makes the later Add throw.
-		AbilityParam.DataList.Add( (AbilityId)0 ,  null );
+		Static.AbilityParam.DataList.Add( (AbilityId)0 ,  null );
 		
 		IDictionary dict_list = getValue_IDictionary(dictionary,"list");
 		if(dict_list != null)
@@ -1317,7 +1317,7 @@ public static class NetworkTaskAnalyser
 				data.Type         = (Ability.nType)getValue_int(dict, "type");
 				data.TargetAttach = (Attach)getValue_int(dict, "killer_target");
 
-				AbilityParam.DataList.Add( data.AbilityId ,  data );
+				Static.AbilityParam.DataList.Add( data.AbilityId ,  data );
 			}
 		}
 	}
@@ -1341,11 +1341,11 @@ public static class NetworkTaskAnalyser
 				data.Description = getValue_string(dict, "dDescription");
 				ParamList.Add( data );	
 			}
-			RaidEventParam.DataList = ParamList.ToArray();
+			Static.RaidEventParam.DataList = ParamList.ToArray();
 		}
 		else
 		{
-			RaidEventParam.DataList = null;
+			Static.RaidEventParam.DataList = null;
 		}
 	}
 	
@@ -1353,7 +1353,7 @@ public static class NetworkTaskAnalyser
 	{
 		if(dictionary == null) return;
 
-		AttachParamManager.DataList.Clear();
+		Static.AttachParamManager.DataList.Clear();
 
 		IDictionary dict_list = getValue_IDictionary(dictionary,"list");
 		if(dict_list != null)
@@ -1365,7 +1365,7 @@ public static class NetworkTaskAnalyser
 				data.Name	= getValue_string(dict, "attach");
 				data.AbirityName	= getValue_string(dict, "abirity");
 
-				AttachParamManager.DataList.Add(key : data.Id, value : data);
+				Static.AttachParamManager.DataList.Add(key : data.Id, value : data);
 			}
 		}
 	}
@@ -1374,7 +1374,7 @@ public static class NetworkTaskAnalyser
 	{
 		if(dictionary == null) return;
 
-		ServerSystemParam.DataList.Clear();                   // データテーブル置き場を初期化
+		Static.ServerSystemParam.DataList.Clear();                   // データテーブル置き場を初期化
 
 		IDictionary dict_list = getValue_IDictionary(dictionary,"list");
 		if(dict_list != null)
@@ -1384,25 +1384,25 @@ public static class NetworkTaskAnalyser
 				string id = getValue_string(dict, "id");
 				string param = getValue_string(dict, "param");
 				
-				ServerSystemParam.DataList.Add(key : id,value : param);
+				Static.ServerSystemParam.DataList.Add(key : id,value : param);
 			}
 		}
 		
 		// Throws KeyNotFoundException if the system table lacks manage_address, including when
 		// "list" was absent.
-		UserStatus.ManageAddress = ServerSystemParam.DataList["manage_address"];
+		UserStatus.ManageAddress = Static.ServerSystemParam.DataList["manage_address"];
 		
 		// boxMax is read but not used here; getInt still requires the key to resolve.
-		int boxMax = ServerSystemParam.getInt(key : ServerSystemParam.Type.characterbox_max);
+		int boxMax = Static.ServerSystemParam.getInt(key : ServerSystemParam.Type.characterbox_max);
 		
         // 錬金パラメータまわりの設定
-        string tempstr = ServerSystemParam.getParam("compose_attribute_magni");
+        string tempstr = Static.ServerSystemParam.getParam("compose_attribute_magni");
         // Values are percentages: for example 150 gives a rate of 1.5. int.Parse throws if any
         // compose setting is missing or not an integer.
-        ComposeParamManager.AttributeRate = ((float)int.Parse(tempstr)) / 100f;
-        ComposeParamManager.MoneyBase = int.Parse(ServerSystemParam.getParam("compose_money_base"));
-        ComposeParamManager.MoneyMaterialLuck = int.Parse(ServerSystemParam.getParam("compose_money_material_luck"));
-        ComposeParamManager.MoneySourceLevel = int.Parse(ServerSystemParam.getParam("compose_money_source_level"));
+        Static.ComposeParamManager.AttributeRate = ((float)int.Parse(tempstr)) / 100f;
+        Static.ComposeParamManager.MoneyBase = int.Parse(Static.ServerSystemParam.getParam("compose_money_base"));
+        Static.ComposeParamManager.MoneyMaterialLuck = int.Parse(Static.ServerSystemParam.getParam("compose_money_material_luck"));
+        Static.ComposeParamManager.MoneySourceLevel = int.Parse(Static.ServerSystemParam.getParam("compose_money_source_level"));
 
 	}
 	
@@ -1411,7 +1411,7 @@ public static class NetworkTaskAnalyser
 		if(dictionary == null) return;
 		
 		// The old table is cleared first; if "list" is missing it stays empty rather than null.
-		EvolveItemParamList.DataList.Clear();
+		Static.EvolveItemParamList.DataList.Clear();
 		IDictionary dict_list = getValue_IDictionary(dictionary,"list");
 		if(dict_list != null)
 		{
@@ -1434,7 +1434,7 @@ public static class NetworkTaskAnalyser
 				dataList.Add( key : (RarityId)rarity , value : unit );
 			}
 			
-			EvolveItemParamList.DataList = dataList;
+			Static.EvolveItemParamList.DataList = dataList;
 		}
 	}
 
@@ -1443,7 +1443,7 @@ public static class NetworkTaskAnalyser
 		Debug.LogWarning("FriendShipComboParam");
 		if(dictionary == null) return;
 		
-		FriendshipComboParamList.DataList.Clear();
+		Static.FriendshipComboParamList.DataList.Clear();
 		
 		IDictionary dict_list = getValue_IDictionary(dictionary,"list");
 		if(dict_list == null) Debug.LogWarning("dict_list is null!!!!!!");
@@ -1482,7 +1482,7 @@ public static class NetworkTaskAnalyser
 				// Keyed by friendshipcombo_id; a duplicate throws.
 				data.Add(key : friendshipCombo.FriendshipComboId,value : friendshipCombo);
 			}
-			FriendshipComboParamList.DataList = data;
+			Static.FriendshipComboParamList.DataList = data;
 		}
 	}
 
@@ -1602,7 +1602,7 @@ public static class NetworkTaskAnalyser
 		{
 			foreach( IDictionary dict in dict_list.Values )
 			{
-				UserQuestProgress.UserQuestProgressUnit unit = new UserQuestProgress.UserQuestProgressUnit();
+				User.UserQuestProgress.UserQuestProgressUnit unit = new User.UserQuestProgress.UserQuestProgressUnit();
 				unit.Id = (QuestId)getValue_int(dict, "quest_mid");
 				unit.Progress = (QuestProgressType)getValue_int(dict, "progress");
 				
@@ -1627,7 +1627,7 @@ public static class NetworkTaskAnalyser
 		{
 			foreach( IDictionary dict in dict_list.Values )
 			{
-				UserQuestProgress.UserQuestProgressUnit unit = new UserQuestProgress.UserQuestProgressUnit();
+				User.UserQuestProgress.UserQuestProgressUnit unit = new User.UserQuestProgress.UserQuestProgressUnit();
 				unit.Id = (QuestId)getValue_int(dict, "quest_mid");
 				unit.Progress = (QuestProgressType)getValue_int(dict, "progress");
 				
@@ -1726,7 +1726,7 @@ public static class NetworkTaskAnalyser
 			{
 				SpreadDropItemInfo	tempInfo	= new SpreadDropItemInfo ( );
 				string		tempDropItrmType	= getValue_string ( dictionary : dict , key : "drop_type");
-				tempInfo.DropItemType	= Mirabex.Data.StrToDropItemType ( str:tempDropItrmType );
+				tempInfo.DropItemType	= Mirabex.Data.StrToDropItemType ( type:tempDropItrmType );
 				tempInfo.DropItemParam = getValue_int(dictionary : dict , key : "drop_param" );
 				succAddList.Add ( tempInfo );
 			}
@@ -1762,7 +1762,7 @@ public static class NetworkTaskAnalyser
 					enemyInfo.y = getValue_float ( dictionary : dict , key : "y_"+i );
 					enemyInfo.Type = QuestMapParamUnit.MapEnemyInfo.EnemyType.Type_Enemy;
 					string tempDropType = getValue_string ( dictionary : dict , key : "drop_type_"+i);
-					enemyInfo.DropItemType = Mirabex.Data.StrToDropItemType ( str:tempDropType );
+					enemyInfo.DropItemType = Mirabex.Data.StrToDropItemType ( type:tempDropType );
 					enemyInfo.DropItemParam = getValue_int ( dictionary : dict , key : "drop_param_"+i);
 					infoList.Add( enemyInfo );
 				}
@@ -1773,7 +1773,7 @@ public static class NetworkTaskAnalyser
 				bossInfo.x = getValue_float ( dictionary : dict , key : "boss_x" );
 				bossInfo.y = getValue_float ( dictionary : dict , key : "boss_y" );
 				string	bossDropType = getValue_string ( dictionary : dict , key : "boss_drop_type"	);
-				bossInfo.DropItemType = Mirabex.Data.StrToDropItemType ( str : bossDropType );
+				bossInfo.DropItemType = Mirabex.Data.StrToDropItemType ( type : bossDropType );
 				bossInfo.DropItemParam = getValue_int ( dictionary : dict , key : "boss_drop_param"	);
 
 				// is_boss 0 marks the map's last enemy as a sub-boss; only a real boss in a raid
@@ -1938,7 +1938,7 @@ public static class NetworkTaskAnalyser
 		
 		QuestContinue.Reset();
 
-		QuestContinue.Result = (QuestContinue.QuestContinueResult)getValue_int(dictionary, "result");
+		QuestContinue.Result = (Mirabex.QuestContinue.QuestContinueResult)getValue_int(dictionary, "result");
 	}
 
 	/// <summary>
@@ -1991,7 +1991,7 @@ public static class NetworkTaskAnalyser
 	{
 		if(dictionary != null)
 		{
-			UserFriendList.Status = (UserFriendList.FriendListStatus)getValue_int(dictionary: dictionary, key: "status");
+			UserFriendList.Status = (Mirabex.UserFriendList.FriendListStatus)getValue_int(dictionary: dictionary, key: "status");
 			UserFriendList.FriendList = null;
 			IDictionary friendlist = getValue_IDictionary(dictionary: dictionary, key: "friendlist");
 			if(friendlist != null)
@@ -2163,11 +2163,11 @@ public static class NetworkTaskAnalyser
 					CharacterCollectionUnit unit = new CharacterCollectionUnit();
 					unit.CharaId = (CharaId)getValue_int(dict, "chara_mid");
 
-					unit.Status  = (CharacterCollection.nStatus)getValue_int(dict, "collect_status");
+					unit.Status  = (Mirabex.CharacterCollection.nStatus)getValue_int(dict, "collect_status");
 					// Add throws if chara_mid repeats.
 					CharacterCollection.DataList.Add(key : unit.CharaId, value : unit);
 					
-					Character item = Character.MakeCollectionData ( charaId : unit.CharaId );
+					Character item = Character.MakeCollectionData ( CharaId : unit.CharaId );
 					if ( item != null )
 						characterList.Add( item );
 				}
@@ -2672,7 +2672,7 @@ public static class NetworkTaskAnalyser
 							tempDataRaidReward.RewardType	= DropItemType.parts;
 							// The indexer throws for an itemId not in the parts table, so the null
 							// check after it only covers null values stored in the table.
-							PartsParamUnit unit = PartsParam.DataListStr[ key : itemId ];
+							PartsParamUnit unit = Static.PartsParam.DataListStr[ key : itemId ];
 							if(unit != null)
 							{
 								tempDataRaidReward.RewardId		= (int)unit.Id;
@@ -2769,18 +2769,18 @@ public static class NetworkTaskAnalyser
 
 		if( DataTakeoverInformation.Code == string.Empty )
 		{
-			DataTakeoverInformation.Resut = DataTakeoverInformation.ResultType.error;
+			DataTakeoverInformation.Resut = Mirabex.DataTakeoverInformation.ResultType.error;
 		}
 		else
 		{
-			DataTakeoverInformation.Resut = DataTakeoverInformation.ResultType.ok;
+			DataTakeoverInformation.Resut = Mirabex.DataTakeoverInformation.ResultType.ok;
 		}
 	}
 	public static void takeover_check(IDictionary dictionary)
 	{
 		if(dictionary == null) return;
 		
-		DataTakeoverInformation.Resut = (DataTakeoverInformation.ResultType)getValue_int(dictionary, "result");
+		DataTakeoverInformation.Resut = (Mirabex.DataTakeoverInformation.ResultType)getValue_int(dictionary, "result");
 		DataTakeoverInformation.Name = getValue_string(dictionary, "name");
 		DataTakeoverInformation.Rank = getValue_int(dictionary, "rank");
 	}
@@ -2788,7 +2788,7 @@ public static class NetworkTaskAnalyser
 	{
 		if(dictionary == null) return;
 		
-		DataTakeoverInformation.Resut = (DataTakeoverInformation.ResultType)getValue_int(dictionary, "result");
+		DataTakeoverInformation.Resut = (Mirabex.DataTakeoverInformation.ResultType)getValue_int(dictionary, "result");
 	}
 	public static void version_info(IDictionary dictionary)
 	{
@@ -2885,7 +2885,7 @@ public static class NetworkTaskAnalyser
 	{
 		if(dictionary == null) return;
 
-		ServerMasterVer.DataList.Clear();
+		Static.ServerMasterVer.DataList.Clear();
 
 		IDictionary dict_list = getValue_IDictionary(dictionary,"list");
 		if(dict_list != null)
@@ -2895,7 +2895,7 @@ public static class NetworkTaskAnalyser
 				string id    = getValue_string(dict, "key");
 				int ver = getValue_int(dict, "ver");
 				
-				ServerMasterVer.DataList.Add(key : id ,value : ver);
+				Static.ServerMasterVer.DataList.Add(key : id ,value : ver);
 			}
 		}
 

@@ -48,7 +48,7 @@ public class PhotonCommand : MonoBehaviour, IManager {
     public void SendClientStopData(MultiplayBattleStopData stopData)
     {
         string jsonData = JsonFx.Json.JsonWriter.Serialize(stopData);
-        Toolbox.PhotonConnector.PhotonSendDataToAll((int)NetworkMultiplayClientStatus.Status.ClientStopData, jsonData);
+        Toolbox.PhotonConnector.PhotonSendDataToAll((int)NetworkMultiplayClientStatus.Status.ClientStop, jsonData);
     }
 
 	//Client 7

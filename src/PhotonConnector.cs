@@ -653,7 +653,7 @@ public class PhotonConnector : MonoBehaviour, IManager {
 				GameObject player = NetworkMultiTurnManager.GetInstance().GetAttackPlayer();
 				if(player != null){
 					NetworkMultiPlayerController mcntrl = UserDataManager.GetInstance().GetNtMultiController(player.name);
-					if(mcntrl.GetMyState() == MultiStateType.PULL){
+					if(mcntrl.GetMyState() == States.PullReady){
                         Container.TouchController.SendMessage("CancelPull", player);
 					}
 				}

@@ -180,7 +180,7 @@ public class PhotonConnectorReceiver : MonoBehaviour, IManager
 		// Handles repeated game-start messages. Only the first one starts the quest, and it is
 		// ignored once the client status has reached BATTLE_LOADING_START. The flag is cleared
 		// only in the quest-start callback and only when no forced error occurs.
-		if(isGameStartReceived || Toolbox.PhotonStateManager.GetClientStatus() >= PhotonStateManager.ClientStatus.BATTLE_LOADING_START)
+		if(isGameStartReceived || Toolbox.PhotonStateManager.GetClientStatus() >= PhotonClientState.Status.BattleWait)
 		{
 			return;
 		}
@@ -512,9 +512,9 @@ public class PhotonConnectorReceiver : MonoBehaviour, IManager
 		// At least PLAYER_MAX entries are required. Only the first PLAYER_MAX entries become
 		// player characters, and the last entry, which may lie beyond them, is treated as the host
 		// for the disconnect popup.
-		if(serverPlayerData == null || serverPlayerData.Length == 0 || serverPlayerData.Length < (int)BattleConst.PLAYER_MAX) return;
+		if(serverPlayerData == null || serverPlayerData.Length == 0 || serverPlayerData.Length < ScreenBattle.PLAYER_NUM) return;
 		Mirabex.Data.NetworkMultiPlay.PlayerCharacters.Clear();
-		for ( int i = 0; i < (int)BattleConst.PLAYER_MAX; i++ )
+		for ( int i = 0; i < ScreenBattle.PLAYER_NUM; i++ )
 		{
 			var pd = serverPlayerData[i];
 			NtPlayer ntPlayer = new NtPlayer(pd.UserId, pd.UserName, JsonReader.Deserialize<Character>(pd.Character1), JsonReader.Deserialize<Character>(pd.Character2), pd.Connection, pd.SlotId, pd.PlayerNumber);

@@ -34,37 +34,37 @@ public class PlayerController : PlayerControllerBase
         double num = GameConst.Delta;
         switch (myStatus.GetCurrentStatus())
         {
-            case SinglePlayerStatus.CONST_ADVANCE_PREPARATION:
-                this.myStatus.ChangeStatus(SinglePlayerStatus.CONST_ADVANCE);
+            case SinglePlayerState.Begin:
+                this.myStatus.ChangeStatus(SinglePlayerState.StartRun);
                 //ダッシュアニメーション
                 this.animPlayer.CrossFade(AnimationNamePlayer.Run, 0.1f);
                 break;
-            case SinglePlayerStatus.CONST_ADVANCE:
+            case SinglePlayerState.StartRun:
                 break;
-            case SinglePlayerStatus.CONST_ADVANCE_COMPLETION:
+            case SinglePlayerState.Run:
                 this.animPlayer.CrossFade(AnimationNamePlayer.Run, 0.1f);
                 break;
-            case SinglePlayerStatus.CONST_STOP:
+            case SinglePlayerState.WaitTurn:
                 this.animPlayer.CrossFade(AnimationNamePlayer.Idle, 0.3f);
                 HideActiveCircle();
                 break;
-            case SinglePlayerStatus.CONST_DAMAGE:
+            case SinglePlayerState.Damage:
                 if (!this.animPlayer.IsPlaying(AnimationNamePlayer.Damage))
                 {
-                    this.myStatus.ChangeStatus(SinglePlayerStatus.CONST_STOP);
+                    this.myStatus.ChangeStatus(SinglePlayerState.WaitTurn);
                 }
                 break;
-            case SinglePlayerStatus.CONST_BAD:
+            case SinglePlayerState.Idle:
                 this.animPlayer.CrossFade(AnimationNamePlayer.Idle, 0.3f);
                 break;
-            case SinglePlayerStatus.CONST_BAD_AFTER:
+            case SinglePlayerState.Pull:
                 this.animPlayer.CrossFade(AnimationNamePlayer.Pull, 0.3f);
                 break;
-            case SinglePlayerStatus.CONST_ADVANCE_PREPARATION_3:
-                this.myStatus.ChangeStatus(SinglePlayerStatus.CONST_ADVANCE_PREPARATION_4);
+            case SinglePlayerState.FriendlyFireReady:
+                this.myStatus.ChangeStatus(SinglePlayerState.FriendlyFire);
                 this.downForceController.StartDownForce(this.downForceSpanFrame);
                 break;
-            case SinglePlayerStatus.CONST_CAPTURE:
+            case SinglePlayerState.ItemUseReady:
                 BattleAudioManager.Play(BattleAudioManager.BattleSE.ItemUse);
                 this.myStatus.ChangeStatus(this.tempItemUseState);
                 ItemType temporaryCapturedItemType = this.bounce.GetTemporaryCapturedItemType();
@@ -79,9 +79,9 @@ public class PlayerController : PlayerControllerBase
                 this.UseItem(bounce.GetTemporaryCapturedItem());
                 this.bounce.ClearTemporaryCapturedItem();
                 break;
-            case SinglePlayerStatus.CONST_CAPTURE_2:
+            case SinglePlayerState.ItemUse:
                 break;
-            case SinglePlayerStatus.CONST_ADVANCE_2:
+            case SinglePlayerState.Move:
                 //ダッシュアニメーション
                 this.animPlayer.CrossFade(AnimationNamePlayer.Attack1, 0.1f);
                 // Next position is current position plus forward times speed times the frame
@@ -132,7 +132,7 @@ public class PlayerController : PlayerControllerBase
                     // therefore run on the next frame.
                     bounce.SaveTemporaryCapturedItem(capturedItemList);
                     BattleAudioManager.Play(BattleAudioManager.BattleSE.ItemUse);
-                    this.myStatus.ChangeStatus(SinglePlayerStatus.CONST_ADVANCE_2);
+                    this.myStatus.ChangeStatus(SinglePlayerState.Move);
                     ItemType capturedItemType = this.bounce.GetTemporaryCapturedItemType();
                     // The per-type count starts at 1 on the first capture and increments after
                     // that.
@@ -188,7 +188,7 @@ public class PlayerController : PlayerControllerBase
                         isCessationAndHitstop = true;
                         cessationAndHitstopPosition = move;
                     }
-                    this.FriendFireHitStop(friendFireList, SinglePlayerStatus.CONST_THRUST_ACT);
+                    this.FriendFireHitStop(friendFireList, SinglePlayerState.WaitTutorial);
 
                     TutorialManager.GetInstance().StepKizuna = true;
                     // Down-force is stopped while the story is shown so speed does not decay. The
@@ -197,13 +197,13 @@ public class PlayerController : PlayerControllerBase
                     TutorialManager.GetInstance().ShowTutorialStory(991, () => 
                     {
                         downForceController.StartDownForce(downForceSpanFrame);
-                        myStatus.ChangeStatus(SinglePlayerStatus.CONST_ADVANCE_2);
+                        myStatus.ChangeStatus(SinglePlayerState.Move);
                     });
                     return;
                 }
                 else if(friendFireList.Count > 0)
                 {
-                    FriendFireMod(friendFireList, SinglePlayerStatus.CONST_ADVANCE_2);
+                    FriendFireMod(friendFireList, SinglePlayerState.Move);
                 }
 
                 //キズナアイテムにヒット中カットイン射程完了したら後で止める
@@ -271,7 +271,7 @@ public class PlayerController : PlayerControllerBase
                     this.SetPosition(move);
                 }
                 break;
-            case SinglePlayerStatus.CONST_ADVANCE_4:
+            case SinglePlayerState.FriendlyFireMove:
                 //ダッシュアニメーション
                 this.animPlayer.CrossFade(AnimationNamePlayer.Run, 0.1f);
                 vectorTmp = new Vector3d(this.transform.position) + (new Vector3d(this.transform.forward) * this.speed * num);
@@ -280,9 +280,9 @@ public class PlayerController : PlayerControllerBase
                 // at the intersection and keeps its status.
                 if (isInvasivePosition4)
                 {
-                    if (this.bounceBean.BounceTarget == BounceTarget.Enemy || this.bounceBean.BounceTarget == BounceTarget.Wall)
+                    if (this.bounceBean.BounceTarget == BounceTarget.Enemy || this.bounceBean.BounceTarget == BounceTarget.Stage)
                     {
-                        this.myStatus.ChangeStatus(SinglePlayerStatus.CONST_ADVANCE_PREPARATION_5);
+                        this.myStatus.ChangeStatus(SinglePlayerState.FriendlyFireTurnReady);
                     }
                     this.SetPosition(this.bounceBean.Intersection);
                 }
@@ -291,7 +291,7 @@ public class PlayerController : PlayerControllerBase
                     this.SetPosition(vectorTmp);
                 }
                 break;
-            case SinglePlayerStatus.CONST_ADVANCE_PREPARATION_4:
+            case SinglePlayerState.FriendlyFire:
                 //ダッシュアニメーション
                 this.animPlayer.CrossFade(AnimationNamePlayer.Run, 0.1f);
                 vectorTmp = new Vector3d(this.transform.position) + (new Vector3d(this.transform.forward) * this.speed * num);
@@ -299,7 +299,7 @@ public class PlayerController : PlayerControllerBase
                 if (isInvasivePosition3)
                 {
                     // Unlike ADVANCE_4, any stop target here leads to a reflection.
-                    this.myStatus.ChangeStatus(SinglePlayerStatus.CONST_ADVANCE_PREPARATION_5);
+                    this.myStatus.ChangeStatus(SinglePlayerState.FriendlyFireTurnReady);
                     this.SetPosition(this.bounceBean.Intersection);
                 }
                 else
@@ -307,8 +307,8 @@ public class PlayerController : PlayerControllerBase
                     this.SetPosition(vectorTmp);
                 }
                 break;
-            case SinglePlayerStatus.CONST_ADVANCE_PREPARATION_5:
-                this.myStatus.ChangeStatus(SinglePlayerStatus.CONST_ADVANCE_4);
+            case SinglePlayerState.FriendlyFireTurnReady:
+                this.myStatus.ChangeStatus(SinglePlayerState.FriendlyFireMove);
                 // The piece faces intersection plus refraction before the next bounce is computed,
                 // because GetReflection reads the updated forward vector.
                 transform.LookAt((Vector3)(this.bounceBean.Intersection + this.bounceBean.Refraction));
@@ -319,8 +319,8 @@ public class PlayerController : PlayerControllerBase
 
             // This status runs for one frame only: it picks the down-force mode once and moves on
             // to the motion state.
-            case SinglePlayerStatus.CONST_WAIT_ATTACK_SE_4:
-                this.myStatus.ChangeStatus(SinglePlayerStatus.CONST_WAIT_MOTION_SE_4);
+            case SinglePlayerState.SpecialMoveReady:
+                this.myStatus.ChangeStatus(SinglePlayerState.SpecialMove);
                 // A shot fired inside a barrier starts under gravity down-force unless a
                 // gravity-disable ability is present, checked by list or by single id as in the
                 // advance path.
@@ -361,7 +361,7 @@ public class PlayerController : PlayerControllerBase
                     this.downForceController.StartDownForce(this.downForceSpanFrame);
                 }
                 break;
-            case SinglePlayerStatus.CONST_WAIT_MOTION_SE_4:
+            case SinglePlayerState.SpecialMove:
                 // A locked special plays the normal attack motion while still moving on the
                 // special path.
                 if (this.isLockSpecialSkill)
@@ -409,7 +409,7 @@ public class PlayerController : PlayerControllerBase
                 {
                     bounce.SaveTemporaryCapturedItem(capturedItemList2);
                     BattleAudioManager.Play(BattleAudioManager.BattleSE.ItemUse);
-                    this.myStatus.ChangeStatus(SinglePlayerStatus.CONST_WAIT_MOTION_SE_4);
+                    this.myStatus.ChangeStatus(SinglePlayerState.SpecialMove);
                     ItemType capturedItemType2 = this.bounce.GetTemporaryCapturedItemType();
                     if (!(this.capturedItemDict.ContainsKey(capturedItemType2)))
                     {
@@ -438,7 +438,7 @@ public class PlayerController : PlayerControllerBase
                 var friendFireList2 = this.bounce.GetFriendFireListMod(new Vector3d(this.transform.position), new Vector3d(this.transform.forward), speed, num, GetIdlePlayerList());
                 if (friendFireList2.Count > 0)
                 {
-                    this.FriendFireMod(friendFireList2, SinglePlayerStatus.CONST_WAIT_MOTION_SE_4);
+                    this.FriendFireMod(friendFireList2, SinglePlayerState.SpecialMove);
                 }
 
                 //キズナアイテムにヒット中カットイン射程完了したら後で止める
@@ -451,7 +451,7 @@ public class PlayerController : PlayerControllerBase
                     this.SetPosition(cessationAndHitstopPosition);
                     // A wall hit turns the special, an enemy hit triggers the special attack, and
                     // other targets only stop the piece.
-                    if (this.bounceBean.BounceTarget == BounceTarget.Wall)
+                    if (this.bounceBean.BounceTarget == BounceTarget.Stage)
                     {
                         this.DoSpecialTurn();
                     }
@@ -465,7 +465,7 @@ public class PlayerController : PlayerControllerBase
                 {
                     this.auraController.ShowAura((Vector3)this.bounceBean.Intersection, this.transform.forward);
                     this.SetPosition(this.bounceBean.Intersection);
-                    if (this.bounceBean.BounceTarget == BounceTarget.Wall)
+                    if (this.bounceBean.BounceTarget == BounceTarget.Stage)
                     {
                         this.DoSpecialTurn();
                     }
@@ -527,50 +527,50 @@ public class PlayerController : PlayerControllerBase
 
                 break;
 
-            case SinglePlayerStatus.CONST_WAIT_MOTION_SE_4_2:
+            case SinglePlayerState.SpecialAttackLock:
                 // Both branches wait for the Special animation to end. With shake on it goes to
                 // the idle state, otherwise it resumes special movement.
                 if (isShakeEffect)
                 {
                     if (!this.animPlayer.IsPlaying(AnimationNamePlayer.Special))
                     {
-                        this.myStatus.ChangeStatus(SinglePlayerStatus.CONST_WAIT_MOTION_SE_4_3);
+                        this.myStatus.ChangeStatus(SinglePlayerState.SpecialAttackLockWait);
                     }
                 }
                 else
                 {
                     if (!this.animPlayer.IsPlaying(AnimationNamePlayer.Special))
                     {
-                        this.myStatus.ChangeStatus(SinglePlayerStatus.CONST_WAIT_MOTION_SE_4);
+                        this.myStatus.ChangeStatus(SinglePlayerState.SpecialMove);
                     }
                 }
                 break;
-            case SinglePlayerStatus.CONST_WAIT_MOTION_SE_4_3:
+            case SinglePlayerState.SpecialAttackLockWait:
                 this.animPlayer.CrossFade(AnimationNamePlayer.Idle, 0.1f);
                 break;
 
-            case SinglePlayerStatus.CONST_TURN_GOAL_SIDE:
+            case SinglePlayerState.Win:
                 if (!this.animPlayer.IsPlaying(AnimationNamePlayer.Win))
                 {
                     this.animPlayer.CrossFade(AnimationNamePlayer.WinIdle, 0.3f);
                 }
                 break;
-            case SinglePlayerStatus.CONST_TURN_GOAL_SIDE_AFTER:
-                this.myStatus.ChangeStatus(SinglePlayerStatus.CONST_TURN_GOAL_SIDE_AFTER_2);
+            case SinglePlayerState.LoseReady:
+                this.myStatus.ChangeStatus(SinglePlayerState.Lose);
                 this.animPlayer.CrossFade(AnimationNamePlayer.LoseIdle, 0.3f);
                 break;
-            case SinglePlayerStatus.CONST_TURN_GOAL_SIDE_AFTER_2:
+            case SinglePlayerState.Lose:
                 break;
-            case SinglePlayerStatus.CONST_DEAD_PHASE1:
+            case SinglePlayerState.Menchi:
                 this.animPlayer.CrossFade(AnimationNamePlayer.Menchi, 0.1f);
                 break;
 
-            case SinglePlayerStatus.CONST_DEAD_PHASE2:
-                this.myStatus.ChangeStatus(SinglePlayerStatus.CONST_DEAD_PHASE3);
+            case SinglePlayerState.HitBackReady:
+                this.myStatus.ChangeStatus(SinglePlayerState.HitBack);
                 this.animPlayer.CrossFade(AnimationNamePlayer.Dead, 0.3f);
                 this.StartCoroutine(this.ReversalHitBack());
                 break;
-            case SinglePlayerStatus.CONST_DEAD_PHASE3:
+            case SinglePlayerState.HitBack:
                 // The piece backs off along its flattened heading at 3 units per second only while
                 // the Dead animation plays. The y component is zeroed so it stays on the ground.
                 if (this.animPlayer.IsPlaying(AnimationNamePlayer.Dead))
@@ -579,23 +579,23 @@ public class PlayerController : PlayerControllerBase
                     transform.localPosition -= retreat * 3.0f * (float)num;
                 }
                 break;
-            case SinglePlayerStatus.CONST_DEAD_PHASE4:
+            case SinglePlayerState.Reversal:
                 // The turn goes back through DoTurnFromReversal only after the Reversal animation
                 // finishes.
                 if (!this.animPlayer.IsPlaying(AnimationNamePlayer.Reversal))
                 {
-                    this.myStatus.ChangeStatus(SinglePlayerStatus.CONST_STOP);
+                    this.myStatus.ChangeStatus(SinglePlayerState.WaitTurn);
                     Container.Turn.SendMessage("DoTurnFromReversal");
                 }
                 break;
 
-            case SinglePlayerStatus.CONST_PIERCE_PREPARATION:
+            case SinglePlayerState.WaitFrame:
                 break;
 
-            case SinglePlayerStatus.CONST_THRUST_ACT:
+            case SinglePlayerState.WaitTutorial:
                 break;
 
-            case SinglePlayerStatus.CONST_WAIT_MOTION_4:
+            case SinglePlayerState.BondsAction:
                 break;
         }
     }
@@ -627,7 +627,7 @@ public class PlayerController : PlayerControllerBase
         else
         {
             this.animPlayer.CrossFade(AnimationNamePlayer.Reversal, 0.3f);
-            this.myStatus.ChangeStatus(SinglePlayerStatus.CONST_DEAD_PHASE4);
+            this.myStatus.ChangeStatus(SinglePlayerState.Reversal);
         }
     }
 
@@ -637,7 +637,7 @@ public class PlayerController : PlayerControllerBase
     private void ReviveFromFailedTanka()
     {
         this.animPlayer.CrossFade(AnimationNamePlayer.Reversal, 0.3f);
-        this.myStatus.ChangeStatus(SinglePlayerStatus.CONST_DEAD_PHASE4);
+        this.myStatus.ChangeStatus(SinglePlayerState.Reversal);
     }
     /// <summary>
     /// 必殺技カットイン発動
@@ -677,7 +677,7 @@ public class PlayerController : PlayerControllerBase
 
         // Status is set to stop before SpendPlayerTurn is sent, so the next turn sees this piece
         // idle.
-        this.myStatus.ChangeStatus(SinglePlayerStatus.CONST_STOP);
+        this.myStatus.ChangeStatus(SinglePlayerState.WaitTurn);
 
         Container.Turn.SendMessage("SpendPlayerTurn");
     }
@@ -685,19 +685,19 @@ public class PlayerController : PlayerControllerBase
     private void Fire()
     {
         // Firing is accepted only from the pulled state and only on this piece's own turn.
-        if (myStatus.GetCurrentStatus() != SinglePlayerStatus.CONST_BAD_AFTER || !TurnManager.GetInstance().IsMyTurn(this.gameObject.name))
+        if (myStatus.GetCurrentStatus() != SinglePlayerState.Pull || !TurnManager.GetInstance().IsMyTurn(this.gameObject.name))
         {
             return;
         }
         // When the special is available, the pull sound is cut, the piece idles in the BAD status,
         // and the normal shot is replaced by the cut-in.
-        if(this.Container.MenchiController.isEnableKoukouSpecialAttack())
+        if(Container.MenchiController.isEnableKoukouSpecialAttack())
         {
             BattleAudioManager.Stop(BattleAudioManager.BattleSE.Tensile);
             this.animPlayer.Play(AnimationNamePlayer.Idle);
-            this.myStatus.ChangeStatus(SinglePlayerStatus.CONST_BAD);
+            this.myStatus.ChangeStatus(SinglePlayerState.Idle);
             RunningManager.GetInstance().ReadySpecialAttack = true;
-            this.Container.MenchiController.SendMessage("StartShowTanka");
+            Container.MenchiController.SendMessage("StartShowTanka");
         }else
         {
             // A normal shot first calls RangeOut and then FireProc.

@@ -369,7 +369,7 @@ public abstract class PlayerControllerBase : MonoBehaviour {
 
 				break;
 			
-			case BounceTarget.Wall:
+			case BounceTarget.Stage:
 				// 効果音再生
 				BattleAudioManager.Play(BattleAudioManager.BattleSE.Bound);
 				
@@ -377,7 +377,7 @@ public abstract class PlayerControllerBase : MonoBehaviour {
 		}
 		
 		// 反射面にダメージ床があって尚且つ先ほど算出したターゲットの方向と一致してた場合はダメージを受ける
-		if(bounceBean.BounceTarget == BounceTarget.Wall 
+		if(bounceBean.BounceTarget == BounceTarget.Stage 
 			&& DamageWallManager.GetInstance().GetDamageWallDamage(bounceBean.Direction) > 0)
 			DamageWallDamage(DamageWallManager.GetInstance().GetDamageWallDamage(bounceBean.Direction));
 		

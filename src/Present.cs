@@ -1,6 +1,7 @@
 using System;
 using static Mirabex.Data;
-using SimpleJSON;
+namespace Mirabex
+{
 public class PresentBox
 {
 	public Present[] PresentList;
@@ -61,6 +62,7 @@ public class PresentBox
 		return null;
 	}
 
+}
 }
 
 

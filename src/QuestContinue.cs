@@ -1,3 +1,5 @@
+namespace Mirabex
+{
 public class QuestContinue
 {
 	public enum QuestContinueResult
@@ -21,4 +23,5 @@ public class QuestContinue
 	{
 		Result = QuestContinueResult.None;
 	}
+}
 }

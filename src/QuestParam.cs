@@ -90,7 +90,7 @@ public class QuestParam
 		bossStageUnit = stageList.Find( p => p.NeedStamina == 0 && 0 < (int)p.StoryIdStart );
 		if( bossStageUnit != null ) {
 			stageList.Remove(bossStageUnit);
-			if( UserStatus.QuestMode == UserStatus.QuestModeList.Main ) {
+			if( UserStatus.QuestMode == SelectedQuestMode.Single ) {
 				dictionary [stageId] = bossStageUnit;
 				stageId++;
 			}
@@ -104,7 +104,7 @@ public class QuestParam
 		}
 
 		// Outside Main mode the secret stage was still removed above, so it never appears there.
-		if ( secretStageUnit != null && UserStatus.QuestMode == UserStatus.QuestModeList.Main ) {
+		if ( secretStageUnit != null && UserStatus.QuestMode == SelectedQuestMode.Single ) {
 			dictionary [stageId] = secretStageUnit;
 			stageId++;
 		}

@@ -106,7 +106,7 @@ public class QuestSelector : ScreenControllerBase
                 // request.
                 QuestResultPostData.quest_start_timestamp = 10;
 				Toolbox.NetworkManager.Setup( NetworkManager.Type.QuestStartMlt, true );
-                Toolbox.NetworkManager.SetParam_QuestStartMulti(false, (int)EventQuestParam.getQuestParam(select).Id, QuestResultPostData.host_userId, QuestResultPostData.quest_start_timestamp);
+                Toolbox.NetworkManager.SetParam_QuestStartMulti(false, (int)Static.EventQuestParam.getQuestParam(select).Id, QuestResultPostData.host_userId, QuestResultPostData.quest_start_timestamp);
                 //--------------------------------------------------------------
 
                 StartCoroutine(Toolbox.NetworkManager.Connect((ret) =>
@@ -138,7 +138,7 @@ public class QuestSelector : ScreenControllerBase
                 QuestResultPostData.host_userId = Multiplay.MultiPlayers[0].UserId;
                 QuestResultPostData.quest_start_timestamp = 10;
 				Toolbox.NetworkManager.Setup( NetworkManager.Type.QuestStartMlt, true );
-                Toolbox.NetworkManager.SetParam_QuestStartMulti(false, (int)EventQuestParam.getQuestParam(select).Id, QuestResultPostData.host_userId, QuestResultPostData.quest_start_timestamp);
+                Toolbox.NetworkManager.SetParam_QuestStartMulti(false, (int)Static.EventQuestParam.getQuestParam(select).Id, QuestResultPostData.host_userId, QuestResultPostData.quest_start_timestamp);
                 //--------------------------------------------------------------
 
                 StartCoroutine(Toolbox.NetworkManager.Connect((ret) =>
@@ -157,7 +157,7 @@ public class QuestSelector : ScreenControllerBase
 				Toolbox.NetworkManager.Setup( NetworkManager.Type.QuestStart, true );
                 // The solo path looks the ID up in QuestParam, the multiplay paths in
                 // EventQuestParam.
-                Toolbox.NetworkManager.SetParam_QuestStart(false, (int)QuestParam.getQuestParam(select).Id, 0);
+                Toolbox.NetworkManager.SetParam_QuestStart(false, (int)Static.QuestParam.getQuestParam(select).Id, 0);
 
                 StartCoroutine(Toolbox.NetworkManager.Connect((ret) =>
                 {
@@ -262,8 +262,8 @@ public class QuestSelector : ScreenControllerBase
 
 
             // 最大ページ数を取得
-            pageMax = (QuestParam.QuestParamList.Count + EventQuestParam.QuestParamList.Count) / DropDownNum + 1;
-            if ( ((QuestParam.QuestParamList.Count + EventQuestParam.QuestParamList.Count) % DropDownNum) == 0)
+            pageMax = (Static.QuestParam.QuestParamList.Count + Static.EventQuestParam.QuestParamList.Count) / DropDownNum + 1;
+            if ( ((Static.QuestParam.QuestParamList.Count + Static.EventQuestParam.QuestParamList.Count) % DropDownNum) == 0)
             {
                 pageMax--;
             }
@@ -274,7 +274,7 @@ public class QuestSelector : ScreenControllerBase
             int SkipNum = page * DropDownNum;
             int SkipCount = 0;
 
-            foreach (QuestParamUnit unit in QuestParam.QuestParamList.Values)
+            foreach (QuestParamUnit unit in Static.QuestParam.QuestParamList.Values)
             {
                 if (SkipNum > 0)
                 {
@@ -299,7 +299,7 @@ public class QuestSelector : ScreenControllerBase
                 SkipCount++;
             }
 
-            foreach (QuestParamUnit unit in EventQuestParam.QuestParamList.Values)
+            foreach (QuestParamUnit unit in Static.EventQuestParam.QuestParamList.Values)
             {
                 if (SkipNum > 0)
                 {

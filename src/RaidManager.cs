@@ -17,7 +17,7 @@ public class RaidManager {
     public int GetAddAreaNo() {
         int total = 0;
         QuestId questId = Mirabex.Data.UserStatus.SelectQuestId;
-        SelectQuestInfo info = Mirabex.Data.SelectQuestInfo;
+        Mirabex.SelectQuestInfo info = Mirabex.Data.SelectQuestInfo;
         
         for (int i = 0; i < info.GetMapCount(); i++) {
             QuestMapParamUnit unit = info.getMapParamUnit(i + 1);
@@ -43,7 +43,7 @@ public class RaidManager {
     /// </summary>
     public int GetTotalDeadRaidBossHp() {
         QuestId questId = Mirabex.Data.UserStatus.SelectQuestId;
-        SelectQuestInfo info = Mirabex.Data.SelectQuestInfo;
+        Mirabex.SelectQuestInfo info = Mirabex.Data.SelectQuestInfo;
 
         int total = 0;
         for (int i = 0; i < info.GetMapCount(); i++) {

@@ -114,7 +114,7 @@ public partial class ScreenBattle : ScreenControllerBase
         if( PartsRootDictionary.ContainsKey( partsName ) ){
             string key = "Text" + TextField.EnemyDamage;
 
-            MirabexSS.StudioAnim.UIObjectPosSetter posSetter = PartsRootDictionary[partsName].GetPosSetter( );
+            UIObjectPosSetter posSetter = PartsRootDictionary[partsName].GetPosSetter( );
             // The position target is set only when empty. It stays bound to the first object until
             // HideTextField clears it.
             if( posSetter.targetObj == null ){
@@ -306,7 +306,7 @@ public partial class ScreenBattle : ScreenControllerBase
                 PartsRootDictionary[partsName].GetComponentInChildren<ScallingComponent>().enabled = true;
             }
 
-            MirabexSS.StudioAnim.UIObjectPosSetter posSetter = PartsRootDictionary[partsName].GetPosSetter( );
+            UIObjectPosSetter posSetter = PartsRootDictionary[partsName].GetPosSetter( );
             if( posSetter.targetObj == null ){
                 posSetter.targetObj = obj;
             }
@@ -333,7 +333,7 @@ public partial class ScreenBattle : ScreenControllerBase
 
             PartsRootDictionary[partsName].SetChildText( textParts, setText );
 
-            MirabexSS.StudioAnim.UIObjectPosSetter posSetter = PartsRootDictionary[partsName].GetPosSetter( );
+            UIObjectPosSetter posSetter = PartsRootDictionary[partsName].GetPosSetter( );
             if( posSetter.singleActionTargetObj == null ){
                 posSetter.singleActionTargetObj = obj;
             }
@@ -353,7 +353,7 @@ public partial class ScreenBattle : ScreenControllerBase
     {
         string partsName = PrefabName.BattleTextField + "_" + PrefabNumber;
         if( PartsRootDictionary.ContainsKey( partsName ) ){
-            MirabexSS.StudioAnim.UIObjectPosSetter posSetter = PartsRootDictionary[partsName].GetPosSetter( );
+            UIObjectPosSetter posSetter = PartsRootDictionary[partsName].GetPosSetter( );
             if( posSetter.targetObj != null ){
                 posSetter.targetObj = null;
             }
@@ -370,7 +370,7 @@ public partial class ScreenBattle : ScreenControllerBase
     {
         string partsName = PrefabName.BattleTextField + "_" + PrefabNumber;
         if( PartsRootDictionary.ContainsKey( partsName ) ){
-            MirabexSS.StudioAnim.UIObjectPosSetter posSetter = PartsRootDictionary[partsName].GetPosSetter( );
+            UIObjectPosSetter posSetter = PartsRootDictionary[partsName].GetPosSetter( );
             if( posSetter.singleActionTargetObj != null ){
                 posSetter.singleActionTargetObj = null;
             }
@@ -506,7 +506,7 @@ public partial class ScreenBattle : ScreenControllerBase
         CloneEnemyHpGauge(PrefabNumber);
 
         //! ターゲットがいなかったら始めにターゲットを決める。
-        MirabexSS.StudioAnim.UIObjectPosSetter posSetter = PartsRootDictionary[partsName].GetPosSetter( );
+        UIObjectPosSetter posSetter = PartsRootDictionary[partsName].GetPosSetter( );
         // The target and the -25 offset are set only on first use. A reused prefab keeps following
         // its old object until ClearEnemyHpGauge nulls it.
         if( posSetter.targetObj == null ){
@@ -629,7 +629,7 @@ public partial class ScreenBattle : ScreenControllerBase
     {
         string partsName = PrefabName.BattleEnemy_RGBA16+"_"+PrefabNumber;
 
-        MirabexSS.StudioAnim.UIObjectPosSetter posSetter = PartsRootDictionary[partsName].GetPosSetter( );
+        UIObjectPosSetter posSetter = PartsRootDictionary[partsName].GetPosSetter( );
         if( posSetter.targetObj != null ){
             posSetter.targetObj = null;
         }
@@ -927,7 +927,7 @@ public partial class ScreenBattle : ScreenControllerBase
 
         if ( PartsRootDictionary.ContainsKey (partsName) ) {
             //! 初めにターゲットを登録する
-            MirabexSS.StudioAnim.UIObjectPosSetter posSetter = PartsRootDictionary[partsName].GetPosSetter( );
+            UIObjectPosSetter posSetter = PartsRootDictionary[partsName].GetPosSetter( );
             if( posSetter.targetObj == null ){
                 posSetter.targetObj = obj;
             }
@@ -947,7 +947,7 @@ public partial class ScreenBattle : ScreenControllerBase
     {
         string partsName = PrefabName.BattlePlayerNumber + "_" + prefabNumber;
         if ( PartsRootDictionary.ContainsKey (partsName) ) {
-            MirabexSS.StudioAnim.UIObjectPosSetter posSetter = PartsRootDictionary[partsName].GetPosSetter( );
+            UIObjectPosSetter posSetter = PartsRootDictionary[partsName].GetPosSetter( );
             if( posSetter.targetObj != null ){
                 posSetter.targetObj = null;
             }

@@ -218,23 +218,23 @@ public partial class ScreenBattle : ScreenControllerBase
 		// the texts untouched.
 		if(pushedCharacterNum != 0){
 			PartsRootDictionary[PrefabName].SetChildTextId("Text1", "screen_battle_info01");
-			PartsRootDictionary[PrefabName].SetChildText("Text2", CharacterParamList.List[(CharaId)characterList[pushedCharacterNum -1].CharaId].SkillName);
-			PartsRootDictionary[PrefabName].SetChildText("Text3", string.Format(Toolbox.SystemText.Get("screen_battle_info02"), CharacterParamList.List[(CharaId)characterList[pushedCharacterNum -1].CharaId].SkillTurn));	// 発動距離
-			PartsRootDictionary[PrefabName].SetChildText("Text4", CharacterParamList.List[(CharaId)characterList[pushedCharacterNum -1].CharaId].SkillInfomation);
+			PartsRootDictionary[PrefabName].SetChildText("Text2", Static.CharacterParamList.List[(CharaId)characterList[pushedCharacterNum -1].CharaId].SkillName);
+			PartsRootDictionary[PrefabName].SetChildText("Text3", string.Format(Toolbox.SystemText.Get("screen_battle_info02"), Static.CharacterParamList.List[(CharaId)characterList[pushedCharacterNum -1].CharaId].SkillTurn));	// 発動距離
+			PartsRootDictionary[PrefabName].SetChildText("Text4", Static.CharacterParamList.List[(CharaId)characterList[pushedCharacterNum -1].CharaId].SkillInfomation);
 			PartsRootDictionary[PrefabName].SetChildTextId("Text5", "screen_battle_info03");
-			PartsRootDictionary[PrefabName].SetChildText("Text6", CharacterParamList.List[(CharaId)characterList[pushedCharacterNum -1].CharaId].CharaName);
-			PartsRootDictionary[PrefabName].SetChildText("Text7", AttachParamManager.DataList[CharacterParamList.List[(CharaId)characterList[pushedCharacterNum -1].CharaId].Attach].Name);
+			PartsRootDictionary[PrefabName].SetChildText("Text6", Static.CharacterParamList.List[(CharaId)characterList[pushedCharacterNum -1].CharaId].CharaName);
+			PartsRootDictionary[PrefabName].SetChildText("Text7", Static.AttachParamManager.DataList[Static.CharacterParamList.List[(CharaId)characterList[pushedCharacterNum -1].CharaId].Attach].Name);
 			// Text8 first gets the single ability. It is overwritten below when an AbilityIds list
 			// exists, and then holds the names joined with a trailing space.
-			PartsRootDictionary[PrefabName].SetChildText("Text8", CharacterParamList.List[(CharaId)characterList[pushedCharacterNum -1].CharaId].AbilityId == AbilityId.ABILITY_ZERO ? string.Empty : AbilityParam.DataList[CharacterParamList.List[(CharaId)characterList[pushedCharacterNum -1].CharaId].AbilityId].AbilityName);
-			if(CharacterParamList.List[(CharaId)characterList[pushedCharacterNum -1].CharaId].AbilityIds != null) {
+			PartsRootDictionary[PrefabName].SetChildText("Text8", Static.CharacterParamList.List[(CharaId)characterList[pushedCharacterNum -1].CharaId].AbilityId == AbilityId.ABILITY_ZERO ? string.Empty : Static.AbilityParam.DataList[Static.CharacterParamList.List[(CharaId)characterList[pushedCharacterNum -1].CharaId].AbilityId].AbilityName);
+			if(Static.CharacterParamList.List[(CharaId)characterList[pushedCharacterNum -1].CharaId].AbilityIds != null) {
 				string str = string.Empty;
-				foreach(AbilityId index in CharacterParamList.List[(CharaId)characterList[pushedCharacterNum -1].CharaId].AbilityIds)
-					str += AbilityParam.DataList[index].AbilityName + " ";
+				foreach(AbilityId index in Static.CharacterParamList.List[(CharaId)characterList[pushedCharacterNum -1].CharaId].AbilityIds)
+					str += Static.AbilityParam.DataList[index].AbilityName + " ";
 				PartsRootDictionary[PrefabName].SetChildText("Text8", str);
 			}
 			GarbezaUIParts ffskillicon = PartsRootDictionary[PrefabName].GetUIParts("FriendlyFireSkillIcon");
-			string filename = CharacterParamList.List[(CharaId)characterList[pushedCharacterNum -1].CharaId].FriendshipCombo.FrienshipComboSpriteName;
+			string filename = Static.CharacterParamList.List[(CharaId)characterList[pushedCharacterNum -1].CharaId].FriendshipCombo.FrienshipComboSpriteName;
 			// An empty sprite name keeps the combo icon hidden instead of showing a sprite with no
 			// image.
 			if(filename != string.Empty) {
@@ -243,8 +243,8 @@ public partial class ScreenBattle : ScreenControllerBase
 			} else {
 				ffskillicon.gameObject.SetActive(false);
 			}
-			string FFSkillName = CharacterParamList.List[(CharaId)characterList[pushedCharacterNum -1].CharaId].FriendshipCombo.FriendshipComboName;
-			string FFSkillInfo = CharacterParamList.List[(CharaId)characterList[pushedCharacterNum -1].CharaId].FriendshipCombo.FrienshipComboInfo;
+			string FFSkillName = Static.CharacterParamList.List[(CharaId)characterList[pushedCharacterNum -1].CharaId].FriendshipCombo.FriendshipComboName;
+			string FFSkillInfo = Static.CharacterParamList.List[(CharaId)characterList[pushedCharacterNum -1].CharaId].FriendshipCombo.FrienshipComboInfo;
 			PartsRootDictionary[PrefabName].SetChildText("FFSkillName", FFSkillName);
 			PartsRootDictionary[PrefabName].SetChildText("FFSkillInfo", FFSkillInfo);
 			PartsRootDictionary[PrefabName].SetChildTextId("FFSkillText", "screen_battle_info04");

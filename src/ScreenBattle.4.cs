@@ -555,7 +555,7 @@ public partial class ScreenBattle : ScreenControllerBase
     {
         var questId = UserStatus.SelectQuestId;
         var isEvent = (UserStatus.IsSelectQuestEvent) ? 1 : 0;
-        var param = (UserStatus.IsSelectQuestEvent) ? EventQuestParam.getQuestParam(questId) : QuestParam.getQuestParam(questId);
+        var param = (UserStatus.IsSelectQuestEvent) ? Static.EventQuestParam.getQuestParam(questId) : Static.QuestParam.getQuestParam(questId);
 
         // Photon multiplay, Bluetooth multiplay and solo play each send the quest result.
         // Multiplay also sends FirstMeeting with exactly four player ids, so fewer than four
@@ -679,7 +679,7 @@ public partial class ScreenBattle : ScreenControllerBase
 
         // Revive and the multiplay continue notice happen only on a normal end code. Any other
         // result shows a retry box that calls CheckPlayerOrbState again.
-        if (endCode == NetworkTaskBase.EndCode.Normal)
+        if (endCode == NetworkTaskBase.EndCode.Success)
         {
             // マルチ時は送信完了通知
             if (Toolbox.PhotonConnector.IsMultiplay && Toolbox.PhotonConnector.IsServer)
@@ -828,7 +828,7 @@ public partial class ScreenBattle : ScreenControllerBase
 
         // When shop_close is below 1, user info is fetched first. Age checks or a payment limit
         // then show an age popup before the shop. A missing or non-numeric value throws.
-        if (int.Parse(ServerSystemParam.getParam("shop_close")) < 1)///mcw閉店解除
+        if (int.Parse(Static.ServerSystemParam.getParam("shop_close")) < 1)///mcw閉店解除
         {
             Toolbox.NetworkManager.Setup(NetworkManager.Type.GetUserInfo, true);
             Toolbox.NetworkManager.SetParam_GetUserInfo();

@@ -708,7 +708,7 @@ public partial class ScreenBattle : ScreenControllerBase
         // numeric. This check must give the same answer as the ones in
         // DestroyItemShopUIPrefabInstance and SetShopPrefabInitParams, or the parts and init info
         // will not match.
-        if (int.Parse(ServerSystemParam.getParam("shop_close")) < 1)
+        if (int.Parse(Static.ServerSystemParam.getParam("shop_close")) < 1)
         {
             SetMenuBuyButton();
             SetReadMeButton();
@@ -730,7 +730,7 @@ public partial class ScreenBattle : ScreenControllerBase
     public void DestroyItemShopUIPrefabInstance()
     {
         // SlideManager is only stopped when the shop list was actually built.
-        if (int.Parse(ServerSystemParam.getParam("shop_close")) < 1)
+        if (int.Parse(Static.ServerSystemParam.getParam("shop_close")) < 1)
         { 
           SlideManager.canSlide = false; //スクロールをストップ
         }
@@ -797,7 +797,7 @@ public partial class ScreenBattle : ScreenControllerBase
 
         // The list, scroll, item and line entries are only registered when the shop is open. When
         // it is closed, only the stop notice is registered.
-        if (int.Parse(ServerSystemParam.getParam("shop_close")) < 1)
+        if (int.Parse(Static.ServerSystemParam.getParam("shop_close")) < 1)
         {         
             ShopPartsRootInitInfo.Add(ShopPrefabName.ListPaper,
             new Dictionary<string, float> { 

@@ -688,7 +688,7 @@ public partial class ScreenBattle : ScreenControllerBase
             {
                 // A purchase_retry of 1 hands off to the FailedWindow phase, with the back button
                 // disabled. Any other value falls through to Finalize.
-                if (int.Parse(ServerSystemParam.getParam("purchase_retry")) == 1)
+                if (int.Parse(Static.ServerSystemParam.getParam("purchase_retry")) == 1)
                 {
                     ResetTopMenuBackButton();
                     NowPhase = ScreenItemMenu.PurchasePhase.FailedWindow;
@@ -897,7 +897,7 @@ public partial class ScreenBattle : ScreenControllerBase
     {
         // A purchase_retry of 1 reinitializes the store plugin so the user can buy again.
         // Otherwise the shop closes and the battle resumes.
-        if (int.Parse(ServerSystemParam.getParam("purchase_retry")) == 1)
+        if (int.Parse(Static.ServerSystemParam.getParam("purchase_retry")) == 1)
             NowPhase = ScreenItemMenu.PurchasePhase.NotStart;
         else
         {
@@ -910,7 +910,7 @@ public partial class ScreenBattle : ScreenControllerBase
             Destroy(itemBox.gameObject);
         }
 
-        if (int.Parse(ServerSystemParam.getParam("purchase_retry")) == 1)
+        if (int.Parse(Static.ServerSystemParam.getParam("purchase_retry")) == 1)
             PurchaseInitialize();
         else
         {

@@ -169,7 +169,7 @@ public partial class ScreenBattle : ScreenControllerBase
                             // icon above and to the right of the player.
                             parts.transform.localPosition += Vector3.up * 90;
                             parts.transform.localPosition += Vector3.right * 40;
-                            parts.Sprite.spriteName = FriendshipComboParamList.DataList[skillType].IconSpriteName;
+                            parts.Sprite.spriteName = Static.FriendshipComboParamList.DataList[skillType].IconSpriteName;
                             parts.gameObject.SetActive(true);
                             // Resetting the tween makes the fade play again on every show, not
                             // only the first.
@@ -202,7 +202,7 @@ public partial class ScreenBattle : ScreenControllerBase
                     GarbezaUIParts parts = PartsRootDictionary[key].GetUIParts("FriendlyFireSkillIcon_" + (i + 1));
                     if (parts != null)
                     {
-                        if (FriendshipComboParamList.DataList.ContainsKey(skillType))
+                        if (Static.FriendshipComboParamList.DataList.ContainsKey(skillType))
                         {
                             Vector3 pos = CameraManager.GetInstance().GetCamera(CameraType.Main).GetComponent<Camera>().WorldToScreenPoint(pair.Value.transform.position);
                             Vector3 pos2 = UICamera.mainCamera.ScreenToWorldPoint(pos);
@@ -210,7 +210,7 @@ public partial class ScreenBattle : ScreenControllerBase
                             parts.transform.position = pos2;
                             parts.transform.localPosition += Vector3.up * 90;
                             parts.transform.localPosition += Vector3.right * 40;
-                            parts.Sprite.spriteName = FriendshipComboParamList.DataList[skillType].IconSpriteName;
+                            parts.Sprite.spriteName = Static.FriendshipComboParamList.DataList[skillType].IconSpriteName;
                             parts.gameObject.SetActive(true);
                             parts.GetComponent<TweenAlpha>().ResetToBeginning();
                             parts.GetComponent<TweenAlpha>().PlayForward();
@@ -247,7 +247,7 @@ public partial class ScreenBattle : ScreenControllerBase
                             parts.transform.position = pos2;
                             parts.transform.localPosition += Vector3.up * 90;
                             parts.transform.localPosition += Vector3.right * 40;
-                            parts.Sprite.spriteName = FriendshipComboParamList.DataList[skillType].IconSpriteName;
+                            parts.Sprite.spriteName = Static.FriendshipComboParamList.DataList[skillType].IconSpriteName;
                             parts.gameObject.SetActive(true);
                             parts.GetComponent<TweenAlpha>().ResetToBeginning();
                             parts.GetComponent<TweenAlpha>().PlayForward();

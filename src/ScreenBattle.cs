@@ -120,6 +120,12 @@ public partial class ScreenBattle : ScreenControllerBase
 		NewsWindow2,
 		TapBlocker,
 		KakinStop,
+		TopBg,
+		TopTitle,
+		ListPaper,
+		ScrollPaper,
+		Item,
+		Line,
     }
 
     public enum GaugeColor {
@@ -386,7 +392,7 @@ public partial class ScreenBattle : ScreenControllerBase
                         var partsRootMngr = partsRoot.GetComponent<MirabexUIPartsRootManager>();
                         if(partsRootMngr != null)
                         {
-                            partsRootMngr.StartUpInit(isChildComponentGetting:true);
+                            partsRootMngr.StartUpInit();
                             // Keys come from the scene config's objLists, so a key that repeats or
                             // collides with a prefab name throws here.
                             PartsRootDictionary.Add(obj.Key, partsRootMngr);

@@ -53,7 +53,7 @@ public class ScreenBeforeStoryView : ScreenControllerBase
 
         // クエストデータ
         QuestId Qid = UserStatus.SelectQuestId;
-        QuestParamUnit q = UserStatus.IsSelectQuestEvent ? EventQuestParam.getQuestParam(Qid) : QuestParam.getQuestParam(Qid);
+        QuestParamUnit q = UserStatus.IsSelectQuestEvent ? Static.EventQuestParam.getQuestParam(Qid) : Static.QuestParam.getQuestParam(Qid);
         return true;
     }
 
@@ -67,7 +67,7 @@ public class ScreenBeforeStoryView : ScreenControllerBase
         }
 
         QuestId Qid = UserStatus.SelectQuestId;
-        QuestParamUnit q = UserStatus.IsSelectQuestEvent ? EventQuestParam.getQuestParam(Qid) : QuestParam.getQuestParam(Qid);
+        QuestParamUnit q = UserStatus.IsSelectQuestEvent ? Static.EventQuestParam.getQuestParam(Qid) : Static.QuestParam.getQuestParam(Qid);
 
         // クエストデータ
         int sid = (int)q.StoryIdStart;
@@ -174,7 +174,7 @@ public class ScreenBeforeStoryView : ScreenControllerBase
 
         // クエストデータ
         QuestId Qid = UserStatus.SelectQuestId;
-        QuestParamUnit q = UserStatus.IsSelectQuestEvent ? EventQuestParam.getQuestParam(Qid) : QuestParam.getQuestParam(Qid);
+        QuestParamUnit q = UserStatus.IsSelectQuestEvent ? Static.EventQuestParam.getQuestParam(Qid) : Static.QuestParam.getQuestParam(Qid);
 
         // A quest that needs stamina goes straight into battle. A cost of 0 or less goes back to
         // the event or normal quest list.

@@ -1236,7 +1236,7 @@ public class ScreenCharacterBox : ScreenControllerBase
         {
             // Unseen catalog entries ("look") show only the resource image, without a character
             // label. DetermineGrayout greys them out as well.
-            if (CharacterCollection.DataList[(CharaId)chara.CharaId].Status == Mirabex.Data.CharacterCollection.nStatus.look)
+            if (CharacterCollection.DataList[(CharaId)chara.CharaId].Status == Mirabex.CharacterCollection.nStatus.look)
             {
                 mirabexBundleIconSprite.SetIcon(Static.CharacterParamList.List[(CharaId)chara.CharaId].ResourceIdInt(), null, 0, true);
             } else {
@@ -1393,7 +1393,7 @@ public class ScreenCharacterBox : ScreenControllerBase
                 }
                 break;
             case Mode.Catalog:
-                if (CharacterCollection.DataList[(CharaId)chara.CharaId].Status == Mirabex.Data.CharacterCollection.nStatus.look)
+                if (CharacterCollection.DataList[(CharaId)chara.CharaId].Status == Mirabex.CharacterCollection.nStatus.look)
                 {
                     return true;
                 }
@@ -1503,7 +1503,7 @@ public class ScreenCharacterBox : ScreenControllerBase
             case Mode.CharacterBox:
                 return IconTappedAction.Infomation;
             case Mode.Catalog:
-                if (CharacterCollection.DataList[(CharaId)chara.CharaId].Status == Mirabex.Data.CharacterCollection.nStatus.look)
+                if (CharacterCollection.DataList[(CharaId)chara.CharaId].Status == Mirabex.CharacterCollection.nStatus.look)
                 {
                     return IconTappedAction.None;
                 }

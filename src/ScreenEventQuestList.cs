@@ -118,7 +118,7 @@ public class ScreenEventQuestList : ScreenControllerBase
     {
         // Quest indices are assumed to run from 1 to Count with no gaps. Every loop below reads
         // QuestList[(QuestStageId)i] directly, so a missing index throws KeyNotFoundException.
-        QuestList = EventQuestParam.getPlayableQuestParamDicByChapterId((ChapterId)UserStatus.SelectQuestChapterId);
+        QuestList = Static.EventQuestParam.getPlayableQuestParamDicByChapterId((ChapterId)UserStatus.SelectQuestChapterId);
         
         CheckOpeningEnding();
         QuestNum = QuestList.Count;
@@ -151,7 +151,7 @@ public class ScreenEventQuestList : ScreenControllerBase
         SetTopMenuButtonText();
         SetTopMenuSwitchButton();
         SetTopMenuSwitchButtonText();
-        ChapterParamUnit = EventQuestChapterParam.getChapterParam(UserStatus.SelectQuestChapterId);
+        ChapterParamUnit = Static.EventQuestChapterParam.getChapterParam(UserStatus.SelectQuestChapterId);
         ShowQuest();
         SetSlideObject();
         // Row 1 is the sizing reference. All rows are assumed to share the ListBoard size, and the
@@ -768,7 +768,7 @@ public class ScreenEventQuestList : ScreenControllerBase
                 // 以下シングルプレイ
                 else
                 {
-                    var tmpClssQuestParamUnit = EventQuestParam.getQuestParam(questId);
+                    var tmpClssQuestParamUnit = Static.EventQuestParam.getQuestParam(questId);
                     // Progress is recorded before leaving, so the result screens can compare
                     // against the state at the start.
                     tmpClssQuestParamUnit.PreviousProgress = tmpClssQuestParamUnit.GetQuestProgressType();
@@ -831,7 +831,7 @@ public class ScreenEventQuestList : ScreenControllerBase
 
             // ＩＤをセット
             var questId = QuestList[(QuestStageId)id].Id;
-            var param = EventQuestParam.getQuestParam(questId);
+            var param = Static.EventQuestParam.getQuestParam(questId);
             // The computed current stamina is used here. CheckStaminaRecovery reads the stored
             // value instead.
             var stamina = UserStatus.GetStaminaCalc();
@@ -859,7 +859,7 @@ public class ScreenEventQuestList : ScreenControllerBase
 
             // ＩＤをセット
             var questId = QuestList[(QuestStageId)id].Id;
-            var param = EventQuestParam.getQuestParam(questId);
+            var param = Static.EventQuestParam.getQuestParam(questId);
 
             // True means the cost fits within the maximum. False means it can never be paid even
             // at full stamina.

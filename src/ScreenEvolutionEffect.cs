@@ -146,7 +146,7 @@ public class ScreenEvolutionEffect : ScreenControllerBase
 	{
 		// Fills the static evolve table with sample counts per rarity and overwrites any loaded
 		// data.
-		UserStatus.SelectedBoxMenuIndex = (int)Mirabex.Define.MenuIndex.効果;
+		UserStatus.SelectedBoxMenuIndex = (int)ScreenBoxMenu.SelectedBoxMenu.Evolution;
 
 		Dictionary<RarityId,EvolveItemParam> dummyItemList = new Dictionary<RarityId, EvolveItemParam>();
 

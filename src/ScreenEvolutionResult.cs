@@ -287,7 +287,7 @@ public class ScreenEvolutionResult : ScreenControllerBase
 	{
 		// The character box opens on its compose menu, with any earlier material selection
 		// cleared.
-		Mirabex.Data.UserStatus.SelectedBoxMenuIndex = (int)Mirabex.Define.MenuIndex.合成;
+		Mirabex.Data.UserStatus.SelectedBoxMenuIndex = (int)ScreenBoxMenu.SelectedBoxMenu.Compose;
 		Mirabex.Data.UserStatus.SelectedComposeMaterialSlotId = null;
 
 		// Prefabs are destroyed before the screen switch, as on the back button.

@@ -520,7 +520,7 @@ public class ScreenFriendAcceptance : ScreenControllerBase
 				PartsRootDictionary[name].SetActiveSpecifiedObject("ListBoardNew", false);
 				PartsRootDictionary[name].SetActiveSpecifiedObject("okiniiri", false);
 
-				Dictionary<CharaId, CharacterParam> characterParamList = CharacterParamList.List;
+				Dictionary<CharaId, CharacterParam> characterParamList = Static.CharacterParamList.List;
                 
                 // リストタップした際
 				GarbezaUICommonButton listButton = PartsRootDictionary[name].GetButtonComponent("ListBoard");
@@ -584,13 +584,13 @@ public class ScreenFriendAcceptance : ScreenControllerBase
 	            PartsRootDictionary[name].SetChildText ("paramAtk", (friendList [index - 1].FriendPlayerStatus.Character.AttackPoint + "+" + friendList [index - 1].FriendPlayerStatus.Character.AttackBonusPoint));
 	            PartsRootDictionary[name].SetChildText ("paramSpeed", friendList [index - 1].FriendPlayerStatus.Character.SpeedPoint + "+" + friendList [index - 1].FriendPlayerStatus.Character.SpeedBonusPoint);
 	            PartsRootDictionary [name].SetChildText ("Luck", Toolbox.SystemText.Get ("screen_home_03") + (friendList [index - 1].FriendPlayerStatus.Character.LuckPoint + friendList [index - 1].FriendPlayerStatus.Character.LuckBonusPoint));
-	            PartsRootDictionary[name].SetChildText("SsName", CharacterParamList.List[(CharaId)friendList[index - 1].FriendPlayerStatus.Character.CharaId].SkillName);
+	            PartsRootDictionary[name].SetChildText("SsName", Static.CharacterParamList.List[(CharaId)friendList[index - 1].FriendPlayerStatus.Character.CharaId].SkillName);
 				PartsRootDictionary[name].SetChildText("SsExplain",
-					CharacterParamList.List[(CharaId)friendList[index - 1].FriendPlayerStatus.Character.CharaId].SkillInfomation);
+					Static.CharacterParamList.List[(CharaId)friendList[index - 1].FriendPlayerStatus.Character.CharaId].SkillInfomation);
 				// スキルのターン数
 	            PartsRootDictionary[name].SetChildText("SsTurn", 
-					string.Format(Toolbox.SystemText.Get("screen_friendlist02"), CharacterParamList.List[(CharaId)friendList[index - 1].FriendPlayerStatus.Character.CharaId].SkillTurn));
-	            PartsRootDictionary[name].SetChildText("AbilityName", CharacterParamList.List[(CharaId)friendList[index - 1].FriendPlayerStatus.Character.CharaId].Ability == null ? Toolbox.SystemText.Get ("screen_characterbox_22") : (CharacterParamList.List[(CharaId)friendList[index - 1].FriendPlayerStatus.Character.CharaId].Ability.AbilityName));
+					string.Format(Toolbox.SystemText.Get("screen_friendlist02"), Static.CharacterParamList.List[(CharaId)friendList[index - 1].FriendPlayerStatus.Character.CharaId].SkillTurn));
+	            PartsRootDictionary[name].SetChildText("AbilityName", Static.CharacterParamList.List[(CharaId)friendList[index - 1].FriendPlayerStatus.Character.CharaId].Ability == null ? Toolbox.SystemText.Get ("screen_characterbox_22") : (Static.CharacterParamList.List[(CharaId)friendList[index - 1].FriendPlayerStatus.Character.CharaId].Ability.AbilityName));
 
                 // New状態を解除する
                 if (friendList[index - 1].IsNew == true)
@@ -784,13 +784,13 @@ public class ScreenFriendAcceptance : ScreenControllerBase
 				// the message text.
 				switch (Mirabex.Data.UserFriendList.Status)
 				{
-					case Mirabex.Data.UserFriendList.FriendListStatus.Success:
+					case Mirabex.UserFriendList.FriendListStatus.Success:
 						messageStr = "screen_friendsubmit08";
 						break;
-					case Mirabex.Data.UserFriendList.FriendListStatus.Error_over_friend:
+					case Mirabex.UserFriendList.FriendListStatus.Error_over_friend:
 						messageStr = "screen_friendsubmit06";
 						break;
-					case Mirabex.Data.UserFriendList.FriendListStatus.Error_over_partner_friend:
+					case Mirabex.UserFriendList.FriendListStatus.Error_over_partner_friend:
 						messageStr = "screen_friendsubmit07";
 						break;
 					default:

@@ -458,7 +458,7 @@ public class ScreenFriendList : ScreenControllerBase
                 PartsRootDictionary[partsName].SetChildText("loginTime2Text", friendList[idx].FriendPlayerStatus.GetLastLoginTimeStr());
 
                 // キャラクターパラメータの取得
-                Dictionary<CharaId, CharacterParam> characterParam = CharacterParamList.List;
+                Dictionary<CharaId, CharacterParam> characterParam = Static.CharacterParamList.List;
 
                 // フレンド情報ボタンイベントの設定
                 GarbezaUICommonButton button = PartsRootDictionary[partsName].GetButtonComponent("ListBoard");
@@ -523,12 +523,12 @@ public class ScreenFriendList : ScreenControllerBase
             PartsRootDictionary[partsName].SetChildText("paramAtk", friendList[prefabInstanceNum - 1].FriendPlayerStatus.Character.AttackPoint + "+" + friendList[prefabInstanceNum - 1].FriendPlayerStatus.Character.AttackBonusPoint);
             PartsRootDictionary[partsName].SetChildText("paramSpeed", friendList[prefabInstanceNum - 1].FriendPlayerStatus.Character.SpeedPoint + "+" + friendList[prefabInstanceNum - 1].FriendPlayerStatus.Character.SpeedBonusPoint);
             PartsRootDictionary[partsName].SetChildText("Luck", Toolbox.SystemText.Get("screen_home_03") + (friendList[prefabInstanceNum - 1].FriendPlayerStatus.Character.LuckPoint + friendList[prefabInstanceNum - 1].FriendPlayerStatus.Character.LuckBonusPoint));
-            PartsRootDictionary[partsName].SetChildText("SsName", CharacterParamList.List[(CharaId)friendList[prefabInstanceNum - 1].FriendPlayerStatus.Character.CharaId].SkillName);
-            PartsRootDictionary[partsName].SetChildText("SsExplain", CharacterParamList.List[(CharaId)friendList[prefabInstanceNum - 1].FriendPlayerStatus.Character.CharaId].SkillInfomation);
-            PartsRootDictionary[partsName].SetChildText("SsTurn", string.Format(Toolbox.SystemText.Get("screen_friendlist02"),  CharacterParamList.List[(CharaId)friendList[prefabInstanceNum - 1].FriendPlayerStatus.Character.CharaId].SkillTurn));
+            PartsRootDictionary[partsName].SetChildText("SsName", Static.CharacterParamList.List[(CharaId)friendList[prefabInstanceNum - 1].FriendPlayerStatus.Character.CharaId].SkillName);
+            PartsRootDictionary[partsName].SetChildText("SsExplain", Static.CharacterParamList.List[(CharaId)friendList[prefabInstanceNum - 1].FriendPlayerStatus.Character.CharaId].SkillInfomation);
+            PartsRootDictionary[partsName].SetChildText("SsTurn", string.Format(Toolbox.SystemText.Get("screen_friendlist02"),  Static.CharacterParamList.List[(CharaId)friendList[prefabInstanceNum - 1].FriendPlayerStatus.Character.CharaId].SkillTurn));
             // If the character has no ability, a fixed system text is shown instead of an ability
             // name.
-            PartsRootDictionary[partsName].SetChildText("AbilityName", CharacterParamList.List[(CharaId)friendList[prefabInstanceNum - 1].FriendPlayerStatus.Character.CharaId].Ability != null ? CharacterParamList.List[(CharaId)friendList[prefabInstanceNum - 1].FriendPlayerStatus.Character.CharaId].Ability.AbilityName : Toolbox.SystemText.Get("screen_characterbox_22"));
+            PartsRootDictionary[partsName].SetChildText("AbilityName", Static.CharacterParamList.List[(CharaId)friendList[prefabInstanceNum - 1].FriendPlayerStatus.Character.CharaId].Ability != null ? Static.CharacterParamList.List[(CharaId)friendList[prefabInstanceNum - 1].FriendPlayerStatus.Character.CharaId].Ability.AbilityName : Toolbox.SystemText.Get("screen_characterbox_22"));
             
             PartsRootDictionary[partsName].SetChildTextId("HP", "screen_friendlist_hp");
             PartsRootDictionary[partsName].SetChildTextId("ATK", "screen_friendlist_atk");

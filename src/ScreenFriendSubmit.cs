@@ -415,17 +415,17 @@ public class ScreenFriendSubmit : ScreenControllerBase
                                 // still passed to SystemText.Get.
                                 switch (Mirabex.Data.UserFriendList.Status)
                                 {
-                                    case UserFriendList.FriendListStatus.Success:
+                                    case Mirabex.UserFriendList.FriendListStatus.Success:
                                         textMessageID = "screen_friendsubmit02";
                                         break;
-                                    case UserFriendList.FriendListStatus.Error_over_friend:
+                                    case Mirabex.UserFriendList.FriendListStatus.Error_over_friend:
                                         textMessageID = "screen_friendsubmit06";
                                         break;
                                         // 申請する相手のフレンド枠が最大の場合
-                                    case UserFriendList.FriendListStatus.Error_over_partner_friend:
+                                    case Mirabex.UserFriendList.FriendListStatus.Error_over_partner_friend:
                                         textMessageID = "screen_friendsubmit07";
                                         break;
-                                    case UserFriendList.FriendListStatus.Error_already_send:
+                                    case Mirabex.UserFriendList.FriendListStatus.Error_already_send:
                                         textMessageID = "screen_friendsubmit09";
                                         break;
                                     default:

@@ -126,7 +126,7 @@ public class ScreenGachaEffect : ScreenControllerBase {
         foreach (var key in names){
             var prefabName = key.ToString();
             MirabexUIUtility.CreateUIPrefabInstance(prefabName, PartsRootInitInfo[key],
-                                                    PartsRootDictionary, isScrollView: false);
+                                                    PartsRootDictionary);
         }
     }
 
@@ -330,7 +330,7 @@ public class ScreenGachaEffect : ScreenControllerBase {
 
             //ドラッグ検知
             Gesture.onSwipeE += OnSwipeScreen;
-        }, startFadeOut: false, method: UITweener.Method.Linear);
+        }, method: UITweener.Method.Linear);
 
     }
     //ドラッグ開始時
@@ -353,7 +353,7 @@ public class ScreenGachaEffect : ScreenControllerBase {
             }
 
             //タップ時のSEを鳴らす
-            MenuAudioManager.Play(Mirabex.Data.GachaInfo.GachaResultList.Length > 1?MenuAudioManager.MenuSE.OP604:MenuAudioManager.MenuSE.OP608);
+            MenuAudioManager.Play(Mirabex.Data.GachaInfo.GachaResultList.Length > 1?MenuAudioManager.MenuSE.Gacha10:MenuAudioManager.MenuSE.Gacha);
             //カードの再生
             CheckCardAnimation(Mirabex.Data.GachaInfo.GachaResultList);
 
@@ -389,7 +389,7 @@ public class ScreenGachaEffect : ScreenControllerBase {
             Transform target = cardObjcts.transform.FindChild("Item15_" + cardCount.ToString("00"));
             // Cards of GOLD rarity or higher get the gold texture. It is loaded once and cached in
             // goldTex, and later gold cards reuse it.
-            if (result.GetCharacter.getCharacterParam().RarityId >= RarityId.GOLD) {
+            if (result.GetCharacter.getCharacterParam().RarityId >= RarityId.Rp) {
                 if (goldTex == null) {
                     goldTex = Toolbox.ObjectManager.CreateObject("i15_02") as Texture;
                 }
@@ -421,7 +421,7 @@ public class ScreenGachaEffect : ScreenControllerBase {
     private bool IsSuperRare() {
         var results = Mirabex.Data.GachaInfo.GachaResultList;
         foreach (var result in results) {
-            if (result.GetCharacter.getCharacterParam().RarityId > RarityId.GOLD) {
+            if (result.GetCharacter.getCharacterParam().RarityId > RarityId.Rp) {
                 return true;
             }
         }

@@ -261,7 +261,7 @@ public class ScreenGachaResult : ScreenControllerBase
     {
 		// Rarity is checked first, so a Rare2-or-higher card returns 2 even if it has bonus
 		// points. A card with no rarity and no bonus returns 3.
-		if (chara.getCharacterParam().RarityId >= RarityId.Rare2)
+		if (chara.getCharacterParam().RarityId >= RarityId.Rp)
 		{
 			return 2;
 		}
@@ -330,7 +330,7 @@ public class ScreenGachaResult : ScreenControllerBase
 							if (PartsRootDictionary.ContainsKey(prefabName2))
 							{
 								var charaId = Mirabex.Data.GachaInfo.GachaResultList[cardNum].GetCharacter.CharaId;
-								var rarityid = (int)CharacterParamList.List[(CharaId)charaId].RarityId;                          //レア度
+								var rarityid = (int)Static.CharacterParamList.List[(CharaId)charaId].RarityId;                          //レア度
 								// There are six star slots. Stars 1 to rarityid are shown, so
 								// rarity 3 shows RareStar1-3 and hides RareStar4-6.
 								for (int i = 0; i < 6; i++)
@@ -341,7 +341,7 @@ public class ScreenGachaResult : ScreenControllerBase
 										starActive.gameObject.SetActive(i < rarityid);
 									}
 								}
-								PartsRootDictionary[prefabName2].SetChildText("CharaName", CharacterParamList.List[(CharaId)charaId].CharaName);
+								PartsRootDictionary[prefabName2].SetChildText("CharaName", Static.CharacterParamList.List[(CharaId)charaId].CharaName);
 
 								// The fade to white hides the card-art swap. The fade back in only
 								// happens in ChangeCharacter's completion callback, after the
@@ -565,7 +565,7 @@ public class ScreenGachaResult : ScreenControllerBase
         };
 
         // The resource id's "C" is turned into the "card_" bundle prefix.
-        var strName = CharacterParamList.List[(CharaId)changeCharacter.CharaId].ResourceId().Replace("C", "card_");
+        var strName = Static.CharacterParamList.List[(CharaId)changeCharacter.CharaId].ResourceId().Replace("C", "card_");
         var dummyName = "card_00000";
 
 

@@ -43,7 +43,7 @@ public class ScreenHelperList : ScreenControllerBase{
 		
 		// Must run before the prefab instances are created, because the entry count passed to
 		// creation comes from this list.
-		helperList = Mirabex.Data.HelperList.getList(HelperList.SortType.None);
+		helperList = Mirabex.Data.HelperList.getList(Mirabex.HelperList.SortType.None);
 		helperListNum = helperList.Length;
 		
 		PartsRootInitInfo.Add(PrefabName.HelperList, new Dictionary<string, float>(){

@@ -329,12 +329,7 @@ public class ScreenHome : ScreenControllerBase
 	public void ShowPopupWindow()
 	{
 		// display error message
-		this.messageBox = MirabexUIUtility.CreateErrorMessage(
-			action : MirabexSystem.SoftwareReset, 
-			isOpenCheck : true,
-			isTapCallback : true,
-			isDispConfirm : true,
-			isDispErrorText : true);
+		this.messageBox = MirabexUIUtility.CreateErrorMessage(MirabexSystem.SoftwareReset);
 	}
 
 	/// <summary> display Prefab by PartsRootDictionary </summary>

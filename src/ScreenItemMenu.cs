@@ -76,7 +76,7 @@ public class ScreenItemMenu : ScreenControllerBase
     /// </summary>
     public void SetPrefabInitParams()
     {
-        if(int.Parse(ServerSystemParam.getParam("shop_close")) < 1)
+        if(int.Parse(Static.ServerSystemParam.getParam("shop_close")) < 1)
         {
             // "num" asks for ITEM_NUM copies of the list row. The code below expects them to be
             // registered as ShopList_1 through ShopList_7.
@@ -110,7 +110,7 @@ public class ScreenItemMenu : ScreenControllerBase
 
         // This branch must match SetPrefabInitParams. In the closed-shop layout there is no list,
         // so SlideManager is never created, and any later call to SetCanSlide would fail there.
-        if (int.Parse(ServerSystemParam.getParam("shop_close")) < 1)
+        if (int.Parse(Static.ServerSystemParam.getParam("shop_close")) < 1)
         {
             SetMenuBuyButton ();
             SetReadMeButton ();
@@ -298,7 +298,7 @@ public class ScreenItemMenu : ScreenControllerBase
 	/// </summary>
 	public void DestroyUIPrefabInstance()
 	{
-        if (int.Parse(ServerSystemParam.getParam("shop_close")) < 1)
+        if (int.Parse(Static.ServerSystemParam.getParam("shop_close")) < 1)
         {
             SlideManager.canSlide = false;
         }
@@ -853,7 +853,7 @@ public class ScreenItemMenu : ScreenControllerBase
             {
                 // State 4 moves to FailedWindow only when retry is enabled. Otherwise it falls
                 // through to Finalize and stays there.
-                if (int.Parse(ServerSystemParam.getParam("purchase_retry")) == 1)
+                if (int.Parse(Static.ServerSystemParam.getParam("purchase_retry")) == 1)
                 {
                     ResetTopMenuBackButton();
                     NowPhase = PurchasePhase.FailedWindow;
@@ -900,7 +900,7 @@ public class ScreenItemMenu : ScreenControllerBase
         }
         else
         {
-            if (int.Parse(ServerSystemParam.getParam("purchase_retry")) == 1)
+            if (int.Parse(Static.ServerSystemParam.getParam("purchase_retry")) == 1)
             {
                 NowPhase = PurchasePhase.FailedWindow;
             }
@@ -1033,7 +1033,7 @@ public class ScreenItemMenu : ScreenControllerBase
     /// </summary>
     public void TappedExistWindow(GameObject obj, MirabexCommonMessageBox msgBox)
     {
-        if (int.Parse(ServerSystemParam.getParam("purchase_retry")) == 1) {
+        if (int.Parse(Static.ServerSystemParam.getParam("purchase_retry")) == 1) {
             NowPhase = PurchasePhase.NotStart;
         } else {
             NowPhase = PurchasePhase.Finalize;
@@ -1042,7 +1042,7 @@ public class ScreenItemMenu : ScreenControllerBase
         if (itemBox != null) {
             Destroy (itemBox.gameObject);
         }
-        if (int.Parse (ServerSystemParam.getParam ("purchase_retry")) == 1) {
+        if (int.Parse (Static.ServerSystemParam.getParam ("purchase_retry")) == 1) {
             PurchaseInitialize ();
         } else {
             SetCanSlide(true);

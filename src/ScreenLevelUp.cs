@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Mirabex;
 using static Mirabex.Data;
 
 /// <summary>
@@ -105,8 +104,8 @@ public class ScreenLevelUp : ScreenControllerBase {
 
         prefabName = PrefabName.ResultLvUp.ToString();
         if (this.PartsRootDictionary.ContainsKey(prefabName)) {
-            UserParamUnit afterRankParam = UserParam.get(UserStatus.Rank);
-            UserParamUnit beforeRankParam = UserParam.get(UserStatus.BeforeRank);
+            UserParamUnit afterRankParam = Static.UserParam.get(UserStatus.Rank);
+            UserParamUnit beforeRankParam = Static.UserParam.get(UserStatus.BeforeRank);
 
             // Text key screen_levelup01 is formatted with the previous rank and the new rank.
             this.PartsRootDictionary[prefabName].SetChildText("ResultText1", string.Format(Toolbox.SystemText.Get("screen_levelup01"), UserStatus.BeforeRank, UserStatus.Rank));

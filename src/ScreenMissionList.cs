@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Mirabex;
 using static Mirabex.Data;
 
 public class ScreenMissionList : ScreenControllerBase 
@@ -451,7 +450,7 @@ public class ScreenMissionList : ScreenControllerBase
 			}
 			
 			string questId = currentMission.QuestId;
-			QuestParamUnit unit = QuestParam.getQuestParam(questId);
+			QuestParamUnit unit = Static.QuestParam.getQuestParam(questId);
 			
 			if(unit != null)
 			{
@@ -993,7 +992,7 @@ public class ScreenMissionList : ScreenControllerBase
 		if(uiRoot != null)
 		{
 			string questId = currentMission.QuestId;
-			QuestParamUnit unit = QuestParam.getQuestParam(questId);
+			QuestParamUnit unit = Static.QuestParam.getQuestParam(questId);
 
 			if(UserStatus.GetStaminaCalc () < unit.NeedStamina)
 			{
@@ -1010,7 +1009,7 @@ public class ScreenMissionList : ScreenControllerBase
 		if(uiRoot != null)
 		{
 			string questId = currentMission.QuestId;
-			QuestParamUnit unit = QuestParam.getQuestParam(questId);
+			QuestParamUnit unit = Static.QuestParam.getQuestParam(questId);
 			
 			if(UserStatus.StaminaMax < unit.NeedStamina)
 			{

@@ -534,18 +534,18 @@ public class ScreenMultiSearchList : ScreenControllerBase
 					if (0.5 < server.EventFlag)
 					{
 						QuestId id = (QuestId) ((int) server.QuestNum);
-						QuestParamUnit paramUnit = EventQuestParam.getQuestParam(id);
+						QuestParamUnit paramUnit = Static.EventQuestParam.getQuestParam(id);
 						ChapterId cid = paramUnit.ChapterId;
-						chapterName = EventQuestChapterParam.getChapterParam( (int) cid ).ChapterName;
-						stageName = EventQuestParam.getQuestParam( (QuestId) server.QuestNum ).StageName;
+						chapterName = Static.EventQuestChapterParam.getChapterParam( (int) cid ).ChapterName;
+						stageName = Static.EventQuestParam.getQuestParam( (QuestId) server.QuestNum ).StageName;
 					}
 					else
 					{
 						QuestId id = (QuestId) ((int) server.QuestNum);
-						QuestParamUnit paramUnit = QuestParam.getQuestParam(id);
+						QuestParamUnit paramUnit = Static.QuestParam.getQuestParam(id);
 						ChapterId cid = paramUnit.ChapterId;
-						chapterName = QuestChapterParam.getChapterParam( (int) cid ).ChapterName;
-						stageName = QuestParam.getQuestParam( (QuestId) server.QuestNum ).StageName;
+						chapterName = Static.QuestChapterParam.getChapterParam( (int) cid ).ChapterName;
+						stageName = Static.QuestParam.getQuestParam( (QuestId) server.QuestNum ).StageName;
 					}
 					PartsRootDictionary[prefabName].SetChildText("questChapterNameText",chapterName);
 					PartsRootDictionary[prefabName].SetChildText("questStageNameText",stageName);
@@ -787,7 +787,7 @@ public class ScreenMultiSearchList : ScreenControllerBase
 					}
 					else if (num == 1)
 					{
-						chara = Mirabex.Data.UserDeck.get((Mirabex.Data.DeckId)Mirabex.Data.UserStatus.UsingDeckId).DeckFirstCharacter;
+						chara = Mirabex.Data.UserDeck.get((DeckId)Mirabex.Data.UserStatus.UsingDeckId).DeckFirstCharacter;
 					}
 
 					if(chara != null)

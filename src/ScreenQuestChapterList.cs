@@ -54,7 +54,7 @@ public class ScreenQuestChapterList :  ScreenControllerBase {
 	/// </summary>
 	public void SetPrefabInitParams() {
 
-		QuestList = QuestChapterParam.GetPlayableChapterInfoList();
+		QuestList = Static.QuestChapterParam.GetPlayableChapterInfoList();
 
 		QuestNum = QuestList.Count;
 

@@ -330,7 +330,7 @@ public class ScreenRaidHelpList : ScreenControllerBase
 
 	private QuestParamUnit GetQuestParam( QuestId questId)
 	{
-		return EventQuestParam.getQuestParam(questId);
+		return Static.EventQuestParam.getQuestParam(questId);
 	}
 
 	private int GetNeedStamina( QuestId questId)

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
 using static Mirabex.Data;
-using Mirabex;
 
 public class ScreenRaidResultLose : ScreenControllerBase {
 	public enum AttachedPrefabName : int

@@ -121,12 +121,12 @@ public class ScreenRaidReward : ScreenControllerBase {
 	// スクリーンのアタッチされているパーツルート
 	public void SetScreenAttachedPrefabsPartsRoot() {
 
-		GameObject screen = GameObject.Find(SCREEN_NAME + GarbezaSceneConfig.SCREEN_CAMERA_NAME);
+		GameObject screen = GameObject.Find(SCREEN_NAME + "_screen");
 		if (screen != null) {
 			var garbezaSceneConfig = screen.GetComponent<GarbezaSceneConfig>();
 			if (garbezaSceneConfig != null) {
 				foreach (var ins in garbezaSceneConfig.objLists) {
-					var partsRoot = GarbezaUIUtility.FindChildRecursively(ins.Value.transform, GarbezaSceneConfig.PARTS_ROOT_NAME);
+					var partsRoot = GarbezaUIUtility.FindChildRecursively(ins.Value.transform, "PartsRoot");
 					if (partsRoot != null) {
 						var partsMgr = partsRoot.GetComponent<MirabexUIPartsRootManager>();
 						if (partsMgr != null) {

@@ -48,7 +48,7 @@ public class ScreenResult1 : ScreenControllerBase
 
 	private bool isInit;																													//  再作成防止用フラグ
 
-	private QuestResult Result;																												//	保持しているクエストリザルト情報
+	private Mirabex.QuestResult Result;																												//	保持しているクエストリザルト情報
 
 	/// <summary>パーツとカードの段階的取得用ポインタ</summary>
 	private int																itemPointer;

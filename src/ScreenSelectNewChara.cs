@@ -534,7 +534,7 @@ public class ScreenSelectNewChara : ScreenControllerBase
             // The bundle name comes from the character's resource id with "C" replaced by "card_".
             // If that bundle gives a null handle, the "card_00000" bundle is loaded instead, and
             // its name is what gets stored in prevTextureName.
-            string strName = CharacterParamList.List[(CharaId)chara.CharaId].ResourceId().Replace("C", "card_");
+            string strName = Static.CharacterParamList.List[(CharaId)chara.CharaId].ResourceId().Replace("C", "card_");
             string dummyName = "card_00000";
             loader.LoadBundleObject(strName, delegate(AssetBundleHandle handle)
             {

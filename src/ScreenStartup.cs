@@ -154,7 +154,7 @@ public class ScreenStartup : ScreenControllerBase
                 //ストーリーがあるなら
                 QuestId questId = UserStatus.SelectQuestId;
                 
-                QuestParamUnit param = UserStatus.IsSelectQuestEvent ? EventQuestParam.getQuestParam(questId) : QuestParam.getQuestParam(questId);
+                QuestParamUnit param = UserStatus.IsSelectQuestEvent ? Static.EventQuestParam.getQuestParam(questId) : Static.QuestParam.getQuestParam(questId);
                 // The opening story is shown only in single play, for quests with a story id, and
                 // when the saved data says the battle had not started yet.
                 if ((int)param.StoryIdStart > 0 && !Toolbox.PhotonConnector.IsMultiplay && !Toolbox.BlueToothConnector.IsMultiplay && !data.afterStart)

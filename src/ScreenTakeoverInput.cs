@@ -345,11 +345,11 @@ public class ScreenTakeoverInput : ScreenControllerBase
 	/// </summary>
 	private void ResultCertify(NetworkTaskBase.EndCode endCode)
 	{
-		if (DataTakeoverInformation.Resut == DataTakeoverInformation.ResultType.success)
+		if (DataTakeoverInformation.Resut == Mirabex.DataTakeoverInformation.ResultType.success)
 		{
 			this.ShowConfirmation();
 		}
-		else if (DataTakeoverInformation.Resut == DataTakeoverInformation.ResultType.timeout)
+		else if (DataTakeoverInformation.Resut == Mirabex.DataTakeoverInformation.ResultType.timeout)
 		{
 			this.ShowTimeOut();
 		}
@@ -449,11 +449,11 @@ public class ScreenTakeoverInput : ScreenControllerBase
 		// The hidden confirmation popup is destroyed before a result popup replaces it.
 		this.DestroyPopupWindow();
 
-		if (DataTakeoverInformation.Resut == DataTakeoverInformation.ResultType.success)
+		if (DataTakeoverInformation.Resut == Mirabex.DataTakeoverInformation.ResultType.success)
 		{
 			this.ShowComplete();
 		}
-		else if (DataTakeoverInformation.Resut == DataTakeoverInformation.ResultType.timeout)
+		else if (DataTakeoverInformation.Resut == Mirabex.DataTakeoverInformation.ResultType.timeout)
 		{
 			this.ShowTimeOut();
 		}

@@ -219,7 +219,7 @@ public class ScreenTakeoverIssue : ScreenControllerBase
 	/// </summary>
 	private void ResultIssue(NetworkTaskBase.EndCode endCode)
 	{
-		if (Mirabex.Data.DataTakeoverInformation.Resut == Mirabex.Data.DataTakeoverInformation.ResultType.success)
+		if (Mirabex.Data.DataTakeoverInformation.Resut == Mirabex.DataTakeoverInformation.ResultType.success)
 		{
 			this.ShowAfterIssuing();
 		}

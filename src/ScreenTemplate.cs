@@ -18,9 +18,12 @@ public partial class ScreenTemplate : ScreenControllerBase
 
 	private Dictionary<string, MirabexUIPartsRootManager> PartsRootDictionary = new Dictionary<string, MirabexUIPartsRootManager>();
 	/// <summary>
-	/// PrefabName is not declared in this file; it must come from another part of the partial
-	/// class.
+	/// A screen made from this template lists its part prefabs here; the template has none.
 	/// </summary>
+	public enum PrefabName
+	{
+	}
+
 	private Dictionary<PrefabName, Dictionary<string, float>> PartsRootInitInfo = new Dictionary<PrefabName, Dictionary<string, float>>();
 
 

@@ -157,13 +157,13 @@ public class SpecialSkillController : MonoBehaviour {
 
             if (Toolbox.PhotonConnector.IsMultiplay) {
                 BasicCharacterData playerData = NetworkMultiTurnManager.GetInstance().GetAttackPlayerData();
-                abilityName = CharacterParamList.List[(CharaId)playerData.Id].SkillName;
+                abilityName = Static.CharacterParamList.List[(CharaId)playerData.Id].SkillName;
             } else if (Toolbox.BlueToothConnector.IsMultiplay) {
                 BasicCharacterData playerData = MultiTurnManager.GetInstance().GetAttackPlayerData();
-                abilityName = CharacterParamList.List[(CharaId)playerData.Id].SkillName;
+                abilityName = Static.CharacterParamList.List[(CharaId)playerData.Id].SkillName;
             } else {
                 BasicCharacterData playerData = TurnManager.GetInstance().GetAttackPlayerData();
-                abilityName = CharacterParamList.List[(CharaId)playerData.Id].SkillName;
+                abilityName = Static.CharacterParamList.List[(CharaId)playerData.Id].SkillName;
             }
             if (TutorialManager.GetInstance().IsTutorialQuest() && TutorialManager.GetInstance().IsTutorialQuest() && TutorialManager.GetInstance().StepSpecialSkill) {
             }

@@ -45,7 +45,7 @@ public class SpriteStudioAnimUtility {
         var data  = Resources.Load(animDataPath,typeof(SsAnimation)) as SsAnimation;
         GameObject obj = null;
         SsSprite ss    = null;
-        obj = GarbezaUIUtility.CreateGameObject(name, parent, null);
+        obj = GarbezaUIUtility.CreateGameObject(name, parent, (GameObject)null);
         if( obj != null){
             // The component is added to an empty object, so the animation is assigned only after
             // the SsSprite exists.

@@ -1,5 +1,5 @@
 using UnityEngine;
-using QuestMapParamUnit;
+using static QuestMapParamUnit;
 
 /// <summary>
 /// ステージに配置する敵の情報.

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using QuestMapParamUnit;
+using static QuestMapParamUnit;
 
 /// <summary>
 /// ステージ生成

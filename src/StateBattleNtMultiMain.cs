@@ -284,7 +284,7 @@ public class StateBattleNtMultiMain : GarbezaStateBase
         //--- サウンドテストがオンならオーバーライド
         if (Toolbox.DebugManager.IsSoundTest)
         {
-            bgmFileName = Toolbox.DebugManager.GetCurrentBgmSet((int)BgmType.BATTLE);
+            bgmFileName = Toolbox.DebugManager.GetCurrentBgmSet(BgmSetType.BattleMain);
         }
 
         Toolbox.AudioManager.PlayMusic(bgmFileName);

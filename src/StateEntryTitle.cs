@@ -40,7 +40,7 @@ public class StateEntryTitle : GarbezaStateBase
     private void StateInitialize()
     {
         Toolbox.NowLoadingManager.StopNowLoading();
-        Toolbox.UIManager.SetNextScreen("ScreenTitle", null, null, isRebuild:true);
+        Toolbox.UIManager.SetNextScreen("ScreenTitle", null, null);
         mFuncState = null;
     }
 }

@@ -81,10 +81,10 @@ public class StateMainInitialize : GarbezaStateBase
 
 		// 初めてじゃなかったらホームに進む
 		if (!Mirabex.Data.UserStatus.isVisitedNotice) {
-			Toolbox.UIManager.SetNextScreen("ScreenNotice", null, null, isRebuild:true);
+			Toolbox.UIManager.SetNextScreen("ScreenNotice", null, null);
 			Mirabex.Data.UserStatus.isVisitedNotice = true;
 		} else {
-			Toolbox.UIManager.SetNextScreen("ScreenHome", null, null, isRebuild:true);
+			Toolbox.UIManager.SetNextScreen("ScreenHome", null, null);
 		}
         mFuncState = null;
     }

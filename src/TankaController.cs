@@ -241,7 +241,7 @@ public class TankaController : TankaControllerBase
         {
             // The dictionary indexer throws if the character id has no entry; the null check only
             // covers a stored null.
-            CharacterParam characterParam = CharacterParamList.List[(CharaId)attackPlayerData.Id];
+            CharacterParam characterParam = Static.CharacterParamList.List[(CharaId)attackPlayerData.Id];
             if (characterParam != null)
             {
                 result = characterParam.SkillName;

@@ -24,11 +24,11 @@ public class TimeFlag
 	/// </summary>
 	public bool IsEnable ()
 	{
-		return TimeFlagParam.IsEnable (time_flag_id);
+		return Static.TimeFlagParam.IsEnable (time_flag_id);
 	}
 	
 	public TimeSpan GetRemainingTimeSpan ()
 	{
-		return TimeFlagParam.GetRemainingTimeSpan (time_flag_id);
+		return Static.TimeFlagParam.GetRemainingTimeSpan (time_flag_id);
 	}
 }

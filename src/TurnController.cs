@@ -649,7 +649,7 @@ public class TurnController : MonoBehaviour {
 			{
 				// Waits while any monster is in either death-effect state, so the turn does not
 				// advance mid-death.
-				if(pair.Value.GetMyState() == MonsterController.STATE.DEAD_PROC || pair.Value.GetMyState() == MonsterController.STATE.DEAD_PRE_PROC)
+				if(pair.Value.GetMyState() == SingleEnemyState.DeadReady || pair.Value.GetMyState() == SingleEnemyState.Dead)
 				{
 					goNext = false;
 				}
@@ -760,13 +760,13 @@ public class TurnController : MonoBehaviour {
 						EnemyModelBean boss = MonsterModelManager.GetInstance().GetBossEnemyBeanList()[0];
 		
 						//死亡演出終了まで待つ
-						while(MonsterDataManager.GetInstance().GetControllerDictionary()[boss.Body.name].GetMyState() == MonsterController.STATE.DEAD_PRE_PROC)
+						while(MonsterDataManager.GetInstance().GetControllerDictionary()[boss.Body.name].GetMyState() == SingleEnemyState.Dead)
 						{
 							yield return 0;
 						}
 		
 		
-						if(MonsterDataManager.GetInstance().GetControllerDictionary()[boss.Body.name].GetMyState() == MonsterController.STATE.STEEL_ESCAPE)
+						if(MonsterDataManager.GetInstance().GetControllerDictionary()[boss.Body.name].GetMyState() == SingleEnemyState.DeadWait)
 						{
 							isBossRun = true;
 							coroutineName = "TurnProcBossRun";
@@ -839,7 +839,7 @@ public class TurnController : MonoBehaviour {
 
 			//コントローラが破棄されれば逃走完了
 			if(MonsterDataManager.GetInstance().GetControllerDictionary().ContainsKey(boss.Body.name) == false
-				|| MonsterDataManager.GetInstance().GetControllerDictionary()[boss.Body.name].GetMyState() == MonsterController.STATE.STEEL_ESCAPE_SELF_DESTROY)
+				|| MonsterDataManager.GetInstance().GetControllerDictionary()[boss.Body.name].GetMyState() == SingleEnemyState.FinishRun)
 			{
 				GameObject.Destroy(boss.Body);
 
@@ -937,7 +937,7 @@ public class TurnController : MonoBehaviour {
 			// A character counts as stopped if it is in line-start standby or its speed is zero.
 			// Standby is accepted even with a nonzero speed, because a line start aimed by a
 			// reversal move can leave its speed set.
-			if(controller.GetMyState() != PlayerController.PLAY_STATE.PLAY_STATE_LINE_START_STANBAY
+			if(controller.GetMyState() != SinglePlayerState.WaitTurn
 			   && controller.GetMySpeed() != 0)
 			{
 				return false;
@@ -1054,7 +1054,7 @@ public class TurnController : MonoBehaviour {
 			List<StageEnemyBean> enemyBeanList = areaBean.EnemyBeanList;
 			foreach(StageEnemyBean enemyBean in enemyBeanList)
 			{
-				StageEnemyBean.EnemyInfo info = enemyBean.EnemyInfo;
+				QuestMapParamUnit.MapEnemyInfo info = enemyBean.EnemyInfo;
 				QuestResultPostData.AddDropItem(info.DropItemType, info.DropItemParam);
 			}
 		}
@@ -1069,7 +1069,7 @@ public class TurnController : MonoBehaviour {
 		}
 
 		QuestId questId = UserStatus.SelectQuestId;
-		QuestParamUnit paramUnit = QuestParam.getQuestParam(questId);
+		QuestParamUnit paramUnit = Static.QuestParam.getQuestParam(questId);
 
 		QuestResultPostData.AddDropItem(DropItemType.money, paramUnit.SpreadMoney);
 

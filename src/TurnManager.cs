@@ -69,9 +69,9 @@ public class TurnManager : ATurnManagerBase {
         foreach (KeyValuePair<string, EnemyAttackTurn> pair in this.enemyTurnDictionary) {
             Dictionary<string, MonsterController> dict = MonsterDataManager.GetInstance().GetControllerDictionary();
             MonsterController ctrl = dict[pair.Key];
-            if (ctrl.GetMyState() != (int)MonsterController.States.MOVING &&
-                ctrl.GetMyState() != (int)MonsterController.States.ESCAPE &&
-                ctrl.GetMyState() != (int)MonsterController.States.DEAD) {
+            if (ctrl.GetMyState() != (int)SingleEnemyState.DeadReady &&
+                ctrl.GetMyState() != (int)SingleEnemyState.DeadWait &&
+                ctrl.GetMyState() != (int)SingleEnemyState.Dead) {
                 return true;
             }
         }

@@ -4,6 +4,8 @@
 using UnityEngine;
 using static Mirabex.Data;
 
+namespace Mirabex
+{
 public class UserFriendList
 {
 	/// <summary>
@@ -33,4 +35,5 @@ public class UserFriendList
 	public FriendListStatus Status { get; set; }
 	public Friend[] FriendList { get; set; }
 	public Friend[] ReciveList { get; set; }
+}
 }

@@ -20,7 +20,7 @@ public class Yankee : BasicCharacterData
 	/// </summary>
 	public void SetParameter (Character chara)
 	{
-		CharacterParam param = CharacterParamList.List [(CharaId)chara.CharaId];
+		CharacterParam param = Static.CharacterParamList.List [(CharaId)chara.CharaId];
 		
 		this.id = chara.CharaId;
 		

@@ -2,7 +2,6 @@
 	フレンド申請　検索
 ========================================================================*/
 using System.Security.Cryptography;
-using LitJson;
 
 /// <summary>
 /// Member names are lowercase, so name-based string matching must use these spellings exactly.

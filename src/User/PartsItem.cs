@@ -10,7 +10,7 @@ namespace User
 			Num = num;
 			
 			// The id has to be in PartsParam.DataList, or the constructor throws.
-			PartsParamUnit unit = PartsParam.DataList [id];
+			PartsParamUnit unit = Static.PartsParam.DataList [id];
 			Name = unit.Name;
 			Rank = unit.Rank;
 		}
@@ -24,8 +24,8 @@ namespace User
 		/// </summary>
 		public bool IsCanEvolve ()
 		{
-			if (0 < PartsParam.DataList [Id].GetEvolvePartsId ()
-				&& PartsParam.DataList [Id].EvolvePartsNum <= Num) {
+			if (0 < Static.PartsParam.DataList [Id].GetEvolvePartsId ()
+				&& Static.PartsParam.DataList [Id].EvolvePartsNum <= Num) {
 				return true;
 			}
 

@@ -139,6 +139,12 @@ namespace User
 		public int isSuper { get; set; }
 
 		public String ChatString { get; set; }
+
+		// The battle reads these quest and multiplay holders through UserStatus; they are Data's.
+		public Mirabex.SelectQuestInfo SelectQuestInfo { get { return Mirabex.Data.SelectQuestInfo; } }
+		public Mirabex.QuestResultPostData QuestResultPostData { get { return Mirabex.Data.QuestResultPostData; } }
+		public MultiPlay Multiplay { get { return Mirabex.Data.Multiplay; } }
+		public Mirabex.NetworkMultiPlay NetworkMultiPlay { get { return Mirabex.Data.NetworkMultiPlay; } }
 		
 		public void Start ()
 		{
@@ -156,7 +162,7 @@ namespace User
 		public int GetStaminaCalc ()
 		{
 			// A server value of 0 would divide by zero.
-			int add_time = ServerSystemParam.getInt ("stamina_time", 180);
+			int add_time = Static.ServerSystemParam.getInt ("stamina_time", 180);
 
 			int elapsedSec = StaminaElapsedSec;
 			// StaminaAnalyseTime has to be on the realtimeSinceStartup clock for this difference
@@ -186,7 +192,7 @@ namespace User
 				return string.Empty;
 			}
 
-			int add_time = ServerSystemParam.getInt ("stamina_time", 180);
+			int add_time = Static.ServerSystemParam.getInt ("stamina_time", 180);
 
 			int elapsedSec = StaminaElapsedSec;
 			int newElapsedSec = (int)(UnityEngine.Time.realtimeSinceStartup - this.StaminaAnalyseTime);

@@ -38,18 +38,12 @@ namespace UnityEngine
 		{
 			get { for (Transform t = tr; t != null; t = t.parent) if (!t.gameObject.isActive) return false; return true; }
 		}
-		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 		public void SetActive(bool value)
 		{
 			if (isActive == value) return;
 			bool was = activeInHierarchy;
 			isActive = value;
 			EngineLoop.ActiveChanged(this, was);
-		}
-		public void SetActiveRecursively(bool state)
-		{
-			foreach (Transform c in tr.ChildList()) c.gameObject.SetActiveRecursively(state);
-			SetActive(state);
 		}
 
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
@@ -124,13 +118,6 @@ namespace UnityEngine
 				if (t.gameObject.activeInHierarchy) { var c = t.gameObject.GetComponent(type); if (c != null) return c; }
 			return null;
 		}
-		public T[] GetComponentsInParent<T>(bool includeInactive)
-		{
-			var l = new List<T>();
-			for (Transform t = tr; t != null; t = t.parent)
-				if (includeInactive || t.gameObject.activeInHierarchy) l.AddRange(t.gameObject.GetComponents<T>());
-			return l.ToArray();
-		}
 
 		void Collect<T>(List<T> into, bool children, bool includeInactive)
 		{
@@ -148,12 +135,6 @@ namespace UnityEngine
 		{
 			if (!Deliver(methodName, value) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-		{
-			bool any = false;
-			for (Transform t = tr; t != null; t = t.parent) any |= t.gameObject.Deliver(methodName, value);
-			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void BroadcastMessage(string methodName, object value) { BroadcastMessage(methodName, value, SendMessageOptions.RequireReceiver); }
@@ -189,15 +170,5 @@ namespace UnityEngine
 
 		// ---- find
 		public static GameObject Find(string name) { return EngineLoop.FindByPath(name); }
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			var a = FindGameObjectsWithTag(tag);
-			return a.Length > 0 ? a[0] : null;
-		}
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return EngineLoop.SceneObjects().FindAll(g => g.activeInHierarchy && g.objTag == tag).ToArray();
-		}
 	}
 }

@@ -7,11 +7,9 @@ namespace UnityEngine
 {
 	public class MonoBehaviour : Behaviour
 	{
-		internal bool awoken, started;
+		internal bool awoken, started, enableNotified, tracked;
 		internal List<Coroutine> coroutines = new List<Coroutine>();
 		internal List<EngineLoop.InvokeEntry> invokes = new List<EngineLoop.InvokeEntry>();
-
-		public bool useGUILayout { get; set; }
 
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{

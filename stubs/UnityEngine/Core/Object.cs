@@ -7,7 +7,8 @@ namespace UnityEngine
 	public class Object
 	{
 		static int nextId;
-		internal int instanceId = ++nextId;
+		internal int instanceId = NewId();
+		internal static int NewId() { return ++nextId; }
 		internal bool destroyed;
 		internal bool destroyQueued;
 		string objName = "";

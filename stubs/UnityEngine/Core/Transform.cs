@@ -17,6 +17,7 @@ namespace UnityEngine
 
 		internal Transform() { }
 
+		internal void RemoveChild(Transform t) { EngineLoop.RemoveRef(children, t); }
 		internal List<Transform> ChildList() { return new List<Transform>(children); }
 		public IEnumerator GetEnumerator() { return ChildList().GetEnumerator(); }
 
@@ -25,11 +26,11 @@ namespace UnityEngine
 		public void SetParent(Transform p) { SetParent(p, true); }
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
-			if (p == parentTr) return;
+			if (ReferenceEquals(p, parentTr)) return;
 			for (Transform t = p; t != null; t = t.parentTr) if (t == this) return;
 			Vector3 wp = position; Quaternion wr = rotation; Vector3 ws = lossyScale;
 			bool was = go.activeInHierarchy;
-			if (parentTr != null) parentTr.children.Remove(this);
+			if (parentTr != null) EngineLoop.RemoveRef(parentTr.children, this);
 			parentTr = p;
 			if (p != null) p.children.Add(this);
 			if (worldPositionStays)
@@ -45,11 +46,7 @@ namespace UnityEngine
 		public Transform root { get { Transform t = this; while (t.parentTr != null) t = t.parentTr; return t; } }
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
-		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentTr) if (t == p) return true; return false; }
 		public void DetachChildren() { foreach (var c in ChildList()) c.parent = null; }
-		public int GetSiblingIndex() { return parentTr != null ? parentTr.children.IndexOf(this) : 0; }
-		public void SetAsLastSibling() { if (parentTr != null) { parentTr.children.Remove(this); parentTr.children.Add(this); } }
-		public void SetAsFirstSibling() { if (parentTr != null) { parentTr.children.Remove(this); parentTr.children.Insert(0, this); } }
 
 		// Find by name or by a path "a/b/c" below this transform; inactive children are found too.
 		public Transform Find(string name)
@@ -93,16 +90,6 @@ namespace UnityEngine
 		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
 		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
 
-		public Matrix4x4 localToWorldMatrix
-		{
-			get
-			{
-				Matrix4x4 m = Matrix4x4.TRS(lpos, lrot, lscale);
-				return parentTr != null ? parentTr.localToWorldMatrix * m : m;
-			}
-		}
-		public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
-
 		public Vector3 TransformPoint(Vector3 p)
 		{
 			Vector3 v = lrot * Vector3.Scale(lscale, p) + lpos;
@@ -115,10 +102,7 @@ namespace UnityEngine
 			v = Quaternion.Inverse(lrot) * (v - lpos);
 			return new Vector3(Div(v.x, lscale.x), Div(v.y, lscale.y), Div(v.z, lscale.z));
 		}
-		public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 TransformDirection(float x, float y, float z) { return rotation * new Vector3(x, y, z); }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
 		// ---- moves
 		public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
@@ -126,8 +110,6 @@ namespace UnityEngine
 		{
 			position += relativeTo == Space.World ? translation : TransformDirection(translation);
 		}
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
-		public void Translate(float x, float y, float z, Space relativeTo) { Translate(new Vector3(x, y, z), relativeTo); }
 		public void Rotate(Vector3 eulerAngles) { Rotate(eulerAngles, Space.Self); }
 		public void Rotate(Vector3 eulerAngles, Space relativeTo)
 		{
@@ -135,22 +117,7 @@ namespace UnityEngine
 			if (relativeTo == Space.Self) lrot = lrot * q;
 			else rotation = q * rotation;
 		}
-		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
-		public void Rotate(float x, float y, float z, Space relativeTo) { Rotate(new Vector3(x, y, z), relativeTo); }
-		public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
-		public void Rotate(Vector3 axis, float angle, Space relativeTo)
-		{
-			if (relativeTo == Space.Self) lrot = lrot * Quaternion.AngleAxis(angle, axis);
-			else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-		}
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
-		}
 		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-		public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
 		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
 		{

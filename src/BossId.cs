@@ -1,0 +1,7 @@
+/// <summary>
+/// ボスのマスターID (bossparam の id)
+/// </summary>
+public enum BossId : int
+{
+	_invalid	= -1,	// ボスの盾の枠
+}

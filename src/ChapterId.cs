@@ -1,0 +1,6 @@
+/// <summary>
+/// 章のID (questchapterparam / eventquestchapterparam の id)
+/// </summary>
+public enum ChapterId : int
+{
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// キャラクターのマスターID (characterparam の id)
+/// </summary>
+public enum CharaId : int
+{
+	RiMay009_004	= 4,	// チュートリアルの4人目
+}

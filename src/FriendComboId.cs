@@ -1,0 +1,6 @@
+/// <summary>
+/// 絆コンボのID (characterparam の friendship_combo)
+/// </summary>
+public enum FriendComboId : int
+{
+}

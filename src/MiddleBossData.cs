@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks a sub-boss; it adds nothing to MonsterData.
+/// </summary>
+public interface MiddleBossData : MonsterData
+{
+}

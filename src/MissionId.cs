@@ -1,0 +1,6 @@
+/// <summary>
+/// ミッションのID
+/// </summary>
+public enum MissionId : int
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// 章の中のステージ番号 (questparam の stage_id)
+/// </summary>
+public enum QuestStageId : int
+{
+}

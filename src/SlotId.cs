@@ -1,0 +1,6 @@
+/// <summary>
+/// キャラボックスの枠番号
+/// </summary>
+public enum SlotId : int
+{
+}

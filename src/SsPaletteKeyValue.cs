@@ -1,0 +1,7 @@
+/// <summary>
+/// パレットチェンジキーの値. The game keeps these keys but reads nothing from them.
+/// </summary>
+[System.Serializable]
+public class SsPaletteKeyValue
+{
+}

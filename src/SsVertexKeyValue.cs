@@ -1,0 +1,7 @@
+/// <summary>
+/// 頂点変形キーの値. The game keeps these keys but reads nothing from them.
+/// </summary>
+[System.Serializable]
+public class SsVertexKeyValue
+{
+}

@@ -1,1 +1,0 @@
-// Stand-ins for outside plug-ins: placeholder until the vendor folders land.

@@ -1,0 +1,8 @@
+// Stand-in for the TouchScript library: NetworkManager.cs names the namespace TouchScript.Behaviors in a using line and uses nothing
+// from it, so it holds this one plain component, enough for the namespace to exist.
+namespace TouchScript.Behaviors
+{
+	public class Transformer : UnityEngine.MonoBehaviour
+	{
+	}
+}
