@@ -428,7 +428,7 @@ public abstract class MonsterControllerBase : MonoBehaviour {
     /// ボスの逃げ処理
     /// </summary>
     private void BossRunAway() {
-        myStatus.ChangeStatus(EnemyState.Reversal);
+        myStatus.ChangeStatus(EnemyState.Run);
         animPlayer.CrossFade(AnimationNameEnemy.Reversal, 0.1f);
     }
 
@@ -1229,7 +1229,7 @@ public abstract class MonsterControllerBase : MonoBehaviour {
     }
 
     private void ChangeStateToMountReversal() {
-        myStatus.ChangeStatus(EnemyState.MountReversal);
+        myStatus.ChangeStatus(EnemyState.Reversal);
         animPlayer.CrossFade(AnimationNameEnemy.Reversal, 0.1f);
     }
 

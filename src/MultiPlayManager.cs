@@ -335,7 +335,7 @@ public class MultiPlayManager : UnityEngine.MonoBehaviour
                     {
                         if (hostDict.BattleCharacters[pair.Key].HP > 0)//hostのキャラがしんでいないなら
                         {
-                            if(cont.GetMyState()==(int)MultiEnemyState.Dead || cont.GetMyState() == (int)MultiEnemyState.DeadWait)
+                            if(cont.GetMyState()==(int)MultiEnemyState.Dead || cont.GetMyState() == (int)MONSTER_STATUS.REST)
                             //攻撃後のDelay中用と防御形態のReturnWaitTimeの時の処理
                             {
                                 MonsterModelManager.GetInstance().RemoveEnemyModelBean(pair.Key);

@@ -397,7 +397,7 @@ public class MultiPlayerController : PlayerControllerBase
                 break;
                 
             case (int)MultiPlayerState.Attack:
-                myStatus.ChangeStatus( MultiPlayerState.FriendlyFire );
+                myStatus.ChangeStatus( MultiPlayerState.FriendlyFireMove );
                 break;
                 
             case (int)MultiPlayerState.SpecialMove:

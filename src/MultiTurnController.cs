@@ -771,7 +771,7 @@ public class MultiTurnController : MonoBehaviour {
 
 				// A boss that is knocked out, hit, running or running-attacking does not get angry
 				// this turn.
-				if(state != (int)MultiEnemyState.DeadReady && state != (int)MultiEnemyState.Dead && state != (int)MultiEnemyState.DeadWait && state != (int)MultiEnemyState.WaitCommitDead) {
+				if(state != (int)MultiEnemyState.DeadReady && state != (int)MultiEnemyState.Dead && state != (int)MONSTER_STATUS.REST && state != (int)MultiEnemyState.WaitCommitDead) {
 					BossData data = (BossData)bean.MonsterData;
 					// Anger fires once, when the boss is at half HP or below. With MaxHp 1000,
 					// integer division gives 500, so CurrentHp 500 triggers it and 501 does not.
@@ -808,7 +808,7 @@ public class MultiTurnController : MonoBehaviour {
 					StartCoroutine(WaitBossDeadReadyToDeadWait(bean));
 					return;
 				}
-				else if(MonsterDataManager.GetInstance().GetMultiControllerDictionary()[bean.Body.name].GetMyState() == (int)MultiEnemyState.DeadWait) {
+				else if(MonsterDataManager.GetInstance().GetMultiControllerDictionary()[bean.Body.name].GetMyState() == (int)MONSTER_STATUS.REST) {
 					BattleAudioManager.Play (BattleAudioManager.BattleSE.BossEscape);
 					bean.Body.SendMessage("BossRunAway");
  					return;
@@ -847,7 +847,7 @@ public class MultiTurnController : MonoBehaviour {
 
 	private IEnumerator WaitBossDeadReadyToDeadWait(EnemyModelBean boss) {
 		// Polls each frame until the boss reaches STOP_RUN, then sends it away.
-		while(MonsterDataManager.GetInstance().GetMultiControllerDictionary()[boss.Body.name].GetMyState() != (int)MultiEnemyState.DeadWait) {
+		while(MonsterDataManager.GetInstance().GetMultiControllerDictionary()[boss.Body.name].GetMyState() != (int)MONSTER_STATUS.REST) {
 			yield return 0;
 		}
 		BattleAudioManager.Play (BattleAudioManager.BattleSE.BossEscape);

@@ -62,7 +62,7 @@ public class MultiTurnManager : ATurnManagerBase
 
                 if (monster.GetMyState() != (int)MultiEnemyState.Dead &&
                     monster.GetMyState() != (int)MultiEnemyState.DeadReady &&
-                    monster.GetMyState() != (int)MultiEnemyState.DeadWait)
+                    monster.GetMyState() != (int)MONSTER_STATUS.REST)
                 {
                     return true;
                 }

@@ -839,7 +839,7 @@ public class TurnController : MonoBehaviour {
 
 			//コントローラが破棄されれば逃走完了
 			if(MonsterDataManager.GetInstance().GetControllerDictionary().ContainsKey(boss.Body.name) == false
-				|| MonsterDataManager.GetInstance().GetControllerDictionary()[boss.Body.name].GetMyState() == SingleEnemyState.FinishRun)
+				|| MonsterDataManager.GetInstance().GetControllerDictionary()[boss.Body.name].GetMyState() == StateName.GoodBye)
 			{
 				GameObject.Destroy(boss.Body);
 

@@ -1,12 +1,11 @@
 // Stand-in for the Unity player's part of the start: the objects of the Boot scene, the "_Network" scene that BootMain loads
 // additively and the prefabs "Scene/Scene" + SceneType that GarbezaSceneManager instantiates (none of them is in the repository),
 // then frames, printing each scene, state and screen change and tapping the named objects as NGUI's camera delivers a touch.
-// The game's classes are named as strings, as a scene or prefab names its scripts.
+// The scenes name the game's classes as strings, as a scene file names its scripts.
 //   Player.exe [--frames N] [--until ScreenName] [--data DIR] [--tap Name ...]
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using System.Threading;
 using UnityEngine;
 
@@ -55,8 +54,6 @@ static class Program
 	// The project's UI layers (Unity's tag manager settings), from 8 up, as GarbezaUILayerData names them.
 	static readonly string[] Layers = { "BackGUI", "GUI", "FrontGUI", "TopGUI", "FadeGUI", "SystemGUI", "DebugGUI", "3DGUI" };
 
-	const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
-
 	static int Main(string[] args)
 	{
 		int frames = 3000;
@@ -70,8 +67,6 @@ static class Program
 			else if (args[i] == "--tap") while (i + 1 < args.Length && !args[i + 1].StartsWith("--")) taps.Add(args[++i]);
 			else { System.Console.Error.WriteLine("usage: Player.exe [--frames N] [--until ScreenName] [--data DIR] [--tap Name ...]"); return 2; }
 		}
-		// The game's scripts, as the player loads them before the first scene.
-		Type toolbox = Assembly.Load("Assembly-CSharp").GetType("Toolbox");
 		Application.persistentDataPath = data ?? Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
 		for (int i = 0; i < Layers.Length; i++) EngineHost.DefineLayer(8 + i, Layers[i]);
 
@@ -84,9 +79,9 @@ static class Program
 				foreach (string type in parts[1].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)) go.AddComponent(type);
 			}
 			// The system texts shipped with the game; nothing to download at the start.
-			var text = GameObject.Find("_SystemText").GetComponent("GarbezaSystemText");
-			Set(text, "PreInTexts", Resources.LoadAll<TextAsset>("SystemText"));
-			Set(text, "DownloadTexts", new string[0]);
+			var text = GameObject.Find("_SystemText").GetComponent<GarbezaSystemText>();
+			text.PreInTexts = Resources.LoadAll<TextAsset>("SystemText");
+			text.DownloadTexts = new string[0];
 		});
 		EngineHost.RegisterScene("_Network", () => new GameObject("_Network").AddComponent("BootNetwork"));
 		foreach (string[] scene in SceneStates)
@@ -95,9 +90,9 @@ static class Program
 			var machine = new GameObject("StateMachine");
 			machine.transform.SetParent(prefab.transform, false);
 			for (int i = 1; i < scene.Length; i++) machine.AddComponent(scene[i]);
-			Component sm = machine.AddComponent("GarbezaStateMachine");
-			Set(sm, "StateTypes", scene.Length > 1 ? new List<string>(scene).GetRange(1, scene.Length - 1).ToArray() : new string[0]);
-			Set(sm, "ActiveState", scene[1]);
+			var sm = machine.AddComponent<GarbezaStateMachine>();
+			sm.StateTypes = new List<string>(scene).GetRange(1, scene.Length - 1).ToArray();
+			sm.ActiveState = scene[1];
 			EngineHost.RegisterResource("Scene/Scene" + scene[0], prefab);
 		}
 
@@ -109,11 +104,10 @@ static class Program
 			// WWW works in real time: the frame clock waits for the server, so runs repeat.
 			for (int waited = 0; EngineHost.PendingRequests > 0 && waited < 30000; waited += 5) Thread.Sleep(5);
 
-			object sceneManager = Get(toolbox, "SceneManager"), ui = Get(toolbox, "UIManager");
-			GameObject stateMachine = GameObject.Find("StateMachine");
-			string scene = sceneManager != null ? Get(sceneManager, "ActiveSceneType").ToString() : null;
-			string state = stateMachine != null ? (string)Get(stateMachine.GetComponent("GarbezaStateMachine"), "ActiveState") : null;
-			string screen = ui != null ? (string)Get(ui, "ScreenName") : null;
+			GameObject machine = GameObject.Find("StateMachine");
+			string scene = Toolbox.SceneManager != null ? Toolbox.SceneManager.ActiveSceneType.ToString() : null;
+			string state = machine != null ? machine.GetComponent<GarbezaStateMachine>().ActiveState : null;
+			string screen = Toolbox.UIManager != null ? Toolbox.UIManager.ScreenName : null;
 			if (scene != scenePrinted && scene != null) System.Console.WriteLine("[Player] frame " + frame + ": scene " + (scenePrinted = scene));
 			if (state != statePrinted && state != null) System.Console.WriteLine("[Player] frame " + frame + ": state " + (statePrinted = state));
 			if (screen != screenPrinted && !string.IsNullOrEmpty(screen)) System.Console.WriteLine("[Player] frame " + frame + ": screen " + (screenPrinted = screen));
@@ -146,21 +140,5 @@ static class Program
 			if (go.name == name && go.GetComponent<Collider>() != null && (uiCamera == null || (uiCamera.eventReceiverMask & (1 << go.layer)) != 0))
 				return go;
 		return null;
-	}
-
-	static object Get(object target, string member)
-	{
-		if (target == null) return null;
-		Type t = target as Type ?? target.GetType();
-		object o = target is Type ? null : target;
-		FieldInfo f = t.GetField(member, Any);
-		if (f != null) return f.GetValue(o);
-		PropertyInfo p = t.GetProperty(member, Any);
-		return p != null ? p.GetValue(o, null) : null;
-	}
-
-	static void Set(object target, string field, object value)
-	{
-		if (target != null) target.GetType().GetField(field, Any).SetValue(target, value);
 	}
 }
