@@ -120,14 +120,14 @@ public class DebugManager : MonoBehaviour, IManager
 		use_scene_memory_size_ = 0;
 
 		Programer = new Dictionary<string, ProgramerData>();
-		Programer.Add("dev01", new ProgramerData("dev01","開発01"));
-		Programer.Add("dev02", new ProgramerData("dev02","開発02"));
-		Programer.Add("dev03", new ProgramerData("dev03","開発03"));
-		Programer.Add("dev04", new ProgramerData("dev04","開発04"));
-		Programer.Add("dev05", new ProgramerData("dev05","開発05"));
-		Programer.Add("dev06", new ProgramerData("dev06","開発06"));
-		Programer.Add("dev07", new ProgramerData("dev07","開発07"));
-		Programer.Add("dev08", new ProgramerData("dev08","開発08"));
+		Programer.Add("dev_a", new ProgramerData("dev_a","開発01"));
+		Programer.Add("dev_b", new ProgramerData("dev_b","開発02"));
+		Programer.Add("dev_c", new ProgramerData("dev_c","開発03"));
+		Programer.Add("dev_d", new ProgramerData("dev_d","開発04"));
+		Programer.Add("dev_e", new ProgramerData("dev_e","開発05"));
+		Programer.Add("dev_f", new ProgramerData("dev_f","開発06"));
+		Programer.Add("dev_g", new ProgramerData("dev_g","開発07"));
+		Programer.Add("dev_h", new ProgramerData("dev_h","開発08"));
 		Programer.Add("koukou_dbg01", new ProgramerData("koukou_dbg01","DBG01"));
 		Programer.Add("koukou_dbg02", new ProgramerData("koukou_dbg02","DBG02"));
 		Programer.Add("koukou_dbg03", new ProgramerData("koukou_dbg03","DBG03"));

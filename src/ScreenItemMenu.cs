@@ -883,7 +883,7 @@ public class ScreenItemMenu : ScreenControllerBase
             int buy_num_free = 0;
             int buy_num_paid = 0;
             // The counts sent stay 0 unless the "programmer_a" debug flag is set.
-            if (Toolbox.DebugManager.Programer["programmer_a"].flag)
+            if (Toolbox.DebugManager.Programer["dev_a"].flag)
             {
                 buy_num_free = DataShopInfo.ProductInfoList[itemNo].Num_f;
                 buy_num_paid = DataShopInfo.ProductInfoList[itemNo].Num_p;

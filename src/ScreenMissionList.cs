@@ -332,7 +332,7 @@ public class ScreenMissionList : ScreenControllerBase
 				// New and Read missions get the challenge button only for quest-type missions;
 				// other types show just the NG button. The debug flag routes every mission through
 				// this branch regardless of status.
-				if(selectedMission.Status == Mission.MissionStatus.New || selectedMission.Status == Mission.MissionStatus.Read || Toolbox.DebugManager.Programer["developer_a"].flag == true)
+				if(selectedMission.Status == Mission.MissionStatus.New || selectedMission.Status == Mission.MissionStatus.Read || Toolbox.DebugManager.Programer["dev_a"].flag == true)
 				{
 					if(selectedMission.Type == Mission.MissionType.Quest)
 					{
@@ -456,7 +456,7 @@ public class ScreenMissionList : ScreenControllerBase
 			{
 				// The debug flag forces the unplayable path so that popup can be shown for any
 				// quest.
-				bool isPlayable = unit.IsPlayable() && Toolbox.DebugManager.Programer["developer_a"].flag == false;
+				bool isPlayable = unit.IsPlayable() && Toolbox.DebugManager.Programer["dev_a"].flag == false;
 				
 				// 次に進める場合
 				if(isPlayable == true)

@@ -9,7 +9,7 @@ using System.IO;
 using System.Threading;
 using UnityEngine;
 
-static class Program
+public static class Program
 {
 	// The Boot scene: an object a manager, each setting its Toolbox field in Awake or Start (the ones BootSystem.Start waits for,
 	// and those the way to the home screen reads); BootSystem's object is "GameSystem" and the debug one
@@ -54,7 +54,7 @@ static class Program
 	// The project's UI layers (Unity's tag manager settings), from 8 up, as GarbezaUILayerData names them.
 	static readonly string[] Layers = { "BackGUI", "GUI", "FrontGUI", "TopGUI", "FadeGUI", "SystemGUI", "DebugGUI", "3DGUI" };
 
-	static int Main(string[] args)
+	public static int Main(string[] args)
 	{
 		int frames = 3000;
 		string until = null, data = null;
