@@ -17,7 +17,15 @@ namespace GameServer
 
 		Master(JObject data) { this.data = data; }
 
-		public static Master Load(string path) { return new Master(JObject.Parse(File.ReadAllText(path))); }
+		/// <summary>Loads master.json and merges in each master.*.json beside it (one a job: its tables and settings).</summary>
+		public static Master Load(string path)
+		{
+			var data = JObject.Parse(File.ReadAllText(path));
+			string dir = Path.GetDirectoryName(Path.GetFullPath(path));
+			foreach (string part in Directory.GetFiles(dir, Path.GetFileNameWithoutExtension(path) + ".*.json").OrderBy(f => f))
+				data.Merge(JObject.Parse(File.ReadAllText(part)));
+			return new Master(data);
+		}
 
 		public JObject NewUser { get { return (JObject)data["new_user"]; } }
 		public JArray Information { get { return (JArray)data["information"] ?? new JArray(); } }

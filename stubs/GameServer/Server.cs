@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Net;
 using System.Text;
 using Newtonsoft.Json;
@@ -13,7 +14,15 @@ using Newtonsoft.Json.Linq;
 
 namespace GameServer
 {
-	public class Server
+	/// <summary>Marks a handler in a Server.*.cs file with the action (the end of the path) that it answers.</summary>
+	[AttributeUsage(AttributeTargets.Method)]
+	public class ActionAttribute : Attribute
+	{
+		public readonly string Name;
+		public ActionAttribute(string name) { Name = name; }
+	}
+
+	public partial class Server
 	{
 		// NetworkManager.ServerErrorCode: serverError and ngUser.
 		const int ServerError = -1, NgUser = -7;
@@ -52,6 +61,10 @@ namespace GameServer
 				{ "tutoriallog/insert", TutorialLog },
 				{ "push/set_push_id", SetPushId },
 			};
+			// The other jobs' actions stand in Server.*.cs, each marked with the action it answers.
+			foreach (var method in GetType().GetMethods(BindingFlags.NonPublic | BindingFlags.Instance))
+				foreach (ActionAttribute action in method.GetCustomAttributes(typeof(ActionAttribute), false))
+					handlers[action.Name] = (Func<Request, JObject>)Delegate.CreateDelegate(typeof(Func<Request, JObject>), this, method);
 		}
 
 		public void Run(int port)

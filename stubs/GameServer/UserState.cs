@@ -35,7 +35,7 @@ namespace GameServer
 		public DateTime Received;
 	}
 
-	public class UserState
+	public partial class UserState
 	{
 		public string UserId, AuthKey, DeviceId, Name, FriendCode;
 		public int Rank, Exp, Money, Stamina, QuestProgress, TutorialProgress, DeckId = 1, LoginDays;
