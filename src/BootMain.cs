@@ -35,6 +35,8 @@ public class BootMain : MonoBehaviour
 
         // Preferences are saved only after both systems are up.
         PlayerPreference.SavePrefs();
+
+        CreateDebugMenu(!PlayerPreference.FinalMode);
         
         // Moves to Entry only in final mode; otherwise the scene stays as it is.
         if (PlayerPreference.FinalMode)

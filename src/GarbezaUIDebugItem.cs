@@ -117,6 +117,7 @@ public class GarbezaUIDebugItem : MonoBehaviour
 
 	void Update()
 	{
+		UpdateMain();
 	}
 
     /// <summary>

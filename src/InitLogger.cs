@@ -25,7 +25,7 @@ public class Logger : BasicLogger {
 
 	public void Log(object message){
 		// Logging is gated on the dev_user debug flag before the name is checked.
-		if(!Toolbox.DebugManager.Programer["dev_user"].flag)
+		if(!Toolbox.DebugManager.Programer["dev_a"].flag)
 			return;
 
 		if(availableNames.Contains(name)){ 
@@ -34,7 +34,7 @@ public class Logger : BasicLogger {
 	}
 
 	public void Error(object message){
-		if(!Toolbox.DebugManager.Programer["dev_user"].flag)
+		if(!Toolbox.DebugManager.Programer["dev_a"].flag)
 			return;
 
 		if(availableNames.Contains(name)){

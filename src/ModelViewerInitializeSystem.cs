@@ -76,8 +76,8 @@ public class ModelViewerInitializeSystem : MonoBehaviour
 		case Phase.LoadingMotion:
 			// Clips are read only after both bundles finish.
 			if (motionBundle.IsDownloadFinish() && motionHeadBundle.IsDownloadFinish()) {
-				animations = motionBundle.Handle.AssetBundle.LoadAll(typeof(AnimationClip));
-				animationsHead = motionHeadBundle.Handle.AssetBundle.LoadAll(typeof(AnimationClip));
+				animations = motionBundle.Handle != null ? motionBundle.Handle.AssetBundle.LoadAll(typeof(AnimationClip)) : null;
+				animationsHead = motionHeadBundle.Handle != null ? motionHeadBundle.Handle.AssetBundle.LoadAll(typeof(AnimationClip)) : null;
 				
 				mMode = Phase.LoadingModeChange;
 			}

@@ -785,7 +785,10 @@ public class ScreenEventQuestList : ScreenControllerBase
                     }
                     else
                     {
-                        Toolbox.UIManager.SetNextScreen("ScreenHelperList", DestroyUIPrefabInstance, null, false, true);
+                        // The helper screen lists what quest/get_helper_list answered, so the helpers are asked for first.
+                        Toolbox.NetworkManager.Setup(NetworkManager.Type.HelperList, true);
+                        Toolbox.NetworkManager.SetParam_HelperList();
+                        Toolbox.NetworkManager.StartCoroutine(Toolbox.NetworkManager.Connect(code => { if (code == NetworkTaskBase.EndCode.Success) Toolbox.UIManager.SetNextScreen("ScreenHelperList", DestroyUIPrefabInstance, null, false, true); }));
                     }
                 }
             }

@@ -80,7 +80,7 @@ public class ScreenGacha : ScreenControllerBase
 		foreach (var keyPrefabName in enableList)
 		{
 			string prefabName = keyPrefabName.ToString();
-			MirabexUIUtility.CreateUIPrefabInstance(prefabName, PartsRootInitInfo[keyPrefabName], PartsRootDictionary);
+			MirabexUIUtility.CreateUIPrefabInstance(prefabName, PartsRootInitInfo[keyPrefabName], PartsRootDictionary, true);
 		}
 	}
 

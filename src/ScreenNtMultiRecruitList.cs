@@ -193,7 +193,7 @@ public class ScreenNtMultiRecruitList : ScreenControllerBase
                         MirabexUIPartsRootManager RootManager = PrefabRootChild.GetComponent<MirabexUIPartsRootManager>();
                         if (RootManager != null)
                         {
-                            RootManager.StartUpInit();
+                            RootManager.StartUpInit(true);
                             PartsRootDictionary.Add(record.Key, RootManager);
                         }
                     }

@@ -309,7 +309,10 @@ public class ScreenRaidHelpList : ScreenControllerBase
 			// UI parts are torn down before the next screen is requested, matching the back-button
 			// path.
 			this.DestroyUIPrefabInstance();
-			UI.SetNextScreen( "ScreenHelperList", null, null, true, false);
+			// The helper screen lists what quest/get_helper_list answered, so the helpers are asked for first.
+			Toolbox.NetworkManager.Setup(NetworkManager.Type.HelperList, true);
+			Toolbox.NetworkManager.SetParam_HelperList();
+			Toolbox.NetworkManager.StartCoroutine(Toolbox.NetworkManager.Connect(code => { if (code == NetworkTaskBase.EndCode.Success) UI.SetNextScreen( "ScreenHelperList", null, null, true, false); }));
 		}
 		else if( this.IsStaminaLimit( (QuestId)tmp.QuestId))
 		{

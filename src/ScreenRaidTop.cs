@@ -145,7 +145,7 @@ public class ScreenRaidTop : ScreenControllerBase
                         MirabexUIPartsRootManager ipm = Parts.GetComponent<MirabexUIPartsRootManager>();
                         if (ipm != null)
                         {
-                            ipm.StartUpInit();
+                            ipm.StartUpInit(true);
                             PartsRootDictionary.Add(content.Key, ipm);
                         }
                     }

@@ -1373,7 +1373,7 @@ public class ScreenResult1 : ScreenControllerBase
 				if( !resultCharacter.IsNew )
 				{
 					//	Same character found.
-					if( !Toolbox.DebugManager.Programer[ "developer_a" ].flag )
+					if( !Toolbox.DebugManager.Programer[ "dev_a" ].flag )
 					{
 						IconDictionary[ ICON_NAME + characterPointer ].SetActive( true );
 						StartCoroutine( CardGetAnimationFinishedWait() );

@@ -30,6 +30,8 @@ namespace GameServer
 		public JObject NewUser { get { return (JObject)data["new_user"]; } }
 		public JArray Information { get { return (JArray)data["information"] ?? new JArray(); } }
 		public int StaminaRecoverSeconds { get { return (int?)data["stamina_recover_sec"] ?? 300; } }
+		/// <summary>A job's own setting from its master.*.json (a top-level key), or null.</summary>
+		public JToken Setting(string key) { return data[key]; }
 
 		/// <summary>Rows as the client reads a "list": an object keyed "0", "1", … in order.</summary>
 		public static JObject List(IEnumerable<JToken> rows)

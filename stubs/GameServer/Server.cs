@@ -79,6 +79,7 @@ namespace GameServer
 				string body;
 				using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8)) body = reader.ReadToEnd();
 				string path = context.Request.Url.AbsolutePath.TrimEnd('/');
+				if (ServeResource(path, context)) continue; // the resource server's files (Server.Resource.cs)
 				var form = ParseForm(body);
 				foreach (var pair in ParseForm(context.Request.Url.Query.TrimStart('?')))
 					if (!form.ContainsKey(pair.Key)) form[pair.Key] = pair.Value;
@@ -200,6 +201,8 @@ namespace GameServer
 			var contents = UserBlocks(user, request.Now);
 			contents["startup_info"] = user.StartupInfo(request.Now);
 			contents["master_table"] = master.MasterTable(request.Now);
+			AddRaidMaster(contents);
+			AddGachaMaster(contents);
 			contents["user_event_quest_progress"] = Master.List(new JToken[0]);
 			contents["version_info"] = master.VersionInfo(request.Now);
 			contents["servermasterver"] = master.ServerMasterVer();
@@ -224,6 +227,9 @@ namespace GameServer
 				["presentbox"] = user.PresentBox(),
 				["friendlistinfo"] = user.FriendListInfo(master, FindUser),
 				["itemList"] = user.ItemList(),
+				["my_raid_info"] = MyRaidInfo(user, now),
+				["raid_help_list"] = RaidHelpList(user, now),
+				["missiontable"] = user.MissionTable(master),
 			};
 		}
 

@@ -7,7 +7,7 @@ using Newtonsoft.Json.Linq;
 
 namespace GameServer
 {
-	public class Chara
+	public partial class Chara
 	{
 		public int SlotId, CharaMid, Level = 1, Exp, Luck;
 		public bool IsNew = true, IsProtect;
@@ -20,8 +20,8 @@ namespace GameServer
 			return new JObject
 			{
 				["slot_id"] = SlotId, ["chara_mid"] = CharaMid, ["level"] = Level, ["exp"] = Exp,
-				["hp"] = (int?)param["hp_base"] ?? 0, ["atk"] = (int?)param["atk_base"] ?? 0,
-				["speed"] = (float?)param["speed_base"] ?? 0f, ["luck"] = Luck,
+				["hp"] = (int)BoxRules.LevelStat(master, param, "hp", Level), ["atk"] = (int)BoxRules.LevelStat(master, param, "atk", Level),
+				["speed"] = BoxRules.LevelStat(master, param, "speed", Level), ["luck"] = Luck,
 				["hp_bonus"] = 0, ["atk_bonus"] = 0, ["speed_bonus"] = 0, ["luck_bonus"] = 0,
 				["is_protect"] = IsProtect ? 1 : 0, ["is_new"] = IsNew ? 1 : 0, ["timestamp"] = Timestamp,
 			};
@@ -33,12 +33,13 @@ namespace GameServer
 		public int Id, Status = 1; // 1: not yet received (Present.PresentStatus.Unrecive)
 		public string Subject, Body;
 		public DateTime Received;
+		public JObject Reward; // what receiving it gives: {"type":"money"|"orb"|"character","id":n,"num":n}; none when null
 	}
 
 	public partial class UserState
 	{
 		public string UserId, AuthKey, DeviceId, Name, FriendCode;
-		public int Rank, Exp, Money, Stamina, QuestProgress, TutorialProgress, DeckId = 1, LoginDays;
+		public int Rank, Exp, Money, OrbFree, Stamina, QuestProgress, TutorialProgress, DeckId = 1, LoginDays;
 		public DateTime StaminaTime, UpdateDate;
 		public List<Chara> Box = new List<Chara>();
 		public int[][] Decks = new int[5][];
@@ -52,7 +53,7 @@ namespace GameServer
 			var init = master.NewUser;
 			var user = new UserState
 			{
-				UserId = userId, AuthKey = authKey, DeviceId = deviceId, FriendCode = "F" + userId,
+				UserId = userId, AuthKey = authKey, DeviceId = deviceId, FriendCode = "1" + userId,
 				Name = (string)init["name"], Rank = (int)init["rank"], Money = (int)init["money"],
 				QuestProgress = (int)init["quest_progress"], TutorialProgress = (int)init["tutorial_progress"],
 				StaminaTime = now, UpdateDate = now,
@@ -65,7 +66,9 @@ namespace GameServer
 			for (int i = 0; i < user.Decks.Length; i++) user.Decks[i] = i == 0 ? deck : new int[3];
 			foreach (var q in init["quests"]) user.Quests[(int)q["quest_mid"]] = (int)q["progress"];
 			foreach (var p in init["presents"])
-				user.Presents.Add(new Present { Id = user.Presents.Count + 1, Subject = (string)p["subject"], Body = (string)p["body"], Received = now });
+				user.Presents.Add(new Present { Id = user.Presents.Count + 1, Subject = (string)p["subject"], Body = (string)p["body"], Received = now, Reward = p["reward"] as JObject });
+			user.InitBox(master);
+			user.InitGacha(master);
 			return user;
 		}
 
@@ -103,7 +106,7 @@ namespace GameServer
 				["userId"] = UserId, ["name"] = Name, ["questProgress"] = QuestProgress, ["loginDays"] = LoginDays,
 				["updateDateTimestamp"] = (int)(UpdateDate.ToUniversalTime() - new DateTime(1970, 1, 1)).TotalSeconds,
 				["rank"] = Rank, ["exp"] = Exp, ["calc_stamina"] = stamina, ["staminaMax"] = StaminaMax(master),
-				["calc_stamina_sec"] = sec, ["boxMax"] = int.Parse(SystemParam(master, "characterbox_max")),
+				["calc_stamina_sec"] = sec, ["boxMax"] = BoxMax,
 				["friendMax"] = (int?)RankRow(master)["friend"] ?? 0, ["deckId"] = DeckId,
 				["do_check_age"] = 0, ["payment"] = 0, ["payment_limit"] = 0, ["tuto_prog"] = TutorialProgress,
 			};
@@ -139,7 +142,7 @@ namespace GameServer
 			}));
 		}
 
-		public JObject ItemList() { return new JObject { ["money"] = Money, ["orb_f"] = 0, ["orb_p"] = 0, ["f_point"] = 0 }; }
+		public JObject ItemList() { return WithParts(new JObject { ["money"] = Money, ["orb_f"] = OrbFree, ["orb_p"] = OrbPaid, ["f_point"] = FriendPoint }); }
 
 		/// <summary>The leader of the deck in use, as a friend or helper shows it.</summary>
 		public Chara Leader()
@@ -148,7 +151,7 @@ namespace GameServer
 			return Box.FirstOrDefault(c => c.SlotId == slot);
 		}
 
-		/// <summary>friendlistinfo: each friend with name, rank, last update and leader character; no pending requests.</summary>
+		/// <summary>friendlistinfo: each friend with name, rank, last update and leader character; the requests received in reciveList.</summary>
 		public JObject FriendListInfo(Master master, Func<string, UserState> find)
 		{
 			var rows = new List<JToken>();
@@ -160,13 +163,13 @@ namespace GameServer
 				row["name"] = friend.Name;
 				row["rank"] = friend.Rank;
 				row["updateDate"] = friend.UpdateDate.ToString(Master.DateFormat);
-				row["is_favorite"] = 0;
-				row["is_new"] = 0;
+				row["is_favorite"] = Favorites.Contains(friend.UserId) ? 1 : 0;
+				row["is_new"] = FriendsSeen.Contains(friend.UserId) ? 0 : 1;
 				rows.Add(row);
 			}
 			return new JObject
 			{
-				["status"] = 1, ["friendlist"] = Master.List(rows)["list"], ["reciveList"] = new JObject(),
+				["status"] = 1, ["friendlist"] = Master.List(rows)["list"], ["reciveList"] = RequestList(master, find),
 			};
 		}
 	}

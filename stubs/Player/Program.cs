@@ -3,6 +3,10 @@
 // then frames, printing each scene, state and screen change and tapping the named objects as NGUI's camera delivers a touch.
 // The scenes name the game's classes as strings, as a scene file names its scripts.
 //   Player.exe [--frames N] [--until ScreenName] [--data DIR] [--tap Name ...]
+// A --tap item "X,Y:S" instead holds a finger on the screen at X,Y for S seconds (the debug menu opens on a long press in
+// the top-left corner: "10,1130:1"); "X,Y>X2,Y2:S" waits S seconds, then puts a finger down at X,Y, slides it to X2,Y2 and
+// lifts it, as a touch (the battle's pull and release). "Part/Name" taps the Name below an object named Part, where several
+// parts hold a button of that name ("QuestBluetoothMultiTop/QuestButton1").
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -51,6 +55,20 @@ public static class Program
 		new[] { "Battle", "StateBattleInitialize", "StateBattleMain", "StateBattleMultiMain", "StateBattleNtMultiMain", "StateBattleResult" },
 	};
 
+	// The debug menu's viewer scenes, which it loads by name (Application.LoadLevel): an object a line, as in the Boot scene.
+	// The model viewer's "ObjectFactory" makes its parts from the prefabs of its list, found by name.
+	static readonly string[][] ViewerScenes =
+	{
+		new[] { "ModelViewer", "ModelViewer: ModelViewer", "InitializeSystem: ModelViewerInitializeSystem", "UIRoot:", "ModelTypeEvent: ModelViewerModelTypeEvent",
+			"ModelViewerInput: ModelViewerInput", "ViewerCamera: Camera ModelViewerCamera", "ObjectFactory: ModelViewerObjectFctory" },
+		new[] { "SoundViewer", "SoundViewer: SoundViewer" },
+	};
+	static readonly string[] ModelViewerParts =
+	{
+		"ModelViewerBundleLoader: ModelViewerBundleLoader", "ModelResourceManager: ModelResoueceManager", "ModelViewerFloor:", "ModelViewerMapManager: ModelViewerMapManager",
+		"ModelViewerGUI: ModelViewerGUI", "LoadmodelInterface: LoadmodelInterface",
+	};
+
 	// The project's UI layers (Unity's tag manager settings), from 8 up, as GarbezaUILayerData names them.
 	static readonly string[] Layers = { "BackGUI", "GUI", "FrontGUI", "TopGUI", "FadeGUI", "SystemGUI", "DebugGUI", "3DGUI" };
 
@@ -96,13 +114,39 @@ public static class Program
 			EngineHost.RegisterResource("Scene/Scene" + scene[0], prefab);
 		}
 
+		foreach (string[] scene in ViewerScenes)
+		{
+			string[] objects = scene;
+			EngineHost.RegisterScene(scene[0], () =>
+			{
+				for (int i = 1; i < objects.Length; i++) NewObject(objects[i], false);
+				var factory = GameObject.Find("ObjectFactory");
+				if (factory == null) return;
+				var parts = new List<GameObject>();
+				foreach (string line in ModelViewerParts) parts.Add(NewObject(line, true));
+				factory.GetComponent<ModelViewerObjectFctory>().ObjectList = parts.ToArray();
+				// The prefabs the parts instantiate: the model, the map and the loaded resource.
+				parts[1].GetComponent<ModelResoueceManager>().ModelInterfaceObject = "LoadmodelInterface";
+				parts[1].GetComponent<ModelResoueceManager>().ModelResouecePrefab = NewObject("ModelResource: ModelResource", true);
+				parts[3].GetComponent<ModelViewerMapManager>().MapModelPrefab = NewObject("ModelForMapViewer: ModelForMapViewer", true);
+				parts[5].GetComponent<LoadmodelInterface>().ModelPrefab = NewObject("ModelForViewer: ModelForViewer", true);
+			});
+		}
+
 		string scenePrinted = null, statePrinted = null, screenPrinted = null;
+		int pressFrames = 0;
+		var pull = new Queue<KeyValuePair<TouchPhase, Vector2>>();
+		Vector2 pressAt = Vector2.zero;
 		EngineHost.LoadScene("Boot", false);
 		for (int frame = 1; frame <= frames; frame++)
 		{
 			EngineHost.RunFrame();
 			// WWW works in real time: the frame clock waits for the server, so runs repeat.
 			for (int waited = 0; EngineHost.PendingRequests > 0 && waited < 30000; waited += 5) Thread.Sleep(5);
+			// Photon's cloud and the other players answer in real time: the clock waits for the cloud's welcome, and while
+			// connected to it a frame lasts its own time.
+			for (int waited = 0; PhotonNetwork.connecting && waited < 30000; waited += 5) Thread.Sleep(5);
+			if (PhotonNetwork.connected) Thread.Sleep((int)(Time.deltaTime * 1000));
 
 			GameObject machine = GameObject.Find("StateMachine");
 			string scene = Toolbox.SceneManager != null ? Toolbox.SceneManager.ActiveSceneType.ToString() : null;
@@ -116,7 +160,27 @@ public static class Program
 				System.Console.WriteLine("[Player] reached " + until + " at frame " + frame);
 				return 0;
 			}
-			if (taps.Count > 0)
+			if (pressFrames > 0 && --pressFrames == 0)
+			{
+				EngineHost.SetMouse(0, false, pressAt);
+				EngineHost.SetButton("Fire1", false);
+			}
+			else if (pressFrames > 0) { }
+			else if (pull.Count > 0) { }
+			else if (taps.Count > 0 && Pull(taps[0], pull))
+			{
+				System.Console.WriteLine("[Player] frame " + frame + ": pull " + taps[0]);
+				taps.RemoveAt(0);
+			}
+			else if (taps.Count > 0 && Press(taps[0], out pressAt, out pressFrames))
+			{
+				System.Console.WriteLine("[Player] frame " + frame + ": press " + taps[0]);
+				taps.RemoveAt(0);
+				// A touch reaches Unity's input as the left mouse button, "Fire1".
+				EngineHost.SetMouse(0, true, pressAt);
+				EngineHost.SetButton("Fire1", true);
+			}
+			else if (taps.Count > 0)
 			{
 				GameObject target = Touchable(taps[0]);
 				if (target != null)
@@ -126,19 +190,67 @@ public static class Program
 					EngineHost.Tap(target);
 				}
 			}
+			// The pull's next touch, for the next frame (touches last one frame).
+			if (pull.Count > 0 && pull.Peek().Key != TouchPhase.Canceled) EngineHost.FeedTouch(pull.Peek().Key, pull.Peek().Value);
+			if (pull.Count > 0) pull.Dequeue();
 		}
 		System.Console.WriteLine("[Player] stopped after " + frames + " frames on " + (screenPrinted ?? "no screen"));
 		return until == null ? 0 : 1;
 	}
 
+	// "Name: Component ...": a scene object, or a prefab.
+	static GameObject NewObject(string line, bool prefab)
+	{
+		string[] parts = line.Split(':');
+		GameObject go = prefab ? EngineHost.NewPrefab(parts[0]) : new GameObject(parts[0]);
+		foreach (string type in parts[1].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)) go.AddComponent(type);
+		return go;
+	}
+
+	// A pull item "X,Y>X2,Y2:S": S seconds of no touch (Canceled stands for none), then down at X,Y, a slide in five steps to X2,Y2, up.
+	static bool Pull(string item, Queue<KeyValuePair<TouchPhase, Vector2>> steps)
+	{
+		string[] parts = item.Split(',', '>', ':');
+		float[] v = new float[5];
+		if (parts.Length != 5 || item.IndexOf('>') < 0) return false;
+		for (int i = 0; i < 5; i++) if (!float.TryParse(parts[i], out v[i])) return false;
+		Vector2 from = new Vector2(v[0], v[1]), to = new Vector2(v[2], v[3]);
+		for (int i = (int)Math.Ceiling(v[4] / Time.deltaTime); i > 0; i--) steps.Enqueue(new KeyValuePair<TouchPhase, Vector2>(TouchPhase.Canceled, from));
+		steps.Enqueue(new KeyValuePair<TouchPhase, Vector2>(TouchPhase.Began, from));
+		for (int i = 0; i <= 5; i++) steps.Enqueue(new KeyValuePair<TouchPhase, Vector2>(TouchPhase.Moved, from + (to - from) * (i / 5f)));
+		steps.Enqueue(new KeyValuePair<TouchPhase, Vector2>(TouchPhase.Ended, to));
+		return true;
+	}
+
+	// A press item "X,Y:S": the screen point and the frames it lasts.
+	static bool Press(string item, out Vector2 at, out int frames)
+	{
+		at = Vector2.zero;
+		frames = 0;
+		string[] parts = item.Split(',', ':');
+		float x, y, s;
+		if (parts.Length != 3 || !float.TryParse(parts[0], out x) || !float.TryParse(parts[1], out y) || !float.TryParse(parts[2], out s)) return false;
+		at = new Vector2(x, y);
+		frames = Math.Max(1, (int)Math.Ceiling(s / Time.deltaTime));
+		return true;
+	}
+
 	// An active object of that name that NGUI's camera would hit: it has a collider, on a layer the camera takes events from.
+	// "Part/Name" names one below an object named Part, where several parts hold a button of the same name.
 	static GameObject Touchable(string name)
 	{
 		GameObject camera = GameObject.Find("Camera2D");
 		UICamera uiCamera = camera != null ? camera.GetComponent<UICamera>() : null;
+		int slash = name.LastIndexOf('/');
 		foreach (GameObject go in EngineHost.ActiveObjects())
-			if (go.name == name && go.GetComponent<Collider>() != null && (uiCamera == null || (uiCamera.eventReceiverMask & (1 << go.layer)) != 0))
+			if (go.name == name.Substring(slash + 1) && (slash < 0 || Below(go.transform, name.Substring(0, slash))) && go.GetComponent<Collider>() != null && (uiCamera == null || (uiCamera.eventReceiverMask & (1 << go.layer)) != 0))
 				return go;
 		return null;
+	}
+
+	static bool Below(Transform t, string part)
+	{
+		for (t = t.parent; t != null; t = t.parent) if (t.name == part) return true;
+		return false;
 	}
 }

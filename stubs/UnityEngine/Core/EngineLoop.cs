@@ -106,6 +106,9 @@ namespace UnityEngine
 			try
 			{
 				var ps = m.GetParameters();
+				// A number sent to a receiver taking another number type arrives converted (the game sends a float damage to Damage(int)).
+				if (arg != null && ps.Length == 1 && arg.GetType().IsPrimitive && ps[0].ParameterType.IsPrimitive && arg.GetType() != ps[0].ParameterType)
+					arg = Convert.ChangeType(arg, ps[0].ParameterType);
 				object[] args = ps.Length == 0 ? null : new[] { arg ?? (ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : null) };
 				object r = m.Invoke(mb, args);
 				var e = r as IEnumerator;
@@ -354,8 +357,13 @@ namespace UnityEngine
 		internal static void RunFrame()
 		{
 			Time.Advance();
+			// As in Unity, a script added by another's Start is started too before any Update of the frame.
+			for (bool more = true; more; )
+			{
+				more = false;
+				foreach (var mb in behaviours.ToArray()) if (IsLive(mb) && !mb.started) { mb.started = more = true; CallLifecycle(mb, "Start"); }
+			}
 			var list = behaviours.ToArray();
-			foreach (var mb in list) if (IsLive(mb) && !mb.started) { mb.started = true; CallLifecycle(mb, "Start"); }
 			foreach (var mb in list) if (IsLive(mb) && mb.started) CallLifecycle(mb, "FixedUpdate");
 			foreach (var mb in behaviours.ToArray())
 			{

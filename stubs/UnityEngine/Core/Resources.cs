@@ -1,6 +1,7 @@
 // Stand-in for Unity's engine: Resources, TextAsset, AssetBundle. Assets are what the host registered under a path,
 // else a file shipped in the Resources folder at the repository root: <path>.txt (and .bytes/.json/.csv/.xml) is a
-// TextAsset, <path>.view is a view built into a GameObject tree (format in ViewBuilder.cs); else null, as for a missing asset.
+// TextAsset, <path>.view is a view built into a GameObject tree (format in ViewBuilder.cs), <path>.png and <path>.mat blank
+// art (a texture, a material); else null, as for a missing asset.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -92,6 +93,11 @@ namespace UnityEngine
 			{
 				string file = Path.Combine(Folder, path.Replace('/', Path.DirectorySeparatorChar));
 				if (File.Exists(file + ".view")) o = ViewBuilder.Build(Path.GetFileName(path), File.ReadAllLines(file + ".view", Encoding.UTF8));
+				// Art ships as a blank placeholder: <path>.png a texture of that name (no pixels are read), <path>.mat a
+				// material whose main texture is the blank one the file names.
+				else if (File.Exists(file + ".png")) o = new Texture2D(1, 1) { name = Path.GetFileName(path) };
+				else if (File.Exists(file + ".mat"))
+					o = new Material((Shader)null) { name = Path.GetFileName(path), mainTexture = new Texture2D(1, 1) { name = File.ReadAllText(file + ".mat").Trim() } };
 				else
 					foreach (var ext in textExtensions)
 						if (File.Exists(file + ext)) { o = new TextAsset(Path.GetFileName(path), File.ReadAllBytes(file + ext)); break; }

@@ -1,0 +1,270 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using GameServer;
+using Mirabex;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The character box: power-up, evolution, sale, parts evolution, flags and decks on the game server stand-in, its
+/// answers read by the game's own NetworkTaskBase and checked against the game's own rules (ScreenComposeConfirm,
+/// CharacterLevelupExpParam, Static.GetMaxLevel, SellRateParam).
+/// </summary>
+[Collection("Game")]
+public class CharacterBoxTest
+{
+	class Task : NetworkTaskBase
+	{
+		public EndCode Run(string text) { return RequestResponce(text); }
+	}
+
+	readonly Server server = new Server(Master.Load(Path.Combine(GameRun.Repository(), "stubs", "GameServer", "master.json")));
+	readonly string userId;
+
+	/// <summary>A new user on the server, logged in on the game's side (master tables, box, deck, items).</summary>
+	public CharacterBoxTest()
+	{
+		EngineHost.Reset();
+		new GameObject("GameSystem").AddComponent<GarbezaAssetBundleLoader>();
+		Data.Initialize();
+		userId = (string)Handle("startup/getUserId", "key", "")["contents"]["getUserId"]["userId"];
+		Post("startup/start");
+	}
+
+	JObject Handle(string action, params string[] fields)
+	{
+		var form = new Dictionary<string, string> { { "contents", "{}" } };
+		if (userId != null) form["userId"] = userId;
+		for (int i = 0; i < fields.Length; i += 2) form[fields[i]] = fields[i + 1];
+		var handle = typeof(Server).GetMethod("Handle", BindingFlags.NonPublic | BindingFlags.Instance);
+		return (JObject)handle.Invoke(server, new object[] { "/v1/" + action, form });
+	}
+
+	/// <summary>Posts an action and has the game read the answer; a "ng" answer throws the game's network exception.</summary>
+	JObject Post(string action, params string[] fields)
+	{
+		var answer = Handle(action, fields);
+		Assert.Equal(NetworkTaskBase.EndCode.Success, new Task().Run(answer.ToString()));
+		return answer;
+	}
+
+	void Refused(string action, params string[] fields)
+	{
+		Assert.Throws<MirabexNetworkException>(() => new Task().Run(Handle(action, fields).ToString()));
+	}
+
+	UserState User
+	{
+		get { return ((Dictionary<string, UserState>)typeof(Server).GetField("users", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(server))[userId]; }
+	}
+
+	static string[] Slots(string prefix, int count, int[] slots)
+	{
+		var fields = new List<string>();
+		for (int i = 0; i < count; i++) fields.AddRange(new[] { prefix + (i + 1), i < slots.Length ? slots[i].ToString() : "0" });
+		return fields.ToArray();
+	}
+
+	static string[] Sell(params int[] slots) { return Slots("sell_slot_id_", 10, slots); }
+
+	static string[] Compose(int source, params int[] materials)
+	{
+		var fields = new List<string> { "source_slot_id", source.ToString() };
+		fields.AddRange(Slots("material_slot_id_", 5, materials));
+		return fields.ToArray();
+	}
+
+	static readonly string[] ToBoxMenu = { "--frames", "600", "--tap", "TitleBg", "ButtonClose", "HomeBtnChara" };
+
+	static string[] Taps(params string[] taps)
+	{
+		var args = new List<string>(ToBoxMenu);
+		args.AddRange(taps);
+		return args.ToArray();
+	}
+
+	[Fact]
+	public void TwoCharactersAreSoldFromTheBoxMenu()
+	{
+		using (var run = new GameRun())
+		{
+			Assert.Equal(0, run.Start(Taps("characterList_3/ListBoard", "slotId_4", "slotId_6", "OkButton", "SaleConfirmWindow/button2")));
+
+			Assert.Equal("ScreenCharacterBox", run.Ask(() => Toolbox.UIManager.ScreenName));
+			Assert.Equal(1000 + 200 + 300, run.Ask(() => Data.UserStatus.GameMoney));
+			Assert.Equal(5, run.Ask(() => Data.UserCharacter.CharacterList.Length));
+		}
+	}
+
+	[Fact]
+	public void PowerUpChosenOnTheScreensEndsOnItsResult()
+	{
+		using (var run = new GameRun())
+		{
+			Assert.Equal(0, run.Start(Taps("characterList_6/ListBoard", "slotId_2", "CharaComposePopup/OkButton", "icon1", "slotId_4", "slotId_6",
+				"CharaBoxPopup/OkButton", "CharaComposeConfirm/OkButton", "--until", "ScreenComposeResult")));
+
+			Assert.Equal(2, run.Ask(() => Data.UserCharacter.getSlotId(2).Level));
+			Assert.Equal(650, run.Ask(() => Data.UserCharacter.getSlotId(2).Exp));
+			Assert.Equal(1000 - 120, run.Ask(() => Data.UserStatus.GameMoney));
+		}
+	}
+
+	[Fact]
+	public void EvolutionChosenOnTheScreensEndsOnItsResult()
+	{
+		using (var run = new GameRun())
+		{
+			Assert.Equal(0, run.Start(Taps("characterList_5/ListBoard", "slotId_7", "CharaEvolutionConfirm/OkButton", "--until", "ScreenEvolutionResult")));
+
+			Assert.Equal(11, run.Ask(() => Data.UserCharacter.getSlotId(7).CharaId));
+			Assert.Equal(1000 - 900, run.Ask(() => Data.UserStatus.GameMoney));
+		}
+	}
+
+	[Fact]
+	public void ADeckMemberIsChangedInTheBox()
+	{
+		using (var run = new GameRun())
+		{
+			Assert.Equal(0, run.Start(Taps("characterList_7/ListBoard", "DeckChange_1/DeckCharacterIcon2", "slotId_7", "DeckChangeConfirm/OkButton")));
+
+			// The box goes back to the deck screen only once the server has saved the deck.
+			Assert.Equal("ScreenDeckChange", run.Ask(() => Toolbox.UIManager.ScreenName));
+			Assert.Equal(7, run.Ask(() => Data.UserDeck.get(DeckId.Deck1).SlotId2));
+		}
+	}
+
+	[Fact]
+	public void ACharacterIsLockedFromItsDetailPanel()
+	{
+		using (var run = new GameRun())
+		{
+			Assert.Equal(0, run.Start(Taps("characterList_2/ListBoard", "slotId_4", "lockIconOff", "ScreenCollider1")));
+
+			// The box that the server sends back after the update holds the lock.
+			Assert.True((bool)run.Ask(() => Data.UserCharacter.getSlotId(4).IsLock));
+			Assert.False((bool)run.Ask(() => Data.UserCharacter.getSlotId(5).IsLock));
+		}
+	}
+
+	[Fact]
+	public void ComposeGivesTheExpLevelAndCostThatTheGameComputes()
+	{
+		// Base Hanako (slot 2, water); materials Jiro (slot 4, wood) and Hanako (slot 6, water: attribute bonus).
+		var source = Data.UserCharacter.getSlotId(2);
+		var param = Data.Static.CharacterParamList.List[(CharaId)source.CharaId];
+		int[] materials = { 4, 6 };
+		int exp = ScreenComposeConfirm.CalcComposeTotalExp(param.AttributeId, materials);
+		int money = ScreenComposeConfirm.CalcComposeTotalMoney(source.Level, materials);
+		int level = Data.Static.CharacterLevelupExpParam.GetLevel(param.RarityId, source.Level, source.Exp, exp).Level;
+		int before = Data.UserStatus.GameMoney;
+
+		var compose = Post("compose/start_compose", Compose(2, materials))["contents"]["compose"];
+
+		Assert.Equal(200 + 450, exp);
+		Assert.Equal(2, level);
+		Assert.Equal(exp, Data.UserCharacter.getSlotId(2).Exp);
+		Assert.Equal(level, Data.UserCharacter.getSlotId(2).Level);
+		Assert.Equal((int)ScreenComposeConfirm.CalculateParam(param.HitPoint, param.MaxHitPoint, level, Data.Static.GetMaxLevel(param.RarityId)), Data.UserCharacter.getSlotId(2).HitPoint);
+		Assert.Equal(1, (int)compose["is_levelup"]);
+		Assert.Equal(before - money, Data.UserStatus.GameMoney);
+		Assert.Null(Data.UserCharacter.getSlotId(4));
+		Assert.Null(Data.UserCharacter.getSlotId(6));
+	}
+
+	[Fact]
+	public void ComposeStopsAtTheRarityMaximumLevel()
+	{
+		var chara = User.Box.Find(c => c.SlotId == 2);
+		chara.Level = 9;
+		chara.Exp = 13000;
+		Post("startup/to_home");
+		var param = Data.Static.CharacterParamList.List[(CharaId)chara.CharaMid];
+		int max = Data.Static.GetMaxLevel(param.RarityId);
+
+		var compose = Post("compose/start_compose", Compose(2, 4, 5, 6))["contents"]["compose"];
+
+		Assert.Equal(10, max);
+		Assert.Equal(max, Data.UserCharacter.getSlotId(2).Level);
+		Assert.Equal(Data.Static.CharacterLevelupExpParam.GetParam(param.RarityId, max).TotalExp, Data.UserCharacter.getSlotId(2).Exp);
+		Assert.Equal(1, (int)compose["is_max_level"]);
+	}
+
+	[Fact]
+	public void ComposeOrSaleOfDeckOrLockedCharactersOrBeyondTheMoneyIsRefused()
+	{
+		Refused("compose/start_compose", Compose(4, 1));
+		Refused("compose/start_compose", Compose(4, 4));
+		Refused("compose/start_compose", Compose(4));
+		Post("characterbox/update_new_lock", "slot_id", "5", "is_new", "0", "is_lock", "1");
+		Assert.True(Data.UserCharacter.getSlotId(5).IsLock);
+		Refused("sell/sell_character", Sell(5));
+		Refused("sell/sell_character", Sell(3));
+		User.Money = 10;
+		Refused("compose/start_compose", Compose(4, 6));
+		Assert.Equal(7, User.Box.Count);
+	}
+
+	[Fact]
+	public void SaleGivesTheSellRateThatTheGameShows()
+	{
+		int price = Data.Static.SellRateParam.GetSellMoney(Data.Static.CharacterParamList.List[(CharaId)Data.UserCharacter.getSlotId(4).CharaId])
+			+ Data.Static.SellRateParam.GetSellMoney(Data.Static.CharacterParamList.List[(CharaId)Data.UserCharacter.getSlotId(6).CharaId]);
+		int before = Data.UserStatus.GameMoney;
+
+		Post("sell/sell_character", Sell(4, 6));
+
+		Assert.Equal(200 + 300, price);
+		Assert.Equal(before + price, Data.UserStatus.GameMoney);
+		Assert.Equal(5, Data.UserCharacter.CharacterList.Length);
+	}
+
+	[Fact]
+	public void EvolutionNeedsTheMaximumLevelTheMoneyAndTheParts()
+	{
+		// Slot 1 is Taro at level 1, slot 7 Taro at the maximum level 10; rarity 3 takes 900 money and three p010.
+		Refused("evolve/start_evolve", "source_slot_id", "1");
+		User.Money = 899;
+		Refused("evolve/start_evolve", "source_slot_id", "7");
+		User.Money = 1000;
+		User.Parts["p010"] = 2;
+		Refused("evolve/start_evolve", "source_slot_id", "7");
+		User.Parts["p010"] = 5;
+
+		Post("evolve/start_evolve", "source_slot_id", "7");
+
+		var evolved = Data.UserCharacter.getSlotId(7);
+		Assert.Equal(11, evolved.CharaId);
+		Assert.Equal(1, evolved.Level);
+		Assert.Equal(100, Data.UserStatus.GameMoney);
+		Assert.Equal(5 - 3, Data.UserStatus.PartsItemList[0].Num);
+		Refused("evolve/start_evolve", "source_slot_id", "7");
+	}
+
+	[Fact]
+	public void PartsEvolveTakesTheNeededPartsOnce()
+	{
+		var pierce = Data.UserStatus.PartsItemList[0];
+		Assert.True(pierce.IsCanEvolve());
+		Post("partsevolve/parts_evolve", "parts_id", PartsId.ID1.ToString());
+
+		Assert.Equal(0, Data.UserStatus.PartsItemList[0].Num);
+		Assert.Equal(1, Data.UserStatus.PartsItemList[1].Num);
+		Refused("partsevolve/parts_evolve", "parts_id", PartsId.ID1.ToString());
+	}
+
+	[Fact]
+	public void DeckSaveTakesEachCharacterOnceWithALeader()
+	{
+		Refused("deck/save", "deck_id", "2", "slot_id_1", "4", "slot_id_2", "4", "slot_id_3", "0");
+		Refused("deck/save", "deck_id", "2", "slot_id_1", "0", "slot_id_2", "4", "slot_id_3", "0");
+
+		Post("deck/save", "deck_id", "2", "slot_id_1", "4", "slot_id_2", "5", "slot_id_3", "0");
+
+		Assert.Equal(4, Data.UserDeck.get(DeckId.Deck2).SlotId1);
+		Assert.True(Data.UserCharacter.getSlotId(5).IsUsedDeck());
+	}
+}

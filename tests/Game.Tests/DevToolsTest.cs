@@ -1,0 +1,71 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The developer tools of the debug build: the debug menu that a long press in the top-left corner shows over the
+/// running game, its switches, and the viewer scenes that its tool menu loads.
+/// </summary>
+[Collection("Game")]
+public class DevToolsTest
+{
+	static int Run(GameRun run, params string[] taps)
+	{
+		var args = new System.Collections.Generic.List<string> { "--frames", "300", "--tap", "TitleBg", "ButtonClose" };
+		args.AddRange(taps);
+		return run.Start(args.ToArray());
+	}
+
+	[Fact]
+	public void ALongPressOpensTheMenuWhoseSwitchSetsADeveloperFlag()
+	{
+		using (var run = new GameRun())
+		{
+			Assert.Equal(0, Run(run, "10,1130:1", "Option", "User", "_dev_a"));
+
+			Assert.True((bool)run.Ask(() => PlayerPreference.GetProgramerFlag("dev_a")));
+			Assert.True((bool)run.Ask(() => Toolbox.DebugManager.Programer["dev_a"].flag));
+			Assert.Equal("開発01 True", run.Ask(() => GameObject.Find("_dev_a").GetComponentInChildren<UILabel>().text));
+		}
+	}
+
+	[Fact]
+	public void ThePressMustBeLongAndInTheTopLeftCorner()
+	{
+		using (var run = new GameRun())
+		{
+			Run(run, "300,1130:1", "10,500:1", "10,1130:0.5", "Option");
+
+			Assert.False((bool)run.Ask(() => GarbezaUIDebug.Instance.IsDispMenu()));
+			Assert.False((bool)run.Ask(() => GameObject.Find("Option") != null));
+		}
+	}
+
+	[Fact]
+	public void EachLongPressTogglesOnceAndShowsOnlyTheNewestMenu()
+	{
+		using (var run = new GameRun())
+		{
+			// Held 2 s: past the 0.75 s twice, yet a press toggles only once.
+			Run(run, "10,1130:2", "Option", "10,1130:2", "10,1130:2");
+
+			Assert.True((bool)run.Ask(() => GarbezaUIDebug.Instance.IsDispMenu()));
+			Assert.True((bool)run.Ask(() => GameObject.Find("User") != null));
+			Assert.False((bool)run.Ask(() => GameObject.Find("Tool") != null));
+		}
+	}
+
+	[Fact]
+	public void TheModelViewerSceneStartsWithNoModelBundles()
+	{
+		using (var run = new GameRun())
+		{
+			Run(run, "10,1130:1", "Tool", "Viewer3D");
+
+			Assert.Equal("ModelViewer", run.Ask(() => Toolbox.SceneManager.SceneChangeParameter.debugSceneName));
+			// Set up past the motion bundles that aren't listed: its GUI and map manager made, its UI root shown.
+			Assert.True((bool)run.Ask(() => GameObject.Find("ModelViewerGUI(Clone)") != null));
+			Assert.True((bool)run.Ask(() => GameObject.Find("UIRoot") != null));
+			Assert.True((bool)run.Ask(() => GameObject.Find("ModelViewerMapManager(Clone)").GetComponent<ModelViewerMapManager>().IsWait()));
+		}
+	}
+}

@@ -1,0 +1,75 @@
+using System;
+using System.Linq;
+using System.Threading;
+using Mirabex;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The gacha and the shop: from the home screen through the global menu to the draws (gacha/*) and to the stone shop,
+/// whose purchase goes through the billing plug-in stand-in and stays unpaid.
+/// </summary>
+[Collection("Game")]
+public class GachaShopTest
+{
+	static readonly string[] ToGacha = { "--frames", "600", "--until", "ScreenGacha", "--tap", "TitleBg", "ButtonClose", "HomeBtnGacha" };
+
+	static void Frames(int n)
+	{
+		for (int i = 0; i < n; i++)
+		{
+			EngineHost.RunFrame();
+			while (EngineHost.PendingRequests > 0) Thread.Sleep(5);
+		}
+	}
+
+	[Fact]
+	public void TheFriendPointDrawPutsTwoNewCharactersOfItsPoolIntoTheBox()
+	{
+		using (var run = new GameRun())
+		{
+			Assert.Equal(0, run.Start("--frames", "600", "--until", "ScreenGachaEffect", "--tap", "TitleBg", "ButtonClose", "HomeBtnGacha", "gachaNormal", "button1"));
+
+			// 200 friend points: the popup draws 200 / 100 = 2 at once, and they are spent.
+			Assert.Equal(2, run.Ask(() => Data.GachaInfo.GachaResultList.Length));
+			Assert.Equal(0, run.Ask(() => Data.UserStatus.GachaPoint));
+			Assert.Equal(0, run.Ask(() => Data.UserStatus.GachaType));
+			// They are the box's newest two, each a first-stage character of rarity 3 or less (Taro, Hanako, Jiro).
+			Assert.Equal(run.Ask(() => string.Join(",", Data.GachaInfo.GachaResultList.Select(r => r.GetCharacter.CharaId))),
+				run.Ask(() => string.Join(",", Data.UserCharacter.CharacterList.OrderBy(c => c.SlotId).Skip(Data.UserCharacter.CharacterList.Length - 2).Select(c => c.CharaId))));
+			Assert.True((bool)run.Ask(() => Data.GachaInfo.GachaResultList.All(r => new[] { 10, 20, 30 }.Contains((int)r.GetCharacter.CharaId))));
+		}
+	}
+
+	[Fact]
+	public void APremiumDrawTheServerRefusesForLackOfStonesEndsInTheGamesErrorWindow()
+	{
+		using (var run = new GameRun())
+		{
+			Assert.Equal(0, run.Start(ToGacha));
+			// The client counts 5 stones that the server does not hold (spent elsewhere): the popup offers the draw.
+			run.Ask(() => { Frames(10); Data.UserStatus.OrbFreebie = 5; EngineHost.Tap("gachaRare"); Frames(5); EngineHost.Tap("button1"); Frames(30); return null; });
+
+			Assert.Equal("ScreenGacha", run.Ask(() => Toolbox.UIManager.ScreenName));
+			Assert.Equal(NetworkTaskBase.ConnectProcessType.Error, run.Ask(() => Toolbox.NetworkManager.ConnectProcess()));
+			Assert.EndsWith("\nnot enough stones: 5 needed", (string)run.Ask(() =>
+				GameObject.Find("ErrorMessageBox").transform.Find("WindowScaler/WindowTransformRoot/text").GetComponent<UILabel>().text));
+			Assert.Null(run.Ask(() => Data.GachaInfo.GachaResultList));
+		}
+	}
+
+	[Fact]
+	public void WithoutStonesThePremiumDrawLeadsToTheStoneShopWhosePurchaseStaysUnpaid()
+	{
+		using (var run = new GameRun())
+		{
+			Assert.Equal(0, run.Start("--frames", "300", "--tap", "TitleBg", "ButtonClose", "HomeBtnGacha", "gachaRare", "button1", "UIButton"));
+
+			Assert.Equal("ScreenItemMenu", run.Ask(() => Toolbox.UIManager.ScreenName));
+			// The first row holds the last product; the store answers failed, and without purchase_retry the game ends the purchase.
+			Assert.Equal("stone_085", run.Ask(() => CaesarPurchase.LastProductId));
+			Assert.Equal(ScreenItemMenu.PurchasePhase.Finalize, run.Ask(() => UnityEngine.Object.FindObjectOfType<ScreenItemMenu>().NowPhase));
+			Assert.Equal(0, run.Ask(() => Data.UserStatus.GetOrbNum()));
+		}
+	}
+}

@@ -1,0 +1,214 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using Mirabex;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Online co-op as two users play it: each Player in its own AppDomain against one game server stand-in and the Photon
+/// cloud stand-in. The host goes from the home screen to Quest, Multi, Recruit, a chapter, a quest and its deck into the
+/// recruit screen (a room in the cloud); the guest to Quest, Multi, Search and its deck into the search screen, where it
+/// taps the host's room.
+/// </summary>
+[Collection("Game")]
+public class MultiTest : IDisposable
+{
+	public class Player : MarshalByRefObject
+	{
+		static readonly MethodInfo touchable = typeof(Program).GetMethod("Touchable", BindingFlags.NonPublic | BindingFlags.Static);
+
+		public int Start(string resources, params string[] args)
+		{
+			EngineHost.ResourcesFolder = resources;
+			// Views name NGUI's components, which the engine finds among the assemblies loaded in this domain.
+			Assembly.Load("Assembly-CSharp-firstpass");
+			return Program.Main(args);
+		}
+
+		/// <summary>Frames after the command line's, in real time as the Player runs them while connected to the cloud.</summary>
+		public void Frames(int n)
+		{
+			for (int i = 0; i < n; i++)
+			{
+				EngineHost.RunFrame();
+				for (int waited = 0; EngineHost.PendingRequests > 0 && waited < 30000; waited += 5) Thread.Sleep(5);
+				Thread.Sleep(10);
+			}
+		}
+
+		/// <summary>Whether the Player's --tap would find the object now.</summary>
+		public bool CanTap(string name) { return touchable.Invoke(null, new object[] { name }) != null; }
+
+		/// <summary>Taps the object as the Player's --tap does; false while there is none to touch.</summary>
+		public bool Tap(string name)
+		{
+			var target = (GameObject)touchable.Invoke(null, new object[] { name });
+			if (target != null) EngineHost.Tap(target);
+			return target != null;
+		}
+
+		public string Scene { get { return Toolbox.SceneManager.ActiveSceneType.ToString(); } }
+		public string Screen { get { return Toolbox.UIManager.ScreenName; } }
+		public string UserId { get { return Data.UserStatus.UserId; } }
+		public int InRoom { get { return PhotonNetwork.room == null ? 0 : PhotonNetwork.playerList.Length; } }
+		public int CloudRooms { get { return PhotonNetwork.GetRoomList().Length; } }
+		public int RoomsListed { get { return Data.NetworkMultiPlay.Rooms.Count; } }
+
+		/// <summary>The seats of the room as the lobby screens show them: user id and slot of each character.</summary>
+		public string[] Seats
+		{
+			get { return Data.NetworkMultiPlay.PlayerCharacters.Select(p => p == null ? "-" : p.UserId + ":" + p.SlotId).ToArray(); }
+		}
+	}
+
+	static readonly string[] ToHome = { "TitleBg", "ButtonClose", "HomeBottomBtnQuestL", "QuestTopButton/QuestButton2" };
+
+	readonly Process server, cloud;
+	readonly AppDomain hostDomain, guestDomain;
+	readonly Player host, guest;
+
+	public MultiTest()
+	{
+		string dir = AppDomain.CurrentDomain.BaseDirectory;
+		var probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		server = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(dir, "GameServer.exe") + "\" " + port + " \"" + Path.Combine(GameRun.Repository(), "stubs", "GameServer", "master.json") + "\"")
+			{ UseShellExecute = false, RedirectStandardOutput = true });
+		server.StandardOutput.ReadLine();
+		Environment.SetEnvironmentVariable("GAME_HOSTS", "app.game-server.example=127.0.0.1:" + port + ",resource.game-server.example=127.0.0.1:" + port);
+		cloud = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(dir, "PhotonCloud.exe") + "\" 0")
+			{ UseShellExecute = false, RedirectStandardOutput = true });
+		string line = cloud.StandardOutput.ReadLine();
+		Environment.SetEnvironmentVariable("PHOTON_CLOUD", "127.0.0.1:" + line.Substring(line.LastIndexOf(':') + 1));
+		var setup = new AppDomainSetup { ApplicationBase = dir };
+		hostDomain = AppDomain.CreateDomain("host", null, setup);
+		guestDomain = AppDomain.CreateDomain("guest", null, setup);
+		host = (Player)hostDomain.CreateInstanceAndUnwrap(typeof(Player).Assembly.FullName, typeof(Player).FullName);
+		guest = (Player)guestDomain.CreateInstanceAndUnwrap(typeof(Player).Assembly.FullName, typeof(Player).FullName);
+	}
+
+	public void Dispose()
+	{
+		AppDomain.Unload(hostDomain);
+		AppDomain.Unload(guestDomain);
+		cloud.Kill();
+		server.Kill();
+	}
+
+	static string Resources { get { return Path.Combine(GameRun.Repository(), "Resources"); } }
+
+	static bool Until(Func<bool> done, params Player[] players)
+	{
+		for (int i = 0; i < 300; i++)
+		{
+			if (done()) return true;
+			foreach (Player player in players) player.Frames(1);
+		}
+		return false;
+	}
+
+	/// <summary>The host from the home screen into its room: Multi, Recruit, the first chapter, its first quest, the deck's go button.</summary>
+	void HostRecruits()
+	{
+		Assert.Equal(0, host.Start(Resources, new[] { "--until", "ScreenNtMultiRecruitList", "--tap" }.Concat(ToHome)
+			.Concat(new[] { "QuestBluetoothMultiTop/QuestButton1", "QuestChapterList_1/ListBoard", "QuestList_1/ListBoard", "mainButton" }).ToArray()));
+		Assert.True(Until(() => host.InRoom == 1, host), "host in its room");
+	}
+
+	/// <summary>The guest from the home screen to the search: Multi, Search, the deck's go button; then the host's room listed.</summary>
+	void GuestSearches()
+	{
+		Assert.Equal(0, guest.Start(Resources, new[] { "--until", "ScreenNetworkMultiSearchList", "--tap" }.Concat(ToHome)
+			.Concat(new[] { "QuestBluetoothMultiTop/QuestButton2", "mainButton" }).ToArray()));
+		Assert.True(Until(() => guest.CanTap(Room), guest), "guest sees the host's room");
+	}
+
+	const string Room = "QuestMultiSearchList_1/ListBoard";
+
+	/// <summary>The guest back in the search after a room it chose went away: out of any room, searching again (the reload button).</summary>
+	void GuestSearchesAgain()
+	{
+		Assert.True(Until(() => guest.CanTap("ReloadButton"), guest, host), "guest searches again");
+		Assert.Equal(0, guest.InRoom);
+		Assert.Empty(guest.Seats);
+		Assert.Equal("ScreenNetworkMultiSearchList", guest.Screen);
+	}
+
+	[Fact]
+	public void HostRecruitsAndAGuestFindsAndJoinsTheRoom()
+	{
+		HostRecruits();
+		// Alone in the room, the start button does nothing.
+		Assert.True(Until(() => host.Tap("RecruitButtonStart"), host));
+		host.Frames(150);
+		Assert.Equal("Main", host.Scene);
+
+		GuestSearches();
+		Assert.True(guest.Tap(Room));
+		Assert.True(Until(() => !host.Seats.Contains("-") && !guest.Seats.Contains("-"), host, guest), "both in the room");
+
+		// Two players take all four seats: each plays a second character (slot 2), host first.
+		string h = host.UserId, g = guest.UserId;
+		Assert.Equal(new[] { h + ":1", g + ":1", h + ":2", g + ":2" }, host.Seats);
+		Assert.Equal(host.Seats, guest.Seats);
+		Assert.Equal("ScreenNetworkMultiSearchList", guest.Screen);
+
+		// With two, the host's start closes the room, sends the game start and both start the quest: the battle scene.
+		Assert.True(host.Tap("RecruitButtonStart"));
+		Assert.True(Until(() => host.Scene == "Battle" && guest.Scene == "Battle", host, guest), "both in battle: " + host.Scene + " " + guest.Scene);
+	}
+
+	[Fact]
+	public void WhenTheHostLeavesTheGuestSearchesAgain()
+	{
+		HostRecruits();
+		GuestSearches();
+		Assert.True(guest.Tap(Room));
+		Assert.True(Until(() => guest.InRoom == 2 && host.InRoom == 2, host, guest), "both in the room");
+
+		Assert.True(host.Tap("RecruitButtonBack"));
+		GuestSearchesAgain();
+		Assert.Equal(0, guest.RoomsListed);
+		Assert.Equal(0, host.InRoom);
+	}
+
+	[Fact]
+	public void AGuestJoiningARoomThatIsGoneSearchesAgain()
+	{
+		HostRecruits();
+		GuestSearches();
+		Assert.True(Until(() => host.Tap("RecruitButtonBack"), host));
+		// The room is gone from the cloud's list; the guest's screen still shows it.
+		Assert.True(Until(() => guest.CloudRooms == 0, host, guest));
+
+		Assert.True(guest.Tap(Room));
+		GuestSearchesAgain();
+	}
+}
+
+/// <summary>The seats of a co-op room: four characters, whoever of the players is short of one plays a second (slot 2).</summary>
+[Collection("Game")]
+public class MultiSeatTest
+{
+	[Fact]
+	public void WithThreePlayersTheFirstPlaysTheFourthSeat()
+	{
+		// A seat is a copy of the player (NtPlayer's copy starts from the signed-in user's, when there is one).
+		var user = Data.UserStatus;
+		Data.UserStatus = null;
+		Data.NetworkMultiPlay = new NetworkMultiPlay();
+		Data.NetworkMultiPlay.Players = new[] { "a", "b", "c" }.Select((id, i) => new NtPlayer(id, id, null, null, true, 1, i + 1)).ToList();
+		Data.UserStatus = user;
+
+		Assert.Equal(new[] { "a:1:1", "b:1:2", "c:1:3", "a:2:1" }, Data.NetworkMultiPlay.PlayerCharacters.Select(p => p.UserId + ":" + p.SlotId + ":" + p.PlayerNumber));
+		Assert.Equal(1, Data.NetworkMultiPlay.Players[0].SlotId);
+	}
+}

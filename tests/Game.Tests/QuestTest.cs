@@ -1,0 +1,112 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using Mirabex;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Single-play quests: from the home screen through the quest top, the chapter and quest lists, the helper and the deck to
+/// quest/start, the bounce battle (shots pulled as touches), quest/result and back home; and the quest rules of the game server
+/// stand-in as the game's own NetworkManager meets them.
+/// </summary>
+[Collection("Game")]
+public class QuestTest
+{
+	static readonly string[] ToHome = { "--frames", "600", "--until", "ScreenHome", "--tap", "TitleBg", "ButtonClose" };
+
+	static void Frames(int n)
+	{
+		for (int i = 0; i < n; i++)
+		{
+			EngineHost.RunFrame();
+			while (EngineHost.PendingRequests > 0) Thread.Sleep(5);
+		}
+	}
+
+	/// <summary>Posts one action as the quest screens do; its end code, or "Error" while the game shows its error window.</summary>
+	static object Post(NetworkManager.Type type, Action setParams)
+	{
+		string end = null;
+		Toolbox.NetworkManager.Setup(type);
+		setParams();
+		Toolbox.NetworkManager.StartCoroutine(Toolbox.NetworkManager.Connect(code => end = code.ToString()));
+		for (int i = 0; i < 200 && end == null && Toolbox.NetworkManager.ConnectProcess() != NetworkTaskBase.ConnectProcessType.Error; i++) Frames(1);
+		return end ?? Toolbox.NetworkManager.ConnectProcess().ToString();
+	}
+
+	static object Start(int questMid) { return Post(NetworkManager.Type.QuestStart, () => Toolbox.NetworkManager.SetParam_QuestStart(false, questMid, 0)); }
+
+	static object Result(int questMid) { return Post(NetworkManager.Type.QuestResult, () => Toolbox.NetworkManager.SetParam_QuestResult(0, questMid, Data.QuestResultPostData)); }
+
+	/// <summary>The taps and pulls of the README's quest run: to the first quest with the first helper, 32 shots pulled straight
+	/// back or a little to either side, 7 s apart, then through the result and the friend offer back home.</summary>
+	static string[] QuestRun()
+	{
+		var args = new List<string> { "--frames", "8000", "--tap", "TitleBg", "ButtonClose", "HomeBottomBtnQuestL", "QuestButton1",
+			"QuestChapterList_1/ListBoard", "QuestList_1/ListBoard", "HelperList_1/ListBoard", "mainButton" };
+		for (int i = 0; i < 32; i++) args.Add("320,800>" + (320 + (i % 3 - 1) * 25) + ",600:7");
+		args.AddRange(new[] { "button1", "ScreenTouch", "320,300:1", "ScreenTouch", "320,300:1", "ScreenTouch", "cancelButton" });
+		return args.ToArray();
+	}
+
+	[Fact]
+	public void TheFirstQuestIsPlayedFromTheHomeScreenThroughTheBattleAndBack()
+	{
+		using (var run = new GameRun())
+		{
+			Assert.Equal(0, run.Start(QuestRun()));
+
+			Assert.Equal(SceneType.Main, run.Ask(() => Toolbox.SceneManager.ActiveSceneType));
+			Assert.Equal("ScreenHome", run.Ask(() => Toolbox.UIManager.ScreenName));
+			// quest/start took the quest's stamina; quest/result paid its experience and opened quest 2.
+			Assert.Equal(21 - 5, run.Ask(() => Data.UserStatus.Stamina));
+			Assert.Equal(10, run.Ask(() => Data.UserStatus.Exp));
+			Assert.Equal(2, run.Ask(() => Data.UserStatus.QuestProgress));
+			Assert.Equal(QuestProgressType.Clear, run.Ask(() => Data.Static.QuestParam.getQuestParam((QuestId)1).GetQuestProgressType()));
+			// All its drops were picked up: 100 spread money, 10 and 20 from the maps, and the last boss's Jiro (30), the newest in the box.
+			Assert.Equal(130, run.Ask(() => Data.QuestResult.Money));
+			Assert.Equal(30, run.Ask(() => Data.UserCharacter.CharacterList.OrderBy(c => c.SlotId).Last().CharaId));
+		}
+	}
+
+	[Fact]
+	public void TheQuestStartedIsPaidOnceAndClearingItOpensTheNext()
+	{
+		using (var run = new GameRun())
+		{
+			Assert.Equal(0, run.Start(ToHome));
+			Assert.Equal("Success", run.Ask(() => Start(1)));
+			// More money is reported than the quest's maps and spread drop (100 + 10 + 20): only those are paid.
+			Assert.Equal("Success", run.Ask(() => { Data.QuestResultPostData.money = 1000; return Result(1); }));
+			Assert.Equal(130, run.Ask(() => Data.QuestResult.Money));
+			Assert.Equal(1000 + 130, run.Ask(() => Data.UserStatus.GameMoney));
+			Assert.Equal(10, run.Ask(() => Data.UserStatus.Exp));
+			Assert.Equal(2, run.Ask(() => Data.UserStatus.QuestProgress));
+			Assert.Equal(QuestProgressType.Clear, run.Ask(() => Data.Static.QuestParam.getQuestParam((QuestId)1).GetQuestProgressType()));
+			Assert.Equal(QuestProgressType.New, run.Ask(() => Data.Static.QuestParam.getQuestParam((QuestId)2).GetQuestProgressType()));
+			// The same start is not paid twice.
+			Assert.Equal("Error", run.Ask(() => Result(1)));
+			Assert.Equal(10, run.Ask(() => Data.UserStatus.Exp));
+		}
+	}
+
+	[Fact]
+	public void AQuestNeedsItsStaminaAndMustBeOpen()
+	{
+		using (var run = new GameRun())
+		{
+			Assert.Equal(0, run.Start(ToHome));
+			for (int i = 0; i < 4; i++) Assert.Equal("Success", run.Ask(() => Start(1)));
+			Assert.Equal(1, run.Ask(() => Data.UserStatus.Stamina));
+			Assert.Equal("Error", run.Ask(() => Start(1)));
+		}
+		using (var run = new GameRun())
+		{
+			Assert.Equal(0, run.Start(ToHome));
+			Assert.Equal("Error", run.Ask(() => Start(3)));
+			Assert.Equal(21, run.Ask(() => Data.UserStatus.Stamina));
+		}
+	}
+}

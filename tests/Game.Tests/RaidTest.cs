@@ -1,0 +1,211 @@
+using System;
+using System.Linq;
+using System.Threading;
+using Mirabex;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Raid events: from the home screen's raid banner to the raid top and its screens, the raid event master and its time
+/// flags as the game reads them from the game server stand-in, and the raid actions' answers.
+/// </summary>
+[Collection("Game")]
+public class RaidTest
+{
+	static readonly string[] ToHome = { "--frames", "600", "--until", "ScreenHome", "--tap", "TitleBg", "ButtonClose" };
+
+	static void Frames(int n)
+	{
+		for (int i = 0; i < n; i++)
+		{
+			EngineHost.RunFrame();
+			while (EngineHost.PendingRequests > 0) Thread.Sleep(5);
+		}
+	}
+
+	/// <summary>Posts one action as the raid screens do; its end code, or "Error" while the game shows its error window.</summary>
+	static object Post(NetworkManager.Type type, Action setParams)
+	{
+		string end = null;
+		Toolbox.NetworkManager.Setup(type);
+		setParams();
+		Toolbox.NetworkManager.StartCoroutine(Toolbox.NetworkManager.Connect(code => end = code.ToString()));
+		for (int i = 0; i < 200 && end == null && Toolbox.NetworkManager.ConnectProcess() != NetworkTaskBase.ConnectProcessType.Error; i++) Frames(1);
+		return end ?? Toolbox.NetworkManager.ConnectProcess().ToString();
+	}
+
+	[Fact]
+	public void TheRaidBannerLeadsToTheOpenEventsScreensAndItsRaidQuest()
+	{
+		using (var run = new GameRun())
+		{
+			Assert.Equal(0, run.Start("--frames", "600", "--until", "ScreenBattle", "--tap", "TitleBg", "ButtonClose", "raidBanner",
+				"rankingButton", "BackButton", "rewardButton", "BackButton", "helpButton", "BackButton", "logButton", "BackButton",
+				"questButton", "QuestList_1/ListBoard", "HelperList_1/ListBoard", "mainButton"));
+
+			// The ended event comes first in the master; the open one is offered.
+			Assert.Equal(2, run.Ask(() => Data.DataRaidEventInfo.GetOpenEvent().EventId));
+			// A player without raid points has no rank.
+			Assert.Equal(0, run.Ask(() => Data.DataRaidEventInfo.GetMyRankingRank()));
+			Assert.Equal("1st - 10th: 11,50000ルピー", run.Ask(() => Data.DataRaidRewardManager.DataRaidRewardList[0].CategoryName + ": "
+				+ string.Join(",", Data.DataRaidRewardManager.DataRaidRewardList[0].DataRaidRewardList.Select(r => r.RewardType == DropItemType.character ? r.RewardId.ToString() : r.GetRewardName()))));
+			Assert.Equal(0, run.Ask(() => Data.DataRaidHistory.RaidHistoryList.Length));
+			Assert.Null(run.Ask(() => Data.DataRaidEventInfo.HelpRaidInfo));
+			// The raid quest found the player's own raid boss.
+			Assert.True((bool)run.Ask(() => Data.SelectQuestInfo.IsRaidEventQuest));
+			Assert.Equal("Great Dragon 50000", run.Ask(() => Data.DataRaidEventInfo.SelectQuestRaidInfo.GetRaidBossParam().Name + " " + Data.DataRaidEventInfo.SelectQuestRaidInfo.HpNow));
+		}
+	}
+
+	static object Result(bool win, int damage)
+	{
+		return Post(NetworkManager.Type.RaidEventResult, () => Toolbox.NetworkManager.SetParam_RaidResult("2", "", win, damage, Data.DataRaidEventInfo.SelectQuestRaidInfo.RaidId));
+	}
+
+	static string Score() { return Data.DataRaidResult.RaidScore + "/" + Data.DataRaidResult.RaidScoreTotal + (Data.DataRaidResult.IsWin ? " beaten" : "") + " rank " + Data.DataRaidResult.RaidRanking; }
+
+	[Fact]
+	public void ABattlesDamageIsItsPointsUntilTheBossFallsAndAFallenRaidIsOver()
+	{
+		using (var run = new GameRun())
+		{
+			Assert.Equal(0, run.Start(ToHome));
+
+			// The raid quest finds the user's raid: level 1, the boss's full HP.
+			Assert.Equal("Success", run.Ask(() => Post(NetworkManager.Type.QuestStart, () => Toolbox.NetworkManager.SetParam_QuestStart(true, 9011))));
+			Assert.Equal("1 50000/50000", run.Ask(() => Data.DataRaidEventInfo.SelectQuestRaidInfo.Level + " " + Data.DataRaidEventInfo.SelectQuestRaidInfo.HpNow + "/" + Data.DataRaidEventInfo.SelectQuestRaidInfo.HpMax));
+			Assert.Equal("Success", run.Ask(() => Result(false, 20000)));
+			Assert.Equal("20000/20000 rank 1", run.Ask(() => Score()));
+			Assert.Equal(30000, run.Ask(() => Data.DataRaidEventInfo.MyRaidInfo.HpNow));
+			// A won battle takes what HP is left, whatever damage is reported.
+			Assert.Equal("Success", run.Ask(() => Result(true, 99999)));
+			Assert.Equal("30000/50000 beaten rank 1", run.Ask(() => Score()));
+			Assert.Null(run.Ask(() => Data.DataRaidEventInfo.MyRaidInfo));
+			// The won battle's screen, as the quest result opens it, counts up to the result.
+			Assert.Equal("Points 30000,Host share 0,Total 50000,Rank 1", run.Ask(() =>
+			{
+				Toolbox.UIManager.SetNextScreen("ScreenRaidResultWin");
+				Frames(150);
+				return string.Join(",", new[] { "getPoint", "friendPoint", "totalPoint", "ranking" }.Select(n => GameObject.Find(n).GetComponent<UILabel>().text));
+			}));
+
+			Assert.Equal("Success", run.Ask(() => Post(NetworkManager.Type.RaidRanking, () => Toolbox.NetworkManager.SetParam_RaidRankingData("2"))));
+			Assert.Equal("1:50000", run.Ask(() => Data.DataRaidEventInfo.GetMyRankingRank() + ":" + Data.DataRaidEventInfo.GetMyRankingScore()));
+			Assert.Equal("Success", run.Ask(() => Post(NetworkManager.Type.RaidHistory, () => Toolbox.NetworkManager.SetParam_RaidHistory("2"))));
+			Assert.Equal("30000 True,20000 False", run.Ask(() => string.Join(",", Data.DataRaidHistory.RaidHistoryList.Select(h => h.GetPoint + " " + h.isBeatDown))));
+			// The next raid found is a level up, with twice the HP; the fallen one takes no more battles.
+			Assert.Equal("Success", run.Ask(() => Post(NetworkManager.Type.QuestStart, () => Toolbox.NetworkManager.SetParam_QuestStart(true, 9011))));
+			Assert.Equal("2 100000", run.Ask(() => Data.DataRaidEventInfo.SelectQuestRaidInfo.Level + " " + Data.DataRaidEventInfo.SelectQuestRaidInfo.HpMax));
+			Assert.Equal("Error", run.Ask(() => Post(NetworkManager.Type.RaidEventResult, () => Toolbox.NetworkManager.SetParam_RaidResult("2", "", true, 1, Data.DataRaidEventInfo.SelectQuestRaidInfo.RaidId - 1))));
+		}
+	}
+
+	/// <summary>A second user signs in on another player, against the same server.</summary>
+	static GameRun.Player SecondPlayer(out AppDomain domain)
+	{
+		domain = AppDomain.CreateDomain("second", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory });
+		var player = (GameRun.Player)domain.CreateInstanceAndUnwrap(typeof(GameRun.Player).Assembly.FullName, typeof(GameRun.Player).FullName);
+		Assert.Equal(0, player.Start(System.IO.Path.Combine(GameRun.Repository(), "Resources"), ToHome));
+		return player;
+	}
+
+	/// <summary>Taps the named objects in turn, each under the object named before the slash, as a user does.</summary>
+	static object Taps(params string[] names)
+	{
+		foreach (string name in names)
+		{
+			Frames(40);
+			string[] path = name.Split('/');
+			EngineHost.Tap(GarbezaUIUtility.FindChildRecursively(GameObject.Find(path[0]).transform, path[1]).gameObject);
+		}
+		Frames(40);
+		return Toolbox.UIManager.ScreenName;
+	}
+
+	static string Id(string who) { return Environment.GetEnvironmentVariable("RAID_" + who); }
+
+	[Fact]
+	public void AFriendAskedForHelpJoinsTheRaidAtHalfTheStaminaAndHalfItsPointsGoToTheHost()
+	{
+		using (var run = new GameRun())
+		{
+			Assert.Equal(0, run.Start(ToHome));
+			AppDomain second;
+			var b = SecondPlayer(out second);
+			try
+			{
+				Environment.SetEnvironmentVariable("RAID_A", (string)run.Ask(() => Data.UserStatus.UserId));
+				Environment.SetEnvironmentVariable("RAID_B", (string)b.Ask(() => Data.UserStatus.UserId));
+				Assert.Equal("Success", run.Ask(() => Post(NetworkManager.Type.RequestFriend, () => Toolbox.NetworkManager.SetParam_RequestFriend(Id("B")))));
+				Assert.Equal("Success", b.Ask(() => Post(NetworkManager.Type.GrantFriend, () => Toolbox.NetworkManager.SetParam_GrantFriend(Id("A")))));
+				Assert.Equal("Success", run.Ask(() => Post(NetworkManager.Type.ToHome, () => Toolbox.NetworkManager.SetParam_ToHome())));
+
+				// A finds a raid and loses to it; the lost raid's screen, as the quest result opens it, lists A's friends and
+				// its help button asks them.
+				Assert.Equal("Success", run.Ask(() => Post(NetworkManager.Type.QuestStart, () => Toolbox.NetworkManager.SetParam_QuestStart(true, 9011))));
+				Assert.Equal("Success", run.Ask(() => Result(false, 10000)));
+				Assert.Equal("Friend", run.Ask(() =>
+				{
+					Toolbox.UIManager.SetNextScreen("ScreenRaidResultLose");
+					Frames(40);
+					string friend = GarbezaUIUtility.FindChildRecursively(GameObject.Find("RaidResultListBoard_1").transform, "friendText").GetComponent<UILabel>().text;
+					Taps("RaidResultLoseButton/helpButton");
+					return friend;
+				}));
+
+				// Back home, B has a new help request; from the raid top B picks it and joins A's raid.
+				Assert.Equal("Success", b.Ask(() => Post(NetworkManager.Type.ToHome, () => Toolbox.NetworkManager.SetParam_ToHome())));
+				Assert.True((bool)b.Ask(() => Data.DataRaidEventInfo.IsNewHelp()));
+				Assert.Equal("ScreenRaidHelpList HP 40000/50000", b.Ask(() => Taps("HomeBottomRaid/raidBanner", "RaidTop/helpButton") + " "
+					+ GarbezaUIUtility.FindChildRecursively(GameObject.Find("RaidList_1").transform, "raidHP").GetComponent<UILabel>().text));
+				Assert.Equal("ScreenQuestDeck", b.Ask(() => Taps("RaidList_1/ListBoard", "HelperList_1/ListBoard")));
+				b.Ask(() => Taps("Deck/mainButton"));
+				Assert.Equal(Id("A") + " 16", b.Ask(() => Data.DataRaidEventInfo.SelectQuestRaidInfo.HostUserId + " " + Data.UserStatus.Stamina));
+				Assert.Equal("Success", b.Ask(() => Result(false, 8000)));
+				Assert.Equal("8000 host 4000", b.Ask(() => Data.DataRaidResult.RaidScore + (Data.DataRaidResult.IsHost ? " is host" : " host ") + Data.DataRaidResult.HostRaidScore));
+
+				Assert.Equal("Success", run.Ask(() => Post(NetworkManager.Type.RaidRanking, () => Toolbox.NetworkManager.SetParam_RaidRankingData("2"))));
+				Assert.Equal(Id("A") + ":14000," + Id("B") + ":8000", run.Ask(() => string.Join(",", Data.DataRaidEventInfo.TopRankingList.Select(r => r.UserID + ":" + r.Score))));
+			}
+			finally { AppDomain.Unload(second); }
+		}
+	}
+
+	[Fact]
+	public void AnEventIsOfferedFromItsStartUntilJustBeforeItsEnd()
+	{
+		using (var run = new GameRun())
+		{
+			Assert.Equal(0, run.Start(ToHome));
+
+			// The server's time flags, read against the server's clock: the raid chapter of the ended event is closed.
+			Assert.False((bool)run.Ask(() => Data.Static.EventQuestChapterParam.getChapterParam(900).IsPlayable()));
+			Assert.True((bool)run.Ask(() => Data.Static.EventQuestChapterParam.getChapterParam(901).IsPlayable()));
+			Assert.Equal("2,2,none,none", run.Ask(() =>
+			{
+				var flags = Data.Static.TimeFlagParam;
+				var unit = flags.DataList.Values.Single(u => u.time_flag_id == "raid_002");
+				DateTime start = unit.StartDate + unit.StartTime, end = start + unit.EffectiveTime;
+				Func<DateTime, string> offered = at =>
+				{
+					flags.Init(at);
+					var open = Data.DataRaidEventInfo.GetOpenEvent();
+					return open == null ? "none" : open.EventId.ToString();
+				};
+				return string.Join(",", offered(start), offered(end.AddSeconds(-1)), offered(end), offered(start.AddSeconds(-1)));
+			}));
+		}
+	}
+
+	[Fact]
+	public void AskingForHelpWithoutARaidIsRefusedWithTheServersMessage()
+	{
+		using (var run = new GameRun())
+		{
+			Assert.Equal(0, run.Start(ToHome));
+
+			Assert.Equal("Error", run.Ask(() => Post(NetworkManager.Type.RaidSendHelp, () => Toolbox.NetworkManager.SetParam_RaidSendHelp("2", new string[0]))));
+			Assert.True((bool)run.Ask(() => UnityEngine.Object.FindObjectsOfType<UILabel>().Any(l => l.text.EndsWith("\nno raid to ask help for"))));
+		}
+	}
+}
