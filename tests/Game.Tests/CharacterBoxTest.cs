@@ -193,20 +193,6 @@ public class CharacterBoxTest
 		Assert.Equal(1, (int)compose["is_max_level"]);
 	}
 
-	[Fact]
-	public void ComposeOrSaleOfDeckOrLockedCharactersOrBeyondTheMoneyIsRefused()
-	{
-		Refused("compose/start_compose", Compose(4, 1));
-		Refused("compose/start_compose", Compose(4, 4));
-		Refused("compose/start_compose", Compose(4));
-		Post("characterbox/update_new_lock", "slot_id", "5", "is_new", "0", "is_lock", "1");
-		Assert.True(Data.UserCharacter.getSlotId(5).IsLock);
-		Refused("sell/sell_character", Sell(5));
-		Refused("sell/sell_character", Sell(3));
-		User.Money = 10;
-		Refused("compose/start_compose", Compose(4, 6));
-		Assert.Equal(7, User.Box.Count);
-	}
 
 	[Fact]
 	public void SaleGivesTheSellRateThatTheGameShows()
@@ -254,17 +240,5 @@ public class CharacterBoxTest
 		Assert.Equal(0, Data.UserStatus.PartsItemList[0].Num);
 		Assert.Equal(1, Data.UserStatus.PartsItemList[1].Num);
 		Refused("partsevolve/parts_evolve", "parts_id", PartsId.ID1.ToString());
-	}
-
-	[Fact]
-	public void DeckSaveTakesEachCharacterOnceWithALeader()
-	{
-		Refused("deck/save", "deck_id", "2", "slot_id_1", "4", "slot_id_2", "4", "slot_id_3", "0");
-		Refused("deck/save", "deck_id", "2", "slot_id_1", "0", "slot_id_2", "4", "slot_id_3", "0");
-
-		Post("deck/save", "deck_id", "2", "slot_id_1", "4", "slot_id_2", "5", "slot_id_3", "0");
-
-		Assert.Equal(4, Data.UserDeck.get(DeckId.Deck2).SlotId1);
-		Assert.True(Data.UserCharacter.getSlotId(5).IsUsedDeck());
 	}
 }

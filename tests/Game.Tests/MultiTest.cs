@@ -26,8 +26,6 @@ public class MultiTest : IDisposable
 		public int Start(string resources, params string[] args)
 		{
 			EngineHost.ResourcesFolder = resources;
-			// Views name NGUI's components, which the engine finds among the assemblies loaded in this domain.
-			Assembly.Load("Assembly-CSharp-firstpass");
 			return Program.Main(args);
 		}
 

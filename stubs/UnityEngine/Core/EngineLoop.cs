@@ -65,12 +65,26 @@ namespace UnityEngine
 		}
 
 		static readonly Dictionary<string, Type> typeCache = new Dictionary<string, Type>();
+		static bool scriptAssembliesLoaded;
+
+		// Unity loads every script assembly at start; here those that the loaded scripts reference are loaded on first need.
+		static void LoadScriptAssemblies()
+		{
+			if (scriptAssembliesLoaded) return;
+			scriptAssembliesLoaded = true;
+			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+				if (Array.Exists(asm.GetReferencedAssemblies(), r => r.Name == "UnityEngine"))
+					foreach (var reference in asm.GetReferencedAssemblies())
+						try { System.Reflection.Assembly.Load(reference); } catch (System.IO.IOException) { }
+		}
+
 		internal static Type FindType(string name) { return FindType(name, typeof(Component)); }
 		internal static Type FindType(string name, Type baseType)
 		{
 			Type t;
 			string key = baseType.Name + ":" + name;
 			if (typeCache.TryGetValue(key, out t)) return t;
+			LoadScriptAssemblies();
 			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
 			{
 				Type[] types;
