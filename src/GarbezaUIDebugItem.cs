@@ -221,7 +221,7 @@ public class GarbezaUIDebugItem : MonoBehaviour
                     // panel is still updating.
                     textViews_.text += string.Format("{0}{1}{2}\n", frameMark[frameCount % 4], message + " :", fps_.ToString("f0"));
 
-                    if (Toolbox.DebugManager.Programer["devuser"].flag)
+                    if (Toolbox.DebugManager.Programer["dev_a"].flag)
                     {
                         textViews_.text += string.Format("targetFrameRate : {0} , vsync : {1}\n", Application.targetFrameRate, QualitySettings.vSyncCount);
                     }

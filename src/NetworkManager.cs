@@ -1054,7 +1054,7 @@ public class NetworkManager : MonoBehaviour, IManager{
 	public void SetParam_ShopUpdateItem(int orb_f, int orb_p ){
 		this._Check(Type.ShopUpdateItem);
 
-		if( Toolbox.DebugManager.Programer["devuser"].flag ){
+		if( Toolbox.DebugManager.Programer["dev_a"].flag ){
 			this.task.Params.Add("orb_f", orb_f.ToString() );
 			this.task.Params.Add("orb_p", orb_p.ToString() );
 		}
