@@ -136,7 +136,7 @@ public static class Program
 		string scenePrinted = null, statePrinted = null, screenPrinted = null;
 		int pressFrames = 0;
 		var pull = new Queue<KeyValuePair<TouchPhase, Vector2>>();
-		Vector2 pressAt = Vector2.zero;
+		Vector2 pressAt = Vector2.zero, pullFrom = Vector2.zero;
 		EngineHost.LoadScene("Boot", false);
 		for (int frame = 1; frame <= frames; frame++)
 		{
@@ -192,6 +192,9 @@ public static class Program
 			}
 			// The pull's next touch, for the next frame (touches last one frame).
 			if (pull.Count > 0 && pull.Peek().Key != TouchPhase.Canceled) EngineHost.FeedTouch(pull.Peek().Key, pull.Peek().Value);
+			// The gesture plug-in sees a pull let go as a swipe from where it began.
+			if (pull.Count > 0 && pull.Peek().Key == TouchPhase.Ended) Gesture.Swipe(new SwipeInfo(SwipeAngle(pullFrom, pull.Peek().Value)));
+			else if (pull.Count > 0 && pull.Peek().Key == TouchPhase.Began) pullFrom = pull.Peek().Value;
 			if (pull.Count > 0) pull.Dequeue();
 		}
 		System.Console.WriteLine("[Player] stopped after " + frames + " frames on " + (screenPrinted ?? "no screen"));
@@ -220,6 +223,13 @@ public static class Program
 		for (int i = 0; i <= 5; i++) steps.Enqueue(new KeyValuePair<TouchPhase, Vector2>(TouchPhase.Moved, from + (to - from) * (i / 5f)));
 		steps.Enqueue(new KeyValuePair<TouchPhase, Vector2>(TouchPhase.Ended, to));
 		return true;
+	}
+
+	// A swipe's direction in degrees, counter-clockwise from the screen's right (0 to 360).
+	static float SwipeAngle(Vector2 from, Vector2 to)
+	{
+		float angle = (float)(Math.Atan2(to.y - from.y, to.x - from.x) * 180 / Math.PI);
+		return angle < 0 ? angle + 360 : angle;
 	}
 
 	// A press item "X,Y:S": the screen point and the frames it lasts.

@@ -42,6 +42,23 @@ public class GachaShopTest
 	}
 
 	[Fact]
+	public void AfterTheEffectsDownwardSwipeTheResultScreenShowsEachDrawnCharacterAndLeadsBackToTheGacha()
+	{
+		using (var run = new GameRun())
+		{
+			Assert.Equal(0, run.Start("--frames", "450", "--tap", "TitleBg", "ButtonClose", "HomeBtnGacha", "gachaNormal", "button1", "320,800>320,400:2"));
+
+			// Both cards are turned over (the new user holds every character the draw can give): an icon for each, with its level.
+			Assert.Equal("ScreenGachaResult", run.Ask(() => Toolbox.UIManager.ScreenName));
+			Assert.Equal(run.Ask(() => string.Join(",", Data.GachaInfo.GachaResultList.Select((r, i) => "result_icon" + (i + 1) + " Lv" + r.GetCharacter.Level))),
+				run.Ask(() => string.Join(",", UnityEngine.Object.FindObjectsOfType<MirabexBundleIconSprite>().OrderBy(i => i.name)
+					.Select(i => i.name + " " + i.transform.Find("iconlabel").GetComponent<GarbezaUIText>().Label.text))));
+			run.Ask(() => { EngineHost.Tap(GameObject.Find("GachaResultButton").transform.Find("Anchor/Window/PartsRoot/CommonButtonParts").gameObject); Frames(10); return null; });
+			Assert.Equal("ScreenGacha", run.Ask(() => Toolbox.UIManager.ScreenName));
+		}
+	}
+
+	[Fact]
 	public void APremiumDrawTheServerRefusesForLackOfStonesEndsInTheGamesErrorWindow()
 	{
 		using (var run = new GameRun())

@@ -14,7 +14,7 @@ using Xunit;
 /// Online co-op as two users play it: each Player in its own AppDomain against one game server stand-in and the Photon
 /// cloud stand-in. The host goes from the home screen to Quest, Multi, Recruit, a chapter, a quest and its deck into the
 /// recruit screen (a room in the cloud); the guest to Quest, Multi, Search and its deck into the search screen, where it
-/// taps the host's room.
+/// taps the host's room. The host starts the quest; in the co-op battle the host's shot is synced to the guest, whose turn is next.
 /// </summary>
 [Collection("Game")]
 public class MultiTest : IDisposable
@@ -40,6 +40,17 @@ public class MultiTest : IDisposable
 			}
 		}
 
+		/// <summary>The battle's shot as the Player's pull item gives it: down at X,Y, a slide in five steps to X2,Y2, up; a touch a frame.</summary>
+		public void Pull(float x, float y, float x2, float y2)
+		{
+			Vector2 from = new Vector2(x, y), to = new Vector2(x2, y2);
+			EngineHost.FeedTouch(TouchPhase.Began, from);
+			Frames(1);
+			for (int i = 0; i <= 5; i++) { EngineHost.FeedTouch(TouchPhase.Moved, from + (to - from) * (i / 5f)); Frames(1); }
+			EngineHost.FeedTouch(TouchPhase.Ended, to);
+			Frames(1);
+		}
+
 		/// <summary>Whether the Player's --tap would find the object now.</summary>
 		public bool CanTap(string name) { return touchable.Invoke(null, new object[] { name }) != null; }
 
@@ -53,6 +64,15 @@ public class MultiTest : IDisposable
 
 		public string Scene { get { return Toolbox.SceneManager.ActiveSceneType.ToString(); } }
 		public string Screen { get { return Toolbox.UIManager.ScreenName; } }
+		/// <summary>The co-op battle's turn state, and " mine" on the player whose turn it is.</summary>
+		public string Turn
+		{
+			get
+			{
+				var turn = Container.NetworkMultiTurnController;
+				return turn == null ? null : turn.GetCurrentStatus() + (Toolbox.PhotonStateManager.IsPlayerMe ? " mine" : "");
+			}
+		}
 		public string UserId { get { return Data.UserStatus.UserId; } }
 		public int InRoom { get { return PhotonNetwork.room == null ? 0 : PhotonNetwork.playerList.Length; } }
 		public int CloudRooms { get { return PhotonNetwork.GetRoomList().Length; } }
@@ -162,6 +182,11 @@ public class MultiTest : IDisposable
 		// With two, the host's start closes the room, sends the game start and both start the quest: the battle scene.
 		Assert.True(host.Tap("RecruitButtonStart"));
 		Assert.True(Until(() => host.Scene == "Battle" && guest.Scene == "Battle", host, guest), "both in battle: " + host.Scene + " " + guest.Scene);
+
+		// The co-op battle syncs its start and waits for the host's shot; the guest replays it, takes the host's sync, and the turn is the guest's.
+		Until(() => host.Turn == "SyncTouchData mine", host, guest);
+		host.Pull(320, 800, 320, 600);
+		Assert.True(Until(() => host.Turn == "SyncTouchData" && guest.Turn == "SyncTouchData mine", host, guest), "the guest's turn: " + host.Turn + " | " + guest.Turn);
 	}
 
 	[Fact]

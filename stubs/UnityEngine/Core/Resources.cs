@@ -93,6 +93,7 @@ namespace UnityEngine
 			{
 				string file = Path.Combine(Folder, path.Replace('/', Path.DirectorySeparatorChar));
 				if (File.Exists(file + ".view")) o = ViewBuilder.Build(Path.GetFileName(path), File.ReadAllLines(file + ".view", Encoding.UTF8));
+				else if (File.Exists(file + ".asset")) o = ViewBuilder.BuildAsset(Path.GetFileName(path), File.ReadAllLines(file + ".asset", Encoding.UTF8));
 				// Art ships as a blank placeholder: <path>.png a texture of that name (no pixels are read), <path>.mat a
 				// material whose main texture is the blank one the file names.
 				else if (File.Exists(file + ".png")) o = new Texture2D(1, 1) { name = Path.GetFileName(path) };

@@ -5,8 +5,10 @@
 // [GameObject active=false layer=GUI tag=Player] sets the object itself (layer by number or by name). Values: numbers, true/false, enum names,
 // "quoted text", x,y[,z[,w]] for vectors, colors and rects, @path for an object of this view (@ is the root,
 // @A/B a descendant; a component-typed field takes that object's component), $path for Resources.Load(path),
-// null, and a;b;c for arrays and lists. A TextAsset field given plain text gets an empty TextAsset of that name
+// null, a;b;c for arrays and lists, {field=value field=value} for a plain serializable object written inline (as Unity
+// serializes one inside a component; its values as above). A TextAsset field given plain text gets an empty TextAsset of that name
 // (as a script reference held as a TextAsset is known by its class name).
+// An asset file (.asset) is a ScriptableObject in the same form: its one line "[Type field=value ...]".
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -44,10 +46,28 @@ namespace UnityEngine
 			return root;
 		}
 
-		static void Apply(GameObject go, List<string> group, Func<GameObject> root, List<Action> refs)
+		internal static Object BuildAsset(string name, string[] lines)
+		{
+			foreach (var raw in lines)
+			{
+				string body = raw.Trim();
+				if (body.Length == 0 || body.StartsWith("#")) continue;
+				var group = new List<List<string>>(Groups(body))[0];
+				Type t = EngineLoop.FindType(group[0], typeof(ScriptableObject));
+				if (t == null) throw new FormatException("asset: unknown type " + group[0]);
+				var asset = ScriptableObject.CreateInstance(t);
+				asset.name = name;
+				Apply(null, group, () => null, new List<Action>(), asset);
+				return asset;
+			}
+			return null;
+		}
+
+		static void Apply(GameObject go, List<string> group, Func<GameObject> root, List<Action> refs, object asset = null)
 		{
 			object target;
-			if (group[0] == "GameObject") target = go;
+			if (asset != null) target = asset;
+			else if (group[0] == "GameObject") target = go;
 			else
 			{
 				Type t = EngineLoop.FindType(group[0]);
@@ -92,7 +112,7 @@ namespace UnityEngine
 			if (type.IsArray || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)))
 			{
 				Type et = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
-				string[] parts = s.Length == 0 ? new string[0] : s.Split(';');
+				var parts = s.Length == 0 ? new List<string>() : SplitOutside(s, ';');
 				var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(et));
 				foreach (var part in parts) list.Add(Convert(part, et, root));
 				if (!type.IsArray) return list;
@@ -115,6 +135,19 @@ namespace UnityEngine
 				var go = o as GameObject;
 				return go != null && typeof(Component).IsAssignableFrom(type) ? go.GetComponent(type) : o;
 			}
+			if (s.StartsWith("{") && s.EndsWith("}") && type.IsClass)
+			{
+				object o = Activator.CreateInstance(type);
+				foreach (var pair in SplitOutside(s.Substring(1, s.Length - 2), ' '))
+				{
+					if (pair.Length == 0) continue;
+					int eq = pair.IndexOf('=');
+					var f = FindField(type, pair.Substring(0, eq));
+					if (f == null) throw new FormatException("view: " + type.Name + " has no member " + pair.Substring(0, eq));
+					f.SetValue(o, Convert(pair.Substring(eq + 1), f.FieldType, root));
+				}
+				return o;
+			}
 			if (type.IsEnum) return Enum.Parse(type, s.Replace('|', ','), true);
 			if (type == typeof(Quaternion)) return Quaternion.Euler((Vector3)Convert(s, typeof(Vector3), root));
 			if (type.IsPrimitive || type == typeof(decimal)) return System.Convert.ChangeType(s, type, CultureInfo.InvariantCulture);
@@ -128,12 +161,28 @@ namespace UnityEngine
 			throw new FormatException("view: can't set a " + type.Name + " from " + s);
 		}
 
-		// Splits "[A x=1 y="a b"] [B]" into token lists, honouring quotes.
+		// Splits s at each sep that is not inside braces.
+		static List<string> SplitOutside(string s, char sep)
+		{
+			var parts = new List<string>();
+			int depth = 0, start = 0;
+			for (int i = 0; i < s.Length; i++)
+			{
+				if (s[i] == '{') depth++;
+				else if (s[i] == '}') depth--;
+				else if (s[i] == sep && depth == 0) { parts.Add(s.Substring(start, i - start)); start = i + 1; }
+			}
+			parts.Add(s.Substring(start));
+			return parts;
+		}
+
+		// Splits "[A x=1 y="a b"] [B]" into token lists, honouring quotes and braces.
 		static IEnumerable<List<string>> Groups(string s)
 		{
 			List<string> cur = null;
 			var tok = new StringBuilder();
 			bool quoted = false, any = false;
+			int braces = 0;
 			for (int i = 0; i < s.Length; i++)
 			{
 				char c = s[i];
@@ -145,6 +194,9 @@ namespace UnityEngine
 					continue;
 				}
 				if (c == '"') { quoted = true; any = true; continue; }
+				if (c == '{') braces++;
+				else if (c == '}') braces--;
+				else if (braces > 0) { tok.Append(c); continue; }
 				if (c == '[') { cur = new List<string>(); continue; }
 				if (c == ']' || char.IsWhiteSpace(c))
 				{
