@@ -1,9 +1,9 @@
 using System;
 using System.Linq;
-using System.Threading;
 using Mirabex;
 using UnityEngine;
 using Xunit;
+using static GameRun;
 
 /// <summary>
 /// The gacha and the shop: from the home screen through the global menu to the draws (gacha/*) and to the stone shop,
@@ -13,15 +13,6 @@ using Xunit;
 public class GachaShopTest
 {
 	static readonly string[] ToGacha = { "--frames", "600", "--until", "ScreenGacha", "--tap", "TitleBg", "ButtonClose", "HomeBtnGacha" };
-
-	static void Frames(int n)
-	{
-		for (int i = 0; i < n; i++)
-		{
-			EngineHost.RunFrame();
-			while (EngineHost.PendingRequests > 0) Thread.Sleep(5);
-		}
-	}
 
 	[Fact]
 	public void TheFriendPointDrawPutsTwoNewCharactersOfItsPoolIntoTheBox()

@@ -4,6 +4,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
+using System.Threading;
 using UnityEngine;
 
 /// <summary>
@@ -36,17 +37,35 @@ public sealed class GameRun : IDisposable
 
 	public GameRun()
 	{
+		server = StartServer();
+		domain = AppDomain.CreateDomain("player", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory });
+		Game = (Player)domain.CreateInstanceAndUnwrap(typeof(Player).Assembly.FullName, typeof(Player).FullName);
+	}
+
+	/// <summary>Starts the game server stand-in on a free port and points the game's server names at it (GAME_HOSTS).</summary>
+	public static Process StartServer()
+	{
 		var probe = new TcpListener(IPAddress.Loopback, 0);
 		probe.Start();
 		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 		probe.Stop();
 		string dir = AppDomain.CurrentDomain.BaseDirectory;
-		server = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(dir, "GameServer.exe") + "\" " + port + " \"" + Path.Combine(Repository(), "stubs", "GameServer", "master.json") + "\"")
+		var server = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(dir, "GameServer.exe") + "\" " + port + " \"" + Path.Combine(Repository(), "stubs", "GameServer", "master.json") + "\"")
 			{ UseShellExecute = false, RedirectStandardOutput = true });
 		server.StandardOutput.ReadLine();
 		Environment.SetEnvironmentVariable("GAME_HOSTS", "app.game-server.example=127.0.0.1:" + port + ",resource.game-server.example=127.0.0.1:" + port);
-		domain = AppDomain.CreateDomain("player", null, new AppDomainSetup { ApplicationBase = dir });
-		Game = (Player)domain.CreateInstanceAndUnwrap(typeof(Player).Assembly.FullName, typeof(Player).FullName);
+		return server;
+	}
+
+	/// <summary>Starts Photon's cloud stand-in on a free port and points the game's Photon client at it (PHOTON_CLOUD).</summary>
+	public static Process StartCloud()
+	{
+		var cloud = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PhotonCloud.exe") + "\" 0")
+			{ UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+		string line = cloud.StandardOutput.ReadLine();
+		if (line == null) throw new Exception(cloud.StandardError.ReadToEnd());
+		Environment.SetEnvironmentVariable("PHOTON_CLOUD", "127.0.0.1:" + line.Substring(line.LastIndexOf(':') + 1));
+		return cloud;
 	}
 
 	/// <summary>Runs Player.exe's command line; its exit code (0: the --until screen opened).</summary>
@@ -56,6 +75,30 @@ public sealed class GameRun : IDisposable
 	}
 
 	public object Ask(Func<object> question) { return Game.Ask(question); }
+
+	/// <summary>Player.exe's command line from the title to the home screen.</summary>
+	public static readonly string[] ToHome = { "--frames", "600", "--until", "ScreenHome", "--tap", "TitleBg", "ButtonClose" };
+
+	/// <summary>Runs frames as the player does, waiting for the server between them (on the player's side).</summary>
+	public static void Frames(int n)
+	{
+		for (int i = 0; i < n; i++)
+		{
+			EngineHost.RunFrame();
+			while (EngineHost.PendingRequests > 0) Thread.Sleep(5);
+		}
+	}
+
+	/// <summary>Posts one action as the game's screens do (on the player's side); its end code, or "Error" while the game shows its error window.</summary>
+	public static object Post(NetworkManager.Type type, Action setParams)
+	{
+		string end = null;
+		Toolbox.NetworkManager.Setup(type);
+		setParams();
+		Toolbox.NetworkManager.StartCoroutine(Toolbox.NetworkManager.Connect(code => end = code.ToString()));
+		for (int i = 0; i < 200 && end == null && Toolbox.NetworkManager.ConnectProcess() != NetworkTaskBase.ConnectProcessType.Error; i++) Frames(1);
+		return end ?? Toolbox.NetworkManager.ConnectProcess().ToString();
+	}
 
 	public void Dispose()
 	{

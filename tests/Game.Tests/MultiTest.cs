@@ -2,8 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using Mirabex;
@@ -19,15 +17,9 @@ using Xunit;
 [Collection("Game")]
 public class MultiTest : IDisposable
 {
-	public class Player : MarshalByRefObject
+	public class Player : GameRun.Player
 	{
 		static readonly MethodInfo touchable = typeof(Program).GetMethod("Touchable", BindingFlags.NonPublic | BindingFlags.Static);
-
-		public int Start(string resources, params string[] args)
-		{
-			EngineHost.ResourcesFolder = resources;
-			return Program.Main(args);
-		}
 
 		/// <summary>Frames after the command line's, in real time as the Player runs them while connected to the cloud.</summary>
 		public void Frames(int n)
@@ -93,20 +85,9 @@ public class MultiTest : IDisposable
 
 	public MultiTest()
 	{
-		string dir = AppDomain.CurrentDomain.BaseDirectory;
-		var probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		server = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(dir, "GameServer.exe") + "\" " + port + " \"" + Path.Combine(GameRun.Repository(), "stubs", "GameServer", "master.json") + "\"")
-			{ UseShellExecute = false, RedirectStandardOutput = true });
-		server.StandardOutput.ReadLine();
-		Environment.SetEnvironmentVariable("GAME_HOSTS", "app.game-server.example=127.0.0.1:" + port + ",resource.game-server.example=127.0.0.1:" + port);
-		cloud = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(dir, "PhotonCloud.exe") + "\" 0")
-			{ UseShellExecute = false, RedirectStandardOutput = true });
-		string line = cloud.StandardOutput.ReadLine();
-		Environment.SetEnvironmentVariable("PHOTON_CLOUD", "127.0.0.1:" + line.Substring(line.LastIndexOf(':') + 1));
-		var setup = new AppDomainSetup { ApplicationBase = dir };
+		server = GameRun.StartServer();
+		cloud = GameRun.StartCloud();
+		var setup = new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory };
 		hostDomain = AppDomain.CreateDomain("host", null, setup);
 		guestDomain = AppDomain.CreateDomain("guest", null, setup);
 		host = (Player)hostDomain.CreateInstanceAndUnwrap(typeof(Player).Assembly.FullName, typeof(Player).FullName);

@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using Mirabex;
@@ -57,13 +56,8 @@ public class PhotonMeetingTest : IDisposable
 
 	public PhotonMeetingTest()
 	{
-		string dir = AppDomain.CurrentDomain.BaseDirectory;
-		cloud = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(dir, "PhotonCloud.exe") + "\" 0")
-			{ UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
-		string line = cloud.StandardOutput.ReadLine();
-		if (line == null) throw new Exception(cloud.StandardError.ReadToEnd());
-		Environment.SetEnvironmentVariable("PHOTON_CLOUD", "127.0.0.1:" + line.Substring(line.LastIndexOf(':') + 1));
-		var setup = new AppDomainSetup { ApplicationBase = dir };
+		cloud = GameRun.StartCloud();
+		var setup = new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory };
 		hostDomain = AppDomain.CreateDomain("host", null, setup);
 		guestDomain = AppDomain.CreateDomain("guest", null, setup);
 	}

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using Mirabex;
 using UnityEngine;
 using Xunit;
+using static GameRun;
 
 /// <summary>
 /// Single-play quests: from the home screen through the quest top, the chapter and quest lists, the helper and the deck to
@@ -14,28 +14,6 @@ using Xunit;
 [Collection("Game")]
 public class QuestTest
 {
-	static readonly string[] ToHome = { "--frames", "600", "--until", "ScreenHome", "--tap", "TitleBg", "ButtonClose" };
-
-	static void Frames(int n)
-	{
-		for (int i = 0; i < n; i++)
-		{
-			EngineHost.RunFrame();
-			while (EngineHost.PendingRequests > 0) Thread.Sleep(5);
-		}
-	}
-
-	/// <summary>Posts one action as the quest screens do; its end code, or "Error" while the game shows its error window.</summary>
-	static object Post(NetworkManager.Type type, Action setParams)
-	{
-		string end = null;
-		Toolbox.NetworkManager.Setup(type);
-		setParams();
-		Toolbox.NetworkManager.StartCoroutine(Toolbox.NetworkManager.Connect(code => end = code.ToString()));
-		for (int i = 0; i < 200 && end == null && Toolbox.NetworkManager.ConnectProcess() != NetworkTaskBase.ConnectProcessType.Error; i++) Frames(1);
-		return end ?? Toolbox.NetworkManager.ConnectProcess().ToString();
-	}
-
 	static object Start(int questMid) { return Post(NetworkManager.Type.QuestStart, () => Toolbox.NetworkManager.SetParam_QuestStart(false, questMid, 0)); }
 
 	static object Result(int questMid) { return Post(NetworkManager.Type.QuestResult, () => Toolbox.NetworkManager.SetParam_QuestResult(0, questMid, Data.QuestResultPostData)); }

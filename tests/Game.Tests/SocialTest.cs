@@ -1,9 +1,9 @@
 using System;
 using System.Linq;
-using System.Threading;
 using Mirabex;
 using UnityEngine;
 using Xunit;
+using static GameRun;
 
 /// <summary>
 /// Presents, missions, friends, serial codes and the takeover: from the home screen the game posts the job's actions
@@ -12,29 +12,6 @@ using Xunit;
 [Collection("Game")]
 public class SocialTest
 {
-	static readonly string[] ToHome = { "--frames", "600", "--until", "ScreenHome", "--tap", "TitleBg", "ButtonClose" };
-
-	/// <summary>Runs frames as the player does, waiting for the server between them.</summary>
-	static void Frames(int n)
-	{
-		for (int i = 0; i < n; i++)
-		{
-			EngineHost.RunFrame();
-			while (EngineHost.PendingRequests > 0) Thread.Sleep(5);
-		}
-	}
-
-	/// <summary>Posts one action as the job's screens do; its end code, or "Error" while the game shows its error window.</summary>
-	static object Post(NetworkManager.Type type, Action setParams)
-	{
-		string end = null;
-		Toolbox.NetworkManager.Setup(type);
-		setParams();
-		Toolbox.NetworkManager.StartCoroutine(Toolbox.NetworkManager.Connect(code => end = code.ToString()));
-		for (int i = 0; i < 200 && end == null && Toolbox.NetworkManager.ConnectProcess() != NetworkTaskBase.ConnectProcessType.Error; i++) Frames(1);
-		return end ?? Toolbox.NetworkManager.ConnectProcess().ToString();
-	}
-
 	static Present Bonus() { return Data.PresentBox.PresentList.First(p => p.PresentTitle == "Start bonus"); }
 
 	[Fact]
