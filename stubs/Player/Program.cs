@@ -90,12 +90,7 @@ public static class Program
 
 		EngineHost.RegisterScene("Boot", () =>
 		{
-			foreach (string line in BootScene)
-			{
-				string[] parts = line.Split(':');
-				var go = new GameObject(parts[0]);
-				foreach (string type in parts[1].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)) go.AddComponent(type);
-			}
+			foreach (string line in BootScene) NewObject(line, false);
 			// The system texts shipped with the game; nothing to download at the start.
 			var text = GameObject.Find("_SystemText").GetComponent<GarbezaSystemText>();
 			text.PreInTexts = Resources.LoadAll<TextAsset>("SystemText");
