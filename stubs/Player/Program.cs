@@ -6,7 +6,8 @@
 // A --tap item "X,Y:S" instead holds a finger on the screen at X,Y for S seconds (the debug menu opens on a long press in
 // the top-left corner: "10,1130:1"); "X,Y>X2,Y2:S" waits S seconds, then puts a finger down at X,Y, slides it to X2,Y2 and
 // lifts it, as a touch (the battle's pull and release). "Part/Name" taps the Name below an object named Part, where several
-// parts hold a button of that name ("QuestBluetoothMultiTop/QuestButton1").
+// parts hold a button of that name ("QuestBluetoothMultiTop/QuestButton1"). "Name=text" types text into the UIInput on or
+// under the named object and submits it (name entry, serial code, takeover input, friend search).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -175,6 +176,20 @@ public static class Program
 				EngineHost.SetMouse(0, true, pressAt);
 				EngineHost.SetButton("Fire1", true);
 			}
+			else if (taps.Count > 0 && taps[0].Contains("="))
+			{
+				// "Name=text": types text into the UIInput on or under the named object and submits it, as the keyboard's return does.
+				int eq = taps[0].IndexOf('=');
+				GameObject field = Named(taps[0].Substring(0, eq));
+				UIInput input = field != null ? field.GetComponentInChildren<UIInput>() : null;
+				if (input != null)
+				{
+					System.Console.WriteLine("[Player] frame " + frame + ": type " + taps[0]);
+					input.value = taps[0].Substring(eq + 1);
+					input.Submit();
+					taps.RemoveAt(0);
+				}
+			}
 			else if (taps.Count > 0)
 			{
 				GameObject target = Touchable(taps[0]);
@@ -246,9 +261,15 @@ public static class Program
 	{
 		GameObject camera = GameObject.Find("Camera2D");
 		UICamera uiCamera = camera != null ? camera.GetComponent<UICamera>() : null;
+		return Named(name, go => go.GetComponent<Collider>() != null && (uiCamera == null || (uiCamera.eventReceiverMask & (1 << go.layer)) != 0));
+	}
+
+	// An active object of that name ("Part/Name": below an object named Part) that passes the check.
+	static GameObject Named(string name, Predicate<GameObject> check = null)
+	{
 		int slash = name.LastIndexOf('/');
 		foreach (GameObject go in EngineHost.ActiveObjects())
-			if (go.name == name.Substring(slash + 1) && (slash < 0 || Below(go.transform, name.Substring(0, slash))) && go.GetComponent<Collider>() != null && (uiCamera == null || (uiCamera.eventReceiverMask & (1 << go.layer)) != 0))
+			if (go.name == name.Substring(slash + 1) && (slash < 0 || Below(go.transform, name.Substring(0, slash))) && (check == null || check(go)))
 				return go;
 		return null;
 	}
