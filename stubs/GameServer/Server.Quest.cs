@@ -45,7 +45,7 @@ namespace GameServer
 			return new JObject { ["get_helper_list"] = new JObject { ["helper_list"] = Master.List(rows)["list"] } };
 		}
 
-		/// <summary>quest/start: a quest of the master that is open to the user, paid with its use_stamina. Answers the user's
+		/// <summary>quest/start: a quest of the master that is open to the user, paid with its use_stamina (a restart is not paid again). Answers the user's
 		/// status and quest_start with one disposition a map (map_id 1..; enemies, then the map's boss: a sub-boss, or the boss
 		/// on the last map).</summary>
 		[Action("quest/start")]
@@ -60,7 +60,10 @@ namespace GameServer
 			if (raid == null && !user.IsQuestOpen(questMid)) throw new BadRequest(ServerError, "quest not open: " + questMid);
 			var maps = (JArray)((JObject)master.Setting("quest_maps") ?? new JObject())[questMid.ToString()];
 			if (maps == null) throw new BadRequest(ServerError, "quest has no maps: " + questMid);
-			if (!user.SpendStamina(master, request.Now, RaidStamina(raid, user, (int)quest["use_stamina"]))) throw new BadRequest(ServerError, "スタミナが足りません");
+			// A restart (is_restart 1) of the quest started and not yet reported, by its start stamp, was paid at its start.
+			var playing = user.Playing;
+			bool restart = Field(request.Params, "is_restart") == "1" && playing != null && playing.QuestMid == questMid && Field(request.Params, "quest_start_timestamp") == playing.StartTimestamp.ToString();
+			if (!restart && !user.SpendStamina(master, request.Now, RaidStamina(raid, user, (int)quest["use_stamina"]))) throw new BadRequest(ServerError, "スタミナが足りません");
 
 			var play = new QuestPlay { QuestMid = questMid, DropMoney = (int?)quest["spread_money"] ?? 0 };
 			long stamp;

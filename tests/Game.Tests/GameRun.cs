@@ -27,8 +27,8 @@ public sealed class GameRun : IDisposable
 	}
 
 	readonly Process server;
-	readonly AppDomain domain;
-	public readonly Player Game;
+	AppDomain domain;
+	public Player Game;
 
 	public static string Repository([CallerFilePath] string file = "")
 	{
@@ -38,6 +38,13 @@ public sealed class GameRun : IDisposable
 	public GameRun()
 	{
 		server = StartServer();
+		NewPlayer();
+	}
+
+	/// <summary>A fresh player against the same server, as Player.exe started again (the one before, if any, stopped).</summary>
+	public void NewPlayer()
+	{
+		if (domain != null) AppDomain.Unload(domain);
 		domain = AppDomain.CreateDomain("player", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory });
 		Game = (Player)domain.CreateInstanceAndUnwrap(typeof(Player).Assembly.FullName, typeof(Player).FullName);
 	}
