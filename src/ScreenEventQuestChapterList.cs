@@ -167,7 +167,7 @@ public class ScreenEventQuestChapterList : ScreenControllerBase
 						MirabexUIPartsRootManager rootCom = t.GetComponent<MirabexUIPartsRootManager>();
 						if( rootCom != null )
 						{
-							rootCom.StartUpInit();
+							rootCom.StartUpInit(true);
 							// Add throws if a key equal to an already created prefab instance name
 							// is present.
 							PartsRootDictionary.Add( pair.Key, rootCom );
