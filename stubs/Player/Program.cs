@@ -92,10 +92,10 @@ public static class Program
 		EngineHost.RegisterScene("Boot", () =>
 		{
 			foreach (string line in BootScene) NewObject(line, false);
-			// The system texts shipped with the game; nothing to download at the start.
+			// The system texts shipped with the game, and the text asset of the bundle that the start downloads (group Common).
 			var text = GameObject.Find("_SystemText").GetComponent<GarbezaSystemText>();
 			text.PreInTexts = Resources.LoadAll<TextAsset>("SystemText");
-			text.DownloadTexts = new string[0];
+			text.DownloadTexts = new[] { "GameText" };
 		});
 		EngineHost.RegisterScene("_Network", () => new GameObject("_Network").AddComponent("BootNetwork"));
 		foreach (string[] scene in SceneStates)
