@@ -56,8 +56,8 @@ public class TextsTest
 		{
 			Assert.Equal(0, run.Start(GameRun.ToHome));
 			var texts = (Dictionary<string, string>)run.Ask(() => new Dictionary<string, string>(Toolbox.SystemText.SystemText));
-			var missing = keys.Where(k => !texts.ContainsKey(k)).Concat(shapes.Where(s => !texts.Keys.Any(k => Regex.IsMatch(k, s))));
-			Assert.Equal("", string.Join(" ", missing.OrderBy(k => k)));
+			var missing = keys.Where(k => !texts.ContainsKey(k)).Concat(shapes.Where(s => !texts.Keys.Any(k => Regex.IsMatch(k, s)))).ToList();
+			Assert.True(missing.Count == 0, "no text for " + string.Join(" ", missing));
 		}
 	}
 
