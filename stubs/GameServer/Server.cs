@@ -200,6 +200,7 @@ namespace GameServer
 			user.UpdateDate = request.Now;
 			var contents = UserBlocks(user, request.Now);
 			contents["startup_info"] = user.StartupInfo(request.Now);
+			contents["tutorial_param"] = master.Setting("tutorial_param");
 			contents["master_table"] = master.MasterTable(request.Now);
 			AddRaidMaster(contents);
 			AddGachaMaster(contents);
