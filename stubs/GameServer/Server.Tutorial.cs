@@ -1,6 +1,6 @@
 // Stand-in for the game's application server: a new user's first run. startup/start hands out master.tutorial.json's
 // "tutorial_param" (the three first characters to choose from); startup/tutorial_setting, posted once the user has typed
-// a name and chosen one of them, sets the name and gives the chosen character, who leads the deck in use.
+// a name and chosen one of them, sets the name and puts the chosen character in the box.
 using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -10,7 +10,7 @@ namespace GameServer
 	public partial class Server
 	{
 		/// <summary>startup/tutorial_setting: posted unencrypted with "user_name" (not empty) and "select_index" (1 to 3, the
-		/// startup_chara_mid_n of tutorial_param). Answers the user's status, box and decks.</summary>
+		/// startup_chara_mid_n of tutorial_param). Answers the user's status and box.</summary>
 		[Action("startup/tutorial_setting")]
 		JObject TutorialSetting(Request request)
 		{
@@ -20,14 +20,11 @@ namespace GameServer
 			var mid = master.Setting("tutorial_param")?["startup_chara_mid_" + IntParam(request, "select_index")];
 			if (mid == null) throw new BadRequest(ServerError, "bad parameter: select_index");
 			user.Name = name;
-			var chara = new Chara { SlotId = user.Box.Max(c => c.SlotId) + 1, CharaMid = (int)mid, Timestamp = (long)(request.Now.ToUniversalTime() - new DateTime(1970, 1, 1)).TotalSeconds };
-			user.Box.Add(chara);
-			user.Decks[user.DeckId - 1][0] = chara.SlotId;
+			user.Box.Add(new Chara { SlotId = user.Box.Max(c => c.SlotId) + 1, CharaMid = (int)mid, Timestamp = (long)(request.Now.ToUniversalTime() - new DateTime(1970, 1, 1)).TotalSeconds });
 			return new JObject
 			{
 				["user_status"] = user.UserStatus(master, request.Now),
 				["character_box"] = user.CharacterBox(master),
-				["user_deck"] = user.UserDeck(),
 			};
 		}
 	}
