@@ -1,32 +1,35 @@
+using System.Linq;
 using Mirabex;
 using Xunit;
 
 /// <summary>
-/// The start: the player's boot against the game server stand-in, from the title to the home screen.
+/// The start: a new user's first run against the game server stand-in, from the title through the tutorial to the home screen.
 /// </summary>
 [Collection("Game")]
 public class StartTest
 {
 	[Fact]
-	public void NewUserComesFromTheTitleToTheHomeScreen()
+	public void NewUserComesThroughTheTutorialToTheHomeScreen()
 	{
 		using (var run = new GameRun())
 		{
-			Assert.Equal(0, run.Start("--frames", "600", "--until", "ScreenHome", "--tap", "TitleBg", "ButtonClose"));
+			Assert.Equal(0, run.Start(GameRun.ToHome));
 
-			Assert.True((bool)run.Ask(() => UnityEngine.Object.FindObjectOfType<ScreenHome>() != null));
-			Assert.Equal("Player", run.Ask(() => Data.UserStatus.UserName));
-			Assert.Equal(1, run.Ask(() => Data.UserStatus.Rank));
+			// The name typed and the character chosen (the second of tutorial_param, 20) as the server sends them back; the
+			// tutorial quest 0 cleared opens quest 1.
+			Assert.Equal("Mika", run.Ask(() => Data.UserStatus.UserName));
+			Assert.Equal(20, run.Ask(() => Data.UserCharacter.CharacterList.OrderBy(c => c.SlotId).Last().CharaId));
+			Assert.Equal(1, run.Ask(() => Data.UserStatus.QuestProgress));
 		}
 	}
 
 	[Fact]
-	public void WithoutATapTheTitleScreenStays()
+	public void AnEmptyNameIsRefused()
 	{
 		using (var run = new GameRun())
 		{
-			Assert.Equal(1, run.Start("--frames", "120", "--until", "ScreenHome"));
-			Assert.False((bool)run.Ask(() => UnityEngine.Object.FindObjectOfType<ScreenHome>() != null));
+			Assert.Equal(1, run.Start("--frames", "80", "--until", "ScreenSelectNewChara", "--tap", "TitleBg", "TOSWindow/button2", "InputUsename=", "ButtonOk"));
+			Assert.Equal("ScreenNameEntry", run.Ask(() => Toolbox.UIManager.ScreenName));
 		}
 	}
 }
