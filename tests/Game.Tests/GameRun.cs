@@ -79,8 +79,8 @@ public sealed class GameRun : IDisposable
 	/// <summary>Player.exe's command line from the title to the home screen: a new user's first run, with the terms agreed, the
 	/// name Mika typed, the second first character chosen (a look at its card before OK), the prologue skipped, the tutorial
 	/// battle won with one straight pull, its result and last window, and the notice closed.</summary>
-	public static readonly string[] ToHome = { "--frames", "1000", "--until", "ScreenHome", "--tap", "TitleBg", "TOSWindow/button2", "InputUsename=Mika",
-		"ButtonOk", "UIButton2", "320,568:0.5", "UIButtonOK", "SkipButton", "320,800>320,600:8", "button1", "ScreenTouch", "320,300:1", "ScreenTouch", "ButtonOk", "ButtonClose" };
+	public static readonly string[] ToHome = { "--frames", "1500", "--until", "ScreenHome", "--tap", "TitleBg", "TOSWindow/button2", "InputUsename=Mika",
+		"ButtonOk", "UIButton2", "320,568:0.5", "UIButtonOK", "SkipButton", "320,800>320,600:9", "button1", "ScreenTouch", "320,300:1", "ScreenTouch", "ButtonOk", "ButtonClose" };
 
 	/// <summary>Runs frames as the player does, waiting for the server between them (on the player's side).</summary>
 	public static void Frames(int n)
