@@ -50,6 +50,8 @@ namespace UnityEngine
 		public static void FeedTouch(TouchPhase phase, Vector2 position, int fingerId)
 		{
 			Input.touchList.Add(new Touch { fingerId = fingerId, phase = phase, position = position, tapCount = 1, deltaTime = Time.deltaTime });
+			// On a device the mouse position follows the first finger while it is down.
+			if (fingerId == 0) Input.mousePosition = new Vector3(position.x, position.y, 0f);
 		}
 		public static void SetMouse(int button, bool down, Vector2 position)
 		{
