@@ -1,15 +1,17 @@
+// Stand-in for the device's mailer plug-in: hands invitation and inquiry messages to the device's message composers
+// (SMS, e-mail, LINE) through their URL schemes. A device's address book picker reports picked addresses and send
+// results to the object named in InitalizeAddressMgr (AddInviteListAddress, FinishSMSResult, FinishMailResult, ...);
+// this machine has no such picker, so none is shown and none reports, and it has no mail account, so a mail is not
+// sent and the object hears FinishMailResult with a failure.
 using System;
 using UnityEngine;
 
-/// <summary>
-/// Hands invitation and inquiry messages to the device's message composers (SMS, e-mail, LINE)
-/// through their URL schemes. A device's address book picker reports picked addresses and send
-/// results to the object named in InitalizeAddressMgr (AddInviteListAddress, FinishSMSResult,
-/// FinishMailResult, ...); where the device has no such picker, none is shown and none reports.
-/// </summary>
 public static class FriendInvitationMessage
 {
 	private const string RESULT_SUCCESS = "success";
+	private const string RESULT_FAILED = "failed";
+
+	private static string receiver;
 
 	/// <summary>
 	/// The result text that a finished send reports.
@@ -21,10 +23,12 @@ public static class FriendInvitationMessage
 
 	public static void InitalizeAddressMgr(string receiver)
 	{
+		FriendInvitationMessage.receiver = receiver;
 	}
 
 	public static void ReleaseAddressBook()
 	{
+		receiver = null;
 	}
 
 	public static void SelectSMSAddress()
@@ -60,6 +64,7 @@ public static class FriendInvitationMessage
 	public static void EMAILEditorService(string message)
 	{
 		Application.OpenURL("mailto:?body=" + Uri.EscapeDataString(message));
+		FinishMail();
 	}
 
 	public static void InvitationMessageLINE(string message)
@@ -70,5 +75,18 @@ public static class FriendInvitationMessage
 	public static void InvitationAppointMessageToAppointAddressMail(string to, string body)
 	{
 		Application.OpenURL("mailto:" + to + "?body=" + Uri.EscapeDataString(body));
+		FinishMail();
+	}
+
+	/// <summary>
+	/// With no mail account the mail is not sent; the receiver hears so.
+	/// </summary>
+	private static void FinishMail()
+	{
+		GameObject target = receiver != null ? GameObject.Find(receiver) : null;
+		if (target != null)
+		{
+			target.SendMessage("FinishMailResult", RESULT_FAILED, SendMessageOptions.DontRequireReceiver);
+		}
 	}
 }
