@@ -6,7 +6,8 @@
 // A --tap item "X,Y:S" instead holds a finger on the screen at X,Y for S seconds (the debug menu opens on a long press in
 // the top-left corner: "10,1130:1"); "X,Y>X2,Y2:S" waits S seconds, then puts a finger down at X,Y, slides it to X2,Y2 and
 // lifts it, as a touch (the battle's pull and release). "Part/Name" taps the Name below an object named Part, where several
-// parts hold a button of that name ("QuestBluetoothMultiTop/QuestButton1"). "Name=text" types text into the UIInput on or
+// parts hold a button of that name ("QuestBluetoothMultiTop/QuestButton1"). "Name:S" holds a finger on the named object for
+// S seconds (OnPress(true), then OnPress(false): the home's deck button). "Name=text" types text into the UIInput on or
 // under the named object and submits it (name entry, serial code, takeover input, friend search).
 using System;
 using System.Collections.Generic;
@@ -160,6 +161,8 @@ public static class Program
 			{
 				EngineHost.SetMouse(0, false, pressAt);
 				EngineHost.SetButton("Fire1", false);
+				if (held) held.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+				held = null;
 			}
 			else if (pressFrames > 0) { }
 			else if (pull.Count > 0) { }
@@ -242,13 +245,20 @@ public static class Program
 		return angle < 0 ? angle + 360 : angle;
 	}
 
-	// A press item "X,Y:S": the screen point and the frames it lasts.
+	// A press item "X,Y:S": the screen point and the frames it lasts; "Name:S" presses the named object, which holds it.
+	static GameObject held;
 	static bool Press(string item, out Vector2 at, out int frames)
 	{
 		at = Vector2.zero;
 		frames = 0;
 		string[] parts = item.Split(',', ':');
 		float x, y, s;
+		if (parts.Length == 2 && float.TryParse(parts[1], out s) && (held = Touchable(parts[0])) != null)
+		{
+			held.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+			frames = Math.Max(1, (int)Math.Ceiling(s / Time.deltaTime));
+			return true;
+		}
 		if (parts.Length != 3 || !float.TryParse(parts[0], out x) || !float.TryParse(parts[1], out y) || !float.TryParse(parts[2], out s)) return false;
 		at = new Vector2(x, y);
 		frames = Math.Max(1, (int)Math.Ceiling(s / Time.deltaTime));

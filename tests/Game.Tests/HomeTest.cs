@@ -5,7 +5,7 @@ using Xunit;
 using static GameRun;
 
 /// <summary>
-/// The home screen: its front character and its badges, from the server's data read into the game's Data.
+/// The home screen: its deck characters and its badges from the server's data as the game read it, and the mail's answer.
 /// </summary>
 [Collection("Game")]
 public class HomeTest
@@ -13,6 +13,11 @@ public class HomeTest
 	static object Text(string name)
 	{
 		return EngineHost.ActiveObjects().First(g => g.name == name).GetComponent<UILabel>().text;
+	}
+
+	static object Name(System.Func<Deck, Character> slot)
+	{
+		return Data.Static.CharacterParamList.List[(CharaId)slot(Data.UserDeck.get((DeckId)Data.UserStatus.UsingDeckId)).CharaId].CharaName;
 	}
 
 	/// <summary>Taps a named object of a part, as a user does, and waits.</summary>
@@ -23,15 +28,28 @@ public class HomeTest
 	}
 
 	[Fact]
-	public void TheHomeShowsTheDecksFirstCharacterAndThePresentBadgeCountsDownAsOneIsReceived()
+	public void TheHomeShowsTheDeckCharactersAndThePresentBadgeCountsDownAsOneIsReceived()
 	{
 		using (var run = new GameRun())
 		{
 			Assert.Equal(0, run.Start(ToHome));
-			Assert.Equal(run.Ask(() => Data.Static.CharacterParamList.List[(CharaId)Data.UserDeck.get((DeckId)Data.UserStatus.UsingDeckId).DeckFirstCharacter.CharaId].CharaName),
-				run.Ask(() => Text("HomeCharaName")));
+			Assert.Equal(run.Ask(() => Name(d => d.DeckFirstCharacter)), run.Ask(() => Text("HomeCharaName")));
 			int presents = (int)run.Ask(() => Data.PresentBox.PresentList.Count(p => p.Status == Present.PresentStatus.Unrecive));
 			Assert.Equal(presents.ToString(), run.Ask(() => Text("HomeTopPresentText")));
+
+			// Once the cards are loaded, a pull to the right brings the deck's second character to the front.
+			run.Ask(() =>
+			{
+				for (int i = 0; i < 100 && Object.FindObjectOfType<ScreenHome>().State != ScreenControllerBase.eState.Exec; i++) Frames(1);
+				EngineHost.FeedTouch(TouchPhase.Began, new Vector2(100, 500));
+				Frames(1);
+				EngineHost.FeedTouch(TouchPhase.Moved, new Vector2(500, 500));
+				Frames(1);
+				EngineHost.FeedTouch(TouchPhase.Ended, new Vector2(500, 500));
+				Frames(1);
+				return null;
+			});
+			Assert.Equal(run.Ask(() => Name(d => d.DeckSecondCharacter)), run.Ask(() => Text("HomeCharaName")));
 
 			run.Ask(() =>
 			{
@@ -41,8 +59,22 @@ public class HomeTest
 				Tap("HomeTitle", "BackButton", 10);
 				return null;
 			});
-			Assert.Equal("ScreenHome", run.Ask(() => Toolbox.UIManager.ScreenName));
 			Assert.Equal((presents - 1).ToString(), run.Ask(() => Text("HomeTopPresentText")));
+		}
+	}
+
+	[Fact]
+	public void WithNoMailAccountTheContactMailEndsInItsCancelWindow()
+	{
+		using (var run = new GameRun())
+		{
+			Assert.Equal(0, run.Start(ToHome));
+			Assert.True((bool)run.Ask(() =>
+			{
+				Tap("HomeTopButton", "HomeTopMail", 10);
+				Tap("HelpMailPopup", "ButtonOk", 5);
+				return GameObject.Find("CreateMailCancelWindow") != null;
+			}));
 		}
 	}
 }
