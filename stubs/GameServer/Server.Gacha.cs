@@ -1,6 +1,6 @@
 // Stand-in for the game's application server: the gacha and the shop's items bought with stones. A draw costs friend
 // points (normal) or stones (premium), as master.gacha.json's "gacha" prices each action, and picks each character at
-// random (System.Random) from the master's characters of the rarities that action draws; the characters go into the box.
+// random (System.Random, seeded so that runs repeat) from that action's pool; the characters go into the box.
 // The stamina refill and the box extension cost stones. Too few points or stones, or nothing to refill or extend, is "ng".
 // Stones bought with money would come through the billing plug-in, which stays unpaid: no purchase is served here.
 using System;
@@ -12,7 +12,7 @@ namespace GameServer
 {
 	public partial class Server
 	{
-		readonly Random gachaRandom = new Random();
+		readonly Random gachaRandom = new Random(1);
 
 		/// <summary>The blocks of startup/start that the gacha and the shop read: the draw schedule and the stone products.</summary>
 		void AddGachaMaster(JObject contents)
@@ -55,20 +55,19 @@ namespace GameServer
 			return param;
 		}
 
-		/// <summary>Draws num characters of the first evolution stage within the rarities; gacha_info lists each with is_new
-		/// (1 when the user had no such character before), and the box, items and status follow.</summary>
+		/// <summary>Draws num characters of the pool; gacha_info lists each with is_new (1 when it is new to the user's
+		/// catalog), and the box, items and status follow.</summary>
 		JObject Draw(Request request, JObject gacha, int num)
 		{
 			var user = request.User;
-			int min = (int)gacha["rare_min"], max = (int)gacha["rare_max"];
-			var pool = master.Rows("characterparam").Where(r => (int?)r["evolve"] == 1 && (int)r["rare"] >= min && (int)r["rare"] <= max).ToList();
+			var pool = gacha["pool"].Select(t => (int)t).ToList();
 			if (pool.Count == 0) throw new BadRequest(ServerError, "no characters to draw");
 			long stamp = (long)(request.Now.ToUniversalTime() - new DateTime(1970, 1, 1)).TotalSeconds;
 			var drawn = new List<JToken>();
 			for (int i = 0; i < num; i++)
 			{
-				int mid = (int)pool[gachaRandom.Next(pool.Count)]["id"];
-				bool isNew = user.Box.All(c => c.CharaMid != mid);
+				int mid = pool[gachaRandom.Next(pool.Count)];
+				bool isNew = user.Owned.Add(mid);
 				var chara = new Chara { SlotId = user.Box.Count == 0 ? 1 : user.Box.Max(c => c.SlotId) + 1, CharaMid = mid, Timestamp = stamp };
 				user.Box.Add(chara);
 				drawn.Add(new JObject { ["character"] = chara.ToJson(master), ["is_new"] = isNew ? 1 : 0 });

@@ -115,6 +115,7 @@ namespace GameServer
 					if (request.Params == null) throw new BadRequest(ServerError, "contents do not decode");
 				}
 				var contents = handlers[action](request);
+				if (request.User != null) request.User.Collect(master, contents); // the catalog (UserState.Collection.cs)
 				Console.WriteLine(name + " ok" + (request.User != null ? " user " + request.User.UserId : ""));
 				return new JObject { ["statusHeader"] = new JObject { ["dataStatus"] = "ok" }, ["contents"] = contents };
 			}

@@ -202,8 +202,9 @@ public static class Program
 			}
 			// The pull's next touch, for the next frame (touches last one frame).
 			if (pull.Count > 0 && pull.Peek().Key != TouchPhase.Canceled) EngineHost.FeedTouch(pull.Peek().Key, pull.Peek().Value);
-			// The gesture plug-in sees a pull let go as a swipe from where it began.
-			if (pull.Count > 0 && pull.Peek().Key == TouchPhase.Ended) Gesture.Swipe(new SwipeInfo(SwipeAngle(pullFrom, pull.Peek().Value)));
+			// The gesture plug-in sees a pull let go as a swipe from where it began, or as a tap where it did not move.
+			if (pull.Count > 0 && pull.Peek().Key == TouchPhase.Ended && pull.Peek().Value != pullFrom) Gesture.Swipe(new SwipeInfo(SwipeAngle(pullFrom, pull.Peek().Value)));
+			else if (pull.Count > 0 && pull.Peek().Key == TouchPhase.Ended) Gesture.MultiTap(new Tap(1, pullFrom));
 			else if (pull.Count > 0 && pull.Peek().Key == TouchPhase.Began) pullFrom = pull.Peek().Value;
 			if (pull.Count > 0) pull.Dequeue();
 		}
