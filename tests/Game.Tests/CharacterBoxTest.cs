@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using GameServer;
 using Mirabex;
@@ -147,6 +148,58 @@ public class CharacterBoxTest
 			// The box that the server sends back after the update holds the lock.
 			Assert.True((bool)run.Ask(() => Data.UserCharacter.getSlotId(4).IsLock));
 			Assert.False((bool)run.Ask(() => Data.UserCharacter.getSlotId(5).IsLock));
+		}
+	}
+
+	[Fact]
+	public void ACharacterDrawnAndThenSoldStaysOwnedInTheCatalog()
+	{
+		using (var run = new GameRun())
+		{
+			Assert.Equal(0, run.Start(GameRun.ToHome));
+			// Taro+ (11), the next stage of the Taro that a new user holds, is seen.
+			Assert.Equal(CharacterCollection.nStatus.look, run.Ask(() => Data.CharacterCollection.DataList[(CharaId)11].Status));
+			// The Welcome present's stones pay a premium ten draw; every Taro+ drawn is sold; then the catalog is opened.
+			Assert.NotEqual(0, run.Ask(() =>
+			{
+				GameRun.Post(NetworkManager.Type.PresentRecive, () => Toolbox.NetworkManager.SetParam_PresentRecive(Data.PresentBox.PresentList.First(p => p.PresentTitle == "Welcome")));
+				GameRun.Post(NetworkManager.Type.PremiumGacha10, () => Toolbox.NetworkManager.SetParam_PremiumGacha10());
+				var sold = Data.UserCharacter.CharacterList.Where(c => c.CharaId == 11).Select(c => c.SlotId).ToList();
+				GameRun.Post(NetworkManager.Type.SellCharacter, () => Toolbox.NetworkManager.SetParam_SellCharacter(sold));
+				EngineHost.Tap("HomeBtnChara");
+				GameRun.Frames(10);
+				EngineHost.Tap(GameObject.Find("characterList_1").transform.Find("Anchor/Window/PartsRoot/ListBoard").gameObject);
+				GameRun.Frames(20);
+				return sold.Count;
+			}));
+
+			Assert.Equal("ScreenCharacterBox", run.Ask(() => Toolbox.UIManager.ScreenName));
+			Assert.Equal(0, run.Ask(() => Data.UserCharacter.CharacterList.Count(c => c.CharaId == 11)));
+			Assert.Equal(CharacterCollection.nStatus.have, run.Ask(() => Data.CharacterCollection.DataList[(CharaId)11].Status));
+			Assert.Equal("slotId_10,slotId_11,slotId_20,slotId_30", run.Ask(() => string.Join(",",
+				UnityEngine.Object.FindObjectsOfType<GarbezaUICommonButton>().Select(b => b.name).Where(n => n.StartsWith("slotId_")).OrderBy(n => n))));
+		}
+	}
+
+	[Fact]
+	public void EvolvingACharacterBelowTheMaximumLevelShowsWhatIsMissing()
+	{
+		using (var run = new GameRun())
+		{
+			Assert.Equal(0, run.Start(Taps("characterList_5/ListBoard", "--until", "ScreenCharacterBox")));
+			run.Ask(() =>
+			{
+				var taro = Data.UserCharacter.CharacterList.First(c => c.CharaId == 10 && c.Level < Data.Static.GetMaxLevel(c.getCharacterParam().RarityId));
+				EngineHost.Tap("slotId_" + taro.SlotId);
+				GameRun.Frames(5);
+				EngineHost.Tap(GameObject.Find("CharaEvolutionConfirm").transform.Find("Anchor/Window/PartsRoot/OkButton").gameObject);
+				GameRun.Frames(5);
+				return null;
+			});
+
+			Assert.Equal("ScreenEvolutionConfirm", run.Ask(() => Toolbox.UIManager.ScreenName));
+			Assert.Equal("button_01", run.Ask(() => GameObject.Find("OkButton").GetComponent<UISprite>().spriteName));
+			Assert.True((bool)run.Ask(() => GameObject.Find("Popup") != null));
 		}
 	}
 

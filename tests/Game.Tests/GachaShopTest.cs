@@ -25,7 +25,7 @@ public class GachaShopTest
 			Assert.Equal(2, run.Ask(() => Data.GachaInfo.GachaResultList.Length));
 			Assert.Equal(0, run.Ask(() => Data.UserStatus.GachaPoint));
 			Assert.Equal(0, run.Ask(() => Data.UserStatus.GachaType));
-			// They are the box's newest two, each a first-stage character of rarity 3 or less (Taro, Hanako, Jiro).
+			// They are the box's newest two, each of its pool (Taro, Hanako, Jiro).
 			Assert.Equal(run.Ask(() => string.Join(",", Data.GachaInfo.GachaResultList.Select(r => r.GetCharacter.CharaId))),
 				run.Ask(() => string.Join(",", Data.UserCharacter.CharacterList.OrderBy(c => c.SlotId).Skip(Data.UserCharacter.CharacterList.Length - 2).Select(c => c.CharaId))));
 			Assert.True((bool)run.Ask(() => Data.GachaInfo.GachaResultList.All(r => new[] { 10, 20, 30 }.Contains((int)r.GetCharacter.CharaId))));
@@ -46,6 +46,22 @@ public class GachaShopTest
 					.Select(i => i.name + " " + i.transform.Find("iconlabel").GetComponent<GarbezaUIText>().Label.text))));
 			run.Ask(() => { EngineHost.Tap(GameObject.Find("GachaResultButton").transform.Find("Anchor/Window/PartsRoot/CommonButtonParts").gameObject); Frames(10); return null; });
 			Assert.Equal("ScreenGacha", run.Ask(() => Toolbox.UIManager.ScreenName));
+		}
+	}
+
+	[Fact]
+	public void ACharacterNewToTheCatalogIsRevealedUntilTheScreenIsTapped()
+	{
+		using (var run = new GameRun())
+		{
+			// The Welcome present's stones pay a premium ten draw; after the effect's swipe the first Taro+ is revealed, a tap on
+			// the screen (a touch that does not slide) passes it, and the result leads back to the gacha.
+			var args = new[] { "--frames", "920" }.Concat(ToHome.SkipWhile(a => a != "--tap")).Concat(new[] { "HomeTopPresent", "PresentList_1/ListBoard", "ButtonOk",
+				"320,600:1", "HomeBtnGacha", "gachaRare10", "button1", "320,800>320,400:2", "320,600>320,600:9.5", "GachaResultButton/CommonButtonParts" });
+			run.Start(args.ToArray());
+
+			Assert.Equal("ScreenGacha", run.Ask(() => Toolbox.UIManager.ScreenName));
+			Assert.Equal("11", run.Ask(() => string.Join(",", Data.GachaInfo.GachaResultList.Where(r => r.IsNewCollection).Select(r => r.GetCharacter.CharaId))));
 		}
 	}
 
