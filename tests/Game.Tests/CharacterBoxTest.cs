@@ -186,9 +186,13 @@ public class CharacterBoxTest
 	{
 		using (var run = new GameRun())
 		{
-			Assert.Equal(0, run.Start(Taps("characterList_5/ListBoard", "--until", "ScreenCharacterBox")));
+			Assert.Equal(0, run.Start(GameRun.ToHome));
 			run.Ask(() =>
 			{
+				EngineHost.Tap("HomeBtnChara");
+				GameRun.Frames(10);
+				EngineHost.Tap(GameObject.Find("characterList_5").transform.Find("Anchor/Window/PartsRoot/ListBoard").gameObject);
+				GameRun.Frames(20);
 				var taro = Data.UserCharacter.CharacterList.First(c => c.CharaId == 10 && c.Level < Data.Static.GetMaxLevel(c.getCharacterParam().RarityId));
 				EngineHost.Tap("slotId_" + taro.SlotId);
 				GameRun.Frames(5);
