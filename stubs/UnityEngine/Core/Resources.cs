@@ -37,7 +37,8 @@ namespace UnityEngine
 		public Object[] allAssets { get { return asset != null ? new[] { asset } : new Object[0]; } }
 	}
 
-	// A downloaded bundle: its assets are what the host registered under their names (EngineHost.RegisterResource).
+	// A downloaded bundle: its assets are what the host registered under their names (EngineHost.RegisterResource), found as
+	// Resources finds them. It holds the asset of its own file name (Bgm01.bgm holds Bgm01), or the assets in a folder of that name.
 	public sealed class AssetBundle : Object
 	{
 		internal byte[] data;
@@ -46,8 +47,13 @@ namespace UnityEngine
 		public bool Contains(string name) { return Load(name) != null; }
 		public Object Load(string name) { return Resources.Load(name); }
 		public Object Load(string name, Type type) { return Resources.Load(name, type); }
-		public Object[] LoadAll() { return new Object[0]; }
-		public Object[] LoadAll(Type type) { return new Object[0]; }
+		public Object[] LoadAll() { return LoadAll(typeof(Object)); }
+		public Object[] LoadAll(Type type)
+		{
+			string own = Path.GetFileNameWithoutExtension(name);
+			Object o = Load(own, type);
+			return o != null ? new[] { o } : Resources.LoadAll(own, type);
+		}
 		public AssetBundleRequest LoadAsync(string name, Type type) { return new AssetBundleRequest { asset = Load(name, type) }; }
 		public void Unload(bool unloadAllLoadedObjects) { }
 	}
