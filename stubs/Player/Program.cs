@@ -7,7 +7,8 @@
 // the top-left corner: "10,1130:1"); "X,Y>X2,Y2:S" waits S seconds, then puts a finger down at X,Y, slides it to X2,Y2 and
 // lifts it, as a touch (the battle's pull and release). "Part/Name" taps the Name below an object named Part, where several
 // parts hold a button of that name ("QuestBluetoothMultiTop/QuestButton1"). "Name=text" types text into the UIInput on or
-// under the named object and submits it (name entry, serial code, takeover input, friend search).
+// under the named object and submits it (name entry, serial code, takeover input, friend search). "[Text]" presses the
+// immediate-mode GUI button of that text (a line break read as a space), as the viewers draw them in OnGUI.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -91,7 +92,14 @@ public static class Program
 
 		EngineHost.RegisterScene("Boot", () =>
 		{
-			foreach (string line in BootScene) NewObject(line, false);
+			// The managers are children of GameSystem, whose BootSystem keeps its object across scene loads; BootMain is not kept.
+			GameObject system = null;
+			foreach (string line in BootScene)
+			{
+				GameObject go = NewObject(line, false);
+				if (system == null) system = go;
+				else if (go.name != "BootMain") go.transform.SetParent(system.transform, false);
+			}
 			// The system texts shipped with the game; nothing to download at the start.
 			var text = GameObject.Find("_SystemText").GetComponent<GarbezaSystemText>();
 			text.PreInTexts = Resources.LoadAll<TextAsset>("SystemText");
@@ -126,6 +134,11 @@ public static class Program
 				parts[1].GetComponent<ModelResoueceManager>().ModelResouecePrefab = NewObject("ModelResource: ModelResource", true);
 				parts[3].GetComponent<ModelViewerMapManager>().MapModelPrefab = NewObject("ModelForMapViewer: ModelForMapViewer", true);
 				parts[5].GetComponent<LoadmodelInterface>().ModelPrefab = NewObject("ModelForViewer: ModelForViewer", true);
+				// The type picker in the UI root: its choice sets up the bundle loader for that type.
+				var picker = NewObject("ModelTypeList: UIPopupList", false).GetComponent<UIPopupList>();
+				picker.transform.SetParent(GameObject.Find("UIRoot").transform, false);
+				picker.items = new List<string> { "Character", "Head", "Stage", "Other" };
+				picker.onChange.Add(new EventDelegate(GameObject.Find("ModelTypeEvent").GetComponent<ModelViewerModelTypeEvent>(), "SetCurrentSelection"));
 			});
 		}
 
@@ -176,12 +189,29 @@ public static class Program
 				EngineHost.SetMouse(0, true, pressAt);
 				EngineHost.SetButton("Fire1", true);
 			}
+			else if (taps.Count > 0 && taps[0].StartsWith("[") && taps[0].EndsWith("]"))
+			{
+				// "[Text]": presses the immediate-mode GUI button of that text (the developer tools' viewers), once it is drawn.
+				if (EngineHost.PressGUIButton(taps[0].Substring(1, taps[0].Length - 2)))
+				{
+					System.Console.WriteLine("[Player] frame " + frame + ": press GUI " + taps[0]);
+					taps.RemoveAt(0);
+				}
+			}
 			else if (taps.Count > 0 && taps[0].Contains("="))
 			{
-				// "Name=text": types text into the UIInput on or under the named object and submits it, as the keyboard's return does.
+				// "Name=text": types text into the UIInput on or under the named object and submits it, as the keyboard's return does;
+				// on a UIPopupList, chooses that item.
 				int eq = taps[0].IndexOf('=');
 				GameObject field = Named(taps[0].Substring(0, eq));
-				UIInput input = field != null ? field.GetComponentInChildren<UIInput>() : null;
+				UIPopupList popup = field != null ? field.GetComponent<UIPopupList>() : null;
+				if (popup != null && popup.items.Contains(taps[0].Substring(eq + 1)))
+				{
+					System.Console.WriteLine("[Player] frame " + frame + ": choose " + taps[0]);
+					popup.value = taps[0].Substring(eq + 1);
+					taps.RemoveAt(0);
+				}
+				UIInput input = field != null && popup == null ? field.GetComponentInChildren<UIInput>() : null;
 				if (input != null)
 				{
 					System.Console.WriteLine("[Player] frame " + frame + ": type " + taps[0]);

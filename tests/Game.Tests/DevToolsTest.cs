@@ -68,4 +68,18 @@ public class DevToolsTest
 			Assert.True((bool)run.Ask(() => GameObject.Find("ModelViewerMapManager(Clone)").GetComponent<ModelViewerMapManager>().IsWait()));
 		}
 	}
+
+	[Fact]
+	public void TheModelViewerLoadsTheNextBundleThroughItsGUIButton()
+	{
+		using (var run = new GameRun())
+		{
+			Run(run, "10,1130:1", "Tool", "Viewer3D");
+
+			// The type picker starts on Character, whose first bundle's model is shown; the button loads the next one.
+			Assert.Equal("ModelBody00B", run.Ask(() => GameObject.Find("ModelViewerGUI(Clone)").GetComponent<ModelViewerGUI>().ModelName));
+			Assert.True((bool)run.Ask(() => EngineHost.PressGUIButton("Next Bundle")));
+			Assert.Equal("ModelBody01A", run.Ask(() => { GameRun.Frames(30); return GameObject.Find("ModelViewerGUI(Clone)").GetComponent<ModelViewerGUI>().ModelName; }));
+		}
+	}
 }

@@ -1,4 +1,5 @@
-// Stand-in for NGUI: UIPopupList, a list of choices with the chosen one; choosing runs onChange.
+// Stand-in for NGUI: UIPopupList, a list of choices with the chosen one; choosing runs onChange, and so does its start, which
+// chooses the selection it was given or else the first item.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -11,6 +12,13 @@ public class UIPopupList : MonoBehaviour
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 	public bool isLocalized = false;
 	[SerializeField] string mSelectedItem;
+
+	void Start()
+	{
+		string start = string.IsNullOrEmpty(mSelectedItem) ? (items.Count > 0 ? items[0] : null) : mSelectedItem;
+		mSelectedItem = null;
+		value = start;
+	}
 
 	public string value
 	{

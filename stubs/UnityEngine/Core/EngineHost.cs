@@ -27,6 +27,9 @@ namespace UnityEngine
 			Application.quitRequested = false;
 		}
 
+		/// <summary>Presses the immediate-mode GUI button of that text (a line break read as a space) if the last OnGUI pass drew it: the next pass answers true.</summary>
+		public static bool PressGUIButton(string text) { return GUI.Press(text); }
+
 		// ---- content
 		/// <summary>A scene is a builder that creates its objects; Awake and OnEnable run once it has made them all.</summary>
 		public static void RegisterScene(string name, Action build) { SceneLoader.Register(name, build); }

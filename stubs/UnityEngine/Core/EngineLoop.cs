@@ -388,6 +388,10 @@ namespace UnityEngine
 			foreach (var mb in behaviours.ToArray()) if (IsLive(mb) && mb.started) CallLifecycle(mb, "LateUpdate");
 			RunInvokes();
 			RunCoroutines(false);
+			// The immediate-mode GUI: one OnGUI pass a frame, before the end of the frame.
+			GUI.BeginPass();
+			foreach (var mb in behaviours.ToArray()) if (IsLive(mb) && mb.started) CallLifecycle(mb, "OnGUI");
+			GUI.EndPass();
 			RunCoroutines(true);
 			foreach (var td in timedDestroys.ToArray()) if (Time.time >= td.due) { timedDestroys.Remove(td); QueueDestroy(td.obj, 0f); }
 			while (destroyQueue.Count > 0)

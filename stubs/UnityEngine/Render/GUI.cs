@@ -1,4 +1,5 @@
-// Stand-in for Unity's engine (UnityEngine): the immediate-mode GUI (GUI, GUILayout and their styles); nothing is drawn and nothing is pressed, so each control returns the value it was given.
+// Stand-in for Unity's engine (UnityEngine): the immediate-mode GUI (GUI, GUILayout and their styles); nothing is drawn, so each control
+// returns the value it was given, and a button is pressed only by the host (EngineHost.PressGUIButton), by its text.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -43,8 +44,32 @@ namespace UnityEngine
 		public static GUISkin skin { get { return current ?? builtin; } set { current = value; } }
 		public static bool changed;
 
-		public static bool Button(Rect position, string text) { return false; }
-		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) { return clientRect; }
+		// The buttons' texts (a line break read as a space) of the last OnGUI pass and of this one, and the one the host pressed.
+		static List<string> shown = new List<string>(), drawing = new List<string>();
+		static string press;
+
+		internal static void BeginPass() { drawing = new List<string>(); }
+		internal static void EndPass() { shown = drawing; press = null; }
+
+		// A press of a button that the last pass drew: it answers true in the next pass.
+		internal static bool Press(string text)
+		{
+			if (!shown.Contains(text)) return false;
+			press = text;
+			return true;
+		}
+
+		internal static bool Pressed(string text)
+		{
+			text = (text ?? "").Replace('\n', ' ');
+			drawing.Add(text);
+			if (text != press) return false;
+			press = null;
+			return true;
+		}
+
+		public static bool Button(Rect position, string text) { return Pressed(text); }
+		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) { func(id); return clientRect; }
 		public static void DragWindow() { }
 	}
 
@@ -66,7 +91,7 @@ namespace UnityEngine
 		public static void FlexibleSpace() { }
 
 		public static void Label(string text, params GUILayoutOption[] options) { }
-		public static bool Button(string text, params GUILayoutOption[] options) { return false; }
+		public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Pressed(text); }
 		public static string TextArea(string text, params GUILayoutOption[] options) { return text; }
 		public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) { return value; }
 	}
