@@ -2,7 +2,7 @@
 // additively and the prefabs "Scene/Scene" + SceneType that GarbezaSceneManager instantiates (none of them is in the repository),
 // then frames, printing each scene, state and screen change and tapping the named objects as NGUI's camera delivers a touch.
 // The scenes name the game's classes as strings, as a scene file names its scripts.
-//   Player.exe [--frames N] [--until ScreenName] [--data DIR] [--tap Name ...]
+//   Player.exe [--frames N] [--until ScreenName] [--data DIR] [--scene NAME] [--tap Name ...]
 // A --tap item "X,Y:S" instead holds a finger on the screen at X,Y for S seconds (the debug menu opens on a long press in
 // the top-left corner: "10,1130:1"); "X,Y>X2,Y2:S" waits S seconds, then puts a finger down at X,Y, slides it to X2,Y2 and
 // lifts it, as a touch (the battle's pull and release). "Part/Name" taps the Name below an object named Part, where several
@@ -64,11 +64,17 @@ public static class Program
 		new[] { "ModelViewer", "ModelViewer: ModelViewer", "InitializeSystem: ModelViewerInitializeSystem", "UIRoot:", "ModelTypeEvent: ModelViewerModelTypeEvent",
 			"ModelViewerInput: ModelViewerInput", "ViewerCamera: Camera ModelViewerCamera", "ObjectFactory: ModelViewerObjectFctory" },
 		new[] { "SoundViewer", "SoundViewer: SoundViewer" },
+		new[] { "MapViewer", "InitializeSystem: MapViewerInitializeSystem", "ViewerCamera: Camera ModelViewerCamera", "ObjectFactory: ModelViewerObjectFctory" },
 	};
 	static readonly string[] ModelViewerParts =
 	{
 		"ModelViewerBundleLoader: ModelViewerBundleLoader", "ModelResourceManager: ModelResoueceManager", "ModelViewerFloor:", "ModelViewerMapManager: ModelViewerMapManager",
 		"ModelViewerGUI: ModelViewerGUI", "LoadmodelInterface: LoadmodelInterface",
+	};
+	static readonly string[] MapViewerParts =
+	{
+		"MapViewerBundleLoader: MapViewerBundleLoader", "MapViewerResourceManager: MapViewerModelResoueceManager", "MapViewerEventManager: MapViewerEventManager",
+		"MapViewerGUI: MapViewerGUI",
 	};
 
 	// The project's UI layers (Unity's tag manager settings), from 8 up, as GarbezaUILayerData names them.
@@ -77,15 +83,16 @@ public static class Program
 	public static int Main(string[] args)
 	{
 		int frames = 3000;
-		string until = null, data = null;
+		string until = null, data = null, startScene = null;
 		var taps = new List<string>();
 		for (int i = 0; i < args.Length; i++)
 		{
 			if (args[i] == "--frames") frames = int.Parse(args[++i]);
 			else if (args[i] == "--until") until = args[++i];
 			else if (args[i] == "--data") data = args[++i];
+			else if (args[i] == "--scene") startScene = args[++i];
 			else if (args[i] == "--tap") while (i + 1 < args.Length && !args[i + 1].StartsWith("--")) taps.Add(args[++i]);
-			else { System.Console.Error.WriteLine("usage: Player.exe [--frames N] [--until ScreenName] [--data DIR] [--tap Name ...]"); return 2; }
+			else { System.Console.Error.WriteLine("usage: Player.exe [--frames N] [--until ScreenName] [--data DIR] [--scene NAME] [--tap Name ...]"); return 2; }
 		}
 		Application.persistentDataPath = data ?? Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
 		for (int i = 0; i < Layers.Length; i++) EngineHost.DefineLayer(8 + i, Layers[i]);
@@ -127,6 +134,13 @@ public static class Program
 				var factory = GameObject.Find("ObjectFactory");
 				if (factory == null) return;
 				var parts = new List<GameObject>();
+				if (objects[0] == "MapViewer")
+				{
+					foreach (string line in MapViewerParts) parts.Add(NewObject(line, true));
+					factory.GetComponent<ModelViewerObjectFctory>().ObjectList = parts.ToArray();
+					parts[2].GetComponent<MapViewerEventManager>().ModelObjectPrefab = NewObject("ModelForMapViewer: ModelForMapViewer", true);
+					return;
+				}
 				foreach (string line in ModelViewerParts) parts.Add(NewObject(line, true));
 				factory.GetComponent<ModelViewerObjectFctory>().ObjectList = parts.ToArray();
 				// The prefabs the parts instantiate: the model, the map and the loaded resource.
@@ -150,6 +164,12 @@ public static class Program
 		for (int frame = 1; frame <= frames; frame++)
 		{
 			EngineHost.RunFrame();
+			// "--scene NAME": once the boot has opened the game's first scene, that scene of the build opens in its place.
+			if (startScene != null && GameObject.Find("StateMachine") != null)
+			{
+				Application.LoadLevel(startScene);
+				startScene = null;
+			}
 			// WWW works in real time: the frame clock waits for the server, so runs repeat.
 			for (int waited = 0; EngineHost.PendingRequests > 0 && waited < 30000; waited += 5) Thread.Sleep(5);
 			// Photon's cloud and the other players answer in real time: the clock waits for the cloud's welcome, and while
