@@ -58,7 +58,8 @@ public static class Program
 	};
 
 	// The debug menu's viewer scenes, which it loads by name (Application.LoadLevel): an object a line, as in the Boot scene.
-	// The model viewer's "ObjectFactory" makes its parts from the prefabs of its list, found by name.
+	// The model and map viewers' "ObjectFactory" makes their parts from the prefabs of its list, found by name; the map viewer opens
+	// only as a start scene (--scene MapViewer), as nothing in the game loads it.
 	static readonly string[][] ViewerScenes =
 	{
 		new[] { "ModelViewer", "ModelViewer: ModelViewer", "InitializeSystem: ModelViewerInitializeSystem", "UIRoot:", "ModelTypeEvent: ModelViewerModelTypeEvent",
