@@ -2,13 +2,14 @@
 // additively and the prefabs "Scene/Scene" + SceneType that GarbezaSceneManager instantiates (none of them is in the repository),
 // then frames, printing each scene, state and screen change and tapping the named objects as NGUI's camera delivers a touch.
 // The scenes name the game's classes as strings, as a scene file names its scripts.
-//   Player.exe [--frames N] [--until ScreenName] [--data DIR] [--tap Name ...]
+//   Player.exe [--frames N] [--until ScreenName] [--data DIR] [--scene NAME] [--tap Name ...]
 // A --tap item "X,Y:S" instead holds a finger on the screen at X,Y for S seconds (the debug menu opens on a long press in
 // the top-left corner: "10,1130:1"); "X,Y>X2,Y2:S" waits S seconds, then puts a finger down at X,Y, slides it to X2,Y2 and
 // lifts it, as a touch (the battle's pull and release). "Part/Name" taps the Name below an object named Part, where several
 // parts hold a button of that name ("QuestBluetoothMultiTop/QuestButton1"). "Name:S" holds a finger on the named object for
 // S seconds (OnPress(true), then OnPress(false): the home's deck button). "Name=text" types text into the UIInput on or
-// under the named object and submits it (name entry, serial code, takeover input, friend search).
+// under the named object and submits it (name entry, serial code, takeover input, friend search). "[Text]" presses the
+// immediate-mode GUI button of that text (a line break read as a space), as the viewers draw them in OnGUI.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -58,17 +59,24 @@ public static class Program
 	};
 
 	// The debug menu's viewer scenes, which it loads by name (Application.LoadLevel): an object a line, as in the Boot scene.
-	// The model viewer's "ObjectFactory" makes its parts from the prefabs of its list, found by name.
+	// The model and map viewers' "ObjectFactory" makes their parts from the prefabs of its list, found by name; the map viewer opens
+	// only as a start scene (--scene MapViewer), as nothing in the game loads it.
 	static readonly string[][] ViewerScenes =
 	{
 		new[] { "ModelViewer", "ModelViewer: ModelViewer", "InitializeSystem: ModelViewerInitializeSystem", "UIRoot:", "ModelTypeEvent: ModelViewerModelTypeEvent",
 			"ModelViewerInput: ModelViewerInput", "ViewerCamera: Camera ModelViewerCamera", "ObjectFactory: ModelViewerObjectFctory" },
 		new[] { "SoundViewer", "SoundViewer: SoundViewer" },
+		new[] { "MapViewer", "InitializeSystem: MapViewerInitializeSystem", "ViewerCamera: Camera ModelViewerCamera", "ObjectFactory: ModelViewerObjectFctory" },
 	};
 	static readonly string[] ModelViewerParts =
 	{
 		"ModelViewerBundleLoader: ModelViewerBundleLoader", "ModelResourceManager: ModelResoueceManager", "ModelViewerFloor:", "ModelViewerMapManager: ModelViewerMapManager",
 		"ModelViewerGUI: ModelViewerGUI", "LoadmodelInterface: LoadmodelInterface",
+	};
+	static readonly string[] MapViewerParts =
+	{
+		"MapViewerBundleLoader: MapViewerBundleLoader", "MapViewerResourceManager: MapViewerModelResoueceManager", "MapViewerEventManager: MapViewerEventManager",
+		"MapViewerGUI: MapViewerGUI",
 	};
 
 	// The project's UI layers (Unity's tag manager settings), from 8 up, as GarbezaUILayerData names them.
@@ -77,22 +85,30 @@ public static class Program
 	public static int Main(string[] args)
 	{
 		int frames = 3000;
-		string until = null, data = null;
+		string until = null, data = null, startScene = null;
 		var taps = new List<string>();
 		for (int i = 0; i < args.Length; i++)
 		{
 			if (args[i] == "--frames") frames = int.Parse(args[++i]);
 			else if (args[i] == "--until") until = args[++i];
 			else if (args[i] == "--data") data = args[++i];
+			else if (args[i] == "--scene") startScene = args[++i];
 			else if (args[i] == "--tap") while (i + 1 < args.Length && !args[i + 1].StartsWith("--")) taps.Add(args[++i]);
-			else { System.Console.Error.WriteLine("usage: Player.exe [--frames N] [--until ScreenName] [--data DIR] [--tap Name ...]"); return 2; }
+			else { System.Console.Error.WriteLine("usage: Player.exe [--frames N] [--until ScreenName] [--data DIR] [--scene NAME] [--tap Name ...]"); return 2; }
 		}
 		Application.persistentDataPath = data ?? Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
 		for (int i = 0; i < Layers.Length; i++) EngineHost.DefineLayer(8 + i, Layers[i]);
 
 		EngineHost.RegisterScene("Boot", () =>
 		{
-			foreach (string line in BootScene) NewObject(line, false);
+			// The managers are children of GameSystem, whose BootSystem keeps its object across scene loads; BootMain is not kept.
+			GameObject system = null;
+			foreach (string line in BootScene)
+			{
+				GameObject go = NewObject(line, false);
+				if (system == null) system = go;
+				else if (go.name != "BootMain") go.transform.SetParent(system.transform, false);
+			}
 			// The system texts shipped with the game, and the text asset of the bundle that the start downloads (group Common).
 			var text = GameObject.Find("_SystemText").GetComponent<GarbezaSystemText>();
 			text.PreInTexts = Resources.LoadAll<TextAsset>("SystemText");
@@ -120,6 +136,13 @@ public static class Program
 				var factory = GameObject.Find("ObjectFactory");
 				if (factory == null) return;
 				var parts = new List<GameObject>();
+				if (objects[0] == "MapViewer")
+				{
+					foreach (string line in MapViewerParts) parts.Add(NewObject(line, true));
+					factory.GetComponent<ModelViewerObjectFctory>().ObjectList = parts.ToArray();
+					parts[2].GetComponent<MapViewerEventManager>().ModelObjectPrefab = NewObject("ModelForMapViewer: ModelForMapViewer", true);
+					return;
+				}
 				foreach (string line in ModelViewerParts) parts.Add(NewObject(line, true));
 				factory.GetComponent<ModelViewerObjectFctory>().ObjectList = parts.ToArray();
 				// The prefabs the parts instantiate: the model, the map and the loaded resource.
@@ -127,6 +150,11 @@ public static class Program
 				parts[1].GetComponent<ModelResoueceManager>().ModelResouecePrefab = NewObject("ModelResource: ModelResource", true);
 				parts[3].GetComponent<ModelViewerMapManager>().MapModelPrefab = NewObject("ModelForMapViewer: ModelForMapViewer", true);
 				parts[5].GetComponent<LoadmodelInterface>().ModelPrefab = NewObject("ModelForViewer: ModelForViewer", true);
+				// The type picker in the UI root: its choice sets up the bundle loader for that type.
+				var picker = NewObject("ModelTypeList: UIPopupList", false).GetComponent<UIPopupList>();
+				picker.transform.SetParent(GameObject.Find("UIRoot").transform, false);
+				picker.items = new List<string> { "Character", "Head", "Stage", "Other" };
+				picker.onChange.Add(new EventDelegate(GameObject.Find("ModelTypeEvent").GetComponent<ModelViewerModelTypeEvent>(), "SetCurrentSelection"));
 			});
 		}
 
@@ -138,6 +166,12 @@ public static class Program
 		for (int frame = 1; frame <= frames; frame++)
 		{
 			EngineHost.RunFrame();
+			// "--scene NAME": once the boot has opened the game's first scene, that scene of the build opens in its place.
+			if (startScene != null && GameObject.Find("StateMachine") != null)
+			{
+				Application.LoadLevel(startScene);
+				startScene = null;
+			}
 			// WWW works in real time: the frame clock waits for the server, so runs repeat.
 			for (int waited = 0; EngineHost.PendingRequests > 0 && waited < 30000; waited += 5) Thread.Sleep(5);
 			// Photon's cloud and the other players answer in real time: the clock waits for the cloud's welcome, and while
@@ -179,12 +213,29 @@ public static class Program
 				EngineHost.SetMouse(0, true, pressAt);
 				EngineHost.SetButton("Fire1", true);
 			}
+			else if (taps.Count > 0 && taps[0].StartsWith("[") && taps[0].EndsWith("]"))
+			{
+				// "[Text]": presses the immediate-mode GUI button of that text (the developer tools' viewers), once it is drawn.
+				if (EngineHost.PressGUIButton(taps[0].Substring(1, taps[0].Length - 2)))
+				{
+					System.Console.WriteLine("[Player] frame " + frame + ": press GUI " + taps[0]);
+					taps.RemoveAt(0);
+				}
+			}
 			else if (taps.Count > 0 && taps[0].Contains("="))
 			{
-				// "Name=text": types text into the UIInput on or under the named object and submits it, as the keyboard's return does.
+				// "Name=text": types text into the UIInput on or under the named object and submits it, as the keyboard's return does;
+				// on a UIPopupList, chooses that item.
 				int eq = taps[0].IndexOf('=');
 				GameObject field = Named(taps[0].Substring(0, eq));
-				UIInput input = field != null ? field.GetComponentInChildren<UIInput>() : null;
+				UIPopupList popup = field != null ? field.GetComponent<UIPopupList>() : null;
+				if (popup != null && popup.items.Contains(taps[0].Substring(eq + 1)))
+				{
+					System.Console.WriteLine("[Player] frame " + frame + ": choose " + taps[0]);
+					popup.value = taps[0].Substring(eq + 1);
+					taps.RemoveAt(0);
+				}
+				UIInput input = field != null && popup == null ? field.GetComponentInChildren<UIInput>() : null;
 				if (input != null)
 				{
 					System.Console.WriteLine("[Player] frame " + frame + ": type " + taps[0]);
