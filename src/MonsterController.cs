@@ -138,7 +138,7 @@ public class MonsterController : MonsterControllerBase {
                 else if (myParameter is BossData && StageManager.GetInstance().IsLastStage())
 				{
                     QuestId questId = UserStatus.SelectQuestId;
-                    QuestParamUnit quest = Static.QuestParam.getQuestParam(questId);
+                    QuestParamUnit quest = UserStatus.IsSelectQuestEvent ? Static.EventQuestParam.getQuestParam(questId) : Static.QuestParam.getQuestParam(questId);
                     Toolbox.ItemRewardManager.InitializeBossReward(transform,quest.SpreadMoney,SelectQuestInfo.SpreadDropItemList,MonsterDataManager.GetInstance ().GetMapEnemyInfo (gameObject.name));
                     if (angerEffect != null)
                     {

@@ -1069,7 +1069,7 @@ public class TurnController : MonoBehaviour {
 		}
 
 		QuestId questId = UserStatus.SelectQuestId;
-		QuestParamUnit paramUnit = Static.QuestParam.getQuestParam(questId);
+		QuestParamUnit paramUnit = UserStatus.IsSelectQuestEvent ? Static.EventQuestParam.getQuestParam(questId) : Static.QuestParam.getQuestParam(questId);
 
 		QuestResultPostData.AddDropItem(DropItemType.money, paramUnit.SpreadMoney);
 

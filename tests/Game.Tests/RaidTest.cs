@@ -31,7 +31,7 @@ public class RaidTest
 			Assert.Null(run.Ask(() => Data.DataRaidEventInfo.HelpRaidInfo));
 			// The raid quest found the player's own raid boss.
 			Assert.True((bool)run.Ask(() => Data.SelectQuestInfo.IsRaidEventQuest));
-			Assert.Equal("Great Dragon 50000", run.Ask(() => Data.DataRaidEventInfo.SelectQuestRaidInfo.GetRaidBossParam().Name + " " + Data.DataRaidEventInfo.SelectQuestRaidInfo.HpNow));
+			Assert.Equal("Great Dragon 4000", run.Ask(() => Data.DataRaidEventInfo.SelectQuestRaidInfo.GetRaidBossParam().Name + " " + Data.DataRaidEventInfo.SelectQuestRaidInfo.HpNow));
 		}
 	}
 
@@ -51,16 +51,16 @@ public class RaidTest
 
 			// The raid quest finds the user's raid: level 1, the boss's full HP.
 			Assert.Equal("Success", run.Ask(() => Post(NetworkManager.Type.QuestStart, () => Toolbox.NetworkManager.SetParam_QuestStart(true, 9011))));
-			Assert.Equal("1 50000/50000", run.Ask(() => Data.DataRaidEventInfo.SelectQuestRaidInfo.Level + " " + Data.DataRaidEventInfo.SelectQuestRaidInfo.HpNow + "/" + Data.DataRaidEventInfo.SelectQuestRaidInfo.HpMax));
-			Assert.Equal("Success", run.Ask(() => Result(false, 20000)));
-			Assert.Equal("20000/20000 rank 1", run.Ask(() => Score()));
-			Assert.Equal(30000, run.Ask(() => Data.DataRaidEventInfo.MyRaidInfo.HpNow));
+			Assert.Equal("1 4000/4000", run.Ask(() => Data.DataRaidEventInfo.SelectQuestRaidInfo.Level + " " + Data.DataRaidEventInfo.SelectQuestRaidInfo.HpNow + "/" + Data.DataRaidEventInfo.SelectQuestRaidInfo.HpMax));
+			Assert.Equal("Success", run.Ask(() => Result(false, 1500)));
+			Assert.Equal("1500/1500 rank 1", run.Ask(() => Score()));
+			Assert.Equal(2500, run.Ask(() => Data.DataRaidEventInfo.MyRaidInfo.HpNow));
 			// A won battle takes what HP is left, whatever damage is reported.
 			Assert.Equal("Success", run.Ask(() => Result(true, 99999)));
-			Assert.Equal("30000/50000 beaten rank 1", run.Ask(() => Score()));
+			Assert.Equal("2500/4000 beaten rank 1", run.Ask(() => Score()));
 			Assert.Null(run.Ask(() => Data.DataRaidEventInfo.MyRaidInfo));
 			// The won battle's screen, as the quest result opens it, counts up to the result.
-			Assert.Equal("Points 30000,Host share 0,Total 50000,Rank 1", run.Ask(() =>
+			Assert.Equal("Points 2500,Host share 0,Total 4000,Rank 1", run.Ask(() =>
 			{
 				Toolbox.UIManager.SetNextScreen("ScreenRaidResultWin");
 				Frames(150);
@@ -68,12 +68,12 @@ public class RaidTest
 			}));
 
 			Assert.Equal("Success", run.Ask(() => Post(NetworkManager.Type.RaidRanking, () => Toolbox.NetworkManager.SetParam_RaidRankingData("2"))));
-			Assert.Equal("1:50000", run.Ask(() => Data.DataRaidEventInfo.GetMyRankingRank() + ":" + Data.DataRaidEventInfo.GetMyRankingScore()));
+			Assert.Equal("1:4000", run.Ask(() => Data.DataRaidEventInfo.GetMyRankingRank() + ":" + Data.DataRaidEventInfo.GetMyRankingScore()));
 			Assert.Equal("Success", run.Ask(() => Post(NetworkManager.Type.RaidHistory, () => Toolbox.NetworkManager.SetParam_RaidHistory("2"))));
-			Assert.Equal("30000 True,20000 False", run.Ask(() => string.Join(",", Data.DataRaidHistory.RaidHistoryList.Select(h => h.GetPoint + " " + h.isBeatDown))));
+			Assert.Equal("2500 True,1500 False", run.Ask(() => string.Join(",", Data.DataRaidHistory.RaidHistoryList.Select(h => h.GetPoint + " " + h.isBeatDown))));
 			// The next raid found is a level up, with twice the HP; the fallen one takes no more battles.
 			Assert.Equal("Success", run.Ask(() => Post(NetworkManager.Type.QuestStart, () => Toolbox.NetworkManager.SetParam_QuestStart(true, 9011))));
-			Assert.Equal("2 100000", run.Ask(() => Data.DataRaidEventInfo.SelectQuestRaidInfo.Level + " " + Data.DataRaidEventInfo.SelectQuestRaidInfo.HpMax));
+			Assert.Equal("2 8000", run.Ask(() => Data.DataRaidEventInfo.SelectQuestRaidInfo.Level + " " + Data.DataRaidEventInfo.SelectQuestRaidInfo.HpMax));
 			Assert.Equal("Error", run.Ask(() => Post(NetworkManager.Type.RaidEventResult, () => Toolbox.NetworkManager.SetParam_RaidResult("2", "", true, 1, Data.DataRaidEventInfo.SelectQuestRaidInfo.RaidId - 1))));
 		}
 	}
@@ -121,7 +121,7 @@ public class RaidTest
 				// A finds a raid and loses to it; the lost raid's screen, as the quest result opens it, lists A's friends and
 				// its help button asks them.
 				Assert.Equal("Success", run.Ask(() => Post(NetworkManager.Type.QuestStart, () => Toolbox.NetworkManager.SetParam_QuestStart(true, 9011))));
-				Assert.Equal("Success", run.Ask(() => Result(false, 10000)));
+				Assert.Equal("Success", run.Ask(() => Result(false, 1000)));
 				Assert.Equal("Friend", run.Ask(() =>
 				{
 					Toolbox.UIManager.SetNextScreen("ScreenRaidResultLose");
@@ -134,16 +134,16 @@ public class RaidTest
 				// Back home, B has a new help request; from the raid top B picks it and joins A's raid.
 				Assert.Equal("Success", b.Ask(() => Post(NetworkManager.Type.ToHome, () => Toolbox.NetworkManager.SetParam_ToHome())));
 				Assert.True((bool)b.Ask(() => Data.DataRaidEventInfo.IsNewHelp()));
-				Assert.Equal("ScreenRaidHelpList HP 40000/50000", b.Ask(() => Taps("HomeBottomRaid/raidBanner", "RaidTop/helpButton") + " "
+				Assert.Equal("ScreenRaidHelpList HP 3000/4000", b.Ask(() => Taps("HomeBottomRaid/raidBanner", "RaidTop/helpButton") + " "
 					+ GarbezaUIUtility.FindChildRecursively(GameObject.Find("RaidList_1").transform, "raidHP").GetComponent<UILabel>().text));
 				Assert.Equal("ScreenQuestDeck", b.Ask(() => Taps("RaidList_1/ListBoard", "HelperList_1/ListBoard")));
 				b.Ask(() => Taps("Deck/mainButton"));
 				Assert.Equal(Id("A") + " 16", b.Ask(() => Data.DataRaidEventInfo.SelectQuestRaidInfo.HostUserId + " " + Data.UserStatus.Stamina));
-				Assert.Equal("Success", b.Ask(() => Result(false, 8000)));
-				Assert.Equal("8000 host 4000", b.Ask(() => Data.DataRaidResult.RaidScore + (Data.DataRaidResult.IsHost ? " is host" : " host ") + Data.DataRaidResult.HostRaidScore));
+				Assert.Equal("Success", b.Ask(() => Result(false, 800)));
+				Assert.Equal("800 host 400", b.Ask(() => Data.DataRaidResult.RaidScore + (Data.DataRaidResult.IsHost ? " is host" : " host ") + Data.DataRaidResult.HostRaidScore));
 
 				Assert.Equal("Success", run.Ask(() => Post(NetworkManager.Type.RaidRanking, () => Toolbox.NetworkManager.SetParam_RaidRankingData("2"))));
-				Assert.Equal(Id("A") + ":14000," + Id("B") + ":8000", run.Ask(() => string.Join(",", Data.DataRaidEventInfo.TopRankingList.Select(r => r.UserID + ":" + r.Score))));
+				Assert.Equal(Id("A") + ":1400," + Id("B") + ":800", run.Ask(() => string.Join(",", Data.DataRaidEventInfo.TopRankingList.Select(r => r.UserID + ":" + r.Score))));
 			}
 			finally { AppDomain.Unload(second); }
 		}
