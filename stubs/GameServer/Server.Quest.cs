@@ -1,6 +1,7 @@
 // Stand-in for the game's application server: the single-play quest actions. quest/get_helper_list offers the user's
-// friends and then the master's helpers; quest/start spends the quest's stamina and deals its maps (enemies, bosses and
-// drops from master.quest.json's "quest_maps"); quest/result pays out the quest that was started and opens the next one.
+// friends and then the other users, the master's helpers among them; quest/start spends the quest's stamina and deals
+// its maps (enemies, bosses and drops from master.quest.json's "quest_maps"); quest/result pays out the quest that was
+// started and opens the next one.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,8 +11,21 @@ namespace GameServer
 {
 	public partial class Server
 	{
-		/// <summary>quest/get_helper_list: friends first (is_friend 1), then other users and the master's helpers, each with its
-		/// leader character as newSlotCharacter reads it.</summary>
+		/// <summary>The master's quest_helpers, held as users from the start (they never sign in): a request to one is answered
+		/// as to any user.</summary>
+		void AddHelpers()
+		{
+			foreach (JObject helper in (JArray)master.Setting("quest_helpers") ?? new JArray())
+			{
+				var user = new UserState { UserId = (string)helper["userId"], Name = (string)helper["name"], Rank = (int)helper["rank"], FriendCode = "1" + helper["userId"], UpdateDate = DateTime.Now };
+				user.Box.Add(new Chara { SlotId = 1, CharaMid = (int)helper["chara_mid"], Level = (int?)helper["level"] ?? 1, IsNew = false });
+				user.Decks[0] = new[] { 1, 0, 0 };
+				users[user.UserId] = user;
+			}
+		}
+
+		/// <summary>quest/get_helper_list: friends first (is_friend 1), then the other users (the master's helpers among them),
+		/// each with its leader character as newSlotCharacter reads it.</summary>
 		[Action("quest/get_helper_list")]
 		JObject GetHelperList(Request request)
 		{
@@ -33,14 +47,6 @@ namespace GameServer
 				chara["name"] = other.Name;
 				chara["rank"] = other.Rank;
 				rows.Add(row(chara, user.Friends.Contains(other.UserId)));
-			}
-			foreach (JObject helper in (JArray)master.Setting("quest_helpers") ?? new JArray())
-			{
-				var chara = new Chara { CharaMid = (int)helper["chara_mid"], Level = (int?)helper["level"] ?? 1, IsNew = false }.ToJson(master);
-				chara["userId"] = helper["userId"];
-				chara["name"] = helper["name"];
-				chara["rank"] = helper["rank"];
-				rows.Add(row(chara, false));
 			}
 			return new JObject { ["get_helper_list"] = new JObject { ["helper_list"] = Master.List(rows)["list"] } };
 		}

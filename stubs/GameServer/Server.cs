@@ -65,6 +65,7 @@ namespace GameServer
 			foreach (var method in GetType().GetMethods(BindingFlags.NonPublic | BindingFlags.Instance))
 				foreach (ActionAttribute action in method.GetCustomAttributes(typeof(ActionAttribute), false))
 					handlers[action.Name] = (Func<Request, JObject>)Delegate.CreateDelegate(typeof(Func<Request, JObject>), this, method);
+			AddHelpers(); // the master's helpers are users (Server.Quest.cs)
 		}
 
 		public void Run(int port)
