@@ -35,6 +35,41 @@ public class RaidTest
 		}
 	}
 
+	[Fact]
+	public void TheRaidBossBeatenInBattleGivesItsHPAsPointsAndARankOnTheWinScreen()
+	{
+		using (var run = new GameRun())
+		{
+			// From the home screen to the raid quest, three shots (the first two fall in the battle's opening) and through the
+			// quest result to the won raid's screen.
+			Assert.Equal(0, run.Start(ToHome.Concat(new[] { "raidBanner", "questButton", "QuestList_1/ListBoard", "HelperList_1/ListBoard", "mainButton",
+				"320,800>320,600:7", "320,800>320,600:7", "320,800>320,600:7", "button1", "ScreenTouch", "320,300:1", "ScreenTouch", "320,300:1",
+				"--frames", "1500", "--until", "ScreenRaidResultWin" }).ToArray()));
+
+			Assert.Null(run.Ask(() => Data.DataRaidEventInfo.MyRaidInfo));
+			Assert.Equal("Points 4000,Host share 0,Total 4000,Rank 1", run.Ask(() =>
+			{
+				Frames(150);
+				return string.Join(",", new[] { "getPoint", "friendPoint", "totalPoint", "ranking" }.Select(n => GameObject.Find(n).GetComponent<UILabel>().text));
+			}));
+		}
+	}
+
+	[Fact]
+	public void AFriendRequestToAHelperIsAnsweredAsToAnyUser()
+	{
+		using (var run = new GameRun())
+		{
+			Assert.Equal(0, run.Start(ToHome));
+
+			// The first helper offered to a lone user, as the result screen's request button asks it.
+			Assert.Equal("Success", run.Ask(() => Post(NetworkManager.Type.RequestFriend, () => Toolbox.NetworkManager.SetParam_RequestFriend("90000001"))));
+			Assert.Equal(UserFriendList.FriendListStatus.Success, run.Ask(() => Data.UserFriendList.Status));
+			Assert.Equal("Success", run.Ask(() => Post(NetworkManager.Type.RequestFriend, () => Toolbox.NetworkManager.SetParam_RequestFriend("90000001"))));
+			Assert.Equal(UserFriendList.FriendListStatus.Error_already_send, run.Ask(() => Data.UserFriendList.Status));
+		}
+	}
+
 	static object Result(bool win, int damage)
 	{
 		return Post(NetworkManager.Type.RaidEventResult, () => Toolbox.NetworkManager.SetParam_RaidResult("2", "", win, damage, Data.DataRaidEventInfo.SelectQuestRaidInfo.RaidId));
@@ -59,13 +94,6 @@ public class RaidTest
 			Assert.Equal("Success", run.Ask(() => Result(true, 99999)));
 			Assert.Equal("2500/4000 beaten rank 1", run.Ask(() => Score()));
 			Assert.Null(run.Ask(() => Data.DataRaidEventInfo.MyRaidInfo));
-			// The won battle's screen, as the quest result opens it, counts up to the result.
-			Assert.Equal("Points 2500,Host share 0,Total 4000,Rank 1", run.Ask(() =>
-			{
-				Toolbox.UIManager.SetNextScreen("ScreenRaidResultWin");
-				Frames(150);
-				return string.Join(",", new[] { "getPoint", "friendPoint", "totalPoint", "ranking" }.Select(n => GameObject.Find(n).GetComponent<UILabel>().text));
-			}));
 
 			Assert.Equal("Success", run.Ask(() => Post(NetworkManager.Type.RaidRanking, () => Toolbox.NetworkManager.SetParam_RaidRankingData("2"))));
 			Assert.Equal("1:4000", run.Ask(() => Data.DataRaidEventInfo.GetMyRankingRank() + ":" + Data.DataRaidEventInfo.GetMyRankingScore()));
