@@ -7,7 +7,8 @@
 // the top-left corner: "10,1130:1"); "X,Y>X2,Y2:S" waits S seconds, then puts a finger down at X,Y, slides it to X2,Y2 and
 // lifts it, as a touch (the battle's pull and release). "Part/Name" taps the Name below an object named Part, where several
 // parts hold a button of that name ("QuestBluetoothMultiTop/QuestButton1"). "Name=text" types text into the UIInput on or
-// under the named object and submits it (name entry, serial code, takeover input, friend search).
+// under the named object and submits it (name entry, serial code, takeover input, friend search). "pause:S" sends the app to
+// the background for S seconds and back (EngineHost.Pause), once the screen has stood for a second.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -130,7 +131,7 @@ public static class Program
 		}
 
 		string scenePrinted = null, statePrinted = null, screenPrinted = null;
-		int pressFrames = 0;
+		int pressFrames = 0, screenFrame = 0;
 		var pull = new Queue<KeyValuePair<TouchPhase, Vector2>>();
 		Vector2 pressAt = Vector2.zero, pullFrom = Vector2.zero;
 		EngineHost.LoadScene("Boot", false);
@@ -150,7 +151,11 @@ public static class Program
 			string screen = Toolbox.UIManager != null ? Toolbox.UIManager.ScreenName : null;
 			if (scene != scenePrinted && scene != null) System.Console.WriteLine("[Player] frame " + frame + ": scene " + (scenePrinted = scene));
 			if (state != statePrinted && state != null) System.Console.WriteLine("[Player] frame " + frame + ": state " + (statePrinted = state));
-			if (screen != screenPrinted && !string.IsNullOrEmpty(screen)) System.Console.WriteLine("[Player] frame " + frame + ": screen " + (screenPrinted = screen));
+			if (screen != screenPrinted && !string.IsNullOrEmpty(screen))
+			{
+				System.Console.WriteLine("[Player] frame " + frame + ": screen " + (screenPrinted = screen));
+				screenFrame = frame;
+			}
 			if (until != null && screen == until)
 			{
 				System.Console.WriteLine("[Player] reached " + until + " at frame " + frame);
@@ -187,6 +192,19 @@ public static class Program
 					System.Console.WriteLine("[Player] frame " + frame + ": type " + taps[0]);
 					input.value = taps[0].Substring(eq + 1);
 					input.Submit();
+					taps.RemoveAt(0);
+				}
+			}
+			else if (taps.Count > 0 && taps[0].StartsWith("pause:"))
+			{
+				// "pause:S": once the screen has stood for a second, the app goes to the background for S seconds (no frames
+				// run; the clock and the server's time go on) and comes back to the front, as OnApplicationPause tells the game.
+				if (frame - screenFrame >= 30)
+				{
+					System.Console.WriteLine("[Player] frame " + frame + ": " + taps[0]);
+					EngineHost.Pause(true);
+					Thread.Sleep((int)(float.Parse(taps[0].Substring(6)) * 1000));
+					EngineHost.Pause(false);
 					taps.RemoveAt(0);
 				}
 			}
