@@ -77,13 +77,9 @@ public class CharacterBoxTest
 		return fields.ToArray();
 	}
 
-	static readonly string[] ToBoxMenu = { "--frames", "600", "--tap", "TitleBg", "ButtonClose", "HomeBtnChara" };
-
 	static string[] Taps(params string[] taps)
 	{
-		var args = new List<string>(ToBoxMenu);
-		args.AddRange(taps);
-		return args.ToArray();
+		return GameRun.FromHome(600, null, new[] { "HomeBtnChara" }.Concat(taps).ToArray());
 	}
 
 	[Fact]

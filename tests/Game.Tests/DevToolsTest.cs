@@ -10,9 +10,7 @@ public class DevToolsTest
 {
 	static int Run(GameRun run, params string[] taps)
 	{
-		var args = new System.Collections.Generic.List<string> { "--frames", "300", "--tap", "TitleBg", "ButtonClose" };
-		args.AddRange(taps);
-		return run.Start(args.ToArray());
+		return run.Start(GameRun.FromHome(300, null, taps));
 	}
 
 	[Fact]

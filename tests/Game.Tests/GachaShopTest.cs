@@ -12,14 +12,14 @@ using static GameRun;
 [Collection("Game")]
 public class GachaShopTest
 {
-	static readonly string[] ToGacha = { "--frames", "600", "--until", "ScreenGacha", "--tap", "TitleBg", "ButtonClose", "HomeBtnGacha" };
+	static readonly string[] ToGacha = GameRun.FromHome(600, "ScreenGacha", "HomeBtnGacha");
 
 	[Fact]
 	public void TheFriendPointDrawPutsTwoNewCharactersOfItsPoolIntoTheBox()
 	{
 		using (var run = new GameRun())
 		{
-			Assert.Equal(0, run.Start("--frames", "600", "--until", "ScreenGachaEffect", "--tap", "TitleBg", "ButtonClose", "HomeBtnGacha", "gachaNormal", "button1"));
+			Assert.Equal(0, run.Start(GameRun.FromHome(600, "ScreenGachaEffect", "HomeBtnGacha", "gachaNormal", "button1")));
 
 			// 200 friend points: the popup draws 200 / 100 = 2 at once, and they are spent.
 			Assert.Equal(2, run.Ask(() => Data.GachaInfo.GachaResultList.Length));
@@ -37,7 +37,7 @@ public class GachaShopTest
 	{
 		using (var run = new GameRun())
 		{
-			Assert.Equal(0, run.Start("--frames", "450", "--tap", "TitleBg", "ButtonClose", "HomeBtnGacha", "gachaNormal", "button1", "320,800>320,400:2"));
+			Assert.Equal(0, run.Start(GameRun.FromHome(450, null, "HomeBtnGacha", "gachaNormal", "button1", "320,800>320,400:2")));
 
 			// Both cards are turned over (the new user holds every character the draw can give): an icon for each, with its level.
 			Assert.Equal("ScreenGachaResult", run.Ask(() => Toolbox.UIManager.ScreenName));
@@ -56,9 +56,8 @@ public class GachaShopTest
 		{
 			// The Welcome present's stones pay a premium ten draw; after the effect's swipe the first Taro+ is revealed, a tap on
 			// the screen (a touch that does not slide) passes it, and the result leads back to the gacha.
-			var args = new[] { "--frames", "920" }.Concat(ToHome.SkipWhile(a => a != "--tap")).Concat(new[] { "HomeTopPresent", "PresentList_1/ListBoard", "ButtonOk",
-				"320,600:1", "HomeBtnGacha", "gachaRare10", "button1", "320,800>320,400:2", "320,600>320,600:9.5", "GachaResultButton/CommonButtonParts" });
-			run.Start(args.ToArray());
+			run.Start(GameRun.FromHome(850, null, "HomeTopPresent", "PresentList_1/ListBoard", "ButtonOk",
+				"320,600:1", "HomeBtnGacha", "gachaRare10", "button1", "320,800>320,400:2", "320,600>320,600:9.5", "GachaResultButton/CommonButtonParts"));
 
 			Assert.Equal("ScreenGacha", run.Ask(() => Toolbox.UIManager.ScreenName));
 			Assert.Equal("11", run.Ask(() => string.Join(",", Data.GachaInfo.GachaResultList.Where(r => r.IsNewCollection).Select(r => r.GetCharacter.CharaId))));
@@ -87,7 +86,7 @@ public class GachaShopTest
 	{
 		using (var run = new GameRun())
 		{
-			Assert.Equal(0, run.Start("--frames", "300", "--tap", "TitleBg", "ButtonClose", "HomeBtnGacha", "gachaRare", "button1", "UIButton"));
+			Assert.Equal(0, run.Start(GameRun.FromHome(300, null, "HomeBtnGacha", "gachaRare", "button1", "UIButton")));
 
 			Assert.Equal("ScreenItemMenu", run.Ask(() => Toolbox.UIManager.ScreenName));
 			// The first row holds the last product; the store answers failed, and without purchase_retry the game ends the purchase.

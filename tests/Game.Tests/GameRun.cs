@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -81,6 +83,17 @@ public sealed class GameRun : IDisposable
 	/// battle won with one straight pull, its result and last window, and the notice closed.</summary>
 	public static readonly string[] ToHome = { "--frames", "1500", "--until", "ScreenHome", "--tap", "TitleBg", "TOSWindow/button2", "InputUsename=Mika",
 		"ButtonOk", "UIButton2", "320,568:0.5", "UIButtonOK", "SkipButton", "320,800>320,600:9", "button1", "ScreenTouch", "320,300:1", "ScreenTouch", "ButtonOk", "ButtonClose" };
+
+	/// <summary>Player.exe's command line that takes ToHome's way to the home screen, then these taps: the frames are counted
+	/// from the home screen, and the run ends when the screen named opens (null: when the frames run out).</summary>
+	public static string[] FromHome(int frames, string until, params string[] taps)
+	{
+		var args = new List<string> { "--frames", (frames + 1100).ToString() };
+		if (until != null) args.AddRange(new[] { "--until", until });
+		args.AddRange(ToHome.Skip(4));
+		args.AddRange(taps);
+		return args.ToArray();
+	}
 
 	/// <summary>Runs frames as the player does, waiting for the server between them (on the player's side).</summary>
 	public static void Frames(int n)

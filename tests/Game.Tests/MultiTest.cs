@@ -77,7 +77,7 @@ public class MultiTest : IDisposable
 		}
 	}
 
-	static readonly string[] ToHome = { "TitleBg", "ButtonClose", "HomeBottomBtnQuestL", "QuestTopButton/QuestButton2" };
+	static readonly string[] ToHome = GameRun.ToHome.Skip(5).Concat(new[] { "HomeBottomBtnQuestL", "QuestTopButton/QuestButton2" }).ToArray();
 
 	readonly Process server, cloud;
 	readonly AppDomain hostDomain, guestDomain;

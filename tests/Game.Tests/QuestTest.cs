@@ -22,8 +22,8 @@ public class QuestTest
 	/// back or a little to either side, 7 s apart, then through the result and the friend offer back home.</summary>
 	static string[] QuestRun()
 	{
-		var args = new List<string> { "--frames", "8000", "--tap", "TitleBg", "ButtonClose", "HomeBottomBtnQuestL", "QuestButton1",
-			"QuestChapterList_1/ListBoard", "QuestList_1/ListBoard", "HelperList_1/ListBoard", "mainButton" };
+		var args = new List<string>(GameRun.FromHome(8000, null, "HomeBottomBtnQuestL", "QuestButton1",
+			"QuestChapterList_1/ListBoard", "QuestList_1/ListBoard", "HelperList_1/ListBoard", "mainButton"));
 		for (int i = 0; i < 32; i++) args.Add("320,800>" + (320 + (i % 3 - 1) * 25) + ",600:7");
 		args.AddRange(new[] { "button1", "ScreenTouch", "320,300:1", "ScreenTouch", "320,300:1", "ScreenTouch", "cancelButton" });
 		return args.ToArray();

@@ -17,9 +17,9 @@ public class RaidTest
 	{
 		using (var run = new GameRun())
 		{
-			Assert.Equal(0, run.Start("--frames", "600", "--until", "ScreenBattle", "--tap", "TitleBg", "ButtonClose", "raidBanner",
+			Assert.Equal(0, run.Start(GameRun.FromHome(600, "ScreenBattle", "raidBanner",
 				"rankingButton", "BackButton", "rewardButton", "BackButton", "helpButton", "BackButton", "logButton", "BackButton",
-				"questButton", "QuestList_1/ListBoard", "HelperList_1/ListBoard", "mainButton"));
+				"questButton", "QuestList_1/ListBoard", "HelperList_1/ListBoard", "mainButton")));
 
 			// The ended event comes first in the master; the open one is offered.
 			Assert.Equal(2, run.Ask(() => Data.DataRaidEventInfo.GetOpenEvent().EventId));
@@ -42,9 +42,8 @@ public class RaidTest
 		{
 			// From the home screen to the raid quest, three shots (the first two fall in the battle's opening) and through the
 			// quest result to the won raid's screen.
-			Assert.Equal(0, run.Start(ToHome.Concat(new[] { "raidBanner", "questButton", "QuestList_1/ListBoard", "HelperList_1/ListBoard", "mainButton",
-				"320,800>320,600:7", "320,800>320,600:7", "320,800>320,600:7", "button1", "ScreenTouch", "320,300:1", "ScreenTouch", "320,300:1",
-				"--frames", "1500", "--until", "ScreenRaidResultWin" }).ToArray()));
+			Assert.Equal(0, run.Start(GameRun.FromHome(1500, "ScreenRaidResultWin", "raidBanner", "questButton", "QuestList_1/ListBoard", "HelperList_1/ListBoard", "mainButton",
+				"320,800>320,600:7", "320,800>320,600:7", "320,800>320,600:7", "button1", "ScreenTouch", "320,300:1", "ScreenTouch", "320,300:1")));
 
 			Assert.Null(run.Ask(() => Data.DataRaidEventInfo.MyRaidInfo));
 			Assert.Equal("Points 4000,Host share 0,Total 4000,Rank 1", run.Ask(() =>

@@ -19,7 +19,7 @@ public class SocialTest
 	{
 		using (var run = new GameRun())
 		{
-			Assert.Equal(0, run.Start("--frames", "300", "--tap", "TitleBg", "ButtonClose", "HomeTopPresent", "PresentList_2/ListBoard", "ButtonOk"));
+			Assert.Equal(0, run.Start(GameRun.FromHome(300, null, "HomeTopPresent", "PresentList_2/ListBoard", "ButtonOk")));
 
 			Assert.Equal("ScreenPresent", run.Ask(() => Toolbox.UIManager.ScreenName));
 			Assert.Equal(5, run.Ask(() => Data.UserStatus.OrbFreebie));
@@ -101,7 +101,7 @@ public class SocialTest
 	{
 		using (var run = new GameRun())
 		{
-			Assert.Equal(0, run.Start("--frames", "600", "--until", "ScreenFriendSubmit", "--tap", "TitleBg", "ButtonClose", "HomeBtnFriend", "friendSearch"));
+			Assert.Equal(0, run.Start(GameRun.FromHome(600, "ScreenFriendSubmit", "HomeBtnFriend", "friendSearch")));
 			AppDomain second;
 			var b = SecondPlayer(out second);
 			try
@@ -144,7 +144,7 @@ public class SocialTest
 	{
 		using (var run = new GameRun())
 		{
-			Assert.Equal(0, run.Start("--frames", "600", "--until", "ScreenTakeoverIssue", "--tap", "TitleBg", "ButtonClose", "HomeTopHelp", "ShopTopList_3/ListBoard"));
+			Assert.Equal(0, run.Start(GameRun.FromHome(600, "ScreenTakeoverIssue", "HomeTopHelp", "ShopTopList_3/ListBoard")));
 			Assert.Equal(true, run.Ask(() => Post(NetworkManager.Type.SerialCode, () => Toolbox.NetworkManager.SetParam_SerialCode("welcome2026")).Equals("Success") && Data.SerialCodeResult.IsSuccess));
 			Assert.Equal(3, run.Ask(() => Data.PresentBox.PresentList.Length));
 			Assert.Equal(false, run.Ask(() => Post(NetworkManager.Type.SerialCode, () => Toolbox.NetworkManager.SetParam_SerialCode("WELCOME2026")).Equals("Success") && Data.SerialCodeResult.IsSuccess));
