@@ -65,6 +65,7 @@ namespace GameServer
 			foreach (var method in GetType().GetMethods(BindingFlags.NonPublic | BindingFlags.Instance))
 				foreach (ActionAttribute action in method.GetCustomAttributes(typeof(ActionAttribute), false))
 					handlers[action.Name] = (Func<Request, JObject>)Delegate.CreateDelegate(typeof(Func<Request, JObject>), this, method);
+			AddHelpers(); // the master's helpers are users (Server.Quest.cs)
 		}
 
 		public void Run(int port)
@@ -115,6 +116,7 @@ namespace GameServer
 					if (request.Params == null) throw new BadRequest(ServerError, "contents do not decode");
 				}
 				var contents = handlers[action](request);
+				if (request.User != null) request.User.Collect(master, contents); // the catalog (UserState.Collection.cs)
 				Console.WriteLine(name + " ok" + (request.User != null ? " user " + request.User.UserId : ""));
 				return new JObject { ["statusHeader"] = new JObject { ["dataStatus"] = "ok" }, ["contents"] = contents };
 			}
@@ -200,6 +202,7 @@ namespace GameServer
 			user.UpdateDate = request.Now;
 			var contents = UserBlocks(user, request.Now);
 			contents["startup_info"] = user.StartupInfo(request.Now);
+			contents["tutorial_param"] = master.Setting("tutorial_param");
 			contents["master_table"] = master.MasterTable(request.Now);
 			AddRaidMaster(contents);
 			AddGachaMaster(contents);

@@ -10,9 +10,7 @@ public class DevToolsTest
 {
 	static int Run(GameRun run, params string[] taps)
 	{
-		var args = new System.Collections.Generic.List<string> { "--frames", "300", "--tap", "TitleBg", "ButtonClose" };
-		args.AddRange(taps);
-		return run.Start(args.ToArray());
+		return run.Start(GameRun.FromHome(300, null, taps));
 	}
 
 	[Fact]
@@ -66,6 +64,20 @@ public class DevToolsTest
 			Assert.True((bool)run.Ask(() => GameObject.Find("ModelViewerGUI(Clone)") != null));
 			Assert.True((bool)run.Ask(() => GameObject.Find("UIRoot") != null));
 			Assert.True((bool)run.Ask(() => GameObject.Find("ModelViewerMapManager(Clone)").GetComponent<ModelViewerMapManager>().IsWait()));
+		}
+	}
+
+	[Fact]
+	public void TheModelViewerLoadsTheNextBundleThroughItsGUIButton()
+	{
+		using (var run = new GameRun())
+		{
+			Run(run, "10,1130:1", "Tool", "Viewer3D");
+
+			// The type picker starts on Character, whose first bundle's model is shown; the button loads the next one.
+			Assert.Equal("ModelBody00B", run.Ask(() => GameObject.Find("ModelViewerGUI(Clone)").GetComponent<ModelViewerGUI>().ModelName));
+			Assert.True((bool)run.Ask(() => EngineHost.PressGUIButton("Next Bundle")));
+			Assert.Equal("ModelBody01A", run.Ask(() => { GameRun.Frames(30); return GameObject.Find("ModelViewerGUI(Clone)").GetComponent<ModelViewerGUI>().ModelName; }));
 		}
 	}
 }

@@ -12,20 +12,20 @@ using static GameRun;
 [Collection("Game")]
 public class GachaShopTest
 {
-	static readonly string[] ToGacha = { "--frames", "600", "--until", "ScreenGacha", "--tap", "TitleBg", "ButtonClose", "HomeBtnGacha" };
+	static readonly string[] ToGacha = GameRun.FromHome(600, "ScreenGacha", "HomeBtnGacha");
 
 	[Fact]
 	public void TheFriendPointDrawPutsTwoNewCharactersOfItsPoolIntoTheBox()
 	{
 		using (var run = new GameRun())
 		{
-			Assert.Equal(0, run.Start("--frames", "600", "--until", "ScreenGachaEffect", "--tap", "TitleBg", "ButtonClose", "HomeBtnGacha", "gachaNormal", "button1"));
+			Assert.Equal(0, run.Start(GameRun.FromHome(600, "ScreenGachaEffect", "HomeBtnGacha", "gachaNormal", "button1")));
 
 			// 200 friend points: the popup draws 200 / 100 = 2 at once, and they are spent.
 			Assert.Equal(2, run.Ask(() => Data.GachaInfo.GachaResultList.Length));
 			Assert.Equal(0, run.Ask(() => Data.UserStatus.GachaPoint));
 			Assert.Equal(0, run.Ask(() => Data.UserStatus.GachaType));
-			// They are the box's newest two, each a first-stage character of rarity 3 or less (Taro, Hanako, Jiro).
+			// They are the box's newest two, each of its pool (Taro, Hanako, Jiro).
 			Assert.Equal(run.Ask(() => string.Join(",", Data.GachaInfo.GachaResultList.Select(r => r.GetCharacter.CharaId))),
 				run.Ask(() => string.Join(",", Data.UserCharacter.CharacterList.OrderBy(c => c.SlotId).Skip(Data.UserCharacter.CharacterList.Length - 2).Select(c => c.CharaId))));
 			Assert.True((bool)run.Ask(() => Data.GachaInfo.GachaResultList.All(r => new[] { 10, 20, 30 }.Contains((int)r.GetCharacter.CharaId))));
@@ -37,7 +37,7 @@ public class GachaShopTest
 	{
 		using (var run = new GameRun())
 		{
-			Assert.Equal(0, run.Start("--frames", "450", "--tap", "TitleBg", "ButtonClose", "HomeBtnGacha", "gachaNormal", "button1", "320,800>320,400:2"));
+			Assert.Equal(0, run.Start(GameRun.FromHome(450, null, "HomeBtnGacha", "gachaNormal", "button1", "320,800>320,400:2")));
 
 			// Both cards are turned over (the new user holds every character the draw can give): an icon for each, with its level.
 			Assert.Equal("ScreenGachaResult", run.Ask(() => Toolbox.UIManager.ScreenName));
@@ -46,6 +46,21 @@ public class GachaShopTest
 					.Select(i => i.name + " " + i.transform.Find("iconlabel").GetComponent<GarbezaUIText>().Label.text))));
 			run.Ask(() => { EngineHost.Tap(GameObject.Find("GachaResultButton").transform.Find("Anchor/Window/PartsRoot/CommonButtonParts").gameObject); Frames(10); return null; });
 			Assert.Equal("ScreenGacha", run.Ask(() => Toolbox.UIManager.ScreenName));
+		}
+	}
+
+	[Fact]
+	public void ACharacterNewToTheCatalogIsRevealedUntilTheScreenIsTapped()
+	{
+		using (var run = new GameRun())
+		{
+			// The Welcome present's stones pay a premium ten draw; after the effect's swipe the first Taro+ is revealed, a tap on
+			// the screen (a touch that does not slide) passes it, and the result leads back to the gacha.
+			run.Start(GameRun.FromHome(850, null, "HomeTopPresent", "PresentList_1/ListBoard", "ButtonOk",
+				"320,600:1", "HomeBtnGacha", "gachaRare10", "button1", "320,800>320,400:2", "320,600>320,600:9.5", "GachaResultButton/CommonButtonParts"));
+
+			Assert.Equal("ScreenGacha", run.Ask(() => Toolbox.UIManager.ScreenName));
+			Assert.Equal("11", run.Ask(() => string.Join(",", Data.GachaInfo.GachaResultList.Where(r => r.IsNewCollection).Select(r => r.GetCharacter.CharaId))));
 		}
 	}
 
@@ -71,7 +86,7 @@ public class GachaShopTest
 	{
 		using (var run = new GameRun())
 		{
-			Assert.Equal(0, run.Start("--frames", "300", "--tap", "TitleBg", "ButtonClose", "HomeBtnGacha", "gachaRare", "button1", "UIButton"));
+			Assert.Equal(0, run.Start(GameRun.FromHome(300, null, "HomeBtnGacha", "gachaRare", "button1", "UIButton")));
 
 			Assert.Equal("ScreenItemMenu", run.Ask(() => Toolbox.UIManager.ScreenName));
 			// The first row holds the last product; the store answers failed, and without purchase_retry the game ends the purchase.
