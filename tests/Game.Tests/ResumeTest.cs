@@ -14,18 +14,17 @@ public class ResumeTest
 	[Fact]
 	public void AQuestStoppedMidBattleIsResumedWithoutPayingItsStaminaAgain()
 	{
-		string data = Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
-		string[] keep = { "--until", "ScreenBattle", "--data", data };
+		string[] data = { "--data", Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N")) };
 		using (var run = new GameRun())
 		{
-			Assert.Equal(0, run.Start(ToHome.Take(2).Concat(keep).Concat(ToHome.Skip(4)).Concat(new[] { "HomeBottomBtnQuestL", "QuestButton1",
-				"QuestChapterList_1/ListBoard", "QuestList_1/ListBoard", "HelperList_1/ListBoard", "mainButton" }).ToArray()));
-			Assert.Equal(21 - 5, run.Ask(() => Data.UserStatus.Stamina));
+			Assert.Equal(0, run.Start(data.Concat(FromHome(200, null, "HomeBottomBtnQuestL", "QuestButton1",
+				"QuestChapterList_1/ListBoard", "QuestList_1/ListBoard", "HelperList_1/ListBoard", "mainButton")).ToArray()));
+			object stamina = run.Ask(() => Data.UserStatus.Stamina);
 
 			// Started again, the title offers the unfinished quest; its second button resumes it, back into the battle, unpaid.
 			run.NewPlayer();
-			Assert.Equal(0, run.Start(ToHome.Take(2).Concat(keep).Concat(ToHome.Skip(4).Take(2)).Concat(new[] { "button2" }).ToArray()));
-			Assert.Equal(21 - 5, run.Ask(() => Data.UserStatus.Stamina));
+			Assert.Equal(0, run.Start(data.Concat(new[] { "--frames", "200", "--until", "ScreenBattle" }).Concat(ToHome.Skip(4).Take(2)).Concat(new[] { "button2" }).ToArray()));
+			Assert.Equal(stamina, run.Ask(() => Data.UserStatus.Stamina));
 			Assert.Equal(1, run.Ask(() => (int)Data.UserStatus.SelectQuestId));
 		}
 	}
