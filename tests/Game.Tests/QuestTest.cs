@@ -18,14 +18,15 @@ public class QuestTest
 
 	static object Result(int questMid) { return Post(NetworkManager.Type.QuestResult, () => Toolbox.NetworkManager.SetParam_QuestResult(0, questMid, Data.QuestResultPostData)); }
 
-	/// <summary>The taps and pulls of the README's quest run: to the first quest with the first helper, 32 shots pulled straight
-	/// back or a little to either side, 7 s apart, then through the result and the friend offer back home.</summary>
+	/// <summary>The taps and pulls of the README's quest run: to the first quest with the first helper, its story skipped, 32 shots
+	/// pulled straight back or a little to either side, 7 s apart, then the story after skipped, through the result and the friend
+	/// offer back home.</summary>
 	static string[] QuestRun()
 	{
 		var args = new List<string>(GameRun.FromHome(8000, null, "HomeBottomBtnQuestL", "QuestButton1",
-			"QuestChapterList_1/ListBoard", "QuestList_1/ListBoard", "HelperList_1/ListBoard", "mainButton"));
+			"QuestChapterList_1/ListBoard", "QuestList_1/ListBoard", "HelperList_1/ListBoard", "mainButton", "CutsceneTap", "SkipButton"));
 		for (int i = 0; i < 32; i++) args.Add("320,800>" + (320 + (i % 3 - 1) * 25) + ",600:7");
-		args.AddRange(new[] { "button1", "ScreenTouch", "320,300:1", "ScreenTouch", "320,300:1", "ScreenTouch", "cancelButton" });
+		args.AddRange(new[] { "button1", "CutsceneTap", "SkipButton", "ScreenTouch", "320,300:1", "ScreenTouch", "320,300:1", "ScreenTouch", "cancelButton" });
 		return args.ToArray();
 	}
 

@@ -18,7 +18,7 @@ public class ResumeTest
 		using (var run = new GameRun())
 		{
 			Assert.Equal(0, run.Start(data.Concat(FromHome(200, null, "HomeBottomBtnQuestL", "QuestButton1",
-				"QuestChapterList_1/ListBoard", "QuestList_1/ListBoard", "HelperList_1/ListBoard", "mainButton")).ToArray()));
+				"QuestChapterList_1/ListBoard", "QuestList_1/ListBoard", "HelperList_1/ListBoard", "mainButton", "CutsceneTap", "SkipButton")).ToArray()));
 			object stamina = run.Ask(() => Data.UserStatus.Stamina);
 
 			// Started again, the title offers the unfinished quest; its second button resumes it, back into the battle, unpaid.
