@@ -2,6 +2,7 @@
 // missions (mission/*), serial codes (serialcode_mirabex/use_serialcode) and the takeover of a user to another
 // device (startup/takeover_*). Missions and serial codes are data in master.social.json.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
@@ -285,6 +286,10 @@ namespace GameServer
 			return new JObject { ["takeover_check"] = block };
 		}
 
+		// A device's own user id, let go at its takeover, and the user it took over: the device still signs in with that id
+		// until its next start.
+		readonly Dictionary<string, string> takenOver = new Dictionary<string, string>();
+
 		/// <summary>startup/takeover_decide: this device's key now signs in as the target user; the device's own user and
 		/// the target's old key are let go, and the code is spent.</summary>
 		[Action("startup/takeover_decide")]
@@ -298,6 +303,7 @@ namespace GameServer
 				target.DeviceId = request.User.DeviceId;
 				target.TakeoverCode = null;
 				users.Remove(request.User.UserId);
+				takenOver[request.User.UserId] = target.UserId;
 			}
 			return new JObject { ["takeover_decide"] = new JObject { ["result"] = result } };
 		}

@@ -134,6 +134,8 @@ namespace GameServer
 		UserState FindUser(string userId)
 		{
 			UserState user;
+			string target;
+			if (userId != null && takenOver.TryGetValue(userId, out target)) userId = target;
 			return userId != null && users.TryGetValue(userId, out user) ? user : null;
 		}
 

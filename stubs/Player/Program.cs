@@ -89,14 +89,19 @@ public static class Program
 		Application.persistentDataPath = data ?? Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
 		for (int i = 0; i < Layers.Length; i++) EngineHost.DefineLayer(8 + i, Layers[i]);
 
-		EngineHost.RegisterScene("Boot", () =>
+		Action boot = () =>
 		{
 			foreach (string line in BootScene) NewObject(line, false);
 			// The system texts shipped with the game; nothing to download at the start.
 			var text = GameObject.Find("_SystemText").GetComponent<GarbezaSystemText>();
 			text.PreInTexts = Resources.LoadAll<TextAsset>("SystemText");
 			text.DownloadTexts = new string[0];
-		});
+		};
+		EngineHost.RegisterScene("Boot", boot);
+		// A software reset (MirabexSystem.SoftwareReset) loads "SoftwareReset", whose component clears the game's state and
+		// loads "_Mirabex", the start's scene again.
+		EngineHost.RegisterScene("SoftwareReset", () => NewObject("SoftwareReset: SoftwareReset", false));
+		EngineHost.RegisterScene("_Mirabex", boot);
 		EngineHost.RegisterScene("_Network", () => new GameObject("_Network").AddComponent("BootNetwork"));
 		foreach (string[] scene in SceneStates)
 		{
