@@ -6,8 +6,8 @@
 // A --tap item "X,Y:S" instead holds a finger on the screen at X,Y for S seconds (the debug menu opens on a long press in
 // the top-left corner: "10,1130:1"); "X,Y>X2,Y2:S" waits S seconds, then puts a finger down at X,Y, slides it to X2,Y2 and
 // lifts it, as a touch (the battle's pull and release). "Part/Name" taps the Name below an object named Part, where several
-// parts hold a button of that name ("QuestBluetoothMultiTop/QuestButton1"). "Name=text" types text into the UIInput on or
-// under the named object and submits it (name entry, serial code, takeover input, friend search).
+// parts hold a button of that name ("QuestBluetoothMultiTop/QuestButton1"). "Name=text" types text into the UIInput on,
+// under or above the named object and submits it (name entry, serial code, takeover input, friend search).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -183,10 +183,11 @@ public static class Program
 			}
 			else if (taps.Count > 0 && taps[0].Contains("="))
 			{
-				// "Name=text": types text into the UIInput on or under the named object and submits it, as the keyboard's return does.
+				// "Name=text": types text into the UIInput on, under or above the named object (the game wraps a label in its
+				// input) and submits it, as the keyboard's return does.
 				int eq = taps[0].IndexOf('=');
 				GameObject field = Named(taps[0].Substring(0, eq));
-				UIInput input = field != null ? field.GetComponentInChildren<UIInput>() : null;
+				UIInput input = field != null ? field.GetComponentInChildren<UIInput>() ?? field.GetComponentInParent<UIInput>() : null;
 				if (input != null)
 				{
 					System.Console.WriteLine("[Player] frame " + frame + ": type " + taps[0]);

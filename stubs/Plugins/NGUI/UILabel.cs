@@ -23,6 +23,8 @@ public class UILabel : UIWidget
 	public Color effectColor = Color.black;
 	string mProcessed;
 
+	// NGUI draws a label with its font's material; fonts are art, a blank placeholder here, and so is their material.
+	public new Material material { get { return base.material ?? (base.material = new Material((Shader)null) { name = "Font Material" }); } set { base.material = value; } }
 	public string text { get { return mText; } set { mText = value ?? ""; ProcessText(); } }
 	public int fontSize { get { return mFontSize; } set { mFontSize = value; ProcessText(); } }
 	public Overflow overflowMethod { get { return mOverflow; } set { mOverflow = value; ProcessText(); } }
