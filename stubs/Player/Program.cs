@@ -18,7 +18,8 @@ public static class Program
 {
 	// The Boot scene: an object a manager, each setting its Toolbox field in Awake or Start (the ones BootSystem.Start waits for,
 	// and those the way to the home screen reads); BootSystem's object is "GameSystem" and the debug one
-	// "DebugManager", names that the code finds them by.
+	// "DebugManager", names that the code finds them by. They stand under the root "_System", which BootSystem keeps
+	// across scene loads and a software reset (MirabexSystem.SoftwareReset) destroys.
 	static readonly string[] BootScene =
 	{
 		"GameSystem: BootSystem DailyTimeManager",
@@ -91,7 +92,8 @@ public static class Program
 
 		Action boot = () =>
 		{
-			foreach (string line in BootScene) NewObject(line, false);
+			var system = new GameObject("_System");
+			foreach (string line in BootScene) NewObject(line, false).transform.SetParent(system.transform, false);
 			// The system texts shipped with the game; nothing to download at the start.
 			var text = GameObject.Find("_SystemText").GetComponent<GarbezaSystemText>();
 			text.PreInTexts = Resources.LoadAll<TextAsset>("SystemText");
