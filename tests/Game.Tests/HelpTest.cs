@@ -34,11 +34,14 @@ public class HelpTest
 		return Toolbox.UIManager.ScreenName;
 	}
 
-	/// <summary>An active object of that name ("Part/Name": below Part) that a finger can touch, or any for typing.</summary>
+	/// <summary>An active object of that name ("Part/Name": below Part) that NGUI's camera would hit (a collider, on a layer
+	/// the camera takes events from), or any for typing.</summary>
 	static GameObject Named(string name, bool touch)
 	{
 		string[] path = name.Split('/');
-		return EngineHost.ActiveObjects().FirstOrDefault(go => go.name == path[path.Length - 1] && (!touch || go.GetComponent<Collider>() != null)
+		UICamera camera = GameObject.Find("Camera2D").GetComponent<UICamera>();
+		return EngineHost.ActiveObjects().FirstOrDefault(go => go.name == path[path.Length - 1]
+			&& (!touch || go.GetComponent<Collider>() != null && (camera.eventReceiverMask & (1 << go.layer)) != 0)
 			&& (path.Length == 1 || Below(go.transform, path[0])));
 	}
 
@@ -96,7 +99,7 @@ public class HelpTest
 	}
 
 	[Fact]
-	public void PurchaseInformationListsTheEmptyPaymentLogAndTermsShowTheirText()
+	public void PurchaseInformationListsTheEmptyPaymentLogAndTheAgeCheckIsSent()
 	{
 		using (var run = new GameRun())
 		{
