@@ -7,8 +7,8 @@
 // the top-left corner: "10,1130:1"); "X,Y>X2,Y2:S" waits S seconds, then puts a finger down at X,Y, slides it to X2,Y2 and
 // lifts it, as a touch (the battle's pull and release). "Part/Name" taps the Name below an object named Part, where several
 // parts hold a button of that name ("QuestBluetoothMultiTop/QuestButton1"). "Name:S" holds a finger on the named object for
-// S seconds (OnPress(true), then OnPress(false): the home's deck button). "Name=text" types text into the UIInput on or
-// under the named object and submits it (name entry, serial code, takeover input, friend search). "[Text]" presses the
+// S seconds (OnPress(true), then OnPress(false): the home's deck button). "Name=text" types text into the UIInput on, under
+// or above the named object and submits it (name entry, serial code, takeover input, friend search). "[Text]" presses the
 // immediate-mode GUI button of that text (a line break read as a space), as the viewers draw them in OnGUI. "pause:S" sends
 // the app to the background for S seconds and back (EngineHost.Pause), once the screen has stood for a second.
 using System;
@@ -21,7 +21,8 @@ public static class Program
 {
 	// The Boot scene: an object a manager, each setting its Toolbox field in Awake or Start (the ones BootSystem.Start waits for,
 	// and those the way to the home screen reads); BootSystem's object is "GameSystem" and the debug one
-	// "DebugManager", names that the code finds them by.
+	// "DebugManager", names that the code finds them by. They stand under the root "_System", which BootSystem keeps
+	// across scene loads and a software reset (MirabexSystem.SoftwareReset) destroys.
 	static readonly string[] BootScene =
 	{
 		"GameSystem: BootSystem DailyTimeManager",
@@ -100,21 +101,28 @@ public static class Program
 		Application.persistentDataPath = data ?? Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
 		for (int i = 0; i < Layers.Length; i++) EngineHost.DefineLayer(8 + i, Layers[i]);
 
-		EngineHost.RegisterScene("Boot", () =>
+		Action boot = () =>
 		{
-			// The managers are children of GameSystem, whose BootSystem keeps its object across scene loads; BootMain is not kept.
-			GameObject system = null;
+			// The managers stand under GameSystem, whose BootSystem keeps its root "_System" across scene loads, and which a
+			// software reset (MirabexSystem.SoftwareReset) destroys; BootMain is not kept.
+			var system = new GameObject("_System");
+			GameObject gameSystem = null;
 			foreach (string line in BootScene)
 			{
-				GameObject go = NewObject(line, false);
-				if (system == null) system = go;
-				else if (go.name != "BootMain") go.transform.SetParent(system.transform, false);
+				if (line.StartsWith("BootMain")) { NewObject(line, false); continue; }
+				GameObject go = NewObject(line, false, (gameSystem ?? system).transform);
+				if (gameSystem == null) gameSystem = go;
 			}
 			// The system texts shipped with the game, and the text asset of the bundle that the start downloads (group Common).
 			var text = GameObject.Find("_SystemText").GetComponent<GarbezaSystemText>();
 			text.PreInTexts = Resources.LoadAll<TextAsset>("SystemText");
 			text.DownloadTexts = new[] { "GameText" };
-		});
+		};
+		EngineHost.RegisterScene("Boot", boot);
+		// A software reset (MirabexSystem.SoftwareReset) loads "SoftwareReset", whose component clears the game's state and
+		// loads "_Mirabex", the start's scene again.
+		EngineHost.RegisterScene("SoftwareReset", () => NewObject("SoftwareReset: SoftwareReset", false));
+		EngineHost.RegisterScene("_Mirabex", boot);
 		EngineHost.RegisterScene("_Network", () => new GameObject("_Network").AddComponent("BootNetwork"));
 		foreach (string[] scene in SceneStates)
 		{
@@ -229,8 +237,8 @@ public static class Program
 			}
 			else if (taps.Count > 0 && taps[0].Contains("="))
 			{
-				// "Name=text": types text into the UIInput on or under the named object and submits it, as the keyboard's return does;
-				// on a UIPopupList, chooses that item.
+				// "Name=text": types text into the UIInput on, under or above the named object (the game wraps a label in its
+				// input) and submits it, as the keyboard's return does; on a UIPopupList, chooses that item.
 				int eq = taps[0].IndexOf('=');
 				GameObject field = Named(taps[0].Substring(0, eq));
 				UIPopupList popup = field != null ? field.GetComponent<UIPopupList>() : null;
@@ -240,7 +248,7 @@ public static class Program
 					popup.value = taps[0].Substring(eq + 1);
 					taps.RemoveAt(0);
 				}
-				UIInput input = field != null && popup == null ? field.GetComponentInChildren<UIInput>() : null;
+				UIInput input = field != null && popup == null ? field.GetComponentInChildren<UIInput>() ?? field.GetComponentInParent<UIInput>() : null;
 				if (input != null)
 				{
 					System.Console.WriteLine("[Player] frame " + frame + ": type " + taps[0]);
@@ -285,10 +293,12 @@ public static class Program
 	}
 
 	// "Name: Component ...": a scene object, or a prefab.
-	static GameObject NewObject(string line, bool prefab)
+	static GameObject NewObject(string line, bool prefab, Transform parent = null)
 	{
 		string[] parts = line.Split(':');
 		GameObject go = prefab ? EngineHost.NewPrefab(parts[0]) : new GameObject(parts[0]);
+		// Placed before its components wake, as a scene's objects are.
+		if (parent != null) go.transform.SetParent(parent, false);
 		foreach (string type in parts[1].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)) go.AddComponent(type);
 		return go;
 	}
