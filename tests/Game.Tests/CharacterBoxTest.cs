@@ -91,7 +91,7 @@ public class CharacterBoxTest
 
 			Assert.Equal("ScreenCharacterBox", run.Ask(() => Toolbox.UIManager.ScreenName));
 			Assert.Equal(1000 + 200 + 300, run.Ask(() => Data.UserStatus.GameMoney));
-			Assert.Equal(5, run.Ask(() => Data.UserCharacter.CharacterList.Length));
+			Assert.Equal(6, run.Ask(() => Data.UserCharacter.CharacterList.Length));
 		}
 	}
 

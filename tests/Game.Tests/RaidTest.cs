@@ -17,9 +17,11 @@ public class RaidTest
 	{
 		using (var run = new GameRun())
 		{
-			Assert.Equal(0, run.Start(GameRun.FromHome(600, "ScreenBattle", "raidBanner",
+			// (The tutorial's battle opens ScreenBattle on the way home, so the run goes on for its frames and ends in the raid's.)
+			Assert.Equal(0, run.Start(GameRun.FromHome(400, null, "raidBanner",
 				"rankingButton", "BackButton", "rewardButton", "BackButton", "helpButton", "BackButton", "logButton", "BackButton",
 				"questButton", "QuestList_1/ListBoard", "HelperList_1/ListBoard", "mainButton")));
+			Assert.Equal("ScreenBattle", run.Ask(() => Toolbox.UIManager.ScreenName));
 
 			// The ended event comes first in the master; the open one is offered.
 			Assert.Equal(2, run.Ask(() => Data.DataRaidEventInfo.GetOpenEvent().EventId));

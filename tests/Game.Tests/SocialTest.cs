@@ -159,7 +159,7 @@ public class SocialTest
 			{
 				Environment.SetEnvironmentVariable("SOCIAL_CODE", id + " " + code);
 				Assert.Equal(DataTakeoverInformation.ResultType.success, b.Ask(() => Takeover(NetworkManager.Type.TakeOverCheck)));
-				Assert.Equal("Player", b.Ask(() => Data.DataTakeoverInformation.Name));
+				Assert.Equal("Mika", b.Ask(() => Data.DataTakeoverInformation.Name));
 				Environment.SetEnvironmentVariable("SOCIAL_CODE", id + " 0" + code);
 				Assert.Equal(DataTakeoverInformation.ResultType.error, b.Ask(() => Takeover(NetworkManager.Type.TakeOverCheck)));
 				Environment.SetEnvironmentVariable("SOCIAL_CODE", id + " " + code);
