@@ -159,6 +159,10 @@ public class AssetBundleHandle
 			cachedVersions[url] = version;
 			if (keepLoaded) {
 				assetBundle = www.assetBundle;
+				// A sound bank's items go into the audio controller under the bank's name (AudioManager.LoadBank waits for this).
+				if (name.EndsWith(".se")) {
+					Toolbox.AudioManager.Load(name, assetBundle);
+				}
 			} else if (www.assetBundle != null) {
 				www.assetBundle.Unload(false);
 			}
@@ -224,6 +228,9 @@ public class AssetBundleHandle
 	private void Release(bool unloadAllLoadedObjects)
 	{
 		if (assetBundle != null) {
+			if (name.EndsWith(".se")) {
+				Toolbox.AudioManager.Unload(name);
+			}
 			assetBundle.Unload(unloadAllLoadedObjects);
 			assetBundle = null;
 		}
