@@ -148,8 +148,8 @@ public class HelpTest
 				Environment.SetEnvironmentVariable("HELP_TAPS", "Popup/button1 inputTextCode=" + code + " ButtonOk Popup/button2");
 				b.Ask(Taps);
 				Assert.Equal(DataTakeoverInformation.ResultType.success, b.Ask(() => Data.DataTakeoverInformation.Resut));
-				// The new device goes back to the title and on as the user taken over; the old one is refused.
-				Environment.SetEnvironmentVariable("HELP_TAPS", "Popup/button1 " + string.Join(" ", ToHome.SkipWhile(a => a != "--tap").Skip(1)));
+				// The new device goes back to the title and on as the user taken over, who has had the tutorial; the old one is refused.
+				Environment.SetEnvironmentVariable("HELP_TAPS", "Popup/button1 TitleBg ButtonClose");
 				Assert.Equal("ScreenHome", b.Ask(Taps));
 				Assert.Equal(id, b.Ask(() => Data.UserStatus.UserId));
 				Assert.Equal("Error", run.Ask(() => Post(NetworkManager.Type.ToHome, () => Toolbox.NetworkManager.SetParam_ToHome())));
