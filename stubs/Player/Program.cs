@@ -272,7 +272,8 @@ public static class Program
 			}
 			else if (taps.Count > 0)
 			{
-				GameObject target = Touchable(taps[0]);
+				// A finger reaches a new screen's buttons once the screen has stood for a moment (a third of a second).
+				GameObject target = frame - screenFrame >= 10 ? Touchable(taps[0]) : null;
 				if (target != null)
 				{
 					System.Console.WriteLine("[Player] frame " + frame + ": tap " + taps[0]);
