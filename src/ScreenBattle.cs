@@ -392,7 +392,7 @@ public partial class ScreenBattle : ScreenControllerBase
                         var partsRootMngr = partsRoot.GetComponent<MirabexUIPartsRootManager>();
                         if(partsRootMngr != null)
                         {
-                            partsRootMngr.StartUpInit();
+                            partsRootMngr.StartUpInit(true);
                             // Keys come from the scene config's objLists, so a key that repeats or
                             // collides with a prefab name throws here.
                             PartsRootDictionary.Add(obj.Key, partsRootMngr);
