@@ -39,4 +39,31 @@ public class BattleTest
 		Assert.All(at, p => Assert.True(p[1] < 2));
 		Assert.True(System.Math.Abs(at[0][0] - at[1][0]) > 1);
 	}
+
+	/// <summary>Runs frames until the message box of that name is shown, then taps its button (on the player's side).</summary>
+	static void TapWhenShown(string box, string button)
+	{
+		for (int i = 0; i < 300 && GameObject.Find(box) == null; i++) Frames(1);
+		EngineHost.Tap(GameObject.Find(box).GetComponentsInChildren<Transform>().First(t => t.name == button).gameObject);
+	}
+
+	/// <summary>The party wiped out: the continue is declined, the defeat confirmed, and its animation leads home.</summary>
+	[Fact]
+	public void ADefeatWithoutContinuingLeadsHome()
+	{
+		using (var run = new GameRun())
+		{
+			Assert.Equal(0, run.Start(Battle(300)));
+			Assert.Equal("ScreenHome", run.Ask(() =>
+			{
+				// The party's HP taken, as an enemy's attack takes it, and the wipe-out met as EnemyAttackController meets it.
+				HpManager.GetInstance().SendMessage("MinusHp", HpManager.GetInstance().GetCurrentHp());
+				Container.Turn.SendMessage("Annihilation", ContinueManager.AnnihilationCause.EnemyAttack);
+				TapWhenShown("ContinueWindow", "button1");
+				TapWhenShown("DoNotContinueWindow", "button2");
+				Frames(150);
+				return Toolbox.UIManager.ScreenName;
+			}));
+		}
+	}
 }
