@@ -1,7 +1,7 @@
 // Stand-in for Unity's engine: Resources, TextAsset, AssetBundle. Assets are what the host registered under a path,
 // else a file shipped in the Resources folder at the repository root: <path>.txt (and .bytes/.json/.csv/.xml) is a
 // TextAsset, <path>.view is a view built into a GameObject tree (format in ViewBuilder.cs), <path>.png and <path>.mat blank
-// art (a texture, a material); else null, as for a missing asset.
+// art (a texture, a material), <path>.anim a blank animation clip; else null, as for a missing asset.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -99,6 +99,9 @@ namespace UnityEngine
 				else if (File.Exists(file + ".png")) o = new Texture2D(1, 1) { name = Path.GetFileName(path) };
 				else if (File.Exists(file + ".mat"))
 					o = new Material((Shader)null) { name = Path.GetFileName(path), mainTexture = new Texture2D(1, 1) { name = File.ReadAllText(file + ".mat").Trim() } };
+				// <path>.anim: a blank animation clip of that name, its length in seconds the file's text.
+				else if (File.Exists(file + ".anim"))
+					o = new AnimationClip { name = Path.GetFileName(path), length = float.Parse(File.ReadAllText(file + ".anim").Trim(), System.Globalization.CultureInfo.InvariantCulture) };
 				else
 					foreach (var ext in textExtensions)
 						if (File.Exists(file + ext)) { o = new TextAsset(Path.GetFileName(path), File.ReadAllBytes(file + ext)); break; }
