@@ -777,7 +777,7 @@ public partial class ScreenBattle : ScreenControllerBase
 
     public void SetShopPrefabInitParams()
     {
-        ShopPartsRootInitInfo.Add(ShopPrefabName.TopBg,
+        ShopPartsRootInitInfo.Add(ShopPrefabName.HomeBg,
             new Dictionary<string, float> { 
                 { "loop",1f },
                 { "isClear",0f },
@@ -786,7 +786,7 @@ public partial class ScreenBattle : ScreenControllerBase
                 { "depth", -100f }
             });
 
-        ShopPartsRootInitInfo.Add(ShopPrefabName.TopTitle,
+        ShopPartsRootInitInfo.Add(ShopPrefabName.HomeTitle,
             new Dictionary<string, float> { 
                 { "loop",1f },
                 { "isClear",0f },
@@ -799,7 +799,7 @@ public partial class ScreenBattle : ScreenControllerBase
         // it is closed, only the stop notice is registered.
         if (int.Parse(Static.ServerSystemParam.getParam("shop_close")) < 1)
         {         
-            ShopPartsRootInitInfo.Add(ShopPrefabName.ListPaper,
+            ShopPartsRootInitInfo.Add(ShopPrefabName.ShopList,
             new Dictionary<string, float> { 
                 { "loop",1f },
                 { "isClear",0f },
