@@ -9,12 +9,11 @@ using static GameRun;
 [Collection("Game")]
 public class BattleTest
 {
-	/// <summary>From the home screen into the first quest's battle with the first helper, then the given taps and pulls.</summary>
+	/// <summary>From the home screen into the first quest's battle with the first helper (its story skipped), then the given taps and pulls.</summary>
 	static string[] Battle(int frames, params string[] taps)
 	{
-		return new[] { "--frames", frames.ToString(), "--tap" }.Concat(ToHome.SkipWhile(a => a != "--tap").Skip(1))
-			.Concat(new[] { "HomeBottomBtnQuestL", "QuestButton1", "QuestChapterList_1/ListBoard", "QuestList_1/ListBoard", "HelperList_1/ListBoard", "mainButton" })
-			.Concat(taps).ToArray();
+		return FromHome(frames, null, new[] { "HomeBottomBtnQuestL", "QuestButton1", "QuestChapterList_1/ListBoard", "QuestList_1/ListBoard", "HelperList_1/ListBoard",
+			"mainButton", "CutsceneTap", "SkipButton" }.Concat(taps).ToArray());
 	}
 
 	static float[] FirstCharacter()
@@ -32,12 +31,12 @@ public class BattleTest
 		for (int i = 0; i < 2; i++)
 			using (var run = new GameRun())
 			{
-				Assert.Equal(0, run.Start(Battle(500, pulls[i])));
+				Assert.Equal(0, run.Start(Battle(410, pulls[i])));
 				at[i] = (float[])run.Ask(() => FirstCharacter());
 			}
-		// Both shots left the first character's place (1.5, 2.5), and pulled to either side, they ended far apart.
+		// A second after the shot, both left the first character's place (1.5, 2.5), and pulled to either side, they are far apart.
 		Assert.All(at, p => Assert.True(p[1] < 2));
-		Assert.True(System.Math.Abs(at[0][0] - at[1][0]) > 1);
+		Assert.True(System.Math.Abs(at[0][0] - at[1][0]) > 1, string.Join(" ", at.SelectMany(p => p)));
 	}
 
 	/// <summary>Runs frames until the message box of that name is shown, then taps its button (on the player's side).</summary>
