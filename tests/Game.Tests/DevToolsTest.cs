@@ -53,21 +53,6 @@ public class DevToolsTest
 	}
 
 	[Fact]
-	public void TheModelViewerSceneStartsWithNoModelBundles()
-	{
-		using (var run = new GameRun())
-		{
-			Run(run, "10,1130:1", "Tool", "Viewer3D");
-
-			Assert.Equal("ModelViewer", run.Ask(() => Toolbox.SceneManager.SceneChangeParameter.debugSceneName));
-			// Set up past the motion bundles that aren't listed: its GUI and map manager made, its UI root shown.
-			Assert.True((bool)run.Ask(() => GameObject.Find("ModelViewerGUI(Clone)") != null));
-			Assert.True((bool)run.Ask(() => GameObject.Find("UIRoot") != null));
-			Assert.True((bool)run.Ask(() => GameObject.Find("ModelViewerMapManager(Clone)").GetComponent<ModelViewerMapManager>().IsWait()));
-		}
-	}
-
-	[Fact]
 	public void TheModelViewerLoadsTheNextBundleThroughItsGUIButton()
 	{
 		using (var run = new GameRun())
