@@ -131,6 +131,53 @@ public class RaidTest
 
 	static string Id(string who) { return Environment.GetEnvironmentVariable("RAID_" + who); }
 
+	/// <summary>Runs frames until that screen is open (or 20 seconds have passed); the screen open then.</summary>
+	static string Until(string screen)
+	{
+		for (int i = 0; i < 600 && Toolbox.UIManager.ScreenName != screen; i++) Frames(1);
+		return Toolbox.UIManager.ScreenName;
+	}
+
+	[Fact]
+	public void ARaidLostInBattleListsTheFriendsToAskAndItsHelpButtonAsksThem()
+	{
+		using (var run = new GameRun())
+		{
+			Assert.Equal(0, run.Start(ToHome));
+			AppDomain second;
+			var b = SecondPlayer(out second);
+			try
+			{
+				Environment.SetEnvironmentVariable("RAID_A", (string)run.Ask(() => Data.UserStatus.UserId));
+				Environment.SetEnvironmentVariable("RAID_B", (string)b.Ask(() => Data.UserStatus.UserId));
+				Assert.Equal("Success", run.Ask(() => Post(NetworkManager.Type.RequestFriend, () => Toolbox.NetworkManager.SetParam_RequestFriend(Id("B")))));
+				Assert.Equal("Success", b.Ask(() => Post(NetworkManager.Type.GrantFriend, () => Toolbox.NetworkManager.SetParam_GrantFriend(Id("A")))));
+				Assert.Equal("Success", run.Ask(() => Post(NetworkManager.Type.ToHome, () => Toolbox.NetworkManager.SetParam_ToHome())));
+
+				// A takes the raid quest with B, the first helper offered; the party's HP is taken, as an enemy's attack takes
+				// it, and the wipe-out met as EnemyAttackController meets it. A raid offers no continue: the quest result, then
+				// the lost raid's screen, which lists A's friend B.
+				Assert.Equal("Mika Friend", run.Ask(() =>
+				{
+					Taps("HomeBottomRaid/raidBanner", "RaidTop/questButton", "QuestList_1/ListBoard", "HelperList_1/ListBoard", "Deck/mainButton");
+					Frames(300);
+					HpManager.GetInstance().SendMessage("MinusHp", HpManager.GetInstance().GetCurrentHp());
+					Container.Turn.SendMessage("Annihilation", ContinueManager.AnnihilationCause.EnemyAttack);
+					Until("ScreenResult1");
+					Taps("ScreenTouch/ScreenTouch");
+					for (int i = 0; i < 300 && GameObject.Find("RaidResultListBoard_1") == null; i++) Frames(1);
+					Transform board = GameObject.Find("RaidResultListBoard_1").transform;
+					return board.FindChildRecursively("playerNameText").GetComponent<UILabel>().text + " " + board.FindChildRecursively("friendText").GetComponent<UILabel>().text;
+				}));
+				// Its help button asks B, and the way goes home (B, a friend, was the helper: no friend request to offer).
+				Assert.Equal("ScreenHome", run.Ask(() => { Taps("RaidResultLoseButton/helpButton"); return Until("ScreenHome"); }));
+				Assert.Equal("Success", b.Ask(() => Post(NetworkManager.Type.ToHome, () => Toolbox.NetworkManager.SetParam_ToHome())));
+				Assert.True((bool)b.Ask(() => Data.DataRaidEventInfo.IsNewHelp()));
+			}
+			finally { AppDomain.Unload(second); }
+		}
+	}
+
 	[Fact]
 	public void AFriendAskedForHelpJoinsTheRaidAtHalfTheStaminaAndHalfItsPointsGoToTheHost()
 	{
@@ -147,18 +194,10 @@ public class RaidTest
 				Assert.Equal("Success", b.Ask(() => Post(NetworkManager.Type.GrantFriend, () => Toolbox.NetworkManager.SetParam_GrantFriend(Id("A")))));
 				Assert.Equal("Success", run.Ask(() => Post(NetworkManager.Type.ToHome, () => Toolbox.NetworkManager.SetParam_ToHome())));
 
-				// A finds a raid and loses to it; the lost raid's screen, as the quest result opens it, lists A's friends and
-				// its help button asks them.
+				// A finds a raid, loses to it and asks B for help, as the lost raid's help button asks.
 				Assert.Equal("Success", run.Ask(() => Post(NetworkManager.Type.QuestStart, () => Toolbox.NetworkManager.SetParam_QuestStart(true, 9011))));
 				Assert.Equal("Success", run.Ask(() => Result(false, 1000)));
-				Assert.Equal("Friend", run.Ask(() =>
-				{
-					Toolbox.UIManager.SetNextScreen("ScreenRaidResultLose");
-					Frames(40);
-					string friend = GarbezaUIUtility.FindChildRecursively(GameObject.Find("RaidResultListBoard_1").transform, "friendText").GetComponent<UILabel>().text;
-					Taps("RaidResultLoseButton/helpButton");
-					return friend;
-				}));
+				Assert.Equal("Success", run.Ask(() => Post(NetworkManager.Type.RaidSendHelp, () => Toolbox.NetworkManager.SetParam_RaidSendHelp("2", new[] { Id("B") }))));
 
 				// Back home, B has a new help request; from the raid top B picks it and joins A's raid.
 				Assert.Equal("Success", b.Ask(() => Post(NetworkManager.Type.ToHome, () => Toolbox.NetworkManager.SetParam_ToHome())));
