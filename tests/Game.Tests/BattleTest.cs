@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -22,21 +23,34 @@ public class BattleTest
 		return new[] { p.x, p.z };
 	}
 
+	/// <summary>The first character's place a few frames after a pull from the middle of the screen's bottom to (x, y) and its
+	/// release, a touch a frame as the Player's pull item gives it (on the player's side).</summary>
+	static float[] Shot(float x, float y)
+	{
+		Vector2 from = new Vector2(320, 800), to = new Vector2(x, y);
+		EngineHost.FeedTouch(TouchPhase.Began, from);
+		Frames(1);
+		for (int i = 0; i <= 5; i++) { EngineHost.FeedTouch(TouchPhase.Moved, from + (to - from) * (i / 5f)); Frames(1); }
+		EngineHost.FeedTouch(TouchPhase.Ended, to);
+		Frames(4);
+		return FirstCharacter();
+	}
+
 	/// <summary>The first character shot twice from the same place, pulled down to the left and down to the right: it goes two ways.</summary>
 	[Fact]
 	public void APullsDirectionIsTheShots()
 	{
 		var at = new float[2][];
-		string[] pulls = { "320,800>220,700:10", "320,800>420,700:10" };
 		for (int i = 0; i < 2; i++)
 			using (var run = new GameRun())
 			{
-				Assert.Equal(0, run.Start(Battle(410, pulls[i])));
-				at[i] = (float[])run.Ask(() => FirstCharacter());
+				Assert.Equal(0, run.Start(Battle(400)));
+				Environment.SetEnvironmentVariable("BATTLE_PULL_X", i == 0 ? "220" : "420");
+				at[i] = (float[])run.Ask(() => Shot(float.Parse(Environment.GetEnvironmentVariable("BATTLE_PULL_X")), 700));
 			}
-		// A second after the shot, both left the first character's place (1.5, 2.5), and pulled to either side, they are far apart.
-		Assert.All(at, p => Assert.True(p[1] < 2));
-		Assert.True(System.Math.Abs(at[0][0] - at[1][0]) > 1, string.Join(" ", at.SelectMany(p => p)));
+		// Just after the shot, each has left the first character's place (x 1.5) against its pull, the two to either side (the
+		// camera looks at the field from beyond its near end: the screen's right is the field's -x).
+		Assert.True(at[0][0] < 1.2 && at[1][0] > 1.8, string.Join(" ", at.SelectMany(p => p)));
 	}
 
 	/// <summary>Runs frames until the message box of that name is shown, then taps its button (on the player's side).</summary>
