@@ -20,6 +20,7 @@ public class MultiTest : IDisposable
 	public class Player : GameRun.Player
 	{
 		static readonly MethodInfo touchable = typeof(Program).GetMethod("Touchable", BindingFlags.NonPublic | BindingFlags.Static);
+		static readonly MethodInfo named = typeof(Program).GetMethod("Named", BindingFlags.NonPublic | BindingFlags.Static);
 
 		/// <summary>Frames after the command line's, in real time as the Player runs them while connected to the cloud.</summary>
 		public void Frames(int n)
@@ -53,6 +54,17 @@ public class MultiTest : IDisposable
 			if (target != null) EngineHost.Tap(target);
 			return target != null;
 		}
+
+		/// <summary>Types text into the field as the Player's "Name=text" item does: the UIInput on or under the named object, submitted.</summary>
+		public void Type(string name, string text)
+		{
+			var input = ((GameObject)named.Invoke(null, new object[] { name, null })).GetComponentInChildren<UIInput>();
+			input.value = text;
+			input.Submit();
+		}
+
+		/// <summary>The lines that the room's chat window shows.</summary>
+		public string Chat { get { return GameObject.Find("ChatText").GetComponent<UILabel>().text; } }
 
 		public string Scene { get { return Toolbox.SceneManager.ActiveSceneType.ToString(); } }
 		public string Screen { get { return Toolbox.UIManager.ScreenName; } }
@@ -168,6 +180,20 @@ public class MultiTest : IDisposable
 		Until(() => host.Turn == "SyncTouchData mine", host, guest);
 		host.Pull(320, 800, 320, 600);
 		Assert.True(Until(() => host.Turn == "SyncTouchData" && guest.Turn == "SyncTouchData mine", host, guest), "the guest's turn: " + host.Turn + " | " + guest.Turn);
+	}
+
+	[Fact]
+	public void AChatLineTypedByTheGuestReachesTheHostWithItsNgWordReplaced()
+	{
+		HostRecruits();
+		GuestSearches();
+		Assert.True(guest.Tap(Room));
+		Assert.True(Until(() => guest.InRoom == 2 && host.InRoom == 2, host, guest), "both in the room");
+
+		guest.Type("ChatInput", "hello stupid");
+		Assert.True(Until(() => host.Chat.Contains("hello ******"), host, guest), "the host's chat: " + host.Chat);
+		Assert.Contains("hello ******", guest.Chat);
+		Assert.DoesNotContain("stupid", host.Chat);
 	}
 
 	[Fact]
