@@ -190,6 +190,8 @@ public class MultiTest : IDisposable
 		Assert.True(guest.Tap(Room));
 		Assert.True(Until(() => guest.InRoom == 2 && host.InRoom == 2, host, guest), "both in the room");
 
+		// The chat shows once the second player is in the room.
+		Assert.True(Until(() => guest.CanTap("ChatInput"), host, guest), "the guest's chat shown");
 		guest.Type("ChatInput", "hello stupid");
 		Assert.True(Until(() => host.Chat.Contains("hello ******"), host, guest), "the host's chat: " + host.Chat);
 		Assert.Contains("hello ******", guest.Chat);

@@ -4,7 +4,7 @@
 // A group adds that component (or fills the one already there, e.g. [Transform localPosition=0,10,0]);
 // [GameObject active=false layer=GUI tag=Player] sets the object itself (layer by number or by name). Values: numbers, true/false, enum names,
 // "quoted text", x,y[,z[,w]] for vectors, colors and rects, @path for an object of this view (@ is the root,
-// @A/B a descendant; a component-typed field takes that object's component), $path for Resources.Load(path),
+// @A/B a descendant; a component-typed field takes that object's component, @A:Type the one of that type), $path for Resources.Load(path),
 // null, a;b;c for arrays and lists, {field=value field=value} for a plain serializable object written inline (as Unity
 // serializes one inside a component; its values as above). A TextAsset field given plain text gets an empty TextAsset of that name
 // (as a script reference held as a TextAsset is known by its class name).
@@ -125,9 +125,12 @@ namespace UnityEngine
 				Object o;
 				if (s.StartsWith("@"))
 				{
-					Transform t = s.Length == 1 ? root.transform : root.transform.Find(s.Substring(1));
+					int colon = s.IndexOf(':');
+					string path = colon < 0 ? s.Substring(1) : s.Substring(1, colon - 1);
+					Transform t = path.Length == 0 ? root.transform : root.transform.Find(path);
 					if (t == null) throw new FormatException("view: no object " + s);
 					o = t.gameObject;
+					if (colon >= 0) type = EngineLoop.FindType(s.Substring(colon + 1)) ?? throw new FormatException("view: unknown component type in " + s);
 				}
 				else if (s.StartsWith("$")) o = Resources.Load(s.Substring(1));
 				else if (type == typeof(TextAsset)) o = new TextAsset(s, new byte[0]);
