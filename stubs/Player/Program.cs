@@ -2,12 +2,15 @@
 // additively and the prefabs "Scene/Scene" + SceneType that GarbezaSceneManager instantiates (none of them is in the repository),
 // then frames, printing each scene, state and screen change and tapping the named objects as NGUI's camera delivers a touch.
 // The scenes name the game's classes as strings, as a scene file names its scripts.
-//   Player.exe [--frames N] [--until ScreenName] [--data DIR] [--tap Name ...]
+//   Player.exe [--frames N] [--until ScreenName] [--data DIR] [--scene NAME] [--tap Name ...]
 // A --tap item "X,Y:S" instead holds a finger on the screen at X,Y for S seconds (the debug menu opens on a long press in
 // the top-left corner: "10,1130:1"); "X,Y>X2,Y2:S" waits S seconds, then puts a finger down at X,Y, slides it to X2,Y2 and
 // lifts it, as a touch (the battle's pull and release). "Part/Name" taps the Name below an object named Part, where several
-// parts hold a button of that name ("QuestBluetoothMultiTop/QuestButton1"). "Name=text" types text into the UIInput on or
-// under the named object and submits it (name entry, serial code, takeover input, friend search).
+// parts hold a button of that name ("QuestBluetoothMultiTop/QuestButton1"). "Name:S" holds a finger on the named object for
+// S seconds (OnPress(true), then OnPress(false): the home's deck button). "Name=text" types text into the UIInput on, under
+// or above the named object and submits it (name entry, serial code, takeover input, friend search). "[Text]" presses the
+// immediate-mode GUI button of that text (a line break read as a space), as the viewers draw them in OnGUI. "pause:S" sends
+// the app to the background for S seconds and back (EngineHost.Pause), once the screen has stood for a second.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,7 +21,8 @@ public static class Program
 {
 	// The Boot scene: an object a manager, each setting its Toolbox field in Awake or Start (the ones BootSystem.Start waits for,
 	// and those the way to the home screen reads); BootSystem's object is "GameSystem" and the debug one
-	// "DebugManager", names that the code finds them by.
+	// "DebugManager", names that the code finds them by. They stand under the root "_System", which BootSystem keeps
+	// across scene loads and a software reset (MirabexSystem.SoftwareReset) destroys.
 	static readonly string[] BootScene =
 	{
 		"GameSystem: BootSystem DailyTimeManager",
@@ -57,17 +61,24 @@ public static class Program
 	};
 
 	// The debug menu's viewer scenes, which it loads by name (Application.LoadLevel): an object a line, as in the Boot scene.
-	// The model viewer's "ObjectFactory" makes its parts from the prefabs of its list, found by name.
+	// The model and map viewers' "ObjectFactory" makes their parts from the prefabs of its list, found by name; the map viewer opens
+	// only as a start scene (--scene MapViewer), as nothing in the game loads it.
 	static readonly string[][] ViewerScenes =
 	{
 		new[] { "ModelViewer", "ModelViewer: ModelViewer", "InitializeSystem: ModelViewerInitializeSystem", "UIRoot:", "ModelTypeEvent: ModelViewerModelTypeEvent",
 			"ModelViewerInput: ModelViewerInput", "ViewerCamera: Camera ModelViewerCamera", "ObjectFactory: ModelViewerObjectFctory" },
 		new[] { "SoundViewer", "SoundViewer: SoundViewer" },
+		new[] { "MapViewer", "InitializeSystem: MapViewerInitializeSystem", "ViewerCamera: Camera ModelViewerCamera", "ObjectFactory: ModelViewerObjectFctory" },
 	};
 	static readonly string[] ModelViewerParts =
 	{
 		"ModelViewerBundleLoader: ModelViewerBundleLoader", "ModelResourceManager: ModelResoueceManager", "ModelViewerFloor:", "ModelViewerMapManager: ModelViewerMapManager",
 		"ModelViewerGUI: ModelViewerGUI", "LoadmodelInterface: LoadmodelInterface",
+	};
+	static readonly string[] MapViewerParts =
+	{
+		"MapViewerBundleLoader: MapViewerBundleLoader", "MapViewerResourceManager: MapViewerModelResoueceManager", "MapViewerEventManager: MapViewerEventManager",
+		"MapViewerGUI: MapViewerGUI",
 	};
 
 	// The project's UI layers (Unity's tag manager settings), from 8 up, as GarbezaUILayerData names them.
@@ -76,27 +87,42 @@ public static class Program
 	public static int Main(string[] args)
 	{
 		int frames = 3000;
-		string until = null, data = null;
+		string until = null, data = null, startScene = null;
 		var taps = new List<string>();
 		for (int i = 0; i < args.Length; i++)
 		{
 			if (args[i] == "--frames") frames = int.Parse(args[++i]);
 			else if (args[i] == "--until") until = args[++i];
 			else if (args[i] == "--data") data = args[++i];
+			else if (args[i] == "--scene") startScene = args[++i];
 			else if (args[i] == "--tap") while (i + 1 < args.Length && !args[i + 1].StartsWith("--")) taps.Add(args[++i]);
-			else { System.Console.Error.WriteLine("usage: Player.exe [--frames N] [--until ScreenName] [--data DIR] [--tap Name ...]"); return 2; }
+			else { System.Console.Error.WriteLine("usage: Player.exe [--frames N] [--until ScreenName] [--data DIR] [--scene NAME] [--tap Name ...]"); return 2; }
 		}
 		Application.persistentDataPath = data ?? Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
 		for (int i = 0; i < Layers.Length; i++) EngineHost.DefineLayer(8 + i, Layers[i]);
 
-		EngineHost.RegisterScene("Boot", () =>
+		Action boot = () =>
 		{
-			foreach (string line in BootScene) NewObject(line, false);
-			// The system texts shipped with the game; nothing to download at the start.
+			// The managers stand under GameSystem, whose BootSystem keeps its root "_System" across scene loads, and which a
+			// software reset (MirabexSystem.SoftwareReset) destroys; BootMain is not kept.
+			var system = new GameObject("_System");
+			GameObject gameSystem = null;
+			foreach (string line in BootScene)
+			{
+				if (line.StartsWith("BootMain")) { NewObject(line, false); continue; }
+				GameObject go = NewObject(line, false, (gameSystem ?? system).transform);
+				if (gameSystem == null) gameSystem = go;
+			}
+			// The system texts shipped with the game, and the text asset of the bundle that the start downloads (group Common).
 			var text = GameObject.Find("_SystemText").GetComponent<GarbezaSystemText>();
 			text.PreInTexts = Resources.LoadAll<TextAsset>("SystemText");
-			text.DownloadTexts = new string[0];
-		});
+			text.DownloadTexts = new[] { "GameText" };
+		};
+		EngineHost.RegisterScene("Boot", boot);
+		// A software reset (MirabexSystem.SoftwareReset) loads "SoftwareReset", whose component clears the game's state and
+		// loads "_Mirabex", the start's scene again.
+		EngineHost.RegisterScene("SoftwareReset", () => NewObject("SoftwareReset: SoftwareReset", false));
+		EngineHost.RegisterScene("_Mirabex", boot);
 		EngineHost.RegisterScene("_Network", () => new GameObject("_Network").AddComponent("BootNetwork"));
 		foreach (string[] scene in SceneStates)
 		{
@@ -119,6 +145,13 @@ public static class Program
 				var factory = GameObject.Find("ObjectFactory");
 				if (factory == null) return;
 				var parts = new List<GameObject>();
+				if (objects[0] == "MapViewer")
+				{
+					foreach (string line in MapViewerParts) parts.Add(NewObject(line, true));
+					factory.GetComponent<ModelViewerObjectFctory>().ObjectList = parts.ToArray();
+					parts[2].GetComponent<MapViewerEventManager>().ModelObjectPrefab = NewObject("ModelForMapViewer: ModelForMapViewer", true);
+					return;
+				}
 				foreach (string line in ModelViewerParts) parts.Add(NewObject(line, true));
 				factory.GetComponent<ModelViewerObjectFctory>().ObjectList = parts.ToArray();
 				// The prefabs the parts instantiate: the model, the map and the loaded resource.
@@ -126,17 +159,28 @@ public static class Program
 				parts[1].GetComponent<ModelResoueceManager>().ModelResouecePrefab = NewObject("ModelResource: ModelResource", true);
 				parts[3].GetComponent<ModelViewerMapManager>().MapModelPrefab = NewObject("ModelForMapViewer: ModelForMapViewer", true);
 				parts[5].GetComponent<LoadmodelInterface>().ModelPrefab = NewObject("ModelForViewer: ModelForViewer", true);
+				// The type picker in the UI root: its choice sets up the bundle loader for that type.
+				var picker = NewObject("ModelTypeList: UIPopupList", false).GetComponent<UIPopupList>();
+				picker.transform.SetParent(GameObject.Find("UIRoot").transform, false);
+				picker.items = new List<string> { "Character", "Head", "Stage", "Other" };
+				picker.onChange.Add(new EventDelegate(GameObject.Find("ModelTypeEvent").GetComponent<ModelViewerModelTypeEvent>(), "SetCurrentSelection"));
 			});
 		}
 
 		string scenePrinted = null, statePrinted = null, screenPrinted = null;
-		int pressFrames = 0;
+		int pressFrames = 0, screenFrame = 0;
 		var pull = new Queue<KeyValuePair<TouchPhase, Vector2>>();
 		Vector2 pressAt = Vector2.zero, pullFrom = Vector2.zero;
 		EngineHost.LoadScene("Boot", false);
 		for (int frame = 1; frame <= frames; frame++)
 		{
 			EngineHost.RunFrame();
+			// "--scene NAME": once the boot has opened the game's first scene, that scene of the build opens in its place.
+			if (startScene != null && GameObject.Find("StateMachine") != null)
+			{
+				Application.LoadLevel(startScene);
+				startScene = null;
+			}
 			// WWW works in real time: the frame clock waits for the server, so runs repeat.
 			for (int waited = 0; EngineHost.PendingRequests > 0 && waited < 30000; waited += 5) Thread.Sleep(5);
 			// Photon's cloud and the other players answer in real time: the clock waits for the cloud's welcome, and while
@@ -150,7 +194,11 @@ public static class Program
 			string screen = Toolbox.UIManager != null ? Toolbox.UIManager.ScreenName : null;
 			if (scene != scenePrinted && scene != null) System.Console.WriteLine("[Player] frame " + frame + ": scene " + (scenePrinted = scene));
 			if (state != statePrinted && state != null) System.Console.WriteLine("[Player] frame " + frame + ": state " + (statePrinted = state));
-			if (screen != screenPrinted && !string.IsNullOrEmpty(screen)) System.Console.WriteLine("[Player] frame " + frame + ": screen " + (screenPrinted = screen));
+			if (screen != screenPrinted && !string.IsNullOrEmpty(screen))
+			{
+				System.Console.WriteLine("[Player] frame " + frame + ": screen " + (screenPrinted = screen));
+				screenFrame = frame;
+			}
 			if (until != null && screen == until)
 			{
 				System.Console.WriteLine("[Player] reached " + until + " at frame " + frame);
@@ -160,6 +208,8 @@ public static class Program
 			{
 				EngineHost.SetMouse(0, false, pressAt);
 				EngineHost.SetButton("Fire1", false);
+				if (held) held.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+				held = null;
 			}
 			else if (pressFrames > 0) { }
 			else if (pull.Count > 0) { }
@@ -176,12 +226,29 @@ public static class Program
 				EngineHost.SetMouse(0, true, pressAt);
 				EngineHost.SetButton("Fire1", true);
 			}
+			else if (taps.Count > 0 && taps[0].StartsWith("[") && taps[0].EndsWith("]"))
+			{
+				// "[Text]": presses the immediate-mode GUI button of that text (the developer tools' viewers), once it is drawn.
+				if (EngineHost.PressGUIButton(taps[0].Substring(1, taps[0].Length - 2)))
+				{
+					System.Console.WriteLine("[Player] frame " + frame + ": press GUI " + taps[0]);
+					taps.RemoveAt(0);
+				}
+			}
 			else if (taps.Count > 0 && taps[0].Contains("="))
 			{
-				// "Name=text": types text into the UIInput on or under the named object and submits it, as the keyboard's return does.
+				// "Name=text": types text into the UIInput on, under or above the named object (the game wraps a label in its
+				// input) and submits it, as the keyboard's return does; on a UIPopupList, chooses that item.
 				int eq = taps[0].IndexOf('=');
 				GameObject field = Named(taps[0].Substring(0, eq));
-				UIInput input = field != null ? field.GetComponentInChildren<UIInput>() : null;
+				UIPopupList popup = field != null ? field.GetComponent<UIPopupList>() : null;
+				if (popup != null && popup.items.Contains(taps[0].Substring(eq + 1)))
+				{
+					System.Console.WriteLine("[Player] frame " + frame + ": choose " + taps[0]);
+					popup.value = taps[0].Substring(eq + 1);
+					taps.RemoveAt(0);
+				}
+				UIInput input = field != null && popup == null ? field.GetComponentInChildren<UIInput>() ?? field.GetComponentInParent<UIInput>() : null;
 				if (input != null)
 				{
 					System.Console.WriteLine("[Player] frame " + frame + ": type " + taps[0]);
@@ -190,9 +257,23 @@ public static class Program
 					taps.RemoveAt(0);
 				}
 			}
+			else if (taps.Count > 0 && taps[0].StartsWith("pause:"))
+			{
+				// "pause:S": once the screen has stood for a second, the app goes to the background for S seconds (no frames
+				// run; the clock and the server's time go on) and comes back to the front, as OnApplicationPause tells the game.
+				if (frame - screenFrame >= 30)
+				{
+					System.Console.WriteLine("[Player] frame " + frame + ": " + taps[0]);
+					EngineHost.Pause(true);
+					Thread.Sleep((int)(float.Parse(taps[0].Substring(6)) * 1000));
+					EngineHost.Pause(false);
+					taps.RemoveAt(0);
+				}
+			}
 			else if (taps.Count > 0)
 			{
-				GameObject target = Touchable(taps[0]);
+				// A finger reaches a new screen's buttons once the screen has stood for a moment (a third of a second).
+				GameObject target = frame - screenFrame >= 10 ? Touchable(taps[0]) : null;
 				if (target != null)
 				{
 					System.Console.WriteLine("[Player] frame " + frame + ": tap " + taps[0]);
@@ -202,8 +283,9 @@ public static class Program
 			}
 			// The pull's next touch, for the next frame (touches last one frame).
 			if (pull.Count > 0 && pull.Peek().Key != TouchPhase.Canceled) EngineHost.FeedTouch(pull.Peek().Key, pull.Peek().Value);
-			// The gesture plug-in sees a pull let go as a swipe from where it began.
-			if (pull.Count > 0 && pull.Peek().Key == TouchPhase.Ended) Gesture.Swipe(new SwipeInfo(SwipeAngle(pullFrom, pull.Peek().Value)));
+			// The gesture plug-in sees a pull let go as a swipe from where it began, or as a tap where it did not move.
+			if (pull.Count > 0 && pull.Peek().Key == TouchPhase.Ended && pull.Peek().Value != pullFrom) Gesture.Swipe(new SwipeInfo(SwipeAngle(pullFrom, pull.Peek().Value)));
+			else if (pull.Count > 0 && pull.Peek().Key == TouchPhase.Ended) Gesture.MultiTap(new Tap(1, pullFrom));
 			else if (pull.Count > 0 && pull.Peek().Key == TouchPhase.Began) pullFrom = pull.Peek().Value;
 			if (pull.Count > 0) pull.Dequeue();
 		}
@@ -212,10 +294,12 @@ public static class Program
 	}
 
 	// "Name: Component ...": a scene object, or a prefab.
-	static GameObject NewObject(string line, bool prefab)
+	static GameObject NewObject(string line, bool prefab, Transform parent = null)
 	{
 		string[] parts = line.Split(':');
 		GameObject go = prefab ? EngineHost.NewPrefab(parts[0]) : new GameObject(parts[0]);
+		// Placed before its components wake, as a scene's objects are.
+		if (parent != null) go.transform.SetParent(parent, false);
 		foreach (string type in parts[1].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)) go.AddComponent(type);
 		return go;
 	}
@@ -242,13 +326,20 @@ public static class Program
 		return angle < 0 ? angle + 360 : angle;
 	}
 
-	// A press item "X,Y:S": the screen point and the frames it lasts.
+	// A press item "X,Y:S": the screen point and the frames it lasts; "Name:S" presses the named object, which holds it.
+	static GameObject held;
 	static bool Press(string item, out Vector2 at, out int frames)
 	{
 		at = Vector2.zero;
 		frames = 0;
 		string[] parts = item.Split(',', ':');
 		float x, y, s;
+		if (parts.Length == 2 && float.TryParse(parts[1], out s) && (held = Touchable(parts[0])) != null)
+		{
+			held.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+			frames = Math.Max(1, (int)Math.Ceiling(s / Time.deltaTime));
+			return true;
+		}
 		if (parts.Length != 3 || !float.TryParse(parts[0], out x) || !float.TryParse(parts[1], out y) || !float.TryParse(parts[2], out s)) return false;
 		at = new Vector2(x, y);
 		frames = Math.Max(1, (int)Math.Ceiling(s / Time.deltaTime));

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -27,8 +29,8 @@ public sealed class GameRun : IDisposable
 	}
 
 	readonly Process server;
-	readonly AppDomain domain;
-	public readonly Player Game;
+	AppDomain domain;
+	public Player Game;
 
 	public static string Repository([CallerFilePath] string file = "")
 	{
@@ -38,6 +40,13 @@ public sealed class GameRun : IDisposable
 	public GameRun()
 	{
 		server = StartServer();
+		NewPlayer();
+	}
+
+	/// <summary>A fresh player against the same server, as Player.exe started again (the one before, if any, stopped).</summary>
+	public void NewPlayer()
+	{
+		if (domain != null) AppDomain.Unload(domain);
 		domain = AppDomain.CreateDomain("player", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory });
 		Game = (Player)domain.CreateInstanceAndUnwrap(typeof(Player).Assembly.FullName, typeof(Player).FullName);
 	}
@@ -76,8 +85,22 @@ public sealed class GameRun : IDisposable
 
 	public object Ask(Func<object> question) { return Game.Ask(question); }
 
-	/// <summary>Player.exe's command line from the title to the home screen.</summary>
-	public static readonly string[] ToHome = { "--frames", "600", "--until", "ScreenHome", "--tap", "TitleBg", "ButtonClose" };
+	/// <summary>Player.exe's command line from the title to the home screen: a new user's first run, with the terms agreed, the
+	/// name Mika typed, the second first character chosen (a look at its card before OK), the prologue skipped, the tutorial
+	/// battle won with one straight pull, its result and last window, and the notice closed.</summary>
+	public static readonly string[] ToHome = { "--frames", "1500", "--until", "ScreenHome", "--tap", "TitleBg", "TOSWindow/button2", "InputUsename=Mika",
+		"ButtonOk", "UIButton2", "320,568:0.5", "UIButtonOK", "SkipButton", "320,800>320,600:9", "button1", "ScreenTouch", "320,300:1", "ScreenTouch", "ButtonOk", "ButtonClose" };
+
+	/// <summary>Player.exe's command line that takes ToHome's way to the home screen, then these taps: the frames are counted
+	/// from the home screen, and the run ends when the screen named opens (null: when the frames run out).</summary>
+	public static string[] FromHome(int frames, string until, params string[] taps)
+	{
+		var args = new List<string> { "--frames", (frames + 1100).ToString() };
+		if (until != null) args.AddRange(new[] { "--until", until });
+		args.AddRange(ToHome.Skip(4));
+		args.AddRange(taps);
+		return args.ToArray();
+	}
 
 	/// <summary>Runs frames as the player does, waiting for the server between them (on the player's side).</summary>
 	public static void Frames(int n)

@@ -17,9 +17,11 @@ public class RaidTest
 	{
 		using (var run = new GameRun())
 		{
-			Assert.Equal(0, run.Start("--frames", "600", "--until", "ScreenBattle", "--tap", "TitleBg", "ButtonClose", "raidBanner",
+			// (The tutorial's battle opens ScreenBattle on the way home, so the run goes on for its frames and ends in the raid's.)
+			Assert.Equal(0, run.Start(GameRun.FromHome(400, null, "raidBanner",
 				"rankingButton", "BackButton", "rewardButton", "BackButton", "helpButton", "BackButton", "logButton", "BackButton",
-				"questButton", "QuestList_1/ListBoard", "HelperList_1/ListBoard", "mainButton"));
+				"questButton", "QuestList_1/ListBoard", "HelperList_1/ListBoard", "mainButton")));
+			Assert.Equal("ScreenBattle", run.Ask(() => Toolbox.UIManager.ScreenName));
 
 			// The ended event comes first in the master; the open one is offered.
 			Assert.Equal(2, run.Ask(() => Data.DataRaidEventInfo.GetOpenEvent().EventId));
@@ -31,7 +33,41 @@ public class RaidTest
 			Assert.Null(run.Ask(() => Data.DataRaidEventInfo.HelpRaidInfo));
 			// The raid quest found the player's own raid boss.
 			Assert.True((bool)run.Ask(() => Data.SelectQuestInfo.IsRaidEventQuest));
-			Assert.Equal("Great Dragon 50000", run.Ask(() => Data.DataRaidEventInfo.SelectQuestRaidInfo.GetRaidBossParam().Name + " " + Data.DataRaidEventInfo.SelectQuestRaidInfo.HpNow));
+			Assert.Equal("Great Dragon 4000", run.Ask(() => Data.DataRaidEventInfo.SelectQuestRaidInfo.GetRaidBossParam().Name + " " + Data.DataRaidEventInfo.SelectQuestRaidInfo.HpNow));
+		}
+	}
+
+	[Fact]
+	public void TheRaidBossBeatenInBattleGivesItsHPAsPointsAndARankOnTheWinScreen()
+	{
+		using (var run = new GameRun())
+		{
+			// From the home screen to the raid quest, three shots (the first two fall in the battle's opening) and through the
+			// quest result to the won raid's screen.
+			Assert.Equal(0, run.Start(GameRun.FromHome(1500, "ScreenRaidResultWin", "raidBanner", "questButton", "QuestList_1/ListBoard", "HelperList_1/ListBoard", "mainButton",
+				"320,800>320,600:7", "320,800>320,600:7", "320,800>320,600:7", "button1", "ScreenTouch", "320,300:1", "ScreenTouch", "320,300:1")));
+
+			Assert.Null(run.Ask(() => Data.DataRaidEventInfo.MyRaidInfo));
+			Assert.Equal("Points 4000,Host share 0,Total 4000,Rank 1", run.Ask(() =>
+			{
+				Frames(150);
+				return string.Join(",", new[] { "getPoint", "friendPoint", "totalPoint", "ranking" }.Select(n => GameObject.Find(n).GetComponent<UILabel>().text));
+			}));
+		}
+	}
+
+	[Fact]
+	public void AFriendRequestToAHelperIsAnsweredAsToAnyUser()
+	{
+		using (var run = new GameRun())
+		{
+			Assert.Equal(0, run.Start(ToHome));
+
+			// The first helper offered to a lone user, as the result screen's request button asks it.
+			Assert.Equal("Success", run.Ask(() => Post(NetworkManager.Type.RequestFriend, () => Toolbox.NetworkManager.SetParam_RequestFriend("90000001"))));
+			Assert.Equal(UserFriendList.FriendListStatus.Success, run.Ask(() => Data.UserFriendList.Status));
+			Assert.Equal("Success", run.Ask(() => Post(NetworkManager.Type.RequestFriend, () => Toolbox.NetworkManager.SetParam_RequestFriend("90000001"))));
+			Assert.Equal(UserFriendList.FriendListStatus.Error_already_send, run.Ask(() => Data.UserFriendList.Status));
 		}
 	}
 
@@ -51,29 +87,22 @@ public class RaidTest
 
 			// The raid quest finds the user's raid: level 1, the boss's full HP.
 			Assert.Equal("Success", run.Ask(() => Post(NetworkManager.Type.QuestStart, () => Toolbox.NetworkManager.SetParam_QuestStart(true, 9011))));
-			Assert.Equal("1 50000/50000", run.Ask(() => Data.DataRaidEventInfo.SelectQuestRaidInfo.Level + " " + Data.DataRaidEventInfo.SelectQuestRaidInfo.HpNow + "/" + Data.DataRaidEventInfo.SelectQuestRaidInfo.HpMax));
-			Assert.Equal("Success", run.Ask(() => Result(false, 20000)));
-			Assert.Equal("20000/20000 rank 1", run.Ask(() => Score()));
-			Assert.Equal(30000, run.Ask(() => Data.DataRaidEventInfo.MyRaidInfo.HpNow));
+			Assert.Equal("1 4000/4000", run.Ask(() => Data.DataRaidEventInfo.SelectQuestRaidInfo.Level + " " + Data.DataRaidEventInfo.SelectQuestRaidInfo.HpNow + "/" + Data.DataRaidEventInfo.SelectQuestRaidInfo.HpMax));
+			Assert.Equal("Success", run.Ask(() => Result(false, 1500)));
+			Assert.Equal("1500/1500 rank 1", run.Ask(() => Score()));
+			Assert.Equal(2500, run.Ask(() => Data.DataRaidEventInfo.MyRaidInfo.HpNow));
 			// A won battle takes what HP is left, whatever damage is reported.
 			Assert.Equal("Success", run.Ask(() => Result(true, 99999)));
-			Assert.Equal("30000/50000 beaten rank 1", run.Ask(() => Score()));
+			Assert.Equal("2500/4000 beaten rank 1", run.Ask(() => Score()));
 			Assert.Null(run.Ask(() => Data.DataRaidEventInfo.MyRaidInfo));
-			// The won battle's screen, as the quest result opens it, counts up to the result.
-			Assert.Equal("Points 30000,Host share 0,Total 50000,Rank 1", run.Ask(() =>
-			{
-				Toolbox.UIManager.SetNextScreen("ScreenRaidResultWin");
-				Frames(150);
-				return string.Join(",", new[] { "getPoint", "friendPoint", "totalPoint", "ranking" }.Select(n => GameObject.Find(n).GetComponent<UILabel>().text));
-			}));
 
 			Assert.Equal("Success", run.Ask(() => Post(NetworkManager.Type.RaidRanking, () => Toolbox.NetworkManager.SetParam_RaidRankingData("2"))));
-			Assert.Equal("1:50000", run.Ask(() => Data.DataRaidEventInfo.GetMyRankingRank() + ":" + Data.DataRaidEventInfo.GetMyRankingScore()));
+			Assert.Equal("1:4000", run.Ask(() => Data.DataRaidEventInfo.GetMyRankingRank() + ":" + Data.DataRaidEventInfo.GetMyRankingScore()));
 			Assert.Equal("Success", run.Ask(() => Post(NetworkManager.Type.RaidHistory, () => Toolbox.NetworkManager.SetParam_RaidHistory("2"))));
-			Assert.Equal("30000 True,20000 False", run.Ask(() => string.Join(",", Data.DataRaidHistory.RaidHistoryList.Select(h => h.GetPoint + " " + h.isBeatDown))));
+			Assert.Equal("2500 True,1500 False", run.Ask(() => string.Join(",", Data.DataRaidHistory.RaidHistoryList.Select(h => h.GetPoint + " " + h.isBeatDown))));
 			// The next raid found is a level up, with twice the HP; the fallen one takes no more battles.
 			Assert.Equal("Success", run.Ask(() => Post(NetworkManager.Type.QuestStart, () => Toolbox.NetworkManager.SetParam_QuestStart(true, 9011))));
-			Assert.Equal("2 100000", run.Ask(() => Data.DataRaidEventInfo.SelectQuestRaidInfo.Level + " " + Data.DataRaidEventInfo.SelectQuestRaidInfo.HpMax));
+			Assert.Equal("2 8000", run.Ask(() => Data.DataRaidEventInfo.SelectQuestRaidInfo.Level + " " + Data.DataRaidEventInfo.SelectQuestRaidInfo.HpMax));
 			Assert.Equal("Error", run.Ask(() => Post(NetworkManager.Type.RaidEventResult, () => Toolbox.NetworkManager.SetParam_RaidResult("2", "", true, 1, Data.DataRaidEventInfo.SelectQuestRaidInfo.RaidId - 1))));
 		}
 	}
@@ -121,7 +150,7 @@ public class RaidTest
 				// A finds a raid and loses to it; the lost raid's screen, as the quest result opens it, lists A's friends and
 				// its help button asks them.
 				Assert.Equal("Success", run.Ask(() => Post(NetworkManager.Type.QuestStart, () => Toolbox.NetworkManager.SetParam_QuestStart(true, 9011))));
-				Assert.Equal("Success", run.Ask(() => Result(false, 10000)));
+				Assert.Equal("Success", run.Ask(() => Result(false, 1000)));
 				Assert.Equal("Friend", run.Ask(() =>
 				{
 					Toolbox.UIManager.SetNextScreen("ScreenRaidResultLose");
@@ -134,16 +163,16 @@ public class RaidTest
 				// Back home, B has a new help request; from the raid top B picks it and joins A's raid.
 				Assert.Equal("Success", b.Ask(() => Post(NetworkManager.Type.ToHome, () => Toolbox.NetworkManager.SetParam_ToHome())));
 				Assert.True((bool)b.Ask(() => Data.DataRaidEventInfo.IsNewHelp()));
-				Assert.Equal("ScreenRaidHelpList HP 40000/50000", b.Ask(() => Taps("HomeBottomRaid/raidBanner", "RaidTop/helpButton") + " "
+				Assert.Equal("ScreenRaidHelpList HP 3000/4000", b.Ask(() => Taps("HomeBottomRaid/raidBanner", "RaidTop/helpButton") + " "
 					+ GarbezaUIUtility.FindChildRecursively(GameObject.Find("RaidList_1").transform, "raidHP").GetComponent<UILabel>().text));
 				Assert.Equal("ScreenQuestDeck", b.Ask(() => Taps("RaidList_1/ListBoard", "HelperList_1/ListBoard")));
 				b.Ask(() => Taps("Deck/mainButton"));
 				Assert.Equal(Id("A") + " 16", b.Ask(() => Data.DataRaidEventInfo.SelectQuestRaidInfo.HostUserId + " " + Data.UserStatus.Stamina));
-				Assert.Equal("Success", b.Ask(() => Result(false, 8000)));
-				Assert.Equal("8000 host 4000", b.Ask(() => Data.DataRaidResult.RaidScore + (Data.DataRaidResult.IsHost ? " is host" : " host ") + Data.DataRaidResult.HostRaidScore));
+				Assert.Equal("Success", b.Ask(() => Result(false, 800)));
+				Assert.Equal("800 host 400", b.Ask(() => Data.DataRaidResult.RaidScore + (Data.DataRaidResult.IsHost ? " is host" : " host ") + Data.DataRaidResult.HostRaidScore));
 
 				Assert.Equal("Success", run.Ask(() => Post(NetworkManager.Type.RaidRanking, () => Toolbox.NetworkManager.SetParam_RaidRankingData("2"))));
-				Assert.Equal(Id("A") + ":14000," + Id("B") + ":8000", run.Ask(() => string.Join(",", Data.DataRaidEventInfo.TopRankingList.Select(r => r.UserID + ":" + r.Score))));
+				Assert.Equal(Id("A") + ":1400," + Id("B") + ":800", run.Ask(() => string.Join(",", Data.DataRaidEventInfo.TopRankingList.Select(r => r.UserID + ":" + r.Score))));
 			}
 			finally { AppDomain.Unload(second); }
 		}

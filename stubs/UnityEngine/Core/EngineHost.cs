@@ -27,6 +27,9 @@ namespace UnityEngine
 			Application.quitRequested = false;
 		}
 
+		/// <summary>Presses the immediate-mode GUI button of that text (a line break read as a space) if the last OnGUI pass drew it: the next pass answers true.</summary>
+		public static bool PressGUIButton(string text) { return GUI.Press(text); }
+
 		// ---- content
 		/// <summary>A scene is a builder that creates its objects; Awake and OnEnable run once it has made them all.</summary>
 		public static void RegisterScene(string name, Action build) { SceneLoader.Register(name, build); }
@@ -50,6 +53,8 @@ namespace UnityEngine
 		public static void FeedTouch(TouchPhase phase, Vector2 position, int fingerId)
 		{
 			Input.touchList.Add(new Touch { fingerId = fingerId, phase = phase, position = position, tapCount = 1, deltaTime = Time.deltaTime });
+			// On a device the mouse position follows the first finger while it is down.
+			if (fingerId == 0) Input.mousePosition = new Vector3(position.x, position.y, 0f);
 		}
 		public static void SetMouse(int button, bool down, Vector2 position)
 		{

@@ -1,7 +1,7 @@
 // Stand-in for Unity's engine: Resources, TextAsset, AssetBundle. Assets are what the host registered under a path,
 // else a file shipped in the Resources folder at the repository root: <path>.txt (and .bytes/.json/.csv/.xml) is a
 // TextAsset, <path>.view is a view built into a GameObject tree (format in ViewBuilder.cs), <path>.png and <path>.mat blank
-// art (a texture, a material); else null, as for a missing asset.
+// art (a texture, a material), <path>.anim a blank animation clip; else null, as for a missing asset.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -37,7 +37,8 @@ namespace UnityEngine
 		public Object[] allAssets { get { return asset != null ? new[] { asset } : new Object[0]; } }
 	}
 
-	// A downloaded bundle: its assets are what the host registered under their names (EngineHost.RegisterResource).
+	// A downloaded bundle: its assets are what the host registered under their names (EngineHost.RegisterResource), found as
+	// Resources finds them. It holds the asset of its own file name (Bgm01.bgm holds Bgm01), or the assets in a folder of that name.
 	public sealed class AssetBundle : Object
 	{
 		internal byte[] data;
@@ -46,8 +47,13 @@ namespace UnityEngine
 		public bool Contains(string name) { return Load(name) != null; }
 		public Object Load(string name) { return Resources.Load(name); }
 		public Object Load(string name, Type type) { return Resources.Load(name, type); }
-		public Object[] LoadAll() { return new Object[0]; }
-		public Object[] LoadAll(Type type) { return new Object[0]; }
+		public Object[] LoadAll() { return LoadAll(typeof(Object)); }
+		public Object[] LoadAll(Type type)
+		{
+			string own = Path.GetFileNameWithoutExtension(name);
+			Object o = Load(own, type);
+			return o != null ? new[] { o } : Resources.LoadAll(own, type);
+		}
 		public AssetBundleRequest LoadAsync(string name, Type type) { return new AssetBundleRequest { asset = Load(name, type) }; }
 		public void Unload(bool unloadAllLoadedObjects) { }
 	}
@@ -99,6 +105,9 @@ namespace UnityEngine
 				else if (File.Exists(file + ".png")) o = new Texture2D(1, 1) { name = Path.GetFileName(path) };
 				else if (File.Exists(file + ".mat"))
 					o = new Material((Shader)null) { name = Path.GetFileName(path), mainTexture = new Texture2D(1, 1) { name = File.ReadAllText(file + ".mat").Trim() } };
+				// <path>.anim: a blank animation clip of that name, its length in seconds the file's text.
+				else if (File.Exists(file + ".anim"))
+					o = new AnimationClip { name = Path.GetFileName(path), length = float.Parse(File.ReadAllText(file + ".anim").Trim(), System.Globalization.CultureInfo.InvariantCulture) };
 				else
 					foreach (var ext in textExtensions)
 						if (File.Exists(file + ext)) { o = new TextAsset(Path.GetFileName(path), File.ReadAllBytes(file + ext)); break; }
