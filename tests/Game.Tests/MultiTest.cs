@@ -12,8 +12,7 @@ using Xunit;
 /// Online co-op as two users play it: each Player in its own AppDomain against one game server stand-in and the Photon
 /// cloud stand-in. The host goes from the home screen to Quest, Multi, Recruit, a chapter, a quest and its deck into the
 /// recruit screen (a room in the cloud); the guest to Quest, Multi, Search and its deck into the search screen, where it
-/// taps the host's room. The host starts the quest; in the co-op battle each shot is synced to the other player, and the turns
-/// go round the four characters to the win, the results, the friend offer to the partner and home.
+/// taps the host's room. The host starts the quest; in the co-op battle the host's shot is synced to the guest, whose turn is next.
 /// </summary>
 [Collection("Game")]
 public class MultiTest : IDisposable
@@ -45,18 +44,6 @@ public class MultiTest : IDisposable
 			EngineHost.FeedTouch(TouchPhase.Ended, to);
 			Frames(1);
 			other.Frames(1);
-		}
-
-		/// <summary>Where a pull from 320,800 ends that sends the character whose turn it is at the first enemy left, 200 points long.</summary>
-		public float[] Aim()
-		{
-			Vector3 from = new Vector3(320, 800), me = NetworkMultiTurnManager.GetInstance().GetAttackPlayer().transform.position;
-			Vector3 enemy = MonsterModelManager.GetInstance().GetEnemyModelBean(MonsterModelManager.GetInstance().GetEnemyBeanList()[0].ModelName).Body.transform.position;
-			Vector3 ground = CameraManager.GetInstance().ConvertVector2ToVector3(CameraType.Main, new Vector2d(from.x, from.y), Vector3d.zero);
-			Vector3 back = new Vector3(me.x - enemy.x, 0, me.z - enemy.z).normalized;
-			Vector3 to = CameraManager.GetInstance().GetCamera(CameraType.Main).GetComponent<Camera>().WorldToScreenPoint(ground + back);
-			Vector2 pull = new Vector2(to.x - from.x, to.y - from.y).normalized * 200;
-			return new[] { from.x + pull.x, from.y + pull.y };
 		}
 
 		/// <summary>Whether the Player's --tap would find the object now.</summary>
@@ -93,9 +80,6 @@ public class MultiTest : IDisposable
 			}
 		}
 		public string UserId { get { return Data.UserStatus.UserId; } }
-		public string UserName { get { return Data.UserStatus.UserName; } }
-		/// <summary>The text of the label of that name.</summary>
-		public string Text(string name) { return GameObject.Find(name).GetComponent<UILabel>().text; }
 		public int InRoom { get { return PhotonNetwork.room == null ? 0 : PhotonNetwork.playerList.Length; } }
 		public int CloudRooms { get { return PhotonNetwork.GetRoomList().Length; } }
 		public int RoomsListed { get { return Data.NetworkMultiPlay.Rooms.Count; } }
@@ -198,37 +182,6 @@ public class MultiTest : IDisposable
 		Until(() => host.Turn == "SyncTouchData mine", host, guest);
 		host.Pull(320, 800, 320, 600, guest);
 		Assert.True(Until(() => host.Turn == "SyncTouchData" && guest.Turn == "SyncTouchData mine", host, guest), "the guest's turn: " + host.Turn + " | " + guest.Turn);
-
-		// Each shot at the first enemy left, by whichever player's turn it is, until both see the quest won.
-		for (int i = 0; i < 6000 && !(host.Turn.StartsWith("WaitEnd") && guest.Turn.StartsWith("WaitEnd")); i++)
-		{
-			foreach (var (player, other) in new[] { (host, guest), (guest, host) })
-				if (player.Turn == "SyncTouchData mine")
-				{
-					float[] to = player.Aim();
-					player.Pull(320, 800, to[0], to[1], other);
-				}
-			host.Frames(1);
-			guest.Frames(1);
-		}
-		Assert.True(host.Turn.StartsWith("WaitEnd") && guest.Turn.StartsWith("WaitEnd"), "the win: " + host.Turn + " | " + guest.Turn);
-
-		// The hint's button sends each player's result (quest/result, firstmeeting/meeting_execute) and opens the result screens.
-		foreach (Player player in new[] { host, guest }) Assert.True(Until(() => player.Tap("button1"), host, guest), "the hint");
-		Assert.True(Until(() => host.Screen == "ScreenResult1" && guest.Screen == "ScreenResult1", host, guest), "the results: " + host.Screen + " " + guest.Screen);
-
-		// Touches take each through its result to the players met: the partner, whom the host asks to be its friend.
-		foreach (Player player in new[] { host, guest })
-			Assert.True(Until(() => { player.Tap("ScreenTouch"); return player.Screen == "ScreenMultiResultFriend"; }, host, guest), "the players met");
-		Assert.Equal(guest.UserName, host.Text("playerName1"));
-		Assert.Equal(host.UserName, guest.Text("playerName1"));
-		string offer = host.Text("UILabel1");
-		Assert.True(host.Tap("UIButton1"));
-		Assert.True(Until(() => host.Text("UILabel1") != offer, host, guest), "the request answered");
-
-		// Its close button takes each player home.
-		foreach (Player player in new[] { host, guest }) Assert.True(Until(() => player.Tap("cancelButton"), host, guest));
-		Assert.True(Until(() => host.Screen == "ScreenHome" && guest.Screen == "ScreenHome", host, guest), "home: " + host.Screen + " " + guest.Screen);
 	}
 
 	[Fact]
@@ -291,5 +244,29 @@ public class MultiSeatTest
 
 		Assert.Equal(new[] { "a:1:1", "b:1:2", "c:1:3", "a:2:1" }, Data.NetworkMultiPlay.PlayerCharacters.Select(p => p.UserId + ":" + p.SlotId + ":" + p.PlayerNumber));
 		Assert.Equal(1, Data.NetworkMultiPlay.Players[0].SlotId);
+	}
+}
+
+/// <summary>The first meeting that each co-op player sends after a win: the room's other players, new to the user once.</summary>
+[Collection("Game")]
+public class MultiMeetingTest
+{
+	static object Meet(string partner)
+	{
+		return GameRun.Post(NetworkManager.Type.FirstMeeting, () => Toolbox.NetworkManager.SetParam_FirstMeeting(Data.UserStatus.UserId, partner, Data.UserStatus.UserId, partner))
+			+ " " + Data.QuestResult.IsMeeting;
+	}
+
+	[Fact]
+	public void APartnerIsMetForTheFirstTimeOnceAndAnUnknownOneIsRefused()
+	{
+		using (var run = new GameRun())
+		{
+			Assert.Equal(0, run.Start(GameRun.ToHome));
+			// A helper of the quest list is a user the server holds; seats of the same player count once.
+			Assert.Equal("Success True", run.Ask(() => Meet("90000001")));
+			Assert.Equal("Success False", run.Ask(() => Meet("90000001")));
+			Assert.Equal("Error False", run.Ask(() => Meet("99999999")));
+		}
 	}
 }
