@@ -131,6 +131,19 @@ public class RaidTest
 
 	static string Id(string who) { return Environment.GetEnvironmentVariable("RAID_" + who); }
 
+	/// <summary>User A home on the run and user B on a second player, made friends (A asks, B grants); their ids in RAID_A and RAID_B.</summary>
+	static GameRun.Player Friends(GameRun run, out AppDomain second)
+	{
+		Assert.Equal(0, run.Start(ToHome));
+		var b = SecondPlayer(out second);
+		Environment.SetEnvironmentVariable("RAID_A", (string)run.Ask(() => Data.UserStatus.UserId));
+		Environment.SetEnvironmentVariable("RAID_B", (string)b.Ask(() => Data.UserStatus.UserId));
+		Assert.Equal("Success", run.Ask(() => Post(NetworkManager.Type.RequestFriend, () => Toolbox.NetworkManager.SetParam_RequestFriend(Id("B")))));
+		Assert.Equal("Success", b.Ask(() => Post(NetworkManager.Type.GrantFriend, () => Toolbox.NetworkManager.SetParam_GrantFriend(Id("A")))));
+		Assert.Equal("Success", run.Ask(() => Post(NetworkManager.Type.ToHome, () => Toolbox.NetworkManager.SetParam_ToHome())));
+		return b;
+	}
+
 	/// <summary>Runs frames until that screen is open (or 20 seconds have passed); the screen open then.</summary>
 	static string Until(string screen)
 	{
@@ -143,16 +156,10 @@ public class RaidTest
 	{
 		using (var run = new GameRun())
 		{
-			Assert.Equal(0, run.Start(ToHome));
 			AppDomain second;
-			var b = SecondPlayer(out second);
+			var b = Friends(run, out second);
 			try
 			{
-				Environment.SetEnvironmentVariable("RAID_A", (string)run.Ask(() => Data.UserStatus.UserId));
-				Environment.SetEnvironmentVariable("RAID_B", (string)b.Ask(() => Data.UserStatus.UserId));
-				Assert.Equal("Success", run.Ask(() => Post(NetworkManager.Type.RequestFriend, () => Toolbox.NetworkManager.SetParam_RequestFriend(Id("B")))));
-				Assert.Equal("Success", b.Ask(() => Post(NetworkManager.Type.GrantFriend, () => Toolbox.NetworkManager.SetParam_GrantFriend(Id("A")))));
-				Assert.Equal("Success", run.Ask(() => Post(NetworkManager.Type.ToHome, () => Toolbox.NetworkManager.SetParam_ToHome())));
 
 				// A takes the raid quest with B, the first helper offered; the party's HP is taken, as an enemy's attack takes
 				// it, and the wipe-out met as EnemyAttackController meets it. A raid offers no continue: the quest result, then
@@ -183,16 +190,10 @@ public class RaidTest
 	{
 		using (var run = new GameRun())
 		{
-			Assert.Equal(0, run.Start(ToHome));
 			AppDomain second;
-			var b = SecondPlayer(out second);
+			var b = Friends(run, out second);
 			try
 			{
-				Environment.SetEnvironmentVariable("RAID_A", (string)run.Ask(() => Data.UserStatus.UserId));
-				Environment.SetEnvironmentVariable("RAID_B", (string)b.Ask(() => Data.UserStatus.UserId));
-				Assert.Equal("Success", run.Ask(() => Post(NetworkManager.Type.RequestFriend, () => Toolbox.NetworkManager.SetParam_RequestFriend(Id("B")))));
-				Assert.Equal("Success", b.Ask(() => Post(NetworkManager.Type.GrantFriend, () => Toolbox.NetworkManager.SetParam_GrantFriend(Id("A")))));
-				Assert.Equal("Success", run.Ask(() => Post(NetworkManager.Type.ToHome, () => Toolbox.NetworkManager.SetParam_ToHome())));
 
 				// A finds a raid, loses to it and asks B for help, as the lost raid's help button asks.
 				Assert.Equal("Success", run.Ask(() => Post(NetworkManager.Type.QuestStart, () => Toolbox.NetworkManager.SetParam_QuestStart(true, 9011))));
