@@ -1,5 +1,5 @@
 using System;
-using System.Linq;
+using System.Reflection;
 using Mirabex;
 using UnityEngine;
 using Xunit;
@@ -34,21 +34,14 @@ public class HelpTest
 		return Toolbox.UIManager.ScreenName;
 	}
 
-	/// <summary>An active object of that name ("Part/Name": below Part) that NGUI's camera would hit (a collider, on a layer
-	/// the camera takes events from), or any for typing.</summary>
+	static readonly MethodInfo touchable = typeof(Program).GetMethod("Touchable", BindingFlags.NonPublic | BindingFlags.Static);
+	static readonly MethodInfo named = typeof(Program).GetMethod("Named", BindingFlags.NonPublic | BindingFlags.Static);
+
+	/// <summary>The Player's own look-up: an active object of that name ("Part/Name": below Part) that its --tap would touch,
+	/// or any of that name for typing.</summary>
 	static GameObject Named(string name, bool touch)
 	{
-		string[] path = name.Split('/');
-		UICamera camera = GameObject.Find("Camera2D").GetComponent<UICamera>();
-		return EngineHost.ActiveObjects().FirstOrDefault(go => go.name == path[path.Length - 1]
-			&& (!touch || go.GetComponent<Collider>() != null && (camera.eventReceiverMask & (1 << go.layer)) != 0)
-			&& (path.Length == 1 || Below(go.transform, path[0])));
-	}
-
-	static bool Below(Transform t, string part)
-	{
-		for (t = t.parent; t != null; t = t.parent) if (t.name == part) return true;
-		return false;
+		return (GameObject)(touch ? touchable.Invoke(null, new object[] { name }) : named.Invoke(null, new object[] { name, null }));
 	}
 
 	static object Tap(GameRun run, string taps)
