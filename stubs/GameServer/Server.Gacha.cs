@@ -62,14 +62,12 @@ namespace GameServer
 			var user = request.User;
 			var pool = gacha["pool"].Select(t => (int)t).ToList();
 			if (pool.Count == 0) throw new BadRequest(ServerError, "no characters to draw");
-			long stamp = (long)(request.Now.ToUniversalTime() - new DateTime(1970, 1, 1)).TotalSeconds;
 			var drawn = new List<JToken>();
 			for (int i = 0; i < num; i++)
 			{
 				int mid = pool[gachaRandom.Next(pool.Count)];
 				bool isNew = user.Owned.Add(mid);
-				var chara = new Chara { SlotId = user.Box.Count == 0 ? 1 : user.Box.Max(c => c.SlotId) + 1, CharaMid = mid, Timestamp = stamp };
-				user.Box.Add(chara);
+				var chara = user.AddToBox(mid, request.Now);
 				drawn.Add(new JObject { ["character"] = chara.ToJson(master), ["is_new"] = isNew ? 1 : 0 });
 			}
 			return new JObject

@@ -139,7 +139,7 @@ namespace GameServer
 				int mid = IntParam(request, "character_id_" + i);
 				if (!play.DropCharacters.Contains(mid)) continue;
 				bool isNew = user.Owned.Add(mid); // new to the catalog
-				user.Box.Add(new Chara { SlotId = user.Box.Max(c => c.SlotId) + 1, CharaMid = mid, Timestamp = (long)(request.Now.ToUniversalTime() - new DateTime(1970, 1, 1)).TotalSeconds });
+				user.AddToBox(mid, request.Now);
 				got.Add(new JObject { ["luck_player"] = 1, ["mid"] = mid, ["is_new"] = isNew ? 1 : 0 });
 			}
 			if (master.Row("questparam", "id", questMid) != null) user.ClearQuest(master, questMid);

@@ -1,8 +1,6 @@
 // Stand-in for the game's application server: a new user's first run. startup/start hands out master.tutorial.json's
 // "tutorial_param" (the three first characters to choose from); startup/tutorial_setting, posted once the user has typed
 // a name and chosen one of them, sets the name and puts the chosen character in the box.
-using System;
-using System.Linq;
 using Newtonsoft.Json.Linq;
 
 namespace GameServer
@@ -20,7 +18,7 @@ namespace GameServer
 			var mid = master.Setting("tutorial_param")?["startup_chara_mid_" + IntParam(request, "select_index")];
 			if (mid == null) throw new BadRequest(ServerError, "bad parameter: select_index");
 			user.Name = name;
-			user.Box.Add(new Chara { SlotId = user.Box.Max(c => c.SlotId) + 1, CharaMid = (int)mid, Timestamp = (long)(request.Now.ToUniversalTime() - new DateTime(1970, 1, 1)).TotalSeconds });
+			user.AddToBox((int)mid, request.Now);
 			return new JObject
 			{
 				["user_status"] = user.UserStatus(master, request.Now),

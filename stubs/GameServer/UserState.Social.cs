@@ -77,9 +77,7 @@ namespace GameServer
 			case "orb": OrbFree += num; return true;
 			case "character":
 				if (master.Row("characterparam", "id", id) == null) return false;
-				long stamp = (long)(now.ToUniversalTime() - new DateTime(1970, 1, 1)).TotalSeconds;
-				for (int i = 0; i < num; i++)
-					Box.Add(new Chara { SlotId = Box.Count == 0 ? 1 : Box.Max(c => c.SlotId) + 1, CharaMid = id, Timestamp = stamp });
+				for (int i = 0; i < num; i++) AddToBox(id, now);
 				return true;
 			}
 			return false;

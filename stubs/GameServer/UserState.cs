@@ -72,6 +72,14 @@ namespace GameServer
 			return user;
 		}
 
+		/// <summary>Puts a character into the box, in the slot after the last, received now (a drop, a draw, a reward, the first character).</summary>
+		public Chara AddToBox(int mid, DateTime now)
+		{
+			var chara = new Chara { SlotId = Box.Count == 0 ? 1 : Box.Max(c => c.SlotId) + 1, CharaMid = mid, Timestamp = (long)(now.ToUniversalTime() - new DateTime(1970, 1, 1)).TotalSeconds };
+			Box.Add(chara);
+			return chara;
+		}
+
 		JObject RankRow(Master master) { return master.Row("userparam", "level", Rank) ?? new JObject(); }
 		public int StaminaMax(Master master) { return (int?)RankRow(master)["stamina"] ?? 0; }
 
