@@ -10,7 +10,8 @@
 // S seconds (OnPress(true), then OnPress(false): the home's deck button). "Name=text" types text into the UIInput on, under
 // or above the named object and submits it (name entry, serial code, takeover input, friend search). "[Text]" presses the
 // immediate-mode GUI button of that text (a line break read as a space), as the viewers draw them in OnGUI. "pause:S" sends
-// the app to the background for S seconds and back (EngineHost.Pause), once the screen has stood for a second.
+// the app to the background for S seconds and back (EngineHost.Pause), once the screen has stood for a second. "labels"
+// prints each active label of the open screens with its text, once the screen has stood for a second.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -267,6 +268,22 @@ public static class Program
 					EngineHost.Pause(true);
 					Thread.Sleep((int)(float.Parse(taps[0].Substring(6)) * 1000));
 					EngineHost.Pause(false);
+					taps.RemoveAt(0);
+				}
+			}
+			else if (taps.Count > 0 && taps[0] == "labels")
+			{
+				// "labels": once the screen has stood for a second, prints each active label with its text ("Part/Name: text"), the
+				// plainest look at what the open screens show.
+				if (frame - screenFrame >= 30)
+				{
+					System.Console.WriteLine("[Player] frame " + frame + ": labels of " + screenPrinted);
+					foreach (GameObject go in EngineHost.ActiveObjects())
+					{
+						UILabel label = go.GetComponent<UILabel>();
+						if (label != null && label.enabled)
+							System.Console.WriteLine("[Label] " + (go.transform.parent != null ? go.transform.parent.name + "/" : "") + go.name + ": " + label.text.Replace("\n", "\\n"));
+					}
 					taps.RemoveAt(0);
 				}
 			}
