@@ -21,7 +21,17 @@ public sealed class GameRun : IDisposable
 		public int Start(string resources, string[] args)
 		{
 			EngineHost.ResourcesFolder = resources;
+			System.Console.SetOut(Printed = new Tee(System.Console.Out));
 			return Program.Main(args);
+		}
+
+		/// <summary>What the player printed, as it also reaches the test's output.</summary>
+		public static Tee Printed;
+		public class Tee : StringWriter
+		{
+			readonly TextWriter original;
+			public Tee(TextWriter original) { this.original = original; }
+			public override void Write(char value) { base.Write(value); original.Write(value); }
 		}
 
 		/// <summary>Asks the player's side something after the run (a static or capture-free lambda).</summary>
@@ -84,6 +94,15 @@ public sealed class GameRun : IDisposable
 	}
 
 	public object Ask(Func<object> question) { return Game.Ask(question); }
+
+	/// <summary>The texts that the Player's "labels" items printed, by "Part/Name" (the last print of a name wins).</summary>
+	public Dictionary<string, string> Labels()
+	{
+		var labels = new Dictionary<string, string>();
+		foreach (string line in ((string)Ask(() => Player.Printed.ToString())).Split('\n'))
+			if (line.StartsWith("[Label] ")) labels[line.Substring(8, line.IndexOf(": ") - 8)] = line.Substring(line.IndexOf(": ") + 2).TrimEnd('\r');
+		return labels;
+	}
 
 	/// <summary>Player.exe's command line from the title to the home screen: a new user's first run, with the terms agreed, the
 	/// name Mika typed, the second first character chosen (a look at its card before OK), the prologue skipped, the tutorial

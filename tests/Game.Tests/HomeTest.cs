@@ -32,8 +32,8 @@ public class HomeTest
 	{
 		using (var run = new GameRun())
 		{
-			Assert.Equal(0, run.Start(ToHome));
-			Assert.Equal(run.Ask(() => Name(d => d.DeckFirstCharacter)), run.Ask(() => Text("HomeCharaName")));
+			Assert.Equal(0, run.Start(FromHome(40, null, "labels")));
+			Assert.Equal(run.Ask(() => Name(d => d.DeckFirstCharacter)), run.Labels()["PartsRoot/HomeCharaName"]);
 			int presents = (int)run.Ask(() => Data.PresentBox.PresentList.Count(p => p.Status == Present.PresentStatus.Unrecive));
 			Assert.Equal(presents.ToString(), run.Ask(() => Text("HomeTopPresentText")));
 
