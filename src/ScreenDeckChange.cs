@@ -211,7 +211,7 @@ public class ScreenDeckChange : ScreenControllerBase
 
                         if (manager != null)
                         {
-                            manager.StartUpInit();
+                            manager.StartUpInit(true);
                             this.PartsRootDictionary.Add(pair.Key, manager);
                         }
                     }
