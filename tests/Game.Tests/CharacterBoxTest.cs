@@ -100,12 +100,21 @@ public class CharacterBoxTest
 	{
 		using (var run = new GameRun())
 		{
+			// The finger held through the effect and the result's exp gauge, then the result's labels.
 			Assert.Equal(0, run.Start(Taps("characterList_6/ListBoard", "slotId_2", "CharaComposePopup/OkButton", "icon1", "slotId_4", "slotId_6",
-				"CharaBoxPopup/OkButton", "CharaComposeConfirm/OkButton", "--until", "ScreenComposeResult")));
+				"CharaBoxPopup/OkButton", "CharaComposeConfirm/OkButton", "600,100:9", "labels")));
 
+			Assert.Equal("ScreenComposeResult", run.Ask(() => Toolbox.UIManager.ScreenName));
 			Assert.Equal(2, run.Ask(() => Data.UserCharacter.getSlotId(2).Level));
 			Assert.Equal(650, run.Ask(() => Data.UserCharacter.getSlotId(2).Exp));
 			Assert.Equal(1000 - 120, run.Ask(() => Data.UserStatus.GameMoney));
+			// The result shows the level and exp reached, the HP at that level as the server keeps it and what it rose from level 1's.
+			var labels = run.Labels();
+			Assert.Equal("2", labels["PartsRoot/Lv"]);
+			Assert.Equal("650", labels["PartsRoot/ExpNum"]);
+			Assert.Equal(run.Ask(() => Data.UserCharacter.getSlotId(2).HitPoint.ToString()), labels["PartsRoot/paramHp"]);
+			Assert.Equal(run.Ask(() => (Data.UserCharacter.getSlotId(2).HitPoint - Data.Static.CharacterParamList.List[(CharaId)Data.UserCharacter.getSlotId(2).CharaId].HitPoint).ToString()),
+				labels["PartsRoot/addParamHP"]);
 		}
 	}
 
@@ -114,10 +123,15 @@ public class CharacterBoxTest
 	{
 		using (var run = new GameRun())
 		{
-			Assert.Equal(0, run.Start(Taps("characterList_5/ListBoard", "slotId_7", "CharaEvolutionConfirm/OkButton", "--until", "ScreenEvolutionResult")));
+			Assert.Equal(0, run.Start(Taps("characterList_5/ListBoard", "slotId_7", "CharaEvolutionConfirm/OkButton", "600,100:6", "labels")));
 
+			Assert.Equal("ScreenEvolutionResult", run.Ask(() => Toolbox.UIManager.ScreenName));
 			Assert.Equal(11, run.Ask(() => Data.UserCharacter.getSlotId(7).CharaId));
 			Assert.Equal(1000 - 900, run.Ask(() => Data.UserStatus.GameMoney));
+			// The result shows the evolved form's skill and HP (Taro+'s, level 1).
+			var labels = run.Labels();
+			Assert.Equal("Flame Rush+", labels["PartsRoot/SsName"]);
+			Assert.Equal("1800", labels["PartsRoot/paramHp"]);
 		}
 	}
 
@@ -126,11 +140,13 @@ public class CharacterBoxTest
 	{
 		using (var run = new GameRun())
 		{
-			Assert.Equal(0, run.Start(Taps("characterList_7/ListBoard", "DeckChange_1/DeckCharacterIcon2", "slotId_7", "DeckChangeConfirm/OkButton")));
+			Assert.Equal(0, run.Start(Taps("characterList_7/ListBoard", "DeckChange_1/DeckCharacterIcon2", "slotId_7", "DeckChangeConfirm/OkButton", "600,100:2", "labels")));
 
 			// The box goes back to the deck screen only once the server has saved the deck.
 			Assert.Equal("ScreenDeckChange", run.Ask(() => Toolbox.UIManager.ScreenName));
 			Assert.Equal(7, run.Ask(() => Data.UserDeck.get(DeckId.Deck1).SlotId2));
+			// The deck's total HP with the new member: Taro 1200, Taro at level 10 3000, Jiro 1000.
+			Assert.Equal("HP 5200", run.Labels()["PartsRoot/TotalHP"]);
 		}
 	}
 
@@ -139,7 +155,12 @@ public class CharacterBoxTest
 	{
 		using (var run = new GameRun())
 		{
-			Assert.Equal(0, run.Start(Taps("characterList_2/ListBoard", "slotId_4", "lockIconOff", "ScreenCollider1")));
+			Assert.Equal(0, run.Start(Taps("characterList_2/ListBoard", "slotId_4", "labels", "lockIconOff", "ScreenCollider1")));
+
+			// The detail panel showed the character's name and level.
+			var labels = run.Labels();
+			Assert.Equal(run.Ask(() => Data.Static.CharacterParamList.List[(CharaId)Data.UserCharacter.getSlotId(4).CharaId].CharaName), labels["PartsRoot/charaName"]);
+			Assert.Equal(run.Ask(() => "Lv " + Data.UserCharacter.getSlotId(4).Level), labels["PartsRoot/lvNow"]);
 
 			// The box that the server sends back after the update holds the lock.
 			Assert.True((bool)run.Ask(() => Data.UserCharacter.getSlotId(4).IsLock));
