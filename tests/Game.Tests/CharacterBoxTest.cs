@@ -113,7 +113,7 @@ public class CharacterBoxTest
 			Assert.Equal("2", labels["PartsRoot/Lv"]);
 			Assert.Equal("650", labels["PartsRoot/ExpNum"]);
 			Assert.Equal(run.Ask(() => Data.UserCharacter.getSlotId(2).HitPoint.ToString()), labels["PartsRoot/paramHp"]);
-			Assert.Equal(run.Ask(() => (Data.UserCharacter.getSlotId(2).HitPoint - Data.Static.CharacterParamList.List[(CharaId)Data.UserCharacter.getSlotId(2).CharaId].HitPoint).ToString()),
+			Assert.Equal(run.Ask(() => "+" + (Data.UserCharacter.getSlotId(2).HitPoint - Data.Static.CharacterParamList.List[(CharaId)Data.UserCharacter.getSlotId(2).CharaId].HitPoint)),
 				labels["PartsRoot/addParamHP"]);
 		}
 	}
