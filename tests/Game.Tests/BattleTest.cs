@@ -53,6 +53,60 @@ public class BattleTest
 		Assert.True(at[0][0] < 1.2 && at[1][0] > 1.8, string.Join(" ", at.SelectMany(p => p)));
 	}
 
+	/// <summary>With a guide item taken (as ItemManager.UseItem gives it to the one who picks it up), a pull shows the guide ray,
+	/// its line stretched to the ray's length through its renderer's material.</summary>
+	[Fact]
+	public void AGuideItemShowsTheRayWhilePulling()
+	{
+		using (var run = new GameRun())
+		{
+			Assert.Equal(0, run.Start(Battle(300)));
+			Assert.Equal("True", run.Ask(() =>
+			{
+				TurnManager.GetInstance().GetAttackPlayer().GetComponent<CharacterGuide>().SetRayActive(true);
+				// A pull begun and held: the ray is drawn each frame of it.
+				EngineHost.FeedTouch(TouchPhase.Began, new Vector2(320, 800));
+				Frames(1);
+				for (int i = 0; i < 5; i++) { EngineHost.FeedTouch(TouchPhase.Moved, new Vector2(320, 800 - 20 * i)); Frames(1); }
+				MeshRenderer line = Container.GuideMainRay.transform.Find("RadarLineMesh").GetComponent<MeshRenderer>();
+				return (Container.GuideMainRay.activeSelf && line.material.mainTextureScale.y > 0).ToString();
+			}));
+		}
+	}
+
+	/// <summary>The exceptions that the player's log shows so far (on the player's side).</summary>
+	static int Exceptions()
+	{
+		return Player.Printed.ToString().Split('\n').Count(line => line.StartsWith("Exception: "));
+	}
+
+	/// <summary>A special armed by a tap on the attacker's card once its counter is full, then cancelled by a second tap: the special
+	/// is off again and its start part hidden, with no exception on the way.</summary>
+	[Fact]
+	public void ASpecialArmedAndCancelledByItsCard()
+	{
+		using (var run = new GameRun())
+		{
+			Assert.Equal(0, run.Start(Battle(300)));
+			Assert.Equal("False False 0", run.Ask(() =>
+			{
+				int logged = Exceptions();
+				// The attacker's counter full, as its turns fill it (some 50 shots into a battle).
+				BasicCharacterData data = TurnManager.GetInstance().GetAttackPlayerData();
+				data.Turn = data.SpecialTurn;
+				GameObject card = GameObject.Find("CardDummy" + (TurnManager.GetInstance().GetAttackPlayerIndex() + 1));
+				EngineHost.Tap(card);
+				Frames(10);
+				bool armed = Container.MenchiController.isEnableKoukouSpecialAttack();
+				EngineHost.Tap(card);
+				Frames(10);
+				MirabexUIPartsRootManager start = GameObject.Find("BattleTankaStart").GetComponentsInChildren<MirabexUIPartsRootManager>(true)[0];
+				return armed ? Container.MenchiController.isEnableKoukouSpecialAttack() + " " + start.gameObject.activeSelf + " "
+					+ (Exceptions() - logged) : "not armed";
+			}));
+		}
+	}
+
 	/// <summary>Runs frames until the message box of that name is shown, then taps its button (on the player's side).</summary>
 	static void TapWhenShown(string box, string button)
 	{
