@@ -37,13 +37,13 @@ public class GachaShopTest
 	{
 		using (var run = new GameRun())
 		{
-			Assert.Equal(0, run.Start(GameRun.FromHome(450, null, "HomeBtnGacha", "gachaNormal", "button1", "320,800>320,400:2")));
+			Assert.Equal(0, run.Start(GameRun.FromHome(450, null, "HomeBtnGacha", "gachaNormal", "button1", "320,800>320,400:2", "600,100:8", "labels")));
 
 			// Both cards are turned over (the new user holds every character the draw can give): an icon for each, with its level.
 			Assert.Equal("ScreenGachaResult", run.Ask(() => Toolbox.UIManager.ScreenName));
+			var labels = run.Labels();
 			Assert.Equal(run.Ask(() => string.Join(",", Data.GachaInfo.GachaResultList.Select((r, i) => "result_icon" + (i + 1) + " Lv" + r.GetCharacter.Level))),
-				run.Ask(() => string.Join(",", UnityEngine.Object.FindObjectsOfType<MirabexBundleIconSprite>().OrderBy(i => i.name)
-					.Select(i => i.name + " " + i.transform.Find("iconlabel").GetComponent<GarbezaUIText>().Label.text))));
+				string.Join(",", labels.Keys.Where(k => k.StartsWith("result_icon")).OrderBy(k => k).Select(k => k.Replace("/iconlabel", " ") + labels[k])));
 			run.Ask(() => { EngineHost.Tap(GameObject.Find("GachaResultButton").transform.Find("Anchor/Window/PartsRoot/CommonButtonParts").gameObject); Frames(10); return null; });
 			Assert.Equal("ScreenGacha", run.Ask(() => Toolbox.UIManager.ScreenName));
 		}
@@ -54,13 +54,14 @@ public class GachaShopTest
 	{
 		using (var run = new GameRun())
 		{
-			// The Welcome present's stones pay a premium ten draw; after the effect's swipe the first Taro+ is revealed, a tap on
-			// the screen (a touch that does not slide) passes it, and the result leads back to the gacha.
-			run.Start(GameRun.FromHome(850, null, "HomeTopPresent", "PresentList_1/ListBoard", "ButtonOk",
-				"320,600:1", "HomeBtnGacha", "gachaRare10", "button1", "320,800>320,400:2", "320,600>320,600:9.5", "GachaResultButton/CommonButtonParts"));
+			// The Welcome present's stones pay a premium ten draw; after the effect's swipe the first Taro+ is revealed with its
+			// name, a tap on the screen (a touch that does not slide) passes it, and the result leads back to the gacha.
+			run.Start(GameRun.FromHome(900, null, "HomeTopPresent", "PresentList_1/ListBoard", "ButtonOk",
+				"320,600:1", "HomeBtnGacha", "gachaRare10", "button1", "320,800>320,400:2", "600,100:10", "labels", "320,600>320,600:0.5", "GachaResultButton/CommonButtonParts"));
 
 			Assert.Equal("ScreenGacha", run.Ask(() => Toolbox.UIManager.ScreenName));
 			Assert.Equal("11", run.Ask(() => string.Join(",", Data.GachaInfo.GachaResultList.Where(r => r.IsNewCollection).Select(r => r.GetCharacter.CharaId))));
+			Assert.Equal(run.Ask(() => Data.Static.CharacterParamList.List[(CharaId)11].CharaName), run.Labels()["PartsRoot/CharaName"]);
 		}
 	}
 
