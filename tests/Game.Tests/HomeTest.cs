@@ -5,7 +5,7 @@ using Xunit;
 using static GameRun;
 
 /// <summary>
-/// The home screen: its deck characters and its badges from the server's data as the game read it, and the mail's answer.
+/// The home screen: its deck characters, its badges and the top bar's money and orbs from the server's data as the game read it, and the mail's answer.
 /// </summary>
 [Collection("Game")]
 public class HomeTest
@@ -28,12 +28,16 @@ public class HomeTest
 	}
 
 	[Fact]
-	public void TheHomeShowsTheDeckCharactersAndThePresentBadgeCountsDownAsOneIsReceived()
+	public void TheHomeShowsTheDeckCharactersAndTheTopBarAndAReceivedPresentCountsDownTheBadgeAndAddsItsOrbs()
 	{
 		using (var run = new GameRun())
 		{
 			Assert.Equal(0, run.Start(FromHome(40, null, "labels")));
-			Assert.Equal(run.Ask(() => Name(d => d.DeckFirstCharacter)), run.Labels()["PartsRoot/HomeCharaName"]);
+			var labels = run.Labels();
+			Assert.Equal(run.Ask(() => Name(d => d.DeckFirstCharacter)), labels["PartsRoot/HomeCharaName"]);
+			// The top bar: a new user's money and orbs as the server sent them.
+			Assert.Equal("1,000", labels["PartsRoot/HomeTopTextMoney"]);
+			Assert.Equal("0", labels["PartsRoot/HomeTopTextkakin"]);
 			int presents = (int)run.Ask(() => Data.PresentBox.PresentList.Count(p => p.Status == Present.PresentStatus.Unrecive));
 			Assert.Equal(presents.ToString(), run.Ask(() => Text("HomeTopPresentText")));
 
@@ -60,6 +64,8 @@ public class HomeTest
 				return null;
 			});
 			Assert.Equal((presents - 1).ToString(), run.Ask(() => Text("HomeTopPresentText")));
+			// The present's 5 orbs reach the top bar once their effect has flown there.
+			Assert.Equal("5", run.Ask(() => Text("HomeTopTextkakin")));
 		}
 	}
 

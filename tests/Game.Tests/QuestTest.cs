@@ -19,14 +19,14 @@ public class QuestTest
 	static object Result(int questMid) { return Post(NetworkManager.Type.QuestResult, () => Toolbox.NetworkManager.SetParam_QuestResult(0, questMid, Data.QuestResultPostData)); }
 
 	/// <summary>The taps and pulls of the README's quest run: to the first quest with the first helper, its story skipped, 32 shots
-	/// pulled straight back or a little to either side, 7 s apart, then the story after skipped, through the result and the friend
-	/// offer back home.</summary>
+	/// pulled straight back or a little to either side, 7 s apart, then the story after skipped, through the result (its labels
+	/// printed once its totals show) and the friend offer back home.</summary>
 	static string[] QuestRun()
 	{
 		var args = new List<string>(GameRun.FromHome(8000, null, "HomeBottomBtnQuestL", "QuestButton1",
 			"QuestChapterList_1/ListBoard", "QuestList_1/ListBoard", "HelperList_1/ListBoard", "mainButton", "CutsceneTap", "SkipButton"));
 		for (int i = 0; i < 32; i++) args.Add("320,800>" + (320 + (i % 3 - 1) * 25) + ",600:7");
-		args.AddRange(new[] { "button1", "CutsceneTap", "SkipButton", "ScreenTouch", "320,300:1", "ScreenTouch", "320,300:1", "ScreenTouch", "cancelButton" });
+		args.AddRange(new[] { "button1", "CutsceneTap", "SkipButton", "ScreenTouch", "320,300:1", "labels", "ScreenTouch", "320,300:1", "ScreenTouch", "cancelButton" });
 		return args.ToArray();
 	}
 
@@ -47,6 +47,11 @@ public class QuestTest
 			// All its drops were picked up: 100 spread money, 10 and 20 from the maps, and the last boss's Jiro (30), the newest in the box.
 			Assert.Equal(130, run.Ask(() => Data.QuestResult.Money));
 			Assert.Equal(30, run.Ask(() => Data.UserCharacter.CharacterList.OrderBy(c => c.SlotId).Last().CharaId));
+			// The result's totals showed the quest, the money and the experience got.
+			var labels = run.Labels();
+			Assert.Equal("Chapter 1\\nStage 1", labels["PartsRoot/ResultTextQuestName"]);
+			Assert.Equal("130", labels["PartsRoot/ResultNumMoney"]);
+			Assert.Equal("10", labels["PartsRoot/ResultNumExp"]);
 		}
 	}
 
