@@ -107,6 +107,11 @@ public static class Program
 			// The managers stand under GameSystem, whose BootSystem keeps its root "_System" across scene loads, and which a
 			// software reset (MirabexSystem.SoftwareReset) destroys; BootMain is not kept.
 			var system = new GameObject("_System");
+			// The UI root stands in the scene before the managers (BootSystem finds it and makes none), so that the loading
+			// overlay's manager, starting, builds its part on the UI manager's panels.
+			var uiRoot = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/UI_Root"));
+			uiRoot.name = "UI_Root";
+			uiRoot.transform.SetParent(system.transform, false);
 			GameObject gameSystem = null;
 			foreach (string line in BootScene)
 			{
