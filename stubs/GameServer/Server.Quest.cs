@@ -115,8 +115,9 @@ namespace GameServer
 		}
 
 		/// <summary>quest/result: the report of the quest last started (same quest_mid and quest_start_timestamp). Pays the quest's
-		/// experience, the money picked up (up to what its maps drop), the dropped characters that were picked up and the friend
-		/// points of the helper taken along (as the helper list offered them); clears the quest. Answers the user's status, quest_result, user_quest and character_box.</summary>
+		/// experience, the money picked up (up to what its maps drop), the dropped characters that were picked up, the friend
+		/// points of the helper taken along (as the helper list offered them) and the quest's rewards; clears the quest. Answers the
+		/// user's status, quest_result, user_quest and character_box.</summary>
 		[Action("quest/result")]
 		JObject QuestResult(Request request)
 		{
@@ -143,19 +144,48 @@ namespace GameServer
 				got.Add(new JObject { ["luck_player"] = 1, ["mid"] = mid, ["is_new"] = isNew ? 1 : 0 });
 			}
 			if (master.Row("questparam", "id", questMid) != null) user.ClearQuest(master, questMid);
+			var result = new JObject
+			{
+				["is_raid_loss"] = 0, ["money"] = money, ["exp"] = exp,
+				["get_parts_num_s"] = 0, ["get_parts_num_m"] = 0, ["get_parts_num_l"] = 0,
+				["get_character_list"] = Master.List(got)["list"], ["get_parts_list"] = new JObject(),
+			};
+			QuestRewards(request, questMid, result);
 			return new JObject
 			{
 				["user_status"] = user.UserStatus(master, request.Now),
-				["quest_result"] = new JObject
-				{
-					["is_raid_loss"] = 0, ["money"] = money, ["exp"] = exp,
-					["get_parts_num_s"] = 0, ["get_parts_num_m"] = 0, ["get_parts_num_l"] = 0,
-					["get_character_list"] = Master.List(got)["list"], ["get_parts_list"] = new JObject(),
-				},
+				["quest_result"] = result,
 				["user_quest"] = user.UserQuest(),
 				["character_box"] = user.CharacterBox(master),
 				["itemList"] = user.ItemList(),
 			};
+		}
+
+		readonly Random luckRandom = new Random(1);
+
+		/// <summary>The rewards that master.quest.json's "quest_rewards" names for the quest, each a part paid into the user's
+		/// parts: the clear reward; the speed reward when the boss was beaten in no more turns (boss_turn) than its clear_turn;
+		/// the first player's luck reward, drawn at the luck of the party's first character (player_luck_1) in a hundred (seeded,
+		/// so runs repeat).</summary>
+		void QuestRewards(Request request, int questMid, JObject result)
+		{
+			var rewards = (master.Setting("quest_rewards") ?? new JObject())[questMid.ToString()] as JObject;
+			if (rewards == null) return;
+			var maps = (JArray)master.Setting("quest_maps")[questMid.ToString()];
+			var boss = master.Row("bossparam", "id", (int?)maps.Last()["boss"]?["mid"] ?? 0);
+			result["reward_clear"] = PayReward(request.User, rewards["clear"]);
+			if (boss != null && IntParam(request, "boss_turn") <= ((int?)boss["clear_turn"] ?? 0))
+				result["reward_speed"] = PayReward(request.User, rewards["speed"]);
+			if (luckRandom.Next(100) < IntParam(request, "player_luck_1"))
+				result["reward_luck"] = new JObject { ["1"] = new JObject { ["1"] = PayReward(request.User, rewards["luck"]) } };
+		}
+
+		JToken PayReward(UserState user, JToken reward)
+		{
+			var part = master.Row("partsparam", "id", (int)reward["mid"]);
+			string id = (string)part["parts_id"];
+			user.Parts[id] = (user.Parts.ContainsKey(id) ? user.Parts[id] : 0) + 1;
+			return reward;
 		}
 	}
 }
