@@ -79,4 +79,29 @@ public class BattleTest
 			}));
 		}
 	}
+
+	/// <summary>Taro's special is a heal (the master's skill_type 9, skill_hp 50): with the counters full, his card tapped and a
+	/// pull, the party's HP comes back by half its maximum, rounded up, as MenchiController.HpUp computes it.</summary>
+	[Fact]
+	public void AHealingSpecialRestoresHalfThePartysHp()
+	{
+		using (var run = new GameRun())
+		{
+			Assert.Equal(0, run.Start(Battle(300)));
+			var hp = (int[])run.Ask(() =>
+			{
+				// The counters filled as a continue fills them (ContinueManager.Revive), most of the HP taken as an enemy's attack takes it.
+				foreach (var model in UserModelManager.GetInstance().GetPlayerModelList()) model.CharacterData.Turn = model.CharacterData.SpecialTurn;
+				TurnManager.GetInstance().ShowSpecialTurn();
+				HpManager.GetInstance().SendMessage("MinusHp", HpManager.GetInstance().GetMaxHp() * 8 / 10);
+				int before = HpManager.GetInstance().GetCurrentHp();
+				EngineHost.Tap(GameObject.Find("CardDummy1"));
+				Frames(1);
+				Shot(320, 600);
+				for (int i = 0; i < 300 && HpManager.GetInstance().GetCurrentHp() == before; i++) Frames(1);
+				return new[] { before, HpManager.GetInstance().GetCurrentHp(), HpManager.GetInstance().GetMaxHp() };
+			});
+			Assert.Equal(hp[0] + (int)Math.Ceiling(hp[2] * 0.5), hp[1]);
+		}
+	}
 }
