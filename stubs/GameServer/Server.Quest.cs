@@ -126,6 +126,7 @@ namespace GameServer
 			int questMid = IntParam(request, "quest_mid");
 			if (play == null || play.QuestMid != questMid) throw new BadRequest(ServerError, "quest not started: " + questMid);
 			if (Field(request.Params, "quest_start_timestamp") != play.StartTimestamp.ToString()) throw new BadRequest(ServerError, "quest start does not match");
+			int bossTurn = IntParam(request, "boss_turn"), luck = IntParam(request, "player_luck_1");
 			user.Playing = null;
 
 			var quest = master.Row("questparam", "id", questMid) ?? master.Row("eventquestparam", "id", questMid);
@@ -150,7 +151,7 @@ namespace GameServer
 				["get_parts_num_s"] = 0, ["get_parts_num_m"] = 0, ["get_parts_num_l"] = 0,
 				["get_character_list"] = Master.List(got)["list"], ["get_parts_list"] = new JObject(),
 			};
-			QuestRewards(request, questMid, result);
+			QuestRewards(user, questMid, bossTurn, luck, result);
 			return new JObject
 			{
 				["user_status"] = user.UserStatus(master, request.Now),
@@ -167,17 +168,17 @@ namespace GameServer
 		/// parts: the clear reward; the speed reward when the boss was beaten in no more turns (boss_turn) than its clear_turn;
 		/// the first player's luck reward, drawn at the luck of the party's first character (player_luck_1) in a hundred (seeded,
 		/// so runs repeat).</summary>
-		void QuestRewards(Request request, int questMid, JObject result)
+		void QuestRewards(UserState user, int questMid, int bossTurn, int luck, JObject result)
 		{
 			var rewards = (master.Setting("quest_rewards") ?? new JObject())[questMid.ToString()] as JObject;
 			if (rewards == null) return;
 			var maps = (JArray)master.Setting("quest_maps")[questMid.ToString()];
 			var boss = master.Row("bossparam", "id", (int?)maps.Last()["boss"]?["mid"] ?? 0);
-			result["reward_clear"] = PayReward(request.User, rewards["clear"]);
-			if (boss != null && IntParam(request, "boss_turn") <= ((int?)boss["clear_turn"] ?? 0))
-				result["reward_speed"] = PayReward(request.User, rewards["speed"]);
-			if (luckRandom.Next(100) < IntParam(request, "player_luck_1"))
-				result["reward_luck"] = new JObject { ["1"] = new JObject { ["1"] = PayReward(request.User, rewards["luck"]) } };
+			result["reward_clear"] = PayReward(user, rewards["clear"]);
+			if (boss != null && bossTurn <= ((int?)boss["clear_turn"] ?? 0))
+				result["reward_speed"] = PayReward(user, rewards["speed"]);
+			if (luckRandom.Next(100) < luck)
+				result["reward_luck"] = new JObject { ["1"] = new JObject { ["1"] = PayReward(user, rewards["luck"]) } };
 		}
 
 		JToken PayReward(UserState user, JToken reward)
