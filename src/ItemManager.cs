@@ -842,7 +842,7 @@ public class ItemManager : MonoBehaviour {
 
             MultiplayItemData itemData = entry.Value;
 
-            if (entry.Value.IsNew) {
+            if (entry.Value.IsNew && !currentItemDictionary.ContainsKey (entry.Key)) {
 
                 ItemModelBean itemModelBean = this.MakeItemModelBeanFromHostData (itemData, false);
                 // ディクショナリにアイテムのモデルを追加
