@@ -12,7 +12,9 @@ using Xunit;
 /// Online co-op as two users play it: each Player in its own AppDomain against one game server stand-in and the Photon
 /// cloud stand-in. The host goes from the home screen to Quest, Multi, Recruit, a chapter, a quest and its deck into the
 /// recruit screen (a room in the cloud); the guest to Quest, Multi, Search and its deck into the search screen, where it
-/// taps the host's room. The host starts the quest; in the co-op battle the host's shot is synced to the guest, whose turn is next.
+/// taps the host's room. The host starts the quest; in the co-op battle each shot is synced to the other player, and the turns
+/// go round the four characters to the win, the results, the friend offer to the partner and home; or, the party wiped out by
+/// the enemies' attack, to the host's continue offer, declined, and both players' defeat and home.
 /// </summary>
 [Collection("Game")]
 public class MultiTest : IDisposable
@@ -22,14 +24,14 @@ public class MultiTest : IDisposable
 		static readonly MethodInfo touchable = typeof(Program).GetMethod("Touchable", BindingFlags.NonPublic | BindingFlags.Static);
 		static readonly MethodInfo named = typeof(Program).GetMethod("Named", BindingFlags.NonPublic | BindingFlags.Static);
 
-		/// <summary>Frames after the command line's, in real time as the Player runs them while connected to the cloud.</summary>
+		/// <summary>Frames after the command line's, each with the game server's answers in and a moment for the cloud's messages to arrive.</summary>
 		public void Frames(int n)
 		{
 			for (int i = 0; i < n; i++)
 			{
 				EngineHost.RunFrame();
 				for (int waited = 0; EngineHost.PendingRequests > 0 && waited < 30000; waited += 5) Thread.Sleep(5);
-				Thread.Sleep(10);
+				Thread.Sleep(1);
 			}
 		}
 
@@ -45,6 +47,21 @@ public class MultiTest : IDisposable
 			Frames(1);
 			other.Frames(1);
 		}
+
+		/// <summary>Where a pull from 320,800 ends that sends the character whose turn it is at the first enemy left, 200 points long.</summary>
+		public float[] Aim()
+		{
+			Vector3 from = new Vector3(320, 800), me = NetworkMultiTurnManager.GetInstance().GetAttackPlayer().transform.position;
+			Vector3 enemy = MonsterModelManager.GetInstance().GetEnemyModelBean(MonsterModelManager.GetInstance().GetEnemyBeanList()[0].ModelName).Body.transform.position;
+			Vector3 ground = CameraManager.GetInstance().ConvertVector2ToVector3(CameraType.Main, new Vector2d(from.x, from.y), Vector3d.zero);
+			Vector3 back = new Vector3(me.x - enemy.x, 0, me.z - enemy.z).normalized;
+			Vector3 to = CameraManager.GetInstance().GetCamera(CameraType.Main).GetComponent<Camera>().WorldToScreenPoint(ground + back);
+			Vector2 pull = new Vector2(to.x - from.x, to.y - from.y).normalized * 200;
+			return new[] { from.x + pull.x, from.y + pull.y };
+		}
+
+		/// <summary>The party's HP taken, as an enemy's attack takes it.</summary>
+		public void TakeHp() { HpManager.GetInstance().SendMessage("MinusHp", HpManager.GetInstance().GetCurrentHp()); }
 
 		/// <summary>Whether the Player's --tap would find the object now.</summary>
 		public bool CanTap(string name) { return touchable.Invoke(null, new object[] { name }) != null; }
@@ -80,6 +97,10 @@ public class MultiTest : IDisposable
 			}
 		}
 		public string UserId { get { return Data.UserStatus.UserId; } }
+		/// <summary>What the quest's result paid the user (experience, quest progress) and whether its partner was met for the first time.</summary>
+		public string Paid { get { return Data.UserStatus.Exp + " " + Data.UserStatus.QuestProgress + " " + Data.QuestResult.IsMeeting; } }
+		/// <summary>The text of the label of that name.</summary>
+		public string Text(string name) { return GameObject.Find(name).GetComponent<UILabel>().text; }
 		public int InRoom { get { return PhotonNetwork.room == null ? 0 : PhotonNetwork.playerList.Length; } }
 		public int CloudRooms { get { return PhotonNetwork.GetRoomList().Length; } }
 		public int RoomsListed { get { return Data.NetworkMultiPlay.Rooms.Count; } }
@@ -118,9 +139,10 @@ public class MultiTest : IDisposable
 
 	static string Resources { get { return Path.Combine(GameRun.Repository(), "Resources"); } }
 
+	/// <summary>Runs the players' frames until done, for at most 20 seconds of the game's time (the win's screens take some 10).</summary>
 	static bool Until(Func<bool> done, params Player[] players)
 	{
-		for (int i = 0; i < 300; i++)
+		for (int i = 0; i < 600; i++)
 		{
 			if (done()) return true;
 			foreach (Player player in players) player.Frames(1);
@@ -136,15 +158,47 @@ public class MultiTest : IDisposable
 		Assert.True(Until(() => host.InRoom == 1, host), "host in its room");
 	}
 
-	/// <summary>The guest from the home screen to the search: Multi, Search, the deck's go button; then the host's room listed.</summary>
+	/// <summary>The guest, named Yuki, from the home screen to the search: Multi, Search, the deck's go button; then the host's room listed.</summary>
 	void GuestSearches()
 	{
-		Assert.Equal(0, guest.Start(Resources, new[] { "--until", "ScreenNetworkMultiSearchList", "--tap" }.Concat(ToHome)
+		Assert.Equal(0, guest.Start(Resources, new[] { "--until", "ScreenNetworkMultiSearchList", "--tap" }.Concat(ToHome.Select(t => t == "InputUsename=Mika" ? "InputUsename=Yuki" : t))
 			.Concat(new[] { "QuestBluetoothMultiTop/QuestButton2", "mainButton" }).ToArray()));
 		Assert.True(Until(() => guest.CanTap(Room), guest), "guest sees the host's room");
 	}
 
 	const string Room = "QuestMultiSearchList_1/ListBoard";
+
+	/// <summary>The guest taps the host's room and both see all its seats taken.</summary>
+	void GuestJoins()
+	{
+		Assert.True(guest.Tap(Room));
+		Assert.True(Until(() => host.InRoom == 2 && !host.Seats.Contains("-") && !guest.Seats.Contains("-"), host, guest), "both in the room");
+	}
+
+	/// <summary>The host's start: both in the battle scene, the host's turn first.</summary>
+	void HostStarts()
+	{
+		Assert.True(host.Tap("RecruitButtonStart"));
+		Assert.True(Until(() => host.Scene == "Battle" && guest.Scene == "Battle", host, guest), "both in battle: " + host.Scene + " " + guest.Scene);
+		Assert.True(Until(() => host.Turn == "SyncTouchData mine", host, guest), "the host's turn: " + host.Turn);
+	}
+
+	/// <summary>Shots by whichever player's turn it is, each at the first enemy left, until done (false if it never is).</summary>
+	bool Play(Func<bool> done)
+	{
+		for (int i = 0; i < 6000 && !done(); i++)
+		{
+			foreach (var (player, other) in new[] { (host, guest), (guest, host) })
+				if (player.Turn == "SyncTouchData mine")
+				{
+					float[] to = player.Aim();
+					player.Pull(320, 800, to[0], to[1], other);
+				}
+			host.Frames(1);
+			guest.Frames(1);
+		}
+		return done();
+	}
 
 	/// <summary>The guest back in the search after a room it chose went away: out of any room, searching again (the reload button).</summary>
 	void GuestSearchesAgain()
@@ -156,7 +210,7 @@ public class MultiTest : IDisposable
 	}
 
 	[Fact]
-	public void HostRecruitsAndAGuestFindsAndJoinsTheRoom()
+	public void AHostAndAGuestMeetInARoomChatAndPlayTheQuestToTheWinAndHome()
 	{
 		HostRecruits();
 		// Alone in the room, the start button does nothing.
@@ -165,8 +219,7 @@ public class MultiTest : IDisposable
 		Assert.Equal("Main", host.Scene);
 
 		GuestSearches();
-		Assert.True(guest.Tap(Room));
-		Assert.True(Until(() => !host.Seats.Contains("-") && !guest.Seats.Contains("-"), host, guest), "both in the room");
+		GuestJoins();
 
 		// Two players take all four seats: each plays a second character (slot 2), host first.
 		string h = host.UserId, g = guest.UserId;
@@ -174,30 +227,67 @@ public class MultiTest : IDisposable
 		Assert.Equal(host.Seats, guest.Seats);
 		Assert.Equal("ScreenNetworkMultiSearchList", guest.Screen);
 
-		// With two, the host's start closes the room, sends the game start and both start the quest: the battle scene.
-		Assert.True(host.Tap("RecruitButtonStart"));
-		Assert.True(Until(() => host.Scene == "Battle" && guest.Scene == "Battle", host, guest), "both in battle: " + host.Scene + " " + guest.Scene);
-
-		// The co-op battle syncs its start and waits for the host's shot; the guest replays it, takes the host's sync, and the turn is the guest's.
-		Until(() => host.Turn == "SyncTouchData mine", host, guest);
-		host.Pull(320, 800, 320, 600, guest);
-		Assert.True(Until(() => host.Turn == "SyncTouchData" && guest.Turn == "SyncTouchData mine", host, guest), "the guest's turn: " + host.Turn + " | " + guest.Turn);
-	}
-
-	[Fact]
-	public void AChatLineTypedByTheGuestReachesTheHostWithItsNgWordReplaced()
-	{
-		HostRecruits();
-		GuestSearches();
-		Assert.True(guest.Tap(Room));
-		Assert.True(Until(() => guest.InRoom == 2 && host.InRoom == 2, host, guest), "both in the room");
-
-		// The chat shows once the second player is in the room.
+		// The chat shows once the second player is in the room; a line typed by the guest reaches both with its NG word replaced.
 		Assert.True(Until(() => guest.CanTap("ChatInput"), host, guest), "the guest's chat shown");
 		guest.Type("ChatInput", "hello stupid");
 		Assert.True(Until(() => host.Chat.Contains("hello ******"), host, guest), "the host's chat: " + host.Chat);
 		Assert.Contains("hello ******", guest.Chat);
 		Assert.DoesNotContain("stupid", host.Chat);
+
+		// With two, the host's start closes the room, sends the game start and both start the quest: the battle scene.
+		// The co-op battle syncs its start and waits for the host's shot; the guest replays it, takes the host's sync, and the turn is the guest's.
+		HostStarts();
+		host.Pull(320, 800, 320, 600, guest);
+		Assert.True(Until(() => host.Turn == "SyncTouchData" && guest.Turn == "SyncTouchData mine", host, guest), "the guest's turn: " + host.Turn + " | " + guest.Turn);
+
+		// Each shot at the first enemy left, by whichever player's turn it is, until both see the quest won.
+		Assert.True(Play(() => host.Turn.StartsWith("WaitEnd") && guest.Turn.StartsWith("WaitEnd")), "the win: " + host.Turn + " | " + guest.Turn);
+
+		// The hint's button sends each player's result (quest/result, firstmeeting/meeting_execute) and opens the result screens:
+		// each user paid the quest's experience, the next quest opened, the partner met for the first time.
+		foreach (Player player in new[] { host, guest }) Assert.True(Until(() => player.Tap("button1"), host, guest), "the hint: " + host.Turn + " | " + guest.Turn + " " + host.Screen + " " + guest.Screen);
+		Assert.True(Until(() => host.Screen == "ScreenResult1" && guest.Screen == "ScreenResult1", host, guest), "the results: " + host.Screen + " " + guest.Screen);
+		Assert.Equal("10 2 True", host.Paid);
+		Assert.Equal("10 2 True", guest.Paid);
+
+		// Touches take each through its result to the players met: the partner, whom the host asks to be its friend.
+		foreach (Player player in new[] { host, guest })
+			Assert.True(Until(() => { player.Tap("ScreenTouch"); return player.Screen == "ScreenMultiResultFriend"; }, host, guest), "the players met");
+		Assert.Equal("Yuki", host.Text("playerName1"));
+		Assert.Equal("Mika", guest.Text("playerName1"));
+		string offer = host.Text("UILabel1");
+		Assert.True(host.Tap("UIButton1"));
+		Assert.True(Until(() => host.Text("UILabel1") != offer, host, guest), "the request answered");
+
+		// Its close button takes each player home.
+		foreach (Player player in new[] { host, guest }) Assert.True(Until(() => player.Tap("cancelButton"), host, guest));
+		Assert.True(Until(() => host.Screen == "ScreenHome" && guest.Screen == "ScreenHome", host, guest), "home: " + host.Screen + " " + guest.Screen);
+	}
+
+	[Fact]
+	public void APartyWipedOutByTheEnemiesAttackLosesOnBothPlayersWhenTheHostDeclinesToContinue()
+	{
+		HostRecruits();
+		GuestSearches();
+		GuestJoins();
+		HostStarts();
+
+		// At the enemies' first attack the party's HP is taken on each player, as the attack takes it; the attack's end sync finds
+		// the party wiped out: the host offers to continue, the guest waits for the host's answer.
+		Assert.True(Play(() => host.Turn.Replace(" mine", "") == "WaitEnemyAttack"), "the enemies' attack: " + host.Turn);
+		host.TakeHp();
+		guest.TakeHp();
+		Assert.True(Until(() => host.CanTap("ContinueWindow/button1"), host, guest), "the host's continue offer: " + host.Turn);
+		Assert.Equal("WaitRecieveHostContinueData", guest.Turn);
+		Assert.False(guest.CanTap("ContinueWindow/button1"));
+
+		// Declined and the defeat confirmed: the host's defeat, answered by the guest, then the host leaves; the guest's defeat
+		// follows. Both go home (startup/to_home), without a quest result.
+		Assert.True(host.Tap("ContinueWindow/button1"));
+		Assert.True(Until(() => host.Tap("DoNotContinueWindow/button2"), host, guest));
+		Assert.True(Until(() => host.Screen == "ScreenHome" && guest.Screen == "ScreenHome", host, guest), "home: " + host.Screen + " " + guest.Screen);
+		Assert.Equal("0 1 False", host.Paid);
+		Assert.Equal("0 1 False", guest.Paid);
 	}
 
 	[Fact]
