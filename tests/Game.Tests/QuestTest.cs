@@ -63,7 +63,9 @@ public class QuestTest
 			Assert.Equal(0, run.Start(ToHome));
 			Assert.Equal("Success", run.Ask(() => Start(1)));
 			// More money is reported than the quest's maps and spread drop (100 + 10 + 20): only those are paid.
-			Assert.Equal("Success", run.Ask(() => { Data.QuestResultPostData.money = 1000; return Result(1); }));
+			// The boss beaten a turn later than its clear_turn (12): the clear reward (part 1) is paid, the speed reward is not.
+			Assert.Equal("Success", run.Ask(() => { Data.QuestResultPostData.money = 1000; Data.QuestResultPostData.boss_turn = 13; return Result(1); }));
+			Assert.Equal("nParts 1 nNone", run.Ask(() => Data.QuestResult.RewardClear.Type + " " + Data.QuestResult.RewardClear.Id + " " + Data.QuestResult.RewardSpeed.Type));
 			Assert.Equal(130, run.Ask(() => Data.QuestResult.Money));
 			Assert.Equal(1000 + 130, run.Ask(() => Data.UserStatus.GameMoney));
 			Assert.Equal(10, run.Ask(() => Data.UserStatus.Exp));
