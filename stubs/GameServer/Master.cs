@@ -29,7 +29,8 @@ namespace GameServer
 
 		public JObject NewUser { get { return (JObject)data["new_user"]; } }
 		public JArray Information { get { return (JArray)data["information"] ?? new JArray(); } }
-		public int StaminaRecoverSeconds { get { return (int?)data["stamina_recover_sec"] ?? 300; } }
+		/// <summary>Seconds a stamina point takes to come back: the system parameter stamina_time, which the client counts with too.</summary>
+		public int StaminaRecoverSeconds { get { return (int)Rows("systemparam").First(r => (string)r["id"] == "stamina_time")["param"]; } }
 		/// <summary>A job's own setting from its master.*.json (a top-level key), or null.</summary>
 		public JToken Setting(string key) { return data[key]; }
 

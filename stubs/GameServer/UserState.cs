@@ -83,7 +83,7 @@ namespace GameServer
 		JObject RankRow(Master master) { return master.Row("userparam", "level", Rank) ?? new JObject(); }
 		public int StaminaMax(Master master) { return (int?)RankRow(master)["stamina"] ?? 0; }
 
-		/// <summary>Stamina recovers one point every stamina_recover_sec up to the rank's maximum; the stored value is brought up to now.</summary>
+		/// <summary>Stamina recovers one point every stamina_time seconds (the master's system parameter) up to the rank's maximum; the stored value is brought up to now.</summary>
 		int CalcStamina(Master master, DateTime now, out int elapsedSec)
 		{
 			int max = StaminaMax(master), step = master.StaminaRecoverSeconds;
