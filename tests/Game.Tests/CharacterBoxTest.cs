@@ -155,12 +155,16 @@ public class CharacterBoxTest
 	{
 		using (var run = new GameRun())
 		{
-			Assert.Equal(0, run.Start(Taps("characterList_2/ListBoard", "slotId_4", "labels", "lockIconOff", "ScreenCollider1")));
+			Assert.Equal(0, run.Start(Taps("characterList_2/ListBoard", "SystemButton", "filterButton5", "changeButton", "slotId_4", "labels", "lockIconOff", "ScreenCollider1")));
 
-			// The detail panel showed the character's name and level.
+			// Sorted by affiliation (filterButton5): each affiliation's bar, named from the master, then its characters (by id).
+			Assert.Equal("East High 10 10 West High 20 20 20 North High 30 30 30", run.Ask(() => string.Join(" ", GameObject.Find("ListRoot").transform.Cast<Transform>()
+				.Select(t => t.name.StartsWith("IconBase_") ? Data.UserCharacter.getSlotId(int.Parse(t.name.Substring(9))).CharaId.ToString() : t.GetComponent<UILabel>().text))));
+			// The detail panel showed the character's name, level and affiliation.
 			var labels = run.Labels();
 			Assert.Equal(run.Ask(() => Data.Static.CharacterParamList.List[(CharaId)Data.UserCharacter.getSlotId(4).CharaId].CharaName), labels["PartsRoot/charaName"]);
 			Assert.Equal(run.Ask(() => "Lv " + Data.UserCharacter.getSlotId(4).Level), labels["PartsRoot/lvNow"]);
+			Assert.Equal("North High", labels["PartsRoot/shozoku"]);
 
 			// The box that the server sends back after the update holds the lock.
 			Assert.True((bool)run.Ask(() => Data.UserCharacter.getSlotId(4).IsLock));

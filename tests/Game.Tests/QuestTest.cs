@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using Mirabex;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 using static GameRun;
@@ -78,16 +81,41 @@ public class QuestTest
 		}
 	}
 
+	class Task : NetworkTaskBase
+	{
+		public EndCode Run(string text) { return RequestResponce(text); }
+	}
+
+	/// <summary>Stamina: the server in this process, its answers read by the game's own analyser; time passes on both clocks (the
+	/// server's user's stamina clock set back, the game's frames run), and what the game shows is what quest/start finds.</summary>
 	[Fact]
 	public void AQuestNeedsItsStaminaAndMustBeOpen()
 	{
-		using (var run = new GameRun())
-		{
-			Assert.Equal(0, run.Start(ToHome));
-			for (int i = 0; i < 4; i++) Assert.Equal("Success", run.Ask(() => Start(1)));
-			Assert.Equal(1, run.Ask(() => Data.UserStatus.Stamina));
-			Assert.Equal("Error", run.Ask(() => Start(1)));
-		}
+		EngineHost.Reset();
+		new GameObject("GameSystem").AddComponent<GarbezaAssetBundleLoader>();
+		Data.Initialize();
+		var server = new GameServer.Server(GameServer.Master.Load(Path.Combine(Repository(), "stubs", "GameServer", "master.json")));
+		var form = new Dictionary<string, string> { { "contents", "{}" }, { "key", "" }, { "quest_mid", "1" } };
+		Func<string, string> post = action => typeof(GameServer.Server).GetMethod("Handle", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(server, new object[] { "/v1/" + action, form }).ToString();
+		form["userId"] = (string)JObject.Parse(post("startup/getUserId"))["contents"]["getUserId"]["userId"];
+		var user = ((Dictionary<string, GameServer.UserState>)typeof(GameServer.Server).GetField("users", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(server))[form["userId"]];
+		Action<int> pass = seconds => { user.StaminaTime = user.StaminaTime.AddSeconds(-seconds); for (float end = Time.realtimeSinceStartup + seconds; Time.realtimeSinceStartup < end; ) EngineHost.RunFrame(); };
+		user.QuestProgress = 1; // as the tutorial leaves it
+		new Task().Run(post("startup/start"));
+		// 21 stamina pays four plays of quest 1 (5 each); the fifth is refused.
+		for (int i = 0; i < 4; i++) Assert.Equal(NetworkTaskBase.EndCode.Success, new Task().Run(post("quest/start")));
+		Assert.Equal(1, Data.UserStatus.Stamina);
+		Assert.Throws<MirabexNetworkException>(() => new Task().Run(post("quest/start")));
+		// One point comes back every 300 s: after 1050 s the game shows 4 and the quest is refused; 300 s later it shows 5, and the
+		// quest is let in with none left.
+		pass(1050);
+		Assert.Equal(4, Data.UserStatus.GetStaminaCalc());
+		Assert.Throws<MirabexNetworkException>(() => new Task().Run(post("quest/start")));
+		pass(300);
+		Assert.Equal(5, Data.UserStatus.GetStaminaCalc());
+		Assert.Equal(NetworkTaskBase.EndCode.Success, new Task().Run(post("quest/start")));
+		Assert.Equal(0, Data.UserStatus.GetStaminaCalc());
+
 		using (var run = new GameRun())
 		{
 			Assert.Equal(0, run.Start(ToHome));
