@@ -24,13 +24,13 @@ public class DataRaidReward
 	public int Luck { get; set; }
 
 	/// <summary>
-	/// 一覧に出す報酬名: "500ルピー", "name x3"
+	/// 一覧に出す報酬名: "500 coins", "name x3"
 	/// </summary>
 	public string GetRewardName()
 	{
 		switch (RewardType) {
 		case DropItemType.money:
-			return Num + "ルピー";
+			return string.Format(Toolbox.SystemText.Get("screen_characterbox_10"), Num);
 		case DropItemType.parts:
 			return Static.PartsParam.DataList[(PartsId)RewardId].Name + " x" + Num;
 		case DropItemType.character:

@@ -27,7 +27,7 @@ public class RaidTest
 			Assert.Equal(2, run.Ask(() => Data.DataRaidEventInfo.GetOpenEvent().EventId));
 			// A player without raid points has no rank.
 			Assert.Equal(0, run.Ask(() => Data.DataRaidEventInfo.GetMyRankingRank()));
-			Assert.Equal("1st - 10th: 11,50000ルピー", run.Ask(() => Data.DataRaidRewardManager.DataRaidRewardList[0].CategoryName + ": "
+			Assert.Equal("1st - 10th: 11,50000 coins", run.Ask(() => Data.DataRaidRewardManager.DataRaidRewardList[0].CategoryName + ": "
 				+ string.Join(",", Data.DataRaidRewardManager.DataRaidRewardList[0].DataRaidRewardList.Select(r => r.RewardType == DropItemType.character ? r.RewardId.ToString() : r.GetRewardName()))));
 			Assert.Equal(0, run.Ask(() => Data.DataRaidHistory.RaidHistoryList.Length));
 			Assert.Null(run.Ask(() => Data.DataRaidEventInfo.HelpRaidInfo));
