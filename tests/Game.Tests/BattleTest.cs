@@ -158,4 +158,36 @@ public class BattleTest
 			Assert.Equal(hp[0] + (int)Math.Ceiling(hp[2] * 0.5), hp[1]);
 		}
 	}
+
+	/// <summary>The quest's warp points (two, its Dragon's warp_num; WarpController makes them from the resource WarpPoint as the
+	/// battle begins) placed as the boss's throw places them, the first on the way of a shot from the field's middle: the shot
+	/// that reaches it comes out at the second's place (PlayerController).</summary>
+	[Fact]
+	public void AShotThatReachesAWarpPointComesOutAtItsPair()
+	{
+		using (var run = new GameRun())
+		{
+			Assert.Equal(0, run.Start(Battle(300)));
+			string path = (string)run.Ask(() =>
+			{
+				WarpController.Instance.GenerateWarpPoints();
+				// From the field's middle a straight pull shoots the first character toward -z, its first step 1.8 long.
+				UserModelManager.GetInstance().GetPlayerModelList()[0].Body.transform.position = Vector3.zero;
+				GameObject.Find("WarpPoint0").transform.position = new Vector3(0, 0, -1.8f);
+				// The second point at map cell 13, (1, -1).
+				WarpPoint exit = GameObject.Find("WarpPoint1").GetComponent<WarpPoint>();
+				exit.PositionID = 13;
+				exit.transform.position = new Vector3(1, 0, -1);
+				Vector2 from = new Vector2(320, 800), to = new Vector2(320, 600);
+				EngineHost.FeedTouch(TouchPhase.Began, from);
+				Frames(1);
+				for (int i = 0; i <= 5; i++) { EngineHost.FeedTouch(TouchPhase.Moved, from + (to - from) * (i / 5f)); Frames(1); }
+				EngineHost.FeedTouch(TouchPhase.Ended, to);
+				string at = "";
+				for (int i = 0; i < 10; i++) { Frames(1); at += string.Join(",", FirstCharacter().Select(f => f.ToString("0.00"))) + " "; }
+				return at;
+			});
+			Assert.Contains("1.00,-1.00", path);
+		}
+	}
 }
