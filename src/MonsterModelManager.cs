@@ -167,6 +167,7 @@ public class MonsterModelManager
 
             if (index > -1)
             {
+                enemyBeanList = new List<EnemyBean>(enemyBeanList);
                 enemyBeanList.RemoveAt(index);
             }
         }
