@@ -158,4 +158,34 @@ public class BattleTest
 			Assert.Equal(hp[0] + (int)Math.Ceiling(hp[2] * 0.5), hp[1]);
 		}
 	}
+
+	/// <summary>A friend combo set off beside the Dragon of the first quest's last map, as a shot touching that friend sets it off
+	/// (PlayerControllerBase.ExecuteFriendlyFireSkill): its explosion breaks a worn shield on its way over the enemies with no
+	/// exception, and deals the boss the holder's hit once (the master's friendship_atk 100 and combo power 100).</summary>
+	[Fact]
+	public void AFriendCombosExplosionBreaksABossShieldAndDamagesTheBoss()
+	{
+		using (var run = new GameRun())
+		{
+			Assert.Equal(0, run.Start(Battle(300)));
+			var got = (int[])run.Ask(() =>
+			{
+				// Shots 7 s apart, as the README's quest row pulls them, until the boss's map.
+				for (int i = 0; i < 20 && !StageManager.GetInstance().IsBossStage(); i++) { Shot(320, 600); Frames(210); }
+				int logged = Exceptions();
+				EnemyModelBean boss = MonsterModelManager.GetInstance().GetBossEnemyBeanList()[0], shield = MonsterModelManager.GetInstance().GetEnemyModelBean("Shield0");
+				// The shield worn down to its last point, as shots wear it; a friend (not the attacker) stands on it.
+				shield.MonsterData.CurrentHp = 1;
+				CharacterModelBean holder = UserModelManager.GetInstance().GetPlayerModelList().First(p => !TurnManager.GetInstance().IsMyTurn(p.Body.name));
+				holder.Body.transform.position = new Vector3(shield.Body.transform.position.x, holder.Body.transform.position.y, shield.Body.transform.position.z);
+				int before = boss.MonsterData.CurrentHp;
+				holder.Body.GetComponent<PlayerControllerBase>().LaunchFriendlyFireSkill();
+				Frames(30);
+				return new[] { Exceptions() - logged, MonsterModelManager.GetInstance().GetEnemyModelBean("Shield0") == null ? 1 : 0, before - boss.MonsterData.CurrentHp,
+					Convert.ToInt32(DamageManager.GetInstance().CalcPlayerDamage(holder.CharacterData, boss.MonsterData, false)) };
+			});
+			// No exception, the shield broken, the boss's HP down by the holder's hit (900), not by none or by two.
+			Assert.Equal(new[] { 0, 1, got[3] }, got.Take(3));
+		}
+	}
 }
