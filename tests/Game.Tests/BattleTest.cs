@@ -220,3 +220,4 @@ public class BattleTest
 			Assert.Equal(new[] { 0, 1, got[3] }, got.Take(3));
 		}
 	}
+}
