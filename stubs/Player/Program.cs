@@ -9,7 +9,8 @@
 // parts hold a button of that name ("QuestBluetoothMultiTop/QuestButton1"). "Name:S" holds a finger on the named object for
 // S seconds (OnPress(true), then OnPress(false): the home's deck button). "Name=text" types text into the UIInput on, under
 // or above the named object and submits it (name entry, serial code, takeover input, friend search). "[Text]" presses the
-// immediate-mode GUI button of that text (a line break read as a space), as the viewers draw them in OnGUI. "pause:S" sends
+// immediate-mode GUI button of that text (a line break read as a space), as the viewers draw them in OnGUI; "[Text]#N" the Nth
+// button of that text, in the order drawn (the sound viewer's second "[Stop]", the music's: "[Stop]#2"). "pause:S" sends
 // the app to the background for S seconds and back (EngineHost.Pause), once the screen has stood for a second. "labels"
 // prints each active label of the open screens with its text, once the screen has stood for a second.
 using System;
@@ -112,15 +113,17 @@ public static class Program
 			var uiRoot = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/UI_Root"));
 			uiRoot.name = "UI_Root";
 			uiRoot.transform.SetParent(system.transform, false);
-			GameObject gameSystem = null;
+			GameObject gameSystem = null, systemText = null;
 			foreach (string line in BootScene)
 			{
 				if (line.StartsWith("BootMain")) { NewObject(line, false); continue; }
 				GameObject go = NewObject(line, false, (gameSystem ?? system).transform);
 				if (gameSystem == null) gameSystem = go;
+				if (line.StartsWith("_SystemText")) systemText = go;
 			}
-			// The system texts shipped with the game, and the text asset of the bundle that the start downloads (group Common).
-			var text = GameObject.Find("_SystemText").GetComponent<GarbezaSystemText>();
+			// The system texts shipped with the game, and the text asset of the bundle that the start downloads (group Common), set
+			// on this scene's own object: the sound viewer's CLOSE loads the scene on top of the running game's.
+			var text = systemText.GetComponent<GarbezaSystemText>();
 			text.PreInTexts = Resources.LoadAll<TextAsset>("SystemText");
 			text.DownloadTexts = new[] { "GameText" };
 		};
@@ -232,10 +235,12 @@ public static class Program
 				EngineHost.SetMouse(0, true, pressAt);
 				EngineHost.SetButton("Fire1", true);
 			}
-			else if (taps.Count > 0 && taps[0].StartsWith("[") && taps[0].EndsWith("]"))
+			else if (taps.Count > 0 && taps[0].StartsWith("[") && (taps[0].EndsWith("]") || taps[0].Contains("]#")))
 			{
-				// "[Text]": presses the immediate-mode GUI button of that text (the developer tools' viewers), once it is drawn.
-				if (EngineHost.PressGUIButton(taps[0].Substring(1, taps[0].Length - 2)))
+				// "[Text]": presses the immediate-mode GUI button of that text (the developer tools' viewers), once it is drawn;
+				// "[Text]#N" the Nth button of that text, in the order drawn.
+				int close = taps[0].LastIndexOf(']');
+				if (EngineHost.PressGUIButton(taps[0].Substring(1, close - 1), close == taps[0].Length - 1 ? 1 : int.Parse(taps[0].Substring(close + 2))))
 				{
 					System.Console.WriteLine("[Player] frame " + frame + ": press GUI " + taps[0]);
 					taps.RemoveAt(0);

@@ -27,8 +27,9 @@ namespace UnityEngine
 			Application.quitRequested = false;
 		}
 
-		/// <summary>Presses the immediate-mode GUI button of that text (a line break read as a space) if the last OnGUI pass drew it: the next pass answers true.</summary>
-		public static bool PressGUIButton(string text) { return GUI.Press(text); }
+		/// <summary>Presses the immediate-mode GUI button of that text (a line break read as a space), the nth of that text in the order drawn,
+		/// if the last OnGUI pass drew it: the next pass answers true.</summary>
+		public static bool PressGUIButton(string text, int nth = 1) { return GUI.Press(text, nth); }
 
 		// ---- content
 		/// <summary>A scene is a builder that creates its objects; Awake and OnEnable run once it has made them all.</summary>

@@ -1,5 +1,6 @@
 // Stand-in for Unity's engine (UnityEngine): the immediate-mode GUI (GUI, GUILayout and their styles); nothing is drawn, so each control
-// returns the value it was given, and a button is pressed only by the host (EngineHost.PressGUIButton), by its text.
+// returns the value it was given, and a button is pressed only by the host (EngineHost.PressGUIButton), by its text (and which of
+// the buttons of that text, in the order drawn).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -44,18 +45,21 @@ namespace UnityEngine
 		public static GUISkin skin { get { return current ?? builtin; } set { current = value; } }
 		public static bool changed;
 
-		// The buttons' texts (a line break read as a space) of the last OnGUI pass and of this one, and the one the host pressed.
+		// The buttons' texts (a line break read as a space) of the last OnGUI pass and of this one, and the one the host pressed
+		// (the nth of that text).
 		static List<string> shown = new List<string>(), drawing = new List<string>();
 		static string press;
+		static int pressNth;
 
 		internal static void BeginPass() { drawing = new List<string>(); }
 		internal static void EndPass() { shown = drawing; press = null; }
 
 		// A press of a button that the last pass drew: it answers true in the next pass.
-		internal static bool Press(string text)
+		internal static bool Press(string text, int nth)
 		{
-			if (!shown.Contains(text)) return false;
+			if (shown.FindAll(t => t == text).Count < nth) return false;
 			press = text;
+			pressNth = nth;
 			return true;
 		}
 
@@ -63,7 +67,7 @@ namespace UnityEngine
 		{
 			text = (text ?? "").Replace('\n', ' ');
 			drawing.Add(text);
-			if (text != press) return false;
+			if (text != press || drawing.FindAll(t => t == text).Count != pressNth) return false;
 			press = null;
 			return true;
 		}
