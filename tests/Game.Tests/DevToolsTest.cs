@@ -53,11 +53,14 @@ public class DevToolsTest
 	}
 
 	[Fact]
-	public void TheModelViewerLoadsTheNextBundleThroughItsGUIButton()
+	public void TheSoundViewerClosesToTheTitleAndTheModelViewerLoadsTheNextBundleThroughItsGUIButton()
 	{
 		using (var run = new GameRun())
 		{
-			Run(run, "10,1130:1", "Tool", "Viewer3D");
+			// The sound viewer's music stopped and its CLOSE (the boot scene loaded over the running game, then a reset): the title,
+			// from which the returning user goes home and on to the model viewer.
+			run.Start(GameRun.FromHome(500, null, "10,1130:1", "Tool", "SoundTest", "[Bgm03]", "[Stop]#2", "[CLOSE]", "TitleBg", "ButtonClose", "10,1130:1", "Tool", "Viewer3D"));
+			Assert.Matches(@"press GUI \[CLOSE\][\s\S]*screen ScreenTitle", (string)run.Ask(() => GameRun.Player.Printed.ToString()));
 
 			// The type picker starts on Character, whose first bundle's model is shown; the button loads the next one.
 			Assert.Equal("ModelBody00B", run.Ask(() => GameObject.Find("ModelViewerGUI(Clone)").GetComponent<ModelViewerGUI>().ModelName));
