@@ -82,7 +82,7 @@ public class MultiTest : IDisposable
 			input.Submit();
 		}
 
-		/// <summary>The lines that the room's chat window shows.</summary>
+		/// <summary>The lines that the room's chat window shows (on the room's screens and in the co-op battle).</summary>
 		public string Chat { get { return GameObject.Find("ChatText").GetComponent<UILabel>().text; } }
 
 		public string Scene { get { return Toolbox.SceneManager.ActiveSceneType.ToString(); } }
@@ -239,6 +239,11 @@ public class MultiTest : IDisposable
 		HostStarts();
 		host.Pull(320, 800, 320, 600, guest);
 		Assert.True(Until(() => host.Turn == "SyncTouchData" && guest.Turn == "SyncTouchData mine", host, guest), "the guest's turn: " + host.Turn + " | " + guest.Turn);
+
+		// The battle screen holds the room's chat too: a line that the guest types there shows on both players.
+		Assert.True(guest.CanTap("ChatInput"));
+		guest.Type("ChatInput", "good luck");
+		Assert.True(Until(() => host.Chat.Contains("good luck") && guest.Chat.Contains("good luck"), host, guest), "the battle's chat: " + host.Chat + " | " + guest.Chat);
 
 		// Each shot at the first enemy left, by whichever player's turn it is, until both see the quest won.
 		Assert.True(Play(() => host.Turn.StartsWith("WaitEnd") && guest.Turn.StartsWith("WaitEnd")), "the win: " + host.Turn + " | " + guest.Turn);
