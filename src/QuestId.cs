@@ -3,6 +3,6 @@
 /// </summary>
 public enum QuestId : int
 {
-	TUTORIAL_00	= 0,	// チュートリアルの仮のクエスト
+	TUTORIAL_00	= 999,	// チュートリアルのクエスト
 	QuestId1	= 1,	// 最初のクエスト
 }
