@@ -63,7 +63,7 @@ namespace GameServer
 			var raid = Field(request.Params, "is_event") == "1" ? RaidToFight(request, questMid) : null;
 			var quest = master.Row(raid != null ? "eventquestparam" : "questparam", "id", questMid);
 			if (quest == null) throw new BadRequest(ServerError, "unknown quest: " + questMid);
-			if (raid == null && !user.IsQuestOpen(questMid)) throw new BadRequest(ServerError, "quest not open: " + questMid);
+			if (raid == null && !user.IsQuestOpen(questMid) && !IsTutorialQuest(questMid)) throw new BadRequest(ServerError, "quest not open: " + questMid);
 			var maps = (JArray)((JObject)master.Setting("quest_maps") ?? new JObject())[questMid.ToString()];
 			if (maps == null) throw new BadRequest(ServerError, "quest has no maps: " + questMid);
 			// A restart (is_restart 1) of the quest started and not yet reported, by its start stamp, was paid at its start.
@@ -144,7 +144,7 @@ namespace GameServer
 				user.AddToBox(mid, request.Now);
 				got.Add(new JObject { ["luck_player"] = 1, ["mid"] = mid, ["is_new"] = isNew ? 1 : 0 });
 			}
-			if (master.Row("questparam", "id", questMid) != null) user.ClearQuest(master, questMid);
+			if (master.Row("questparam", "id", questMid) != null) user.ClearQuest(master, questMid, IsTutorialQuest(questMid));
 			var result = new JObject
 			{
 				["is_raid_loss"] = 0, ["money"] = money, ["exp"] = exp,

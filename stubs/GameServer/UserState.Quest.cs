@@ -43,12 +43,13 @@ namespace GameServer
 		/// <summary>A quest is open up to the frontier (questProgress), as QuestParamUnit.IsPlayable reads it.</summary>
 		public bool IsQuestOpen(int questMid) { return questMid <= QuestProgress; }
 
-		/// <summary>Marks the quest cleared; clearing the frontier quest moves the frontier to the next quest of the master.</summary>
-		public void ClearQuest(Master master, int questMid)
+		/// <summary>Marks the quest cleared; clearing the frontier quest, or the tutorial quest while the frontier is 0 (a new user,
+		/// as ScreenStartup reads it), moves the frontier to the next quest of the master.</summary>
+		public void ClearQuest(Master master, int questMid, bool tutorial = false)
 		{
 			Quests[questMid] = QuestClear;
-			if (questMid != QuestProgress) return;
-			var next = master.Rows("questparam").Select(r => (int)r["id"]).Where(id => id > questMid).OrderBy(id => id).FirstOrDefault();
+			if (questMid != QuestProgress && !(tutorial && QuestProgress == 0)) return;
+			var next = master.Rows("questparam").Select(r => (int)r["id"]).Where(id => id > QuestProgress && id != questMid).OrderBy(id => id).FirstOrDefault();
 			if (next == 0) return;
 			QuestProgress = next;
 			if (!Quests.ContainsKey(next)) Quests[next] = QuestNew;
