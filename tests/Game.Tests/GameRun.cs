@@ -106,15 +106,18 @@ public sealed class GameRun : IDisposable
 
 	/// <summary>Player.exe's command line from the title to the home screen: a new user's first run, with the terms agreed, the
 	/// name Mika typed, the second first character chosen (a look at its card before OK), the prologue skipped, the tutorial
-	/// battle won with one straight pull, its result and last window, and the notice closed.</summary>
-	public static readonly string[] ToHome = { "--frames", "1500", "--until", "ScreenHome", "--tap", "TitleBg", "TOSWindow/button2", "InputUsename=Mika",
-		"ButtonOk", "UIButton2", "320,568:0.5", "UIButtonOK", "SkipButton", "320,800>320,600:9", "button1", "ScreenTouch", "320,300:1", "ScreenTouch", "ButtonOk", "ButtonClose" };
+	/// battle played as its windows teach (each closed with OK: four straight pulls, the item's and the special's windows, the
+	/// leader's card and a pull for its special, the boss's drop), its result and last window, and the notice closed.</summary>
+	public static readonly string[] ToHome = { "--frames", "2500", "--until", "ScreenHome", "--tap", "TitleBg", "TOSWindow/button2", "InputUsename=Mika",
+		"ButtonOk", "UIButton2", "320,568:0.5", "UIButtonOK", "SkipButton", "ButtonOk", "320,800>320,600:2", "ButtonOk", "320,800>320,600:6.5",
+		"320,800>320,600:7.5", "320,800>320,600:7.5", "ButtonOk", "ButtonOk", "CardDummy1", "320,800>320,600:1", "ButtonOk", "ButtonOk",
+		"button1", "ScreenTouch", "320,300:1", "ScreenTouch", "ButtonOk", "ButtonClose" };
 
 	/// <summary>Player.exe's command line that takes ToHome's way to the home screen, then these taps: the frames are counted
 	/// from the home screen, and the run ends when the screen named opens (null: when the frames run out).</summary>
 	public static string[] FromHome(int frames, string until, params string[] taps)
 	{
-		var args = new List<string> { "--frames", (frames + 1100).ToString() };
+		var args = new List<string> { "--frames", (frames + 2200).ToString() };
 		if (until != null) args.AddRange(new[] { "--until", until });
 		args.AddRange(ToHome.Skip(4));
 		args.AddRange(taps);
