@@ -90,7 +90,7 @@ public class CharacterBoxTest
 			Assert.Equal(0, run.Start(Taps("characterList_3/ListBoard", "slotId_4", "slotId_6", "OkButton", "SaleConfirmWindow/button2")));
 
 			Assert.Equal("ScreenCharacterBox", run.Ask(() => Toolbox.UIManager.ScreenName));
-			Assert.Equal(1000 + 200 + 300, run.Ask(() => Data.UserStatus.GameMoney));
+			Assert.Equal(1100 + 200 + 300, run.Ask(() => Data.UserStatus.GameMoney));
 			Assert.Equal(6, run.Ask(() => Data.UserCharacter.CharacterList.Length));
 		}
 	}
@@ -107,7 +107,7 @@ public class CharacterBoxTest
 			Assert.Equal("ScreenComposeResult", run.Ask(() => Toolbox.UIManager.ScreenName));
 			Assert.Equal(2, run.Ask(() => Data.UserCharacter.getSlotId(2).Level));
 			Assert.Equal(650, run.Ask(() => Data.UserCharacter.getSlotId(2).Exp));
-			Assert.Equal(1000 - 120, run.Ask(() => Data.UserStatus.GameMoney));
+			Assert.Equal(1100 - 120, run.Ask(() => Data.UserStatus.GameMoney));
 			// The result shows the level and exp reached, the HP at that level as the server keeps it and what it rose from level 1's.
 			var labels = run.Labels();
 			Assert.Equal("2", labels["PartsRoot/Lv"]);
@@ -127,7 +127,7 @@ public class CharacterBoxTest
 
 			Assert.Equal("ScreenEvolutionResult", run.Ask(() => Toolbox.UIManager.ScreenName));
 			Assert.Equal(11, run.Ask(() => Data.UserCharacter.getSlotId(7).CharaId));
-			Assert.Equal(1000 - 900, run.Ask(() => Data.UserStatus.GameMoney));
+			Assert.Equal(1100 - 900, run.Ask(() => Data.UserStatus.GameMoney));
 			// The result shows the evolved form's skill and HP (Taro+'s, level 1).
 			var labels = run.Labels();
 			Assert.Equal("Flame Rush+", labels["PartsRoot/SsName"]);

@@ -105,11 +105,11 @@ public sealed class GameRun : IDisposable
 	}
 
 	/// <summary>Player.exe's command line from the title to the home screen: a new user's first run, with the terms agreed, the
-	/// name Mika typed, the second first character chosen (a look at its card before OK), the prologue skipped, the tutorial
+	/// name Mika typed, the first first character chosen (a look at its card before OK), the prologue skipped, the tutorial
 	/// battle played as its windows teach (each closed with OK: four straight pulls, the item's and the special's windows, the
 	/// leader's card and a pull for its special, the boss's drop), its result and last window, and the notice closed.</summary>
 	public static readonly string[] ToHome = { "--frames", "2500", "--until", "ScreenHome", "--tap", "TitleBg", "TOSWindow/button2", "InputUsename=Mika",
-		"ButtonOk", "UIButton2", "320,568:0.5", "UIButtonOK", "SkipButton", "ButtonOk", "320,800>320,600:2", "ButtonOk", "320,800>320,600:6.5",
+		"ButtonOk", "UIButton1", "320,568:0.5", "UIButtonOK", "SkipButton", "ButtonOk", "320,800>320,600:2", "ButtonOk", "320,800>320,600:6.5",
 		"320,800>320,600:7.5", "320,800>320,600:7.5", "ButtonOk", "ButtonOk", "CardDummy1", "320,800>320,600:1", "ButtonOk", "ButtonOk",
 		"button1", "ScreenTouch", "320,300:1", "ScreenTouch", "ButtonOk", "ButtonClose" };
 

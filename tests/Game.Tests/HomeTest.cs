@@ -36,7 +36,7 @@ public class HomeTest
 			var labels = run.Labels();
 			Assert.Equal(run.Ask(() => Name(d => d.DeckFirstCharacter)), labels["PartsRoot/HomeCharaName"]);
 			// The top bar: a new user's money and orbs as the server sent them.
-			Assert.Equal("1,000", labels["PartsRoot/HomeTopTextMoney"]);
+			Assert.Equal("1,100", labels["PartsRoot/HomeTopTextMoney"]);
 			Assert.Equal("0", labels["PartsRoot/HomeTopTextkakin"]);
 			int presents = (int)run.Ask(() => Data.PresentBox.PresentList.Count(p => p.Status == Present.PresentStatus.Unrecive));
 			Assert.Equal(presents.ToString(), run.Ask(() => Text("HomeTopPresentText")));

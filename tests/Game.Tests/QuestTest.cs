@@ -67,7 +67,7 @@ public class QuestTest
 			Assert.Equal("Success", run.Ask(() => { Data.QuestResultPostData.money = 1000; Data.QuestResultPostData.boss_turn = 13; return Result(1); }));
 			Assert.Equal("nParts 1 nNone", run.Ask(() => Data.QuestResult.RewardClear.Type + " " + Data.QuestResult.RewardClear.Id + " " + Data.QuestResult.RewardSpeed.Type));
 			Assert.Equal(130, run.Ask(() => Data.QuestResult.Money));
-			Assert.Equal(1000 + 130, run.Ask(() => Data.UserStatus.GameMoney));
+			Assert.Equal(1100 + 130, run.Ask(() => Data.UserStatus.GameMoney));
 			Assert.Equal(10, run.Ask(() => Data.UserStatus.Exp));
 			Assert.Equal(2, run.Ask(() => Data.UserStatus.QuestProgress));
 			Assert.Equal(QuestProgressType.Clear, run.Ask(() => Data.Static.QuestParam.getQuestParam((QuestId)1).GetQuestProgressType()));

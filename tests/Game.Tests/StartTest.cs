@@ -44,11 +44,11 @@ public class StartTest
 			Assert.Contains("\"is_restart\"", posted[0]);
 			Assert.Contains("\"boss_turn\"", posted[1]);
 
-			// The name typed and the character chosen (the second of tutorial_param, 20) as the server sends them back, the chosen
+			// The name typed and the character chosen (the first of tutorial_param, 10) as the server sends them back, the chosen
 			// one at the head of the deck; the tutorial quest cleared opens quest 1.
 			Assert.Equal("Mika", run.Ask(() => Data.UserStatus.UserName));
-			Assert.Equal(20, run.Ask(() => Data.UserCharacter.CharacterList.OrderBy(c => c.SlotId).Last().CharaId));
-			Assert.Equal(20, run.Ask(() => Data.UserDeck.DeckList[0].DeckFirstCharacter.CharaId));
+			Assert.Equal(10, run.Ask(() => Data.UserCharacter.CharacterList.OrderBy(c => c.SlotId).Last().CharaId));
+			Assert.Equal(run.Ask(() => Data.UserCharacter.CharacterList.Max(c => c.SlotId)), run.Ask(() => Data.UserDeck.DeckList[0].SlotId1));
 			Assert.Equal(1, run.Ask(() => Data.UserStatus.QuestProgress));
 		}
 	}
