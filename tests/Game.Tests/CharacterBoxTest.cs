@@ -158,7 +158,7 @@ public class CharacterBoxTest
 			Assert.Equal(0, run.Start(Taps("characterList_2/ListBoard", "SystemButton", "filterButton5", "changeButton", "slotId_4", "labels", "lockIconOff", "ScreenCollider1")));
 
 			// Sorted by affiliation (filterButton5): each affiliation's bar, named from the master, then its characters (by id).
-			Assert.Equal("East High 10 10 West High 20 20 20 North High 30 30 30", run.Ask(() => string.Join(" ", GameObject.Find("ListRoot").transform.Cast<Transform>()
+			Assert.Equal("East High 10 10 10 West High 20 20 North High 30 30 30", run.Ask(() => string.Join(" ", GameObject.Find("ListRoot").transform.Cast<Transform>()
 				.Select(t => t.name.StartsWith("IconBase_") ? Data.UserCharacter.getSlotId(int.Parse(t.name.Substring(9))).CharaId.ToString() : t.GetComponent<UILabel>().text))));
 			// The detail panel showed the character's name, level and affiliation.
 			var labels = run.Labels();
