@@ -23,15 +23,21 @@ public class BattleTest
 		return new[] { p.x, p.z };
 	}
 
-	/// <summary>The first character's place a few frames after a pull from the middle of the screen's bottom to (x, y) and its
-	/// release, a touch a frame as the Player's pull item gives it (on the player's side).</summary>
-	static float[] Shot(float x, float y)
+	/// <summary>A pull from the middle of the screen's bottom to (x, y) and its release, a touch a frame as the Player's pull item
+	/// gives it (on the player's side).</summary>
+	static void Pull(float x, float y)
 	{
 		Vector2 from = new Vector2(320, 800), to = new Vector2(x, y);
 		EngineHost.FeedTouch(TouchPhase.Began, from);
 		Frames(1);
 		for (int i = 0; i <= 5; i++) { EngineHost.FeedTouch(TouchPhase.Moved, from + (to - from) * (i / 5f)); Frames(1); }
 		EngineHost.FeedTouch(TouchPhase.Ended, to);
+	}
+
+	/// <summary>The first character's place a few frames after a pull to (x, y) and its release (on the player's side).</summary>
+	static float[] Shot(float x, float y)
+	{
+		Pull(x, y);
 		Frames(4);
 		return FirstCharacter();
 	}
@@ -178,11 +184,7 @@ public class BattleTest
 				WarpPoint exit = GameObject.Find("WarpPoint1").GetComponent<WarpPoint>();
 				exit.PositionID = 13;
 				exit.transform.position = new Vector3(1, 0, -1);
-				Vector2 from = new Vector2(320, 800), to = new Vector2(320, 600);
-				EngineHost.FeedTouch(TouchPhase.Began, from);
-				Frames(1);
-				for (int i = 0; i <= 5; i++) { EngineHost.FeedTouch(TouchPhase.Moved, from + (to - from) * (i / 5f)); Frames(1); }
-				EngineHost.FeedTouch(TouchPhase.Ended, to);
+				Pull(320, 600);
 				string at = "";
 				for (int i = 0; i < 10; i++) { Frames(1); at += string.Join(",", FirstCharacter().Select(f => f.ToString("0.00"))) + " "; }
 				return at;
