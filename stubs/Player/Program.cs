@@ -271,7 +271,7 @@ public static class Program
 			else if (taps.Count > 0 && taps[0].StartsWith("pause:"))
 			{
 				// "pause:S": once the screen has stood for a second, the app goes to the background for S seconds (no frames
-				// run; the clock and the server's time go on) and comes back to the front, as OnApplicationPause tells the game.
+				// run; realtimeSinceStartup and the server's time go on) and comes back to the front, as OnApplicationPause tells the game.
 				if (frame - screenFrame >= 30)
 				{
 					System.Console.WriteLine("[Player] frame " + frame + ": " + taps[0]);

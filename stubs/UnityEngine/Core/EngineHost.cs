@@ -102,7 +102,14 @@ namespace UnityEngine
 		// ---- application events and inspection
 		/// <summary>True once the game called Application.Quit.</summary>
 		public static bool QuitRequested { get { return Application.quitRequested; } }
-		public static void Pause(bool paused) { EngineLoop.MessageAll("OnApplicationPause", paused); }
+		/// <summary>As in Unity, realtimeSinceStartup goes on in the background: the wall-clock time away is added on the return.</summary>
+		public static void Pause(bool paused)
+		{
+			if (paused) pausedAt = DateTime.UtcNow;
+			else if (pausedAt != null) { Time.AddRealtime((float)(DateTime.UtcNow - pausedAt.Value).TotalSeconds); pausedAt = null; }
+			EngineLoop.MessageAll("OnApplicationPause", paused);
+		}
+		static DateTime? pausedAt;
 		public static void Focus(bool focused) { EngineLoop.MessageAll("OnApplicationFocus", focused); }
 		/// <summary>The live objects without a parent, in creation order.</summary>
 		public static GameObject[] SceneRoots() { return EngineLoop.SceneObjects().FindAll(g => g.transform.parent == null).ToArray(); }

@@ -1,4 +1,5 @@
-// Stand-in for Unity's engine: Time, driven by EngineLoop in fixed steps of 1 / Application.targetFrameRate.
+// Stand-in for Unity's engine: Time, driven by EngineLoop in fixed steps of 1 / Application.targetFrameRate; realtimeSinceStartup
+// also goes on by the wall-clock time that the app spends in the background.
 namespace UnityEngine
 {
 	public static class Time
@@ -17,6 +18,8 @@ namespace UnityEngine
 		}
 
 		internal static void Reset() { frameCount = 0; unscaled = 0f; time = 0f; timeScale = 1f; }
+
+		internal static void AddRealtime(float seconds) { unscaled += seconds; }
 
 		internal static void Advance()
 		{
