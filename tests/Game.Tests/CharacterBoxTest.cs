@@ -1,10 +1,6 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Reflection;
-using GameServer;
 using Mirabex;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -16,50 +12,7 @@ using Xunit;
 [Collection("Game")]
 public class CharacterBoxTest
 {
-	class Task : NetworkTaskBase
-	{
-		public EndCode Run(string text) { return RequestResponce(text); }
-	}
-
-	readonly Server server = new Server(Master.Load(Path.Combine(GameRun.Repository(), "stubs", "GameServer", "master.json")));
-	readonly string userId;
-
-	/// <summary>A new user on the server, logged in on the game's side (master tables, box, deck, items).</summary>
-	public CharacterBoxTest()
-	{
-		EngineHost.Reset();
-		new GameObject("GameSystem").AddComponent<GarbezaAssetBundleLoader>();
-		Data.Initialize();
-		userId = (string)Handle("startup/getUserId", "key", "")["contents"]["getUserId"]["userId"];
-		Post("startup/start");
-	}
-
-	JObject Handle(string action, params string[] fields)
-	{
-		var form = new Dictionary<string, string> { { "contents", "{}" } };
-		if (userId != null) form["userId"] = userId;
-		for (int i = 0; i < fields.Length; i += 2) form[fields[i]] = fields[i + 1];
-		var handle = typeof(Server).GetMethod("Handle", BindingFlags.NonPublic | BindingFlags.Instance);
-		return (JObject)handle.Invoke(server, new object[] { "/v1/" + action, form });
-	}
-
-	/// <summary>Posts an action and has the game read the answer; a "ng" answer throws the game's network exception.</summary>
-	JObject Post(string action, params string[] fields)
-	{
-		var answer = Handle(action, fields);
-		Assert.Equal(NetworkTaskBase.EndCode.Success, new Task().Run(answer.ToString()));
-		return answer;
-	}
-
-	void Refused(string action, params string[] fields)
-	{
-		Assert.Throws<MirabexNetworkException>(() => new Task().Run(Handle(action, fields).ToString()));
-	}
-
-	UserState User
-	{
-		get { return ((Dictionary<string, UserState>)typeof(Server).GetField("users", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(server))[userId]; }
-	}
+	readonly ServerSession session = new ServerSession();
 
 	static string[] Slots(string prefix, int count, int[] slots)
 	{
@@ -240,7 +193,7 @@ public class CharacterBoxTest
 		int level = Data.Static.CharacterLevelupExpParam.GetLevel(param.RarityId, source.Level, source.Exp, exp).Level;
 		int before = Data.UserStatus.GameMoney;
 
-		var compose = Post("compose/start_compose", Compose(2, materials))["contents"]["compose"];
+		var compose = session.Post("compose/start_compose", Compose(2, materials))["contents"]["compose"];
 
 		Assert.Equal(200 + 450, exp);
 		Assert.Equal(2, level);
@@ -256,14 +209,14 @@ public class CharacterBoxTest
 	[Fact]
 	public void ComposeStopsAtTheRarityMaximumLevel()
 	{
-		var chara = User.Box.Find(c => c.SlotId == 2);
+		var chara = session.User.Box.Find(c => c.SlotId == 2);
 		chara.Level = 9;
 		chara.Exp = 13000;
-		Post("startup/to_home");
+		session.Post("startup/to_home");
 		var param = Data.Static.CharacterParamList.List[(CharaId)chara.CharaMid];
 		int max = Data.Static.GetMaxLevel(param.RarityId);
 
-		var compose = Post("compose/start_compose", Compose(2, 4, 5, 6))["contents"]["compose"];
+		var compose = session.Post("compose/start_compose", Compose(2, 4, 5, 6))["contents"]["compose"];
 
 		Assert.Equal(10, max);
 		Assert.Equal(max, Data.UserCharacter.getSlotId(2).Level);
@@ -279,7 +232,7 @@ public class CharacterBoxTest
 			+ Data.Static.SellRateParam.GetSellMoney(Data.Static.CharacterParamList.List[(CharaId)Data.UserCharacter.getSlotId(6).CharaId]);
 		int before = Data.UserStatus.GameMoney;
 
-		Post("sell/sell_character", Sell(4, 6));
+		session.Post("sell/sell_character", Sell(4, 6));
 
 		Assert.Equal(200 + 300, price);
 		Assert.Equal(before + price, Data.UserStatus.GameMoney);
@@ -290,22 +243,22 @@ public class CharacterBoxTest
 	public void EvolutionNeedsTheMaximumLevelTheMoneyAndTheParts()
 	{
 		// Slot 1 is Taro at level 1, slot 7 Taro at the maximum level 10; rarity 3 takes 900 money and three p010.
-		Refused("evolve/start_evolve", "source_slot_id", "1");
-		User.Money = 899;
-		Refused("evolve/start_evolve", "source_slot_id", "7");
-		User.Money = 1000;
-		User.Parts["p010"] = 2;
-		Refused("evolve/start_evolve", "source_slot_id", "7");
-		User.Parts["p010"] = 5;
+		session.Refused("evolve/start_evolve", "source_slot_id", "1");
+		session.User.Money = 899;
+		session.Refused("evolve/start_evolve", "source_slot_id", "7");
+		session.User.Money = 1000;
+		session.User.Parts["p010"] = 2;
+		session.Refused("evolve/start_evolve", "source_slot_id", "7");
+		session.User.Parts["p010"] = 5;
 
-		Post("evolve/start_evolve", "source_slot_id", "7");
+		session.Post("evolve/start_evolve", "source_slot_id", "7");
 
 		var evolved = Data.UserCharacter.getSlotId(7);
 		Assert.Equal(11, evolved.CharaId);
 		Assert.Equal(1, evolved.Level);
 		Assert.Equal(100, Data.UserStatus.GameMoney);
 		Assert.Equal(5 - 3, Data.UserStatus.PartsItemList[0].Num);
-		Refused("evolve/start_evolve", "source_slot_id", "7");
+		session.Refused("evolve/start_evolve", "source_slot_id", "7");
 	}
 
 	[Fact]
@@ -313,10 +266,10 @@ public class CharacterBoxTest
 	{
 		var pierce = Data.UserStatus.PartsItemList[0];
 		Assert.True(pierce.IsCanEvolve());
-		Post("partsevolve/parts_evolve", "parts_id", PartsId.ID1.ToString());
+		session.Post("partsevolve/parts_evolve", "parts_id", PartsId.ID1.ToString());
 
 		Assert.Equal(0, Data.UserStatus.PartsItemList[0].Num);
 		Assert.Equal(1, Data.UserStatus.PartsItemList[1].Num);
-		Refused("partsevolve/parts_evolve", "parts_id", PartsId.ID1.ToString());
+		session.Refused("partsevolve/parts_evolve", "parts_id", PartsId.ID1.ToString());
 	}
 }

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using Mirabex;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 using static GameRun;
@@ -81,39 +78,27 @@ public class QuestTest
 		}
 	}
 
-	class Task : NetworkTaskBase
-	{
-		public EndCode Run(string text) { return RequestResponce(text); }
-	}
-
 	/// <summary>Stamina: the server in this process, its answers read by the game's own analyser; time passes on both clocks (the
 	/// server's user's stamina clock set back, the game's frames run), and what the game shows is what quest/start finds.</summary>
 	[Fact]
 	public void AQuestNeedsItsStaminaAndMustBeOpen()
 	{
-		EngineHost.Reset();
-		new GameObject("GameSystem").AddComponent<GarbezaAssetBundleLoader>();
-		Data.Initialize();
-		var server = new GameServer.Server(GameServer.Master.Load(Path.Combine(Repository(), "stubs", "GameServer", "master.json")));
-		var form = new Dictionary<string, string> { { "contents", "{}" }, { "key", "" }, { "quest_mid", "1" } };
-		Func<string, string> post = action => typeof(GameServer.Server).GetMethod("Handle", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(server, new object[] { "/v1/" + action, form }).ToString();
-		form["userId"] = (string)JObject.Parse(post("startup/getUserId"))["contents"]["getUserId"]["userId"];
-		var user = ((Dictionary<string, GameServer.UserState>)typeof(GameServer.Server).GetField("users", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(server))[form["userId"]];
+		var session = new ServerSession();
+		var user = session.User;
 		Action<int> pass = seconds => { user.StaminaTime = user.StaminaTime.AddSeconds(-seconds); for (float end = Time.realtimeSinceStartup + seconds; Time.realtimeSinceStartup < end; ) EngineHost.RunFrame(); };
 		user.QuestProgress = 1; // as the tutorial leaves it
-		new Task().Run(post("startup/start"));
 		// 21 stamina pays four plays of quest 1 (5 each); the fifth is refused.
-		for (int i = 0; i < 4; i++) Assert.Equal(NetworkTaskBase.EndCode.Success, new Task().Run(post("quest/start")));
+		for (int i = 0; i < 4; i++) session.Post("quest/start", "quest_mid", "1");
 		Assert.Equal(1, Data.UserStatus.Stamina);
-		Assert.Throws<MirabexNetworkException>(() => new Task().Run(post("quest/start")));
+		session.Refused("quest/start", "quest_mid", "1");
 		// One point comes back every 300 s: after 1050 s the game shows 4 and the quest is refused; 300 s later it shows 5, and the
 		// quest is let in with none left.
 		pass(1050);
 		Assert.Equal(4, Data.UserStatus.GetStaminaCalc());
-		Assert.Throws<MirabexNetworkException>(() => new Task().Run(post("quest/start")));
+		session.Refused("quest/start", "quest_mid", "1");
 		pass(300);
 		Assert.Equal(5, Data.UserStatus.GetStaminaCalc());
-		Assert.Equal(NetworkTaskBase.EndCode.Success, new Task().Run(post("quest/start")));
+		session.Post("quest/start", "quest_mid", "1");
 		Assert.Equal(0, Data.UserStatus.GetStaminaCalc());
 
 		using (var run = new GameRun())
