@@ -90,18 +90,20 @@ public class AssetBundleSetting
 
         // オブジェクトをパスの並びに一致させる
         int i=0;
+        bool[] used = new bool[tmpList.Count];
         foreach (string path in unityObjectPath) {
             int idx = -1;
             for (int k = 0; k < tmpList.Count; k++) {
 
-                // With duplicate paths every copy matches the first original index, so the other
-                // duplicates' objects and flags are replaced by that first entry's values.
-                if (System.String.Compare(path, tmpList[k]) == 0) {
+                // With duplicate paths each copy takes the next original index not yet used, so
+                // every duplicate keeps its own object and flag.
+                if (!used[k] && System.String.Compare(path, tmpList[k]) == 0) {
                     idx = k;
                     break;
                 }
             }
             if (idx != -1 ) {
+                used[idx] = true;
                 // Assumes unityObject and noTexAutoConvert are at least as long as
                 // unityObjectPath.
                 unityObject[i] = tmpList2[idx];
