@@ -118,8 +118,8 @@ public class AssetBundleSettingUtility
         // ターゲットの出力判定
         XmlElement xTarget = null;
         xTarget = xmlDoc.CreateElement(ElementName.ExportTarget.ToString());
-        // Loops only up to PC, so a PC flag is never written even when exportTargetFlag holds one.
-        for (int i = 0; i < (int)BuildTargetName.PC; i++) {
+        // Loops over every target up to End, matching what GetTargetFlag reads back.
+        for (int i = 0; i < (int)BuildTargetName.End; i++) {
             if (exportTargetFlag.Length <= i) {
                 break;
             }
