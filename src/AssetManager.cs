@@ -282,9 +282,13 @@ public class AssetManager : MonoBehaviour, IManager
 	/// <returns>コルーチン.</returns>
 	public IEnumerator DownloadIndexCoroutine(AssetManagerRequest request, System.Action callback)
 	{
-		// Later calls finish at once without re-fetching. Note that the callback is not invoked on
-		// this path.
+		// Later calls finish at once without re-fetching. The callback is still invoked on this
+		// path.
 		if (dictionaryInitialized) {
+			if (callback != null) {
+				callback();
+			}
+
 			request.isDone = true;
 
 			yield break;
