@@ -87,8 +87,13 @@ public class AssetProfiles
 		WWW www = new WWW(url);
 		yield return www;
 
-		// Dictionary.Add throws if the same profile is loaded twice. The text is stored even when
+		// Dictionary.Add throws if the same profile is loaded twice. Nothing is stored when
 		// the request failed.
+		if (!string.IsNullOrEmpty(www.error)) {
+			Debug.LogError("LoadProfile failed: " + profile + " : " + www.error);
+			yield break;
+		}
+
 		profiles.Add(profile, www.text);
 	}
 
