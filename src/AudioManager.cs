@@ -131,7 +131,9 @@ public class AudioManager : MonoBehaviour
         }
         else
         {
+            string music = currentMusic;
             StopAll(0f);
+            currentMusic = music;
         }
     }
 
@@ -697,8 +699,8 @@ public class AudioManager : MonoBehaviour
 
 	public void UnloadBankAll()
 	{
-		// Only the first NumOfSlot slots are released; currentSlot can grow past that.
-		for (int i = 0; i < NumOfSlot; ++i)
+		// Every slot in the list is released, however far currentSlot has grown.
+		for (int i = 0; i < slot.Count; ++i)
         {
 			UnloadBank(i);
 		}
