@@ -41,7 +41,11 @@ public abstract class BasicBounceController
         {
             intersectionList.RemoveAt(targetIndex);
         }
-        // If the only crossing was the start point, the list is now empty and this index throws.
+        // If the only crossing was the start point, the list is now empty and null is returned.
+        if (intersectionList.Count == 0)
+        {
+            return null;
+        }
         IntersectionBean rtnBean = intersectionList[0];
         if (intersectionList.Count > 1)
         {
@@ -74,6 +78,10 @@ public abstract class BasicBounceController
 		if (targetIndex > -1)
 		{
 			intersectionList.RemoveAt(targetIndex);
+		}
+		if (intersectionList.Count == 0)
+		{
+			return null;
 		}
 		IntersectionBean rtnBean = intersectionList[0];
 		if (intersectionList.Count > 1)
