@@ -329,9 +329,9 @@ public abstract class BasicShieldData : MonsterData , ShieldData
 	/// </summary>
 	public string GetBodyAnimationName(AnimationNameEnemyBody name)
 	{
-		// Throws while animBodyDict is null. Shield's setAnim adds no entries, so a Shield keeps
+		// Returns empty while animBodyDict is null. Shield's setAnim adds no entries, so a Shield keeps
 		// this null unless some other code assigns it.
-		if (! animBodyDict.ContainsKey(name))
+		if (animBodyDict == null || ! animBodyDict.ContainsKey(name))
 		{
 			return string.Empty;
 		}
@@ -344,9 +344,9 @@ public abstract class BasicShieldData : MonsterData , ShieldData
 	/// </summary>
 	public string GetHeadAnimationName(AnimationNameEnemyHead name)
 	{
-		// Throws while animHeadDict is null, which stays the case for a Shield because its setAnim
+		// Returns empty while animHeadDict is null, which stays the case for a Shield because its setAnim
 		// is empty.
-		if (! animHeadDict.ContainsKey(name))
+		if (animHeadDict == null || ! animHeadDict.ContainsKey(name))
 		{
 			return string.Empty;
 		}
@@ -359,7 +359,7 @@ public abstract class BasicShieldData : MonsterData , ShieldData
 	/// </summary>
 	public int GetBodyAnimationNameNum()
 	{
-		// This is the only animation call that is safe on a Shield, and it returns zero there.
+		// This is safe on a Shield, and it returns zero there.
 		if (animBodyDict == null)
 		{
 			return 0;
