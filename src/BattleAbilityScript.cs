@@ -412,15 +412,15 @@ public class BattleAbilityScript : ScriptSheet
     }
 
     /// <summary>
-    /// float.Parse uses the current culture, so the decimal separator it accepts depends on the
-    /// device locale. Text that does not parse throws FormatException.
+    /// float.Parse uses the invariant culture, so the decimal separator is always a point whatever
+    /// the device locale. Text that does not parse throws FormatException.
     /// </summary>
     private static float FloatParse(string[] array, int index, float defparam)
     {
         float it = defparam;
         if ((array.Length > index) && !array[index].Equals(string.Empty) && (array[index] != null))
         {
-            it = float.Parse(array[index]);
+            it = float.Parse(array[index], System.Globalization.CultureInfo.InvariantCulture);
         }
         return it;
     }
