@@ -64,7 +64,7 @@ public class BillBoardMod : MonoBehaviour
 		}
 		else if( v.x == 0.0f )
 		{
-			rotationbase = Quaternion.identity;
+			rotationbase = (v.z < 0.0f) ? RotationY(Mathf.PI) : Quaternion.identity;
 		}
 		else
 		{
