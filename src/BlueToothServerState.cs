@@ -65,7 +65,7 @@ public class BlueToothServerState
     /// <summary>
     /// One list per phase the host waits on. Each entry records one player reporting for that
     /// phase; IsWaitFlags compares the count against the number of connected players. Entries are
-    /// only ever added, never removed.
+    /// only removed by Clear.
     /// </summary>
     private List<bool> allSyncBeginWait = new List<bool>();
     private List<bool> allContinueSyncBeginWait = new List<bool>();
@@ -346,8 +346,20 @@ public class BlueToothServerState
     /// </summary>
     public void Clear()
     {
-        // The status is reset before InitVarbs; the wait lists are not emptied here.
+        // The status is reset before InitVarbs, and the wait lists are emptied.
         this.multiStatus = Status.Wait;
+        this.allSyncBeginWait.Clear();
+        this.allContinueSyncBeginWait.Clear();
+        this.allContinueSyncWait.Clear();
+        this.allSyncWait.Clear();
+        this.allTouchStateChangeWait.Clear();
+        this.allStopWait.Clear();
+        this.allEnemySyncWait.Clear();
+        this.allMenchiWait.Clear();
+        this.allTankaWait.Clear();
+        this.allTurnProcWait.Clear();
+        this.allEnemyAttackWait.Clear();
+        this.allEnemyAttackEndWait.Clear();
 
         this.InitVarbs();
     }
