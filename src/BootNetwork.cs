@@ -135,6 +135,12 @@ public class BootNetwork : MonoBehaviour, IManager
 		}
 
 		Toolbox.AssetManager.SetLoadCountMonitor(null);
+
+		// retry on error
+		if(downloadRequest.Error != null) {
+			StartCoroutine(DownloadCoroutine());
+			yield break;
+		}
 		Toolbox.AssetManager.Group[ "Common"].Lock = true;
 		
 		IsDoneDownload = true;
