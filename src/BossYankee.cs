@@ -52,9 +52,9 @@ public class BossYankee : BasicBossData
 		
 		//怒る前のアニメーション
 		animBodyDict.Add(AnimationNameEnemyBody.BossIdle, baseNum + "_" + DataCharacterUtility.GetBossAngerIdleMotion(angerType) + "_000");
-		// Depends on angerType, which SetParameter assigns right before calling setAnim; calling
-		// setAnim earlier would use anger type 0.
-		animBodyDict.Add(AnimationNameEnemyBody.Anger, baseNum + "_" + DataCharacterUtility.GetBossAngerMotion() + "_000");
+		// The anger clip is drawn once, so the body and the head play the same one.
+		string angerMotion = DataCharacterUtility.GetBossAngerMotion();
+		animBodyDict.Add(AnimationNameEnemyBody.Anger, baseNum + "_" + angerMotion + "_000");
 		animBodyDict.Add(AnimationNameEnemyBody.Explosion, baseNum + "_0505_000");
 		animBodyDict.Add(AnimationNameEnemyBody.Menchi, baseNum + "_0060_000");
 		animBodyDict.Add(AnimationNameEnemyBody.Throw, baseNum + "_0506_000");
@@ -71,9 +71,7 @@ public class BossYankee : BasicBossData
 		
 		//怒る前のアニメーション
 		animHeadDict.Add(AnimationNameEnemyHead.BossIdle, "m03_" + DataCharacterUtility.GetBossAngerIdleMotion(angerType) + "_000");
-		// The head anger clips follow the same anger type as the body clips, so the two stay in
-		// step.
-		animHeadDict.Add(AnimationNameEnemyHead.Anger, "m03_" + DataCharacterUtility.GetBossAngerMotion() + "_000");
+		animHeadDict.Add(AnimationNameEnemyHead.Anger, "m03_" + angerMotion + "_000");
 		animHeadDict.Add(AnimationNameEnemyHead.Explosion, "m03_0505_000");
 		animHeadDict.Add(AnimationNameEnemyHead.Menchi, "m03_0060_000");
 		animHeadDict.Add(AnimationNameEnemyHead.Throw, "m03_0506_000");
