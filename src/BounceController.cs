@@ -52,9 +52,8 @@ public class BounceController : BasicBounceController {
 	 * 進行タイプでコンストラクタを分ける
 	 */
 	public BounceController(AdvanceType type) {
-		// The logger stays null with this constructor, so GetPierceHitEnemyList and
-		// ClearEnemyHitDictionary throw NullReferenceException unless the logging constructor was
-		// used.
+		// The logger stays null with this constructor, so ClearEnemyHitDictionary throws
+		// NullReferenceException unless the logging constructor was used.
 		this.advanceType = type;
 	}
 	
@@ -319,7 +318,7 @@ public class BounceController : BasicBounceController {
 		// only for Pierce or Thrust.
 		var pierceBean = (PierceBounceBean) bean;
 		
-		logger.Log("敵の当たり判定開始");
+		if (logger != null) logger.Log("敵の当たり判定開始");
 		
 		foreach (var intersectionBean in pierceBean.IntersectionBeanList) {
 			
@@ -327,7 +326,7 @@ public class BounceController : BasicBounceController {
 			var enemyBean = intersectionBean.EnemyBean;
 
 			// 敵の名前と位置をログに出す
-			logger.Log ("  >> 敵の名前:" + enemyBean.ModelName + " 敵の位置:" + enemyBean.Position);
+			if (logger != null) logger.Log ("  >> 敵の名前:" + enemyBean.ModelName + " 敵の位置:" + enemyBean.Position);
 			
 			// ヒット判定用の四角を作成
 			var stagePointList = HitRangeManager.GetInstance().MakeSquarePointList(enemyBean.Position);
@@ -340,16 +339,16 @@ public class BounceController : BasicBounceController {
 				flag = enemyHitDictionary[enemyBean.ModelName];
 			}
 			
-			logger.Log("  >> すでにヒット判定済み:" + flag);
+			if (logger != null) logger.Log("  >> すでにヒット判定済み:" + flag);
 
 			// 当たったら敵のBeanとして返す
 			if (!flag && PhysicsCalculator.GetInstance().InHitRange(stagePointList, position)) {
-				logger.Log("  >> HIT判定!!");
+				if (logger != null) logger.Log("  >> HIT判定!!");
 				enemyHitDictionary.Add(enemyBean.ModelName, true);
 				targetList.Add(enemyBean);
 			}
 			
-			logger.Log("フレーム分割で当たり判定開始");			
+			if (logger != null) logger.Log("フレーム分割で当たり判定開始");			
 			
 			// 当たり判定でできなかった場合はフレーム分割で判定
 			if (!flag && isDevideFrameHitEnemyCheck && !enemyHitDictionary.ContainsKey(enemyBean.ModelName)) {
@@ -369,7 +368,7 @@ public class BounceController : BasicBounceController {
 					// plus forward*speed*delta. For example, 4 divisions and a move of 8 give
 					// checks at 2, 4, 6 and 8.
 					if (PhysicsCalculator.GetInstance().InHitRange(stagePointList, dividePosition)) {
-						logger.Log("  >> フレーム分割でHIT!!");
+						if (logger != null) logger.Log("  >> フレーム分割でHIT!!");
 						enemyHitDictionary.Add(enemyBean.ModelName, true);
 						targetList.Add(enemyBean);
 						break;
@@ -377,10 +376,10 @@ public class BounceController : BasicBounceController {
 				}
 			}
 			
-			logger.Log("フレーム分割で当たり判定終了");
+			if (logger != null) logger.Log("フレーム分割で当たり判定終了");
 		}
 		
-		logger.Log("敵の当たり判定終了");
+		if (logger != null) logger.Log("敵の当たり判定終了");
 		
 		return targetList;
 	}
