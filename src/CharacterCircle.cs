@@ -44,9 +44,9 @@ public class CharacterCircle : MonoBehaviour
 	void Start()
 	{
 		// エフェクトの生成
-		turnCircle = Toolbox.ObjectManager.CreateObject(effectNames[(int)type + 3], gameObject.transform.localPosition, gameObject.transform.localRotation) as GameObject;
-		// For a Boss, type is 2, so turnCircle uses index 5 and spotCircle uses index 2.
-		spotCircle = Toolbox.ObjectManager.CreateObject(effectNames[(int)type], gameObject.transform.localPosition, gameObject.transform.localRotation) as GameObject;
+		turnCircle = Toolbox.ObjectManager.CreateObject(effectNames[(int)type], gameObject.transform.localPosition, gameObject.transform.localRotation) as GameObject;
+		// For a Boss, type is 2, so turnCircle uses index 2 and spotCircle uses index 5.
+		spotCircle = Toolbox.ObjectManager.CreateObject(effectNames[(int)type + 3], gameObject.transform.localPosition, gameObject.transform.localRotation) as GameObject;
 
 		// サークルを消す
 		turnCircle.SetActive(false);
