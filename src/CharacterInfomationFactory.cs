@@ -361,7 +361,7 @@ public class CharacterInfomationFactory : MonoBehaviour
                 ffSkillIcon.gameObject.SetActive(true);
                 
             }
-            else
+            else if (ffSkillIcon != null)
             {
                 ffSkillIcon.gameObject.SetActive(false);
             }
@@ -592,6 +592,8 @@ public class CharacterInfomationFactory : MonoBehaviour
                 DisableLockIcon();
                 isOthers = true;
             }
+
+            isCatalog = false;
 
 			// キャラデータ設定
 			InitCharacterData();
