@@ -64,8 +64,8 @@ public class CharacterShadow : MonoBehaviour
 		root_ = transform.FindChild(attach_root_);		
 		if( root_ != null )
 		{
-			// When resource loading is off, no shadow is created here and shadow_ must already
-			// exist before its transform is used.
+			// When resource loading is off, no shadow is created here and the parenting and
+			// sizing below are skipped.
 			if( shadow_ == null && shadow_load_resouce_ )
 			{
 				shadow_ = Instantiate(Resources.Load(shadow_resouce_)) as GameObject;
@@ -74,13 +74,13 @@ public class CharacterShadow : MonoBehaviour
 			{
 			}
 			
-			shadow_.transform.parent = this.gameObject.transform;
+			if( shadow_ != null ) shadow_.transform.parent = this.gameObject.transform;
 			
 			// Initial scale follows the root's rest height. For example, a local Y of 0.1 times 45
 			// gives 4.5.
 			float root_scaled = root_.localPosition.y * root_shadow_scale_;
 			
-			shadow_.transform.localScale = new Vector3(root_scaled,foot_shadow_y_offset_,root_scaled);
+			if( shadow_ != null ) shadow_.transform.localScale = new Vector3(root_scaled,foot_shadow_y_offset_,root_scaled);
 		}
 		
 		// One foot slot per path. A path that is not found leaves its slot null and it is skipped
@@ -101,13 +101,13 @@ public class CharacterShadow : MonoBehaviour
 				{
 				}
 				
-				shadow_foot_[i].transform.parent = this.gameObject.transform;
+				if( shadow_foot_[i] != null ) shadow_foot_[i].transform.parent = this.gameObject.transform;
 				
 				// Foot shadows are also sized from the root height, not the foot height. Z is
 				// stretched by foot_z_scale_ to give an oval shape.
 				float root_scaled = root_.localPosition.y * foot_shadow_scale_;
 				
-				shadow_foot_[i].transform.localScale = new Vector3(root_scaled,foot_shadow_y_offset_,root_scaled * foot_z_scale_);
+				if( shadow_foot_[i] != null ) shadow_foot_[i].transform.localScale = new Vector3(root_scaled,foot_shadow_y_offset_,root_scaled * foot_z_scale_);
 			}		
 		}
 	}
