@@ -52,11 +52,14 @@ public class EnemyAttackTurn
 
 		List<int>			wallTurnCheckList	= new List<int>();
 		List<DamageWallDir>	wallDirCheckList	= new List<DamageWallDir>();
-		// Wall entries are copied without filtering, so their positions can stop lining up with
-		// the attack lists once a none slot is dropped. wallTurn must be at least as long as
-		// wallDir.
+		// Wall entries whose attack slot is none are dropped too, so their positions keep lining
+		// up with the attack lists. wallTurn must be at least as long as wallDir.
 		for (int i = 0; i < wallDir.Length; ++i)
 		{
+			if (i < id.Length && id[i] == EnemyAttackID.none)
+			{
+				continue;
+			}
 			wallTurnCheckList.Add(wallTurn[i]);
 			wallDirCheckList.Add(wallDir[i]);
 		}
