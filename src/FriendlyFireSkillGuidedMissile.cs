@@ -128,7 +128,7 @@ public class FriendlyFireSkillGuidedMissile : AFriendlyFireSkill
 
         for (int i = 0; i < Missiles.Count; i++)
         {
-            // With no enemies, no missile is armed, and IsFinished is never set by OnUpdate.
+            // With no enemies, no missile is armed, so the skill is finished after this loop.
             if (enemyBeanList.Count <= 0) break;
             MissileData d = Missiles[i];
             d.FromPos = GetFromPosition();
@@ -144,6 +144,10 @@ public class FriendlyFireSkillGuidedMissile : AFriendlyFireSkill
             d.MissileObj.GetComponent<AutoDeactivate>().StopAutoDeactivate();
             d.MissileObj.SetActive(true);
             d.MissileObj.GetComponent<ParticleSystem>().Play(true);
+        }
+        if (Missiles.Find(x => x.IsActive) == null)
+        {
+            IsFinished = true;
         }
     }
 
