@@ -8,15 +8,14 @@ using UnityEngine;
 /// </summary>
 public class Garbeza2DScrollTextParts : MonoBehaviour {
 	// スクロールパラメータ
-	static int fromY;
+	int fromY;
 	/// <summary>
-	/// These parameters are static, so every call to CreateScrollParts overwrites them for all live
-	/// parts, not only the new one.
+	/// These parameters belong to each part, and CreateScrollParts sets them for the new part only.
 	/// </summary>
-	static int toY;
-	static int posX;
-	static float posRange;
-	static float timeRange;
+	int toY;
+	int posX;
+	float posRange;
+	float timeRange;
 
 	public Action scrollFinished = null;
 	float fStartTime;
@@ -88,12 +87,12 @@ public class Garbeza2DScrollTextParts : MonoBehaviour {
 		parts.Label.UpdateParam(true);
 		parts.Label.Label.depth = 1;
 		// 初期座標はこっちで設定しておく
-		goParts.transform.localPosition = new Vector3((float)posX, (float)from, 0.0f);
-		fromY = from;
-		toY = to;
-		posX = x;
-		posRange = System.Math.Abs(toY - fromY);
-		timeRange = range;
+		goParts.transform.localPosition = new Vector3((float)x, (float)from, 0.0f);
+		scrollParts.fromY = from;
+		scrollParts.toY = to;
+		scrollParts.posX = x;
+		scrollParts.posRange = System.Math.Abs(scrollParts.toY - scrollParts.fromY);
+		scrollParts.timeRange = range;
 		return scrollParts;
 	}
 
@@ -105,9 +104,9 @@ public class Garbeza2DScrollTextParts : MonoBehaviour {
 			texSprite.gameObject.SetActive(true);
 			Garbeza2DCutsceneCharaTracer garbezaSS = texSprite.gameObject.AddComponent<Garbeza2DCutsceneCharaTracer>();
 			garbezaSS.SetFadeTracer(null, SsAnimePlayDirection.Forward);
+			texSprite.transform.localPosition = pos;
 		}
-		texSprite.transform.localPosition = pos;
-		return texSprite.gameObject;
+		return texSprite != null ? texSprite.gameObject : null;
 	}
 
 	public void SetFadeOut(float time) {
