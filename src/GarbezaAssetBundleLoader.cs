@@ -74,6 +74,7 @@ public class GarbezaAssetBundleLoader : MonoBehaviour
 				// エラー
 				if(chk == false)
 				{
+					delegate_func(null);
 					yield break;
 				}
 				
@@ -128,11 +129,18 @@ public class GarbezaAssetBundleLoader : MonoBehaviour
 	private IEnumerator LoadBundleFromListStart(string[] strBundleNames, System.Action delegate_func, string fileExt)
 	{
 		int counter = 0;
+		int finished = 0;
 		foreach (var name in strBundleNames)
 		{
+			if (string.IsNullOrEmpty(name))
+			{
+				finished++;
+				continue;
+			}
 			LoadBundleObject(name, 
 			                 delegate(AssetBundleHandle handle)
 			{
+				finished++;
 				if (handle != null)
 				{
 					counter++;
@@ -141,9 +149,8 @@ public class GarbezaAssetBundleLoader : MonoBehaviour
 			fileExt);
 		}
 
-		// Only non-null handles are counted, so a missing or empty name keeps this loop and isDone
-		// false forever.
-		while (counter < strBundleNames.Length)
+		// Every name is counted once its load ends, whether or not it produced a handle.
+		while (finished < strBundleNames.Length)
 		{
 			yield return new WaitForSeconds(1.0f);
 		}
