@@ -26,6 +26,11 @@ public class GarbezaBundleTextureSprite : MonoBehaviour
 	/// </summary>
 	void OnDestroy()
 	{
+		// Only a bundle that this sprite loaded itself (SetTexture) is released here.
+		if (bundleMngr != null && bundleFileName != string.Empty && matObj != null && matObj.mainTexture != null)
+		{
+			CallbackDestroyed();
+		}
 		// マテリアルの破棄はDestroyからだと参照が残っててデストロイされないことがあるので
 		// ここで実施
 		if (matObj != null)
@@ -272,7 +277,7 @@ public class GarbezaBundleTextureSprite : MonoBehaviour
 		if (matObj != null && atlasObj != null)
 		{
 			// マテリアルのメインテクスチャ削除で完全削除
-			bool isUnload = bundleMngr.RemoveBundleData(matObj.mainTexture.name);
+			bool isUnload = bundleMngr.RemoveBundleData(bundleFileName);
 			
 			if (isUnload == true)
 			{
