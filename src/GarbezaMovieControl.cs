@@ -86,7 +86,9 @@ public class GarbezaMovieControl : MonoBehaviour {
 	}
 
 	void Start () {
-		Toolbox.AudioManager.ResetGlobalVolume();
+		if( Toolbox.AudioManager != null ) {
+			Toolbox.AudioManager.ResetGlobalVolume();
+		}
 		phase = Phase.MovieMain;
 	}
 
