@@ -125,9 +125,9 @@ public class GarbezaParticleScaler : MonoBehaviour
                     continue;
                 }
 
-                // World position is multiplied, which moves animated objects toward or away from
-                // the world origin, not from this object.
-                obj.transform.position *= convScale;
+                // The offset from this object is multiplied, which moves animated objects toward
+                // or away from this object.
+                obj.transform.position = transform.position + (obj.transform.position - transform.position) * convScale;
                 obj.transform.localScale *= convScale;
             }
         }
