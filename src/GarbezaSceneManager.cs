@@ -165,9 +165,11 @@ public class GarbezaSceneManager : MonoBehaviour, IManager
 		if( goSceneResources == null )
 		{
 			// シーンのタイプがおかしい
+			isChangeScene = false;
+			yield break;
 		}
 
-		// Instantiate is called even when the prefab is null, since the null check above is empty.
+		// Instantiate is reached only when the prefab was found.
 		GameObject  goScene = GameObject.Instantiate( goSceneResources ) as GameObject;
 		goScene.transform.parent = objectSceneMain.transform;
 
