@@ -99,6 +99,7 @@ public class GarbezaStateMachine : MonoBehaviour {
 				state.enabled = false;
 			}
 		}
+		state_ = null;
 		Toolbox.SceneManager.ChangeScene( scene_name );
 	}
 	public void FinishState()
@@ -112,5 +113,6 @@ public class GarbezaStateMachine : MonoBehaviour {
 				state.enabled = false;
 			}
 		}
+		state_ = null;
 	}
 }
