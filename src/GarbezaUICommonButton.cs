@@ -244,6 +244,9 @@ public class GarbezaUICommonButton : MonoBehaviour {
 		if( bPressed && isDown == false ){
 			bReleased = true;
 		}
+		else if( isDown ){
+			bReleased = false;
+		}
 
 		bPressed = isDown;
 		fPressedTime = Time.realtimeSinceStartup;
