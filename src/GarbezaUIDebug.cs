@@ -57,7 +57,7 @@ public class GarbezaUIDebug : MonoBehaviour
 		if(m_debugManager != null)
 		{
 			// Buttons are wired to this GarbezaUIDebugMenu by method name, so if DebugManager is
-			// missing, CreateButton will fail when it reads m_debugManager.
+			// missing, CreateButton leaves the buttons without a tap handler.
 			m_debugManager.AddComponent(typeof(GarbezaUIDebugMenu));
 			debugItem = (GarbezaUIDebugItem)m_debugManager.AddComponent(typeof(GarbezaUIDebugItem));
 		}
@@ -209,7 +209,7 @@ public class GarbezaUIDebug : MonoBehaviour
 			}
 
             UIButton ui_button = button.GetComponentInChildren<UIButton>();
-            if (ui_button != null)
+            if (ui_button != null && m_debugManager != null)
             {
                 EventDelegate event_delegate = new EventDelegate();
 				event_delegate.target = m_debugManager.GetComponent<GarbezaUIDebugMenu>();
