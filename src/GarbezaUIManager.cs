@@ -177,8 +177,8 @@ public class GarbezaUIManager : MonoBehaviour, IManager {
 				m_isEndScreen = true;
 				
 				// m_endFuncDictionary is created only by SetNextScreen. If the controllers end
-				// before that has ever been called, this line is reached with a null dictionary.
-				if (m_endFuncDictionary.ContainsKey(m_screenName)) {
+				// before that has ever been called, there is no callback to run.
+				if (m_endFuncDictionary != null && m_endFuncDictionary.ContainsKey(m_screenName)) {
 					m_endFuncDictionary[m_screenName]();
 					m_endFuncDictionary.Remove(m_screenName);
 				}
@@ -560,11 +560,13 @@ public class GarbezaUIManager : MonoBehaviour, IManager {
 		// removed.
 		DestroyUI(destroy);
 		
-		// Every forward move pushes the outgoing name, including an empty name on the first screen
-		// set from Start. A back move consumes the flag once, so only one transition skips the
+		// Every forward move pushes the outgoing name, except an empty name or the name of the
+		// screen being set. A back move consumes the flag once, so only one transition skips the
 		// push.
 		if (!m_backScreenState) {
-			m_backScreenName.Add(m_screenName);
+			if (m_screenName.Length > 0 && m_screenName != screenName) {
+				m_backScreenName.Add(m_screenName);
+			}
 		} else {
 			m_backScreenState = false;
 		}
