@@ -310,8 +310,7 @@ public static class GarbezaUIObject
 
     /// <summary>
     /// Each line is "name,left,top,right,bottom", for example "btn,4,6,4,6", which gives left 4,
-    /// top 6, right 4, bottom 6. Lines are split only on CRLF, so a file with plain LF line ends is
-    /// read as one line.
+    /// top 6, right 4, bottom 6. Lines are split on CRLF or plain LF line ends.
     /// </summary>
     public static bool DumpAtlasAppend(TextAsset append, Dictionary<string, Rect> appendList)
     {
@@ -329,7 +328,7 @@ public static class GarbezaUIObject
 
         appendList.Clear();
 
-        spritesString = append.text.Split(new string[] { "\r\n" }, System.StringSplitOptions.RemoveEmptyEntries);
+        spritesString = append.text.Split(new string[] { "\r\n", "\n" }, System.StringSplitOptions.RemoveEmptyEntries);
 
         foreach (string eachSprite in spritesString)
         {
