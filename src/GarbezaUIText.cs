@@ -312,13 +312,18 @@ public class GarbezaUIText : MonoBehaviour
 					// A '[' after the last ']' means a markup tag is cut open; grow the substring
 					// one character at a time until the tag closes, counting each in iStrSkip so
 					// later frames keep the offset. If length reaches the end of the string,
-					// Substring throws.
+					// the scroll finishes.
 					if(s != -1)
 					{
 						if(e == -1 || s > e)
 						{
 							iStrSkip++;
 							length++;
+							if(length >= strTargetText.Length)
+							{
+								textDispState = dispState.Finish;
+								break;
+							}
 							continue;
 						}
 					}
