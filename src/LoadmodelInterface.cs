@@ -102,6 +102,10 @@ public class LoadmodelInterface : MonoBehaviour
 				}
 				break;
 			case Phase.LoadHead:
+				if (headBundle != null)
+				{
+					headBundle.Unload(false);
+				}
 				headBundle = new BundleObject();
 				StartCoroutine(headBundle.Download(ResourceTable.GetHeadBundleName(mHeadModelIndex)));
 				phase = Phase.LoadingHead;
@@ -359,6 +363,7 @@ public class LoadmodelInterface : MonoBehaviour
 		// The bundle is unloaded with its loaded objects only after the attached heads have been
 		// destroyed.
 		headBundle.Unload(true);
+		headBundle = null;
 
 		if (reverse)
 		{
