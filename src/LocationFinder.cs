@@ -46,6 +46,10 @@ public class LocationFinder : MonoBehaviour, IManager
 		
 		if(!Input.location.isEnabledByUser) {
 			searchState = State.NotEnable;
+			if(LocationFindCallback != null) {
+				LocationFindCallback();
+			}
+			yield break;
 		}
 		
 		maxWait = MAX_WAIT;
