@@ -85,9 +85,11 @@ public class MapViewerModelInterface : MonoBehaviour
 		ModelResource resource = resourceObject.GetComponent<ModelResource>();
 
 		GameObject createObject = null;
+		int tryCount = 0;
 		//読み込めるのになるまで繰り返す
-		while (createObject == null)
+		while (createObject == null && tryCount < resource.GetModelObjectNum())
 		{
+			tryCount++;
 			Object getData = resource.GetModelObject(mModelIndex);
 			if(getData is GameObject)
 			{
