@@ -1093,7 +1093,7 @@ public class Mirabex2DCutscene : MonoBehaviour
 			return;
 		}
 
-		cutFade[(int)cutsceneParts.Chara].Fade(true);
+		cutFade[(int)cutsceneParts.Chara].Fade(current.currentEvent.fadeType == eFadeType.FadeIn);
 	}
 
 	void SetCharaSlide()
