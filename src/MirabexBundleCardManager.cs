@@ -178,17 +178,13 @@ public class MirabexBundleCardManager : MonoBehaviour
 	{
 		// テクスチャの取得
 		Texture2D texture = null;
-		if( handle == null ) { return; }
-		if (bundleDic.ContainsKey(strCurrentTexture) == false) {
+		if( handle != null && bundleDic.ContainsKey(strCurrentTexture) == false) {
 			AssetBundle bundle = handle.AssetBundle;
-			if (bundle == null) {
-				// Returning here leaves IsDownLoad true and the current entry in place, so Update
-				// stops issuing any further downloads.
-				return;
+			// A missing bundle skips this entry, so Update keeps issuing further downloads.
+			if (bundle != null) {
+				texture = bundle.Load(strCurrentTexture) as Texture2D;
+				bundleDic.Add(strCurrentTexture, texture);
 			}
-
-			texture = bundle.Load(strCurrentTexture) as Texture2D;
-			bundleDic.Add(strCurrentTexture, texture);
 		}
 		// The entry is removed even when the texture was already cached, so a duplicate request
 		// still advances the queue.
