@@ -241,9 +241,11 @@ public class MirabexBundleIconSprite : MonoBehaviour
 		SsAnimation ssAnimation = Resources.Load("UI/SsAnim/AnimData/mirabexicon_ssa") as SsAnimation;
 		if (ssAnimation != null)
 		{
-			// A new SsSprite component is added on every call, so calling this repeatedly on one
-			// object stacks components.
-			iconSprite = spIcon.gameObject.AddComponent<SsSprite>();
+			// The SsSprite component is added on the first call and reused on later calls.
+			if (iconSprite == null)
+			{
+				iconSprite = spIcon.gameObject.AddComponent<SsSprite>();
+			}
 			iconSprite.Animation = ssAnimation;
 			iconSprite.PlayAtStart = false;
 			spIcon.SetSsAnim(iconSprite);
@@ -302,7 +304,10 @@ public class MirabexBundleIconSprite : MonoBehaviour
 		SsAnimation ssAnimation = Resources.Load("UI/SsAnim/AnimData/mirabexicon_ssa") as SsAnimation;
 		if (ssAnimation != null)
 		{
-			iconSprite = spIcon.gameObject.AddComponent<SsSprite>();
+			if (iconSprite == null)
+			{
+				iconSprite = spIcon.gameObject.AddComponent<SsSprite>();
+			}
 			iconSprite.Animation = ssAnimation;
 			iconSprite.PlayAtStart = false;
 			spIcon.SetSsAnim(iconSprite);
@@ -364,8 +369,8 @@ public class MirabexBundleIconSprite : MonoBehaviour
 			Texture2D iconTexture = iconMngr.GetIconTexture();
 			if (part != null && iconTexture != null)
 			{
-				// Replaces the field without destroying the previous material; only the last one
-				// is destroyed in OnDestroy.
+				// The sprite keeps one copy per texture, so a repeated call gets the same material
+				// back; it is destroyed in OnDestroy.
 				iconCharaMaterial = SpriteStudioAnimUtility.SetSSAnimPartTexture(part, iconTexture);
 				SpriteStudioAnimUtility.SetSSUVRect(part, iconCharaRect[0], iconCharaRect[1], iconCharaRect[2], iconCharaRect[3], true);
 				chara = param;
@@ -626,8 +631,9 @@ public class MirabexBundleIconSprite : MonoBehaviour
 		// sprite exists they return without effect.
 		SetFrame((int)rarityId);
 		SetAttr((int)attributeId);
-		// Stored directly because SetAttr keeps the value only when the sprite and rects are
-		// ready.
+		// Stored directly because SetFrame and SetAttr keep the value only when the sprite and
+		// rects are ready.
+		frame = (int)rarityId;
 		attr = (int)attributeId;
 		switch (labelType)
 		{
