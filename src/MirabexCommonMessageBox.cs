@@ -293,8 +293,12 @@ public class MirabexCommonMessageBox : MonoBehaviour {
 
     void SetMessageBoxButton(MirabexMessageButtonState[] buttons, bool fromID)
     {
-        // Only the tracking list is cleared; buttons created by an earlier call stay under the
-        // root. The new buttons are named from "button1" again, so the names can repeat.
+        // Buttons created by an earlier call are destroyed and the tracking list is cleared, so
+        // the new buttons can be named from "button1" again.
+        foreach (GarbezaUIParts oldBtn in windowButtons)
+        {
+            Object.Destroy(oldBtn.gameObject);
+        }
         windowButtons.Clear();
 
         GameObject goBtn = Resources.Load("UI/PartsPrefabs/CommonButtonParts") as GameObject;
