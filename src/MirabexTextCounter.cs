@@ -94,7 +94,10 @@ public class MirabexTextCounter : MonoBehaviour
                 // false during the hold.
                 StartWaitFrame(holdFrame, () =>
                 {
-                    m_state = CounterState.Wait;
+                    if (m_state == CounterState.Hold)
+                    {
+                        m_state = CounterState.Wait;
+                    }
 
                 });
                 break;
