@@ -23,9 +23,10 @@ public class MirabexUIPartsRootManager : MonoBehaviour {
             GarbezaUIParts[] uiPartsList = this.GetComponentsInChildren<GarbezaUIParts>();
 
             foreach(GarbezaUIParts parts in uiPartsList) {
-                // Keys are GameObject names, so two child parts with the same name make Add throw
-                // and stop the rest of the setup.
-                UIParts.Add(parts.name, parts);
+                // Keys are GameObject names; a later child part with an already registered name is skipped.
+                if (!UIParts.ContainsKey(parts.name)) {
+                    UIParts.Add(parts.name, parts);
+                }
             }
 
 
@@ -155,8 +156,9 @@ public class MirabexUIPartsRootManager : MonoBehaviour {
             if (pair.Value.Type == GarbezaUIParts.PartsType.SsAnim)
             {
                 UIParts[pair.Key].SsAnim.AnimFrame = UIParts[pair.Key].SsAnim.StartFrame;
-                // Unlike PlaySpriteAnimation, this always starts from StartFrame and does not set
-                // the play direction.
+                UIParts[pair.Key].SsAnim.PlayDirection = SsAnimePlayDirection.Forward;
+                // Unlike PlaySpriteAnimation, this always starts from StartFrame and plays
+                // forward.
                 UIParts[pair.Key].SsAnim.UpdateAlways(true);
                 UIParts[pair.Key].SsAnim.Play();
             }
