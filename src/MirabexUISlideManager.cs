@@ -280,7 +280,7 @@ public class MirabexUISlideManager : MonoBehaviour {
 		float lastObjectCurrentPosition = SlideObject [SlideObject.Count - 1].transform.localPosition.x + Inertia;
 		// This uses strict comparisons while the drag path uses <= and >=. A list resting exactly
 		// on a bound can still coast.
-		if (firstObjectCurrentPosition < ListEnableStartPosition || ListEnableEndPosition < lastObjectCurrentPosition) {
+		if (ListEnableStartPosition < firstObjectCurrentPosition || lastObjectCurrentPosition < ListEnableEndPosition) {
 			isAllowSlide = false;
 		}
 		if (isAllowSlide) {
