@@ -20,6 +20,7 @@ public class ModeChange
 	private static readonly int meshMax = 5;
 	private static Material[] originalMaterial = new Material[meshMax];
 	private static Material[] finalFormMaterial = new Material[meshMax];
+	private static GameObject finalFormObject;
 	private static readonly string lodMeshName = "reference/root/hips";
 
 	private static bool IsLODModel(string name)
@@ -150,15 +151,29 @@ public class ModeChange
 				// kept material back and then set the texture.
 				if (type == ResourceTable.WeaponModeChangeType.FinalForm)
 				{
-					// Calling FinalForm twice in a row overwrites the stored originals with the
-					// final-form materials.
-					originalMaterial[i] = SetMaterial(go1, finalFormMaterial[i]);
+					// The stored originals are kept while this model is already in final form.
+					Material old = SetMaterial(go1, finalFormMaterial[i]);
+					if (finalFormObject != go)
+					{
+						originalMaterial[i] = old;
+					}
 				}
 				else
 				{
-					SetMaterial(go1, originalMaterial[i]);
+					if (finalFormObject == go)
+					{
+						SetMaterial(go1, originalMaterial[i]);
+					}
 					SetTexture(go1, texture);
 				}
+			}
+			if (type == ResourceTable.WeaponModeChangeType.FinalForm)
+			{
+				finalFormObject = go;
+			}
+			else if (finalFormObject == go)
+			{
+				finalFormObject = null;
 			}
 		}
 	}
