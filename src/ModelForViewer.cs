@@ -388,9 +388,9 @@ public class ModelForViewer : MonoBehaviour
 					mMotionList.Add(o.name);
 					counter += 1;
 				}
-				// Uses objects[0] as the default clip without a type check; the cast throws if the
-				// first asset is not an AnimationClip.
-				anim.clip = (AnimationClip)objects[0];
+				// Uses the first AnimationClip in the bundle as the default clip, or none if the
+				// bundle holds no clip.
+				anim.clip = System.Array.Find(objects, x => x is AnimationClip) as AnimationClip;
 			}
 
 			mMotionNum = counter;
