@@ -548,9 +548,9 @@ public class MultiPlayManager : UnityEngine.MonoBehaviour
                 UnityEngine.Vector3 sourceScale = body.transform.localScale;
                 UnityEngine.Vector3 sourceHScale = head.transform.localScale;
                 UnityEngine.Vector3 DebugScale = Toolbox.DebugManager.BattleCharacterScale;
-                // Reads the head scale just set back in, so HeadScale is applied twice. With
-                // BodyScale 2 and HeadScale 1.5, the head is set to 0.75, then 0.5625.
-                fixedHeadScale = (1f / monsterData.BodyScale) * ((monsterData.HeadScale * sourceHScale.x));
+                // Keeps the head scale just set, so HeadScale and the inverse BodyScale apply once.
+                // With BodyScale 2 and HeadScale 1.5, the head stays at 0.75.
+                fixedHeadScale = sourceHScale.x;
 
                 body.transform.localScale = new UnityEngine.Vector3(sourceScale.x * DebugScale.x, sourceScale.y * DebugScale.y, sourceScale.z * DebugScale.z);
 
