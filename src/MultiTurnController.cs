@@ -886,7 +886,7 @@ public class MultiTurnController : MonoBehaviour {
 		ScreenBattle.Instance.HideHammerEff();
 
 		List<EnemyBean> elist = MonsterModelManager.GetInstance().GetEnemyBeanList();
-		int atk = TurnManager.GetInstance().GetAttackPlayerData().Attack;
+		int atk = MultiTurnManager.GetInstance().GetAttackPlayerData().Attack;
 		
 		foreach(EnemyBean enemy in elist)
 		{
