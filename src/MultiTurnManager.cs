@@ -80,7 +80,7 @@ public class MultiTurnManager : ATurnManagerBase
     public override UnityEngine.GameObject GetAttackPlayer()
     {
         List<CharacterModelBean> characterBeanList = UserModelManager.GetInstance().GetPlayerModelList();
-        CharacterModelBean bean = characterBeanList[GetCurrentCharacterIndex()];
+        CharacterModelBean bean = characterBeanList[GetCurrentPlayerIndex()];
         return bean.Body;
     }
 
