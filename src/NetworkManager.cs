@@ -553,7 +553,7 @@ public class NetworkManager : MonoBehaviour, IManager{
 		if ( curl.Length > 0) {
 			Uri uri = new Uri (curl);
 
-			string[] keyValuePairsArray = uri.Query.Split(new char[]{'?'});		
+			string[] keyValuePairsArray = uri.Query.TrimStart('?').Split(new char[]{'&'});		
 			//Keyとvalueの対応を持つ
 			Dictionary<string,string> keyValuePairs = new Dictionary<string, string> ();
 			foreach (string keyValuePairsPair in keyValuePairsArray) {
@@ -562,6 +562,9 @@ public class NetworkManager : MonoBehaviour, IManager{
 				}
 
 				string[] tmpArray = keyValuePairsPair.Split(new char[]{'='});
+				if (tmpArray.Length < 2) {
+					continue;
+				}
 				keyValuePairs.Add (tmpArray[0], tmpArray[1]);
 			}
 		
