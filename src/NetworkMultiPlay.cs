@@ -176,7 +176,7 @@ public class NetworkMultiPlay {
 				// number is written back to that player's properties.
 				if( Players[i].PlayerNumber > i + 1 ) {
 					PhotonPlayer pp = PhotonNetwork.playerList
-						.First( pp1 => NtPlayer.GetPlayer( pp1 ).PlayerNumber == Players[i].PlayerNumber );
+						.FirstOrDefault( pp1 => NtPlayer.GetPlayer( pp1 ) != null && NtPlayer.GetPlayer( pp1 ).PlayerNumber == Players[i].PlayerNumber );
 					if( pp != null ) {
 						Players[i].PlayerNumber = i + 1;
 						pp.SetCustomProperties( Players[i].ToHashtable() );
@@ -258,7 +258,7 @@ public class NetworkMultiPlay {
 		
 		// PlayerCharactersの変更
 		foreach( NtPlayer j in this.PlayerCharacters ) {
-			if( j.UserId == uid ) {
+			if( j != null && j.UserId == uid ) {
 				// The disconnected seat takes over the identity of the seat-1 character, but keeps
 				// its own characters and SlotId.
 				j.PlayerNumber = this.PlayerCharacters[0].PlayerNumber;
