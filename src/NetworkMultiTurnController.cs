@@ -1000,8 +1000,8 @@ public class NetworkMultiTurnController : MonoBehaviour {
 		ScreenBattle.Instance.HideHammerEff ();
 
 		var elist = MonsterModelManager.GetInstance().GetEnemyBeanList();
-		// The attack value is taken from TurnManager, not from NetworkMultiTurnManager.
-		int atk = TurnManager.GetInstance ().GetAttackPlayerData ().Attack;
+		// The attack value is taken from NetworkMultiTurnManager.
+		int atk = NetworkMultiTurnManager.GetInstance ().GetAttackPlayerData ().Attack;
 		foreach (var enemy in elist) 
 		{
 			EnemyModelBean bean = MonsterModelManager.GetInstance().GetEnemyModelBean(enemy.ModelName);
