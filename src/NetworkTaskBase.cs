@@ -160,7 +160,7 @@ public class NetworkTaskBase
 						offline = true;
 					}
 
-					if (!offline) {
+					if (!offline && !Mock) {
 						isConnecting = false;
 
 						if (Toolbox.NetworkManager.DebugIsErrorConnect) {
