@@ -171,6 +171,7 @@ public class NoahStateManager : MonoBehaviour, IManager
 		
 		if (++m_nCommitRetryNum < MaxRetry)
 		{
+			NoahHandler.m_Comitstate = NoahHandler.eNoahState.START;
 			NoahUnity.Noah.Instance.Commit(NoahHandler.action_id);
 			m_Phase = NoahStateManager.ePhase.CommitWait;
 		}
@@ -199,6 +200,7 @@ public class NoahStateManager : MonoBehaviour, IManager
 		{
 			if (++m_nCommitRetryNum < MaxRetry)
 			{
+				NoahHandler.m_Comitstate = NoahHandler.eNoahState.START;
 				NoahUnity.Noah.Instance.Commit(NoahHandler.action_id);
 			} 
 			else
