@@ -154,9 +154,8 @@ public class NtMultiRoom
 		var sortretLat = retrooms.Where(r => ! ( 0 == r.Latitude && 0 == r.Longitude ) ).OrderBy(r => {	//緯度経度順ソート
 			var x = Input.location.lastData.longitude - r.Longitude;
 			var y = Input.location.lastData.latitude - r.Latitude;
-			// Key is the negated squared distance truncated to int, so farther rooms sort first,
-			// and distances under one degree squared all collapse to key 0 and keep list order.
-			return (int)-((x * x) + (y * y));
+			// Key is the squared distance, so nearer rooms sort first.
+			return (x * x) + (y * y);
 		});
 
 		var sortRoomLat = sortretLat.ToList();
@@ -190,8 +189,8 @@ public class NtMultiRoom
 		}
 		var cp = rinfo.customProperties;
 
-		// The constructor reads the local player's status and GPS, so fields not parsed below,
-		// such as CharaLv and CharaLuck, keep the local player's values.
+		// The constructor reads the local player's status and GPS; each of those fields is
+		// replaced below with the room's value.
 		var r = new NtMultiRoom();
 		r.RoomId = rinfo.name;
 
@@ -255,6 +254,14 @@ public class NtMultiRoom
 			return null;
 		}
 		r.CharaMid = (CharaId)charaMid;
+
+		int charaLv;
+		TryParseInt(cp.ContainsKey(RoomKeys.charaLv.ToString()) ? cp[RoomKeys.charaLv.ToString()] : null, out charaLv);
+		r.CharaLv = charaLv;
+
+		int charaLuck;
+		TryParseInt(cp.ContainsKey(RoomKeys.charaLuck.ToString()) ? cp[RoomKeys.charaLuck.ToString()] : null, out charaLuck);
+		r.CharaLuck = charaLuck;
 
 		if ( ! cp.ContainsKey(RoomKeys.charaRarity.ToString())) {
 			return null;
