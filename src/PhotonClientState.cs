@@ -214,7 +214,6 @@ public class PhotonClientState {
         if (Toolbox.PhotonConnector.IsConnected == true) {
             if (Status.BattleWait <= this.multiStatus) {
                 this.battleSyncReceived = true;
-                this.isWaiting = false;
             }
         }
     }
