@@ -438,7 +438,7 @@ public class PhotonServerState
 			return true;
 		}
 		else if (multiStatus == Status.BattleSyncBeginWait) {
-			if (num < boolList.Count && Mirabex.Data.NetworkMultiPlay.Players.Count < boolList.Count) {
+			if (num < boolList.Count && Mirabex.Data.NetworkMultiPlay.Players.Count <= boolList.Count) {
 				return true;
 			}
 		}
