@@ -128,7 +128,11 @@ public partial class PhysicsCalculator{
         }
 
         var index = 0;
-        // An empty list still reads intersectionList[0] and throws.
+        // An empty list returns null.
+        if (intersectionList.Count == 0)
+        {
+            return null;
+        }
         GetFarthestIntersection(position , vectorList,ref index);
         return intersectionList[index];
     }
