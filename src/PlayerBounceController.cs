@@ -267,14 +267,14 @@ public class PlayerBounceController : BasicBounceController
         // another type throws InvalidCastException here.
         PierceBounceBean pb = (PierceBounceBean)bean;
         // logger is set only by the two-argument constructor; with the one-argument constructor
-        // this call and ClearEnemyHitDictionary fail on a null logger.
-        logger.Log("敵の当たり判定開始");
+        // logging here and in ClearEnemyHitDictionary is skipped.
+        logger?.Log("敵の当たり判定開始");
 
         foreach (TemporaryIntersectionBean tib in pb.IntersectionBeanList)
         {
 
             EnemyBean h = tib.EnemyBean;
-            logger.Log("  >> 敵の名前:" + h.ModelName + " 敵の位置:" + h.Position);
+            logger?.Log("  >> 敵の名前:" + h.ModelName + " 敵の位置:" + h.Position);
 
             List<Vector3d> vd = HitRangeManager.GetInstance().MakeSquarePointList(h.Position);      // 敵の四辺形枠の当たり判定リスト
 
@@ -284,7 +284,7 @@ public class PlayerBounceController : BasicBounceController
             {
                 pHit = enemyHitDictionary[h.ModelName];
             }
-            logger.Log("  >> すでにヒット判定済み:" + pHit);
+            logger?.Log("  >> すでにヒット判定済み:" + pHit);
 
             // まだヒットしてなければ当たり判定開始、ヒットしていれば判定終了
             if (!pHit)
@@ -293,7 +293,7 @@ public class PlayerBounceController : BasicBounceController
                 // 敵の四辺形枠内に侵入したら貫通させる対象にする
                 if (PhysicsCalculator.GetInstance().InHitRange(vd, position))
                 {
-                    logger.Log("  >> HIT判定!!");
+                    logger?.Log("  >> HIT判定!!");
                     // Add, not an indexer assignment: reaching here requires pHit false, and pHit
                     // is false only when the key is absent, because entries are only ever written
                     // as true.
@@ -303,7 +303,7 @@ public class PlayerBounceController : BasicBounceController
                 }
             }
 
-            logger.Log("フレーム分割で当たり判定開始");
+            logger?.Log("フレーム分割で当たり判定開始");
 
             // 敵のフレーム刻みヒット判定も行うフラグがTrue&&ヒットしていない場合
             if (!pHit && isDevideFrameHitEnemyCheck)
@@ -323,7 +323,7 @@ public class PlayerBounceController : BasicBounceController
                         // 敵の四辺形枠内に侵入したら貫通させる対象にする
                         if (PhysicsCalculator.GetInstance().InHitRange(vd, frameBasedPosition))
                         {
-                            logger.Log("  >> フレーム分割でHIT!!");
+                            logger?.Log("  >> フレーム分割でHIT!!");
                             // This is the second write site for the key; the ContainsKey guard
                             // above keeps Add from throwing when the direct test already hit this
                             // enemy.
@@ -338,11 +338,11 @@ public class PlayerBounceController : BasicBounceController
                     }
                 }
             }
-            logger.Log("フレーム分割で当たり判定終了");
+            logger?.Log("フレーム分割で当たり判定終了");
 
         }
 
-        logger.Log("敵の当たり判定終了");
+        logger?.Log("敵の当たり判定終了");
 
         return removeList;
 
@@ -660,7 +660,7 @@ public class PlayerBounceController : BasicBounceController
     /// </summary>
     public void ClearEnemyHitDictionary()
     {
-        logger.Log(">>> 敵ヒット管理ディクショナリをクリア!");
+        logger?.Log(">>> 敵ヒット管理ディクショナリをクリア!");
         // Replacing the dictionary lets every enemy be pierce-hit again by later calls.
         this.enemyHitDictionary = new Dictionary<string, bool>();
     }
