@@ -28,7 +28,7 @@ public class ResourceTable {
 		"ModelBody..*.bytes$",
 		"ModelHead..*.bytes$",
 		"Field..*.bytes$",
-		"Item.bytes$" + "CommonBattleEffect.bytes",
+		"Item.bytes$|" + "CommonBattleEffect.bytes",
 		"Field..*.bytes$",
 	};
 
