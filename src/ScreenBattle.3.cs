@@ -494,8 +494,7 @@ public partial class ScreenBattle : ScreenControllerBase
 				if (ss != null) {
 					GarbezaUIParts tankaSprite = PartsRootDictionary [PrefabName].GetUIParts ("TankaFukidashi");
 					// Only the bubble numbered no gets the tutorial tap handler and the cursor.
-					// The others are only grayed here; their button handlers are left as they
-					// were.
+					// The others are grayed and their buttons disabled here.
 					if (i == no) {
 						GarbezaUICommonButton btn = tankaSprite.GetComponent<GarbezaUICommonButton>();
 						btn.AnimStartFunc = TappedBattleTutorialTankaFukidashi;
@@ -506,6 +505,7 @@ public partial class ScreenBattle : ScreenControllerBase
 						SetTankaFukidashiHandCursor (i, PartsRootDictionary [PrefabName].transform.localPosition);
 					} else {
 						GarbezaUIUtility.SetColor (tankaSprite.gameObject, Color.gray);
+						tankaSprite.GetComponent<GarbezaUICommonButton>().Disable = true;
 					}
 				}
 			}
