@@ -788,9 +788,8 @@ public partial class ScreenBattle : ScreenControllerBase
             var parts = PartsRootDictionary[keyName].GetUIParts();
             foreach (var data in parts)
             {
-                // The HP gauge objects are set to grey here while their animation and labels go
-                // white. This is what the code does.
-                GarbezaUIUtility.SetColor(data.Value.gameObject, Color.gray, true);
+                // The HP gauge objects are set to white here along with their animation and labels.
+                GarbezaUIUtility.SetColor(data.Value.gameObject, Color.white, true);
                 if (data.Value.SsAnim != null)
                 {
                     SpriteStudioAnimUtility.SetSSAnimColor(data.Value.SsAnim, Color.white);
