@@ -62,6 +62,8 @@ public class ScreenCampaign : ScreenControllerBase
         // references would point at destroyed objects.
         this.inputText = string.Empty;
         
+        this.isTapped = false;
+        
         this.inputTextTitle = null;
         
         this.inputTextMyId = null;
