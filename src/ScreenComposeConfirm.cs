@@ -46,6 +46,7 @@ public class ScreenComposeConfirm : ScreenControllerBase {
 
 		// A slot id of 0 marks an empty slot. Only occupied ids are kept, in slot order, so the
 		// i-th list entry fills icon i+1 even if earlier slots were empty.
+		MATERIAL_SLOTID_LIST.Clear();
 		if(UserStatus.SelectedComposeMaterialSlotId != null)
 		{
 			for(int i = 0; i < UserStatus.SelectedComposeMaterialSlotId.Length; i++)
