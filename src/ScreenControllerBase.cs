@@ -345,7 +345,7 @@ public abstract class ScreenControllerBase : MonoBehaviour
 			case eState.End:
 				{
 					// 遷移先が入っている場合
-					if (m_nextScreen != string.Empty)
+					if (!string.IsNullOrEmpty(m_nextScreen))
 					{
                         Toolbox.UIManager.SetScreen(m_nextScreen);
 					}
