@@ -104,7 +104,7 @@ public class ScreenGacha : ScreenControllerBase
 		if (gachaMessageBox != null)
 		{
 			Toolbox.ScreenSlideManager.RemoveFadeParts(gachaMessageBox.gameObject);
-			GameObject.DestroyObject(gachaMessageBox);
+			GameObject.DestroyObject(gachaMessageBox.gameObject);
 		}
 	}
 
@@ -283,7 +283,7 @@ public class ScreenGacha : ScreenControllerBase
 		{
 			banners = Mirabex.Data.GachaInfo.GetBannerNameList();
 		}
-		int bannerNum = Mirabex.Data.GachaInfo.GachaBannerCounter;
+		int bannerNum = Mirabex.Data.GachaInfo.GachaBannerCounter % banners.Length;
 
 		// The banner name is cut by fixed offsets: three characters from index 12 are the event id
 		// and two from index 15 the banner id, so a name shorter than 17 characters throws here.
