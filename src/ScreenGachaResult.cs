@@ -422,10 +422,10 @@ public class ScreenGachaResult : ScreenControllerBase
 						cardNum += 1;
 						if (cardNum < Mirabex.Data.GachaInfo.GachaResultList.Length)
 						{
-							// After the increment, the callback is re-registered on the slot named
-							// by the new cardNum, and that slot is played.
-							PartsRootDictionary[prefabName].SetSpriteAnimationFinishCallBack("ResultIcon" + cardNum, NextCard);
-							PartsRootDictionary[prefabName].GetUIParts("ResultIcon" + cardNum).SsAnim.Play();
+							// After the increment, the callback is re-registered on the next card's
+							// slot, ResultIcon(cardNum + 1), and that slot is played.
+							PartsRootDictionary[prefabName].SetSpriteAnimationFinishCallBack("ResultIcon" + (cardNum + 1), NextCard);
+							PartsRootDictionary[prefabName].GetUIParts("ResultIcon" + (cardNum + 1)).SsAnim.Play();
 						}
 						else
 						{
@@ -457,8 +457,8 @@ public class ScreenGachaResult : ScreenControllerBase
 			cardNum += 1;
 			if (cardNum < Mirabex.Data.GachaInfo.GachaResultList.Length)
 			{
-				PartsRootDictionary[prefabName].SetSpriteAnimationFinishCallBack("ResultIcon" + cardNum, NextCard);
-				PartsRootDictionary[prefabName].GetUIParts("ResultIcon" + cardNum).SsAnim.Play();
+				PartsRootDictionary[prefabName].SetSpriteAnimationFinishCallBack("ResultIcon" + (cardNum + 1), NextCard);
+				PartsRootDictionary[prefabName].GetUIParts("ResultIcon" + (cardNum + 1)).SsAnim.Play();
 			}
 			else
 			{
@@ -520,15 +520,17 @@ public class ScreenGachaResult : ScreenControllerBase
 
             // コールバック処理
             Texture2D tex2D = null;
-            // On any early return here, callbackCreateEnd is not called.
+            // On any early return here, callbackCreateEnd is still called.
             if (handle == null)
             {
+                if (callbackCreateEnd != null) { callbackCreateEnd(); }
                 return;
             }
 
             var bundle = handle.AssetBundle;
             if (bundle == null)
             {
+                if (callbackCreateEnd != null) { callbackCreateEnd(); }
                 return;
             }
 
@@ -536,6 +538,7 @@ public class ScreenGachaResult : ScreenControllerBase
             tex2D = bundle.Load(str) as Texture2D;
             if (tex2D == null)
             {
+                if (callbackCreateEnd != null) { callbackCreateEnd(); }
                 return;
             }
 
@@ -543,6 +546,7 @@ public class ScreenGachaResult : ScreenControllerBase
             var iconParts = PartsRootDictionary[prefabName].GetUIParts("ResultGet");
             if (iconParts == null)
             {
+                if (callbackCreateEnd != null) { callbackCreateEnd(); }
                 return;
             }
 

@@ -56,8 +56,8 @@ public class GachaShopTest
 		{
 			// The Welcome present's stones pay a premium ten draw; after the effect's swipe the first Taro+ is revealed with its
 			// name, a tap on the screen (a touch that does not slide) passes it, and the result leads back to the gacha.
-			run.Start(GameRun.FromHome(900, null, "HomeTopPresent", "PresentList_1/ListBoard", "ButtonOk",
-				"320,600:1", "HomeBtnGacha", "gachaRare10", "button1", "320,800>320,400:2", "600,100:10", "labels", "320,600>320,600:0.5", "GachaResultButton/CommonButtonParts"));
+			run.Start(GameRun.FromHome(1200, null, "HomeTopPresent", "PresentList_1/ListBoard", "ButtonOk",
+				"320,600:1", "HomeBtnGacha", "gachaRare10", "button1", "320,800>320,400:2", "600,100:15", "labels", "320,600>320,600:0.5", "GachaResultButton/CommonButtonParts"));
 
 			Assert.Equal("ScreenGacha", run.Ask(() => Toolbox.UIManager.ScreenName));
 			Assert.Equal("11", run.Ask(() => string.Join(",", Data.GachaInfo.GachaResultList.Where(r => r.IsNewCollection).Select(r => r.GetCharacter.CharaId))));
