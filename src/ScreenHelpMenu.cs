@@ -475,7 +475,7 @@ public class ScreenHelpMenu : ScreenControllerBase
         if (comp != null)
         {
             // 大カテゴリを非表示
-            int categoryId = MirabexUIUtility.ExtractNameToInt(comp.GetName());
+            int categoryId = largeCategoryList[MirabexUIUtility.ExtractNameToInt(comp.GetName()) - 1].Key;
 			// selectedLarge must be set before CreateMiddleCategory, because MiddleFormat reads it
 			// to build the keys.
 			selectedLarge = categoryId;
@@ -559,7 +559,7 @@ public class ScreenHelpMenu : ScreenControllerBase
 		if (comp != null)
 		{
 			// 中カテゴリを非表示
-			int categoryId = MirabexUIUtility.ExtractNameToInt(comp.GetName());
+			int categoryId = middleCategoryList[MirabexUIUtility.ExtractNameToInt(comp.GetName()) - 1].Key;
 			ShowMiddleCategory(false);
 
 			// 詳細表示
