@@ -1103,7 +1103,12 @@ public class ScreenHome : ScreenControllerBase
 					return;
 				}
 				
-				GarbezaUIParts banner = this.PartsRootDictionary[prefabName].GetUIParts("raidBanner");
+				MirabexUIPartsRootManager raidRoot;
+				if (!this.PartsRootDictionary.TryGetValue(prefabName, out raidRoot))
+				{
+					return;
+				}
+				GarbezaUIParts banner = raidRoot.GetUIParts("raidBanner");
 				if (banner == null)
 				{
 					return;
