@@ -441,11 +441,12 @@ public class ScreenMissionList : ScreenControllerBase
 		{
 			tappedPopUpButton = true;
 			
-			// The box-capacity check runs before any quest lookup, and returns with
-			// tappedPopUpButton still set.
+			// The box-capacity check runs before any quest lookup, and clears
+			// tappedPopUpButton before returning.
 			if (IsCharacterBoxMax() == true)
 			{
 				ShowCharacterBoxMax();
+				tappedPopUpButton = false;
 				return;
 			}
 			
