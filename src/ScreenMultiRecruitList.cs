@@ -154,8 +154,8 @@ public class ScreenMultiRecruitList : ScreenControllerBase
         float WaitNowTime = 0.0f;
         float WaitMaxTime = 20.0f;
 
-        if (Toolbox.BlueToothConnector.IsConnected == false ||
-               WaitNowTime <= WaitMaxTime ||
+        while (Toolbox.BlueToothConnector.IsConnected == false &&
+               WaitNowTime <= WaitMaxTime &&
               (Application.platform != RuntimePlatform.OSXEditor && Application.platform != RuntimePlatform.WindowsEditor))
         {
             // The wait advances in 0.5 s steps against a 20 s limit.
@@ -170,6 +170,7 @@ public class ScreenMultiRecruitList : ScreenControllerBase
 
             // シーン遷移の予約
             Toolbox.UIManager.SetNextScreen("ScreenQuestList");
+            yield break;
         }
 
         SetPlayerCharacterData();
