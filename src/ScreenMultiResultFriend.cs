@@ -557,10 +557,10 @@ public class ScreenMultiResultFriend : ScreenControllerBase
 		var playerId = string.Empty;
 
 		// 通信プレイ、ローカル通信プレイ、通信プレイ(マルチクエスト)以外は専用処理
-		if (!Toolbox.PhotonConnector.IsMultiplay && !Toolbox.BlueToothConnector.IsMultiplay && !Mirabex.Data.UserStatus.IsSelectQuestMulti)
+		if (!((Toolbox.PhotonConnector.IsMultiplay || Toolbox.BlueToothConnector.IsMultiplay) && Mirabex.Data.UserStatus.IsSelectQuestMulti))
 		{
-			// With no network or local link and no multi quest, the single slot belongs to the
-			// selected helper, whatever the button number.
+			// Unless a network or local link is active with a multi quest, the single slot belongs
+			// to the selected helper, whatever the button number.
 			playerId = Mirabex.Data.UserStatus.SelectHelper.UserId;
 		}
 		else
