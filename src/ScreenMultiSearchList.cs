@@ -25,6 +25,7 @@ public class ScreenMultiSearchList : ScreenControllerBase
 
 	private bool isSearchWaiting = false;
 	private bool forceSearchFinish = false;
+	private Coroutine waitCoroutine = null;
 
 	public enum AttachedPrefabName
 	{
@@ -641,7 +642,11 @@ public class ScreenMultiSearchList : ScreenControllerBase
 			// Cleared before the timer starts; a flag left true from an earlier lobby would make
 			// the new wait end at once.
 			forceSearchFinish = false;
-			StartCoroutine(WaitForDisconnect());
+			if (waitCoroutine != null)
+			{
+				StopCoroutine(waitCoroutine);
+			}
+			waitCoroutine = StartCoroutine(WaitForDisconnect());
 		}
 	}
 
@@ -758,6 +763,15 @@ public class ScreenMultiSearchList : ScreenControllerBase
 				}
 			}
 			
+			for (int i = listNumber + 1; i <= RECRUIT_NUM; ++i)
+			{
+				string prefabName = PrefabName.QuestMultiRecruitList + "_" + i;
+				if ( PartsRootDictionary.ContainsKey(prefabName) )
+				{
+					PartsRootDictionary[prefabName].SetActive(false);
+				}
+			}
+
 			// Both flags are cleared after drawing so later frames skip the rebuild until the
 			// lobby changes again.
 			isFirstRecruit = false;
