@@ -808,7 +808,11 @@ public class ScreenNetworkMultiSearchList : ScreenControllerBase
 					
 					if(Mirabex.Data.NetworkMultiPlay.PlayerCharacters.Count >= tappedNumber)
 					{
-						character = Mirabex.Data.NetworkMultiPlay.PlayerCharacters[tappedNumber - 1].GetCharacter();
+						NtPlayer tappedPlayer = Mirabex.Data.NetworkMultiPlay.PlayerCharacters[tappedNumber - 1];
+						if(tappedPlayer != null)
+						{
+							character = tappedPlayer.GetCharacter();
+						}
 					}
 					else if(tappedNumber == 1)
 					{
