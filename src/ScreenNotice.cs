@@ -391,6 +391,11 @@ public class ScreenNotice : ScreenControllerBase
 		{
 			ShowNoticeWindow();
 			EnableTapBlocker(true);	// ブロッカーの制御を受け入れる
+			// A screen left faded out (as a page turn leaves it) fades in again here.
+			if(UI.IsFadeOut)
+			{
+				FadeIn();
+			}
 		}
 	}
 
@@ -524,10 +529,10 @@ public class ScreenNotice : ScreenControllerBase
 				return;
 			}
 
-			// This key must be built exactly as in CreateSpriteObject, or the lookup throws
-			// KeyNotFoundException.
-			GarbezaUIParts obj = spriteParts[BUNDLE_PREFIX + str + "_" + index];
-			if(obj == null)
+			// The key is built exactly as in CreateSpriteObject; it is gone when the screen was left
+			// before the load finished, and nothing is applied then.
+			GarbezaUIParts obj;
+			if(!spriteParts.TryGetValue(BUNDLE_PREFIX + str + "_" + index, out obj) || obj == null)
 			{
 				return;
 			}
