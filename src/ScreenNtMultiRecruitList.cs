@@ -369,7 +369,11 @@ public class ScreenNtMultiRecruitList : ScreenControllerBase
                 // character before the player list is filled. Other slots show nothing.
                 if (NetworkMultiPlay.PlayerCharacters.Count >= index)
                 {
-                    character = NetworkMultiPlay.PlayerCharacters[index - 1].GetCharacter();
+                    var player = NetworkMultiPlay.PlayerCharacters[index - 1];
+                    if (player != null)
+                    {
+                        character = player.GetCharacter();
+                    }
                 }
                 else if (index == 1)
                 {
