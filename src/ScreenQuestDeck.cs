@@ -205,6 +205,39 @@ public class ScreenQuestDeck : ScreenControllerBase
         }
     }
 
+    private void RestoreUIInput()
+    {
+        canDecide = true;
+        SlideManager.canSlide = true;
+
+        SetTopMenuBackButton();
+        string titleName = AttachedPrefabName.HomeTitle.ToString();
+        if (PartsRootDictionary.ContainsKey(titleName))
+        {
+            GarbezaUICommonButton backBut = PartsRootDictionary[titleName].GetButtonComponent("BackButton");
+            if (backBut != null)
+                backBut.Disable = false;
+        }
+
+        string deckName = AttachedPrefabName.Deck.ToString();
+        if (PartsRootDictionary.ContainsKey(deckName))
+        {
+            foreach (string butName in new string[] { "UIButtonLeft", "UIButtonRight" })
+            {
+                GarbezaUICommonButton but = PartsRootDictionary[deckName].GetButtonComponent(butName);
+                if (but != null)
+                    but.Disable = false;
+            }
+        }
+
+        GlobalMenuFactory gmf = GlobalMenuFactory.instance;
+        if( gmf != null ) {
+            gmf.SetButtonActive( true );
+        }
+
+        Toolbox.NowLoadingManager.SetEnableNowLoading(true);
+    }
+
     /// <summary>
     /// パネルにアタッチされたパーツのルート取得
     /// </summary>
@@ -543,13 +576,18 @@ public class ScreenQuestDeck : ScreenControllerBase
 
             bool savedDeck = true;
             // Waits for the deck save to finish before going on, so the quest is only started with
-            // a deck the server has accepted. Any end code other than Success stops the flow here
-            // and shows no message.
+            // a deck the server has accepted. Any end code other than Success stops the flow here,
+            // shows no message and gives input back to the screen.
             yield return Toolbox.NetworkManager.StartCoroutine(Toolbox.NetworkManager.Connect((code1) => {
                 if (code1 != NetworkTaskBase.EndCode.Success) {
                     savedDeck = false;
                 }
             }));
+
+            if (!savedDeck)
+            {
+                RestoreUIInput();
+            }
 
             if (savedDeck)
             {
