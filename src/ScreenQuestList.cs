@@ -821,8 +821,11 @@ public class ScreenQuestList : ScreenControllerBase
 			{
 				if (item.QuestId == quest.Value.QuestId)
 				{
-					// Add throws if two active missions map to the same stage.
-					missionDictionary.Add(quest.Value.StageId, item);
+					// If two active missions map to the same stage, the first one is kept.
+					if (!missionDictionary.ContainsKey(quest.Value.StageId))
+					{
+						missionDictionary.Add(quest.Value.StageId, item);
+					}
 					break;
 				}
 			}
