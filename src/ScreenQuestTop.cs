@@ -642,9 +642,12 @@ public class ScreenQuestTop : ScreenControllerBase
 					return;
 				}
 
-				// Indexes the dictionary without a ContainsKey check; this runs only after
-				// SetEventBanner has already confirmed the QuestTop entry exists, and it assumes
-				// the entry is still present when the load finishes.
+				// The screen may have been torn down before the load finished, in which case the
+				// QuestTop entry is gone and nothing is applied.
+				if( !PartsRootDictionary.ContainsKey( screenName ) )
+				{
+					return;
+				}
 				GarbezaUIParts bannerIamge = PartsRootDictionary[ screenName ].GetUIParts("QuestBanner");
 				if( bannerIamge == null )
 				{
