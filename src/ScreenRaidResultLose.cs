@@ -234,9 +234,9 @@ public class ScreenRaidResultLose : ScreenControllerBase {
 	public void SetSlideObject()
 	{
 		GameObject front = Toolbox.UIManager.GetPanel("BackGUI");
-		// Only the host with at least one helper gets a scrollable helper list. HelperList is read
-		// without a null check here, unlike in SetPrefabInitParams.
-		if(DataRaidResult.IsHost == true && DataRaidResult.HelperList.Length > 0)
+		// Only the host with at least one helper gets a scrollable helper list. HelperList is
+		// checked for null here, as in SetPrefabInitParams.
+		if(DataRaidResult.IsHost == true && DataRaidResult.HelperList != null && DataRaidResult.HelperList.Length > 0)
 		{
 			SlideManager = gameObject.AddComponent<MirabexUISlideManager>();
 			
@@ -327,7 +327,7 @@ public class ScreenRaidResultLose : ScreenControllerBase {
 			GameObject panel = Toolbox.UIManager.GetPanel("FrontGUI");
 			if(panel != null)
 			{
-				int helpNum = DataRaidResult.HelperList.Length;
+				int helpNum = DataRaidResult.HelperList != null ? DataRaidResult.HelperList.Length : 0;
 				float helpHeight = 110f;
 				// This is the top of the last board, using the same spacing as the boards. For 3
 				// helpers: -110 + 110 - 240 + 250 = 10, then minus (-350*aspectRateY + 200).
