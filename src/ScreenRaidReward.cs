@@ -59,8 +59,8 @@ public class ScreenRaidReward : ScreenControllerBase {
 		if (userReward != null) {
 			rewardRankNum = userReward.Count();
 		}
-		// A null reward list throws here, even though the count above allows for it.
-		foreach (var ins in userReward) {
+		// A null reward list adds nothing to the total, as with the count above.
+		if (userReward != null) foreach (var ins in userReward) {
 			if (ins.DataRaidRewardList != null) {
 				// rewardTotalNum is only added to, so it relies on each screen instance running
 				// this once.
@@ -219,7 +219,7 @@ public class ScreenRaidReward : ScreenControllerBase {
 			var userReward = Mirabex.Data.DataRaidRewardManager.DataRaidRewardList;
 			// rankTextCount and rewardTextCount are both 1-based and cumulative across tiers, and
 			// together give each element's offset.
-			foreach (var ins in userReward) {
+			if (userReward != null) foreach (var ins in userReward) {
 
 				// ランキング文字の設定
 				rankTextCount++;
@@ -240,7 +240,7 @@ public class ScreenRaidReward : ScreenControllerBase {
 					SlideManager.SetSlideObject(PartsRootDictionary[key].gameObject);
 
 					// 報酬文字、アイコンの設定
-					foreach (var reward in ins.DataRaidRewardList) {
+					if (ins.DataRaidRewardList != null) foreach (var reward in ins.DataRaidRewardList) {
 						rewardTextCount++;
 						key = PrefabName.RaidRewardList + "_" + rewardTextCount.ToString();
 						if (PartsRootDictionary.ContainsKey(key)) {
