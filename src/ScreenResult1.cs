@@ -1468,23 +1468,25 @@ public class ScreenResult1 : ScreenControllerBase
 			//  新規カードのAssetBundle取得のコールバック
 			Action<string, AssetBundleHandle> callback = delegate( string str, AssetBundleHandle handle )
 			{
-				// Each failed step returns without starting the animation, so the ResultGet part
-				// stays inactive and its finish callback does not fire. A tap can still jump to
-				// the last frame through ShowScreenTouchBetweenGetCard.
+				// Each failed step skips the animation and moves on as if the reveal had been
+				// closed, showing the card's icon and continuing with the next card.
 				if( handle == null )
 				{
+					TappedScreenTouchFinishedGetCard( null );
 					return;	//	取得失敗
 				}
 				
 				AssetBundle bundle 			  =	handle.AssetBundle;
 				if( bundle == null )
 				{
+					TappedScreenTouchFinishedGetCard( null );
 					return; //	AssetBundleがない
 				}
 				
 				Texture2D tex = bundle.Load( str ) as Texture2D;
 				if( tex == null )
 				{
+					TappedScreenTouchFinishedGetCard( null );
 					return; //	テクスチャがない
 				}
 				
