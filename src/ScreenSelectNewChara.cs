@@ -452,7 +452,8 @@ public class ScreenSelectNewChara : ScreenControllerBase
             }
 
             // Every failure path returns before the sprite is touched and before prevTextureName
-            // changes. The card already shown stays visible, and callbackCreateEnd is not called.
+            // changes. The card already shown stays visible, and callbackCreateEnd is called only
+            // when no handle was loaded.
             Action<string, AssetBundleHandle> callback = (string str, AssetBundleHandle handle) =>
             {
                 string prefabName = PrefabName.SelectNewChara2.ToString();
@@ -461,6 +462,10 @@ public class ScreenSelectNewChara : ScreenControllerBase
                 if (handle == null)
                 {
                     // 読み込みに失敗したが、前のテクスチャを消してなかったので見られる。
+                    if (callbackCreateEnd != null)
+                    {
+                        callbackCreateEnd.Invoke();
+                    }
                     return;
                 }
 
