@@ -343,6 +343,8 @@ public class ScreenShopMenu : ScreenControllerBase
     {
         if (shopBox != null)
         {
+            Toolbox.ScreenSlideManager.RemoveFadeParts(shopBox.gameObject);
+            UI.RemoveObject("TopGUI", shopBox.gameObject);
             DestroyObject(shopBox.gameObject);
         }
         // Restores the back button's normal behaviour, since SetTopCancelButton redirected it
@@ -506,9 +508,11 @@ public class ScreenShopMenu : ScreenControllerBase
             , Toolbox.SystemText.Get("lbl_btn_0010")
             , (GameObject obj, MirabexCommonMessageBox messageBox) =>
             {
+                Toolbox.ScreenSlideManager.RemoveFadeParts(shopBox.gameObject);
                 UI.RemoveObject("TopGUI", shopBox.gameObject);
                 DestroyObject(shopBox.gameObject);
                 this.EnableScreenBlocker(false);
+                SetTopMenuBackButton();
                 // The age flow ends here without opening a screen, so the list must accept taps
                 // again.
                 this.isTaped = false;
@@ -525,9 +529,11 @@ public class ScreenShopMenu : ScreenControllerBase
             , Toolbox.SystemText.Get("lbl_btn_0010")
             , (GameObject obj, MirabexCommonMessageBox messageBox) =>
             {
+                Toolbox.ScreenSlideManager.RemoveFadeParts(shopBox.gameObject);
                 UI.RemoveObject("TopGUI", shopBox.gameObject);
                 DestroyObject(shopBox.gameObject);
                 this.EnableScreenBlocker(false);
+                SetTopMenuBackButton();
                 this.isTaped = false;
             }
             , string.Empty
@@ -846,6 +852,7 @@ public class ScreenShopMenu : ScreenControllerBase
             Destroy(shopBox.gameObject);
             Toolbox.ScreenSlideManager.RemoveFadeParts(shopBox.gameObject);
         }
+        SetTopMenuBackButton();
         EnableScreenBlocker(false);
         isTaped = false;
     }
