@@ -8,6 +8,7 @@ using static Mirabex.Data;
 public class ScreenStartup : ScreenControllerBase
 {
     static System.Action xf;
+    static int selecting;
 
     /// <summary>
     /// 本画面用初期化処理
@@ -86,7 +87,7 @@ public class ScreenStartup : ScreenControllerBase
         {
             // 0 means no choice yet, 1 resume, 2 start over; the button lambdas set it and the
             // loop below polls it each frame.
-            int selecting = 0;
+            selecting = 0;
             string objName = "MsgBoxStartupQuestSuspended";
             GameObject goMsg = GameObject.Find(objName);
             MirabexCommonMessageBox msgBox = null;
