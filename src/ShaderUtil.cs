@@ -474,9 +474,9 @@ public class ShaderUtil
                 continue;
             }
             if (0 < iTransform.childCount) {
-                // The recursive call passes no exclusions, so names are filtered only at the top
-                // level and the first child level.
-                _CollectMaterials(iTransform.gameObject, ref rOut);
+                // The recursive call passes the exclusions on, so names are filtered at every
+                // level.
+                _CollectMaterials(iTransform.gameObject, ref rOut, aExcludeNames);
             }
             if (iTransform.gameObject.renderer != null) {
                 var iMat = iTransform.gameObject.renderer.material;
