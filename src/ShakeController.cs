@@ -94,14 +94,16 @@ public class ShakeController : MonoBehaviour {
         }
 
         status.ChangeStatus(ShakeState.Idle);
-        // Long shake restores to the x saved when the shake started, not to the enemy record.
+        // Long shake restores to the x saved when a shake last started from rest, not to the enemy
+        // record.
         transform.position = new Vector3(tempX, 0f, transform.position.z);
     }
 
     private void StartShake() {
-        // Saved before any stop so a restarted long shake returns to where this call found the
-        // object.
-        tempX = transform.position.x;
+        // Saved only from rest so a long shake returns to the undisplaced position.
+        if (status.GetCurrentStatus() == ShakeState.Idle) {
+            tempX = transform.position.x;
+        }
 
         if (status.GetCurrentStatus() == ShakeState.Shake) {
             // Stopping by string only cancels coroutines started by the same string name, which
@@ -119,7 +121,9 @@ public class ShakeController : MonoBehaviour {
     }
 
     private void StartLongShake() {
-        tempX = transform.position.x;
+        if (status.GetCurrentStatus() == ShakeState.Idle) {
+            tempX = transform.position.x;
+        }
 
         if (status.GetCurrentStatus() == ShakeState.Shake) {
             StopCoroutine("StopLongShakeProc");
