@@ -19,7 +19,7 @@ public class SoundOption : MonoBehaviour {
 		rectGui = new Rect(x, y, w, h);
 
 		//待機
-		if(Toolbox.BootNetwork == null)yield return 0;
+		while(Toolbox.BootNetwork == null)yield return 0;
 
 		this.volume = Toolbox.AudioManager.GetVolumeSe();
 		this.volumeMusic = Toolbox.AudioManager.GetVolumeMusic();
