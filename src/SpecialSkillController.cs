@@ -93,9 +93,9 @@ public class SpecialSkillController : MonoBehaviour {
                 if (ScreenBattle.Instance) {
                     ScreenBattle.Instance.HideTankaKekka();
                 }
-                if (!menchiBean.Enemy.activeSelf)
+                if (menchiBean.Enemy != null && !menchiBean.Enemy.activeSelf)
                     menchiBean.Enemy.SetActive(true);
-                if (!menchiBean.Player.activeSelf)
+                if (menchiBean.Player != null && !menchiBean.Player.activeSelf)
                     menchiBean.Player.SetActive(true);
                 Container.TankaController.SendMessage("TankaFinish");
                 break;
@@ -124,7 +124,7 @@ public class SpecialSkillController : MonoBehaviour {
                 if (ScreenBattle.Instance) {
                     ScreenBattle.Instance.HideTankaKekka();
                 }
-                // Null checks here, unlike the End case, let this path run when menchi objects are
+                // Null checks here, as in the End case, let this path run when menchi objects are
                 // gone.
                 if (menchiBean.Enemy != null && !menchiBean.Enemy.activeSelf)
                     menchiBean.Enemy.SetActive(true);
