@@ -35,10 +35,10 @@ public class SpecialSkillLaserSingle : ASpecialSkillLaser
             Vector2 vecToEnemy2 = new Vector2(vecToEnemy.x, vecToEnemy.z);
 
             // With a unit direction the magnitude of the 2D cross product is the sideways distance
-            // to the beam line. Enemies behind the holder also pass this test, because the line
-            // runs both ways.
+            // to the beam line. Enemies behind the holder would also pass this test, because the line
+            // runs both ways, so the dot product keeps only those ahead.
             float CrossZ = this.CrossProduct2D(vecToEnemy2, monMoveDirection2);
-            if (Mathf.Abs(CrossZ) <= LaserWidth)
+            if (Mathf.Abs(CrossZ) <= LaserWidth && Vector2.Dot(vecToEnemy2, monMoveDirection2) >= 0f)
             {
                 this.SendDamageToEnemy(item);
             }
