@@ -77,6 +77,7 @@ public class SpriteStudioAnimTracer : MonoBehaviour {
                 full_message += " > "+part_no+": "+part.Name+"\n";
             }
         }
+        Debug.Log(full_message);
     }
 
     //--------------------------------------------------
@@ -99,6 +100,7 @@ public class SpriteStudioAnimTracer : MonoBehaviour {
                 full_message += " > ["+userinfo_id+"]  "+info_text+"\n";
             }
         }
+        Debug.Log(full_message);
     }
 
     //--------------------------------------------------
