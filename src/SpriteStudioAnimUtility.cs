@@ -178,22 +178,20 @@ public class SpriteStudioAnimUtility {
             sspart._mgr.mChangeMaterialList = new Dictionary<string, Material>();
         }
         Material newMat;
-        // An existing entry under the renderer material's name is reused, so its texture is
-        // overwritten, which changes every part already using it.
-        if (sspart._mgr.mChangeMaterialList.ContainsKey(sspart._mgr.renderer.material.name)) {
-            sspart._mgr.mChangeMaterialList.TryGetValue(sspart._mgr.renderer.material.name, out newMat);
-        } else {
-            newMat = new Material(sspart._mgr.renderer.material);
+        // The copy is made from the part's own material and kept per shader and texture, so
+        // parts sharing both reuse one material and other parts keep their own texture.
+        Material srcMat = sspart.GetMaterial();
+        if (srcMat == null) {
+            srcMat = sspart._mgr.renderer.material;
         }
-        newMat.mainTexture = texData;
-        // A copy has the same name as its source, so a material is added and applied only once;
-        // later calls only change its texture.
-        bool isError    = sspart._mgr.mChangeMaterialList.ContainsKey(newMat.name);
-        if (!isError) {
-            sspart._mgr.mChangeMaterialList.Add(newMat.name, newMat);
-            sspart.ChangeMaterial(newMat);
+        string matKey = srcMat.shader.name + "_" + texData.GetInstanceID();
+        if (!sspart._mgr.mChangeMaterialList.TryGetValue(matKey, out newMat) || newMat == null) {
+            newMat = new Material(srcMat);
+            newMat.mainTexture = texData;
+            sspart._mgr.mChangeMaterialList[matKey] = newMat;
         }
-        // Size and UVs are updated even when the material was not applied again.
+        sspart.ChangeMaterial(newMat);
+        // Size and UVs are updated after the material is applied.
         sspart.SetImageSize(texData.width, texData.height);
         sspart._res.CalcUVs(0, 0, 0, 0, false, 0, 0);
         return newMat;
