@@ -299,8 +299,8 @@ public class SsSpritePlayerBase {
         {
             SsPart parts = mSprite.GetPart(partsName);
             if(parts != null){
-                // Passes flg straight through as the hide setting.
-                parts.SetPartsFixedHide(flg);
+                // Passes the inverse of flg as the hide setting.
+                parts.SetPartsFixedHide(!flg);
             }
         }
     }
