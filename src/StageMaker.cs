@@ -37,8 +37,8 @@ public class StageMaker : MonoBehaviour
 	static StageMaker instance = null;
 	
 	/// <summary>
-	/// A second StageMaker destroys only this component, yet Init still runs, so stage building and
-	/// map loading happen again for the duplicate.
+	/// A second StageMaker destroys only this component and returns before Init, so stage building
+	/// and map loading are not repeated for the duplicate.
 	/// </summary>
 	void Awake()
 	{
@@ -46,6 +46,7 @@ public class StageMaker : MonoBehaviour
 			instance = this;
 		}else{
 			Destroy( this );
+			return;
 		}
 		
 		Init();
