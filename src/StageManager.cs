@@ -41,10 +41,10 @@ public class StageManager {
     /// <summary>
     /// First pass: each boss area starts Red and each middle-boss area Yellow. Second pass: boss
     /// areas get colours from colorList by how many areas remain. The first boss area at index i
-    /// uses index size-i-1, and each later boss entry moves one step lower. For example, with 5
+    /// uses index size-i-1, and each later boss area moves one step lower. For example, with 5
     /// areas and bosses in areas 3 and 4, area 3 gets colorList[1] Green and area 4 gets
     /// colorList[0] Yellow. An index outside 0 to 3 throws. The counter steps down once per boss
-    /// entry, not once per area.
+    /// area, not once per entry.
     /// </summary>
     private void InitColorDict() {
         // ボスエリア、中ボスエリアを抜き出し、赤と黄色を設定する
@@ -83,6 +83,7 @@ public class StageManager {
                         colorListCount--;
                         bossHpColorDict[i] = colorList[colorListCount];
                     }
+                    break;
                 }
             }
         }
