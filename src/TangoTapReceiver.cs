@@ -67,10 +67,9 @@ public class TangoTapReceiver : MonoBehaviour
 			BattleAudioManager.Play(BattleAudioManager.BattleSE.TankaFailure);
 		}
 
-		// This runs even after a failed tap, so a wrong tap on the last word also sends the
-		// success messages; with total 3 and a failure on tap 3, both failure and success are
-		// signalled.
-		if (this.IsFinished())
+		// This runs only when the tap was not a failure, so a wrong tap on the last word sends
+		// only the failure messages.
+		if (!this.tapFlag && this.IsFinished())
 		{
 			this.tapFlag = true;
 			Container.TankaController.SendMessage("ChangeStateToTankaSuccess");
