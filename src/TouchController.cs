@@ -174,7 +174,9 @@ public class TouchController : MonoBehaviour {
 		}
 		
 		// タッチを取得
-		touch = Input.GetTouch(0);
+		if (Input.touchCount > 0) {
+			touch = Input.GetTouch(0);
+		}
 		
 		// タッチ操作前の状態
 		switch (curSts) {
@@ -397,8 +399,7 @@ public class TouchController : MonoBehaviour {
 			break;
 		// タッチ中止時
 		case TouchState.Out:
-			// Out is left only inside Delay, after one frame, so Update can start Delay again on
-			// that frame unless the state changes first.
+			// Out is left only inside Delay, which moves the state to Hold before waiting a frame.
 			StartCoroutine(Delay(player));
 			break;
 		}
@@ -412,6 +413,7 @@ public class TouchController : MonoBehaviour {
 			// スキルチェンジ アイコン非表示
 			ScreenBattle.Instance.HideFriendlyFireSkillIcons();
 		}
+		status.ChangeStatus(TouchState.Hold);
 		// One frame passes before the camera switch and the launch.
 		yield return 0;	
 	
