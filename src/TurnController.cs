@@ -778,8 +778,8 @@ public class TurnController : MonoBehaviour {
 		if(HpManager.GetInstance().IsDead())
 		{
 			// When the team is dead during a boss escape, the escape plays to the end first, and
-			// then the wipe-out runs. That escape coroutine sets TurnWait at its end, before
-			// Annihilation starts.
+			// then the wipe-out runs. The escape effect does not set TurnWait while the team is
+			// dead.
 			if(isBossRun)
 			{	
 				//逃走中なので先に逃走演出終わるまで待機
@@ -895,7 +895,10 @@ public class TurnController : MonoBehaviour {
 			yield return 0;
 		}
 
-		turnStatus.ChangeStatus(TurnState.TurnWait);
+		if(HpManager.GetInstance().IsDead() == false)
+		{
+			turnStatus.ChangeStatus(TurnState.TurnWait);
+		}
 	}
 
 	void ChangeStateToWaitMenchi()
@@ -948,15 +951,16 @@ public class TurnController : MonoBehaviour {
 
 	IEnumerator CheckAllStop(float wait)
 	{
-		// This loop exits only when the state leaves WaitPlayerStop. DoTurnWait itself does not
-		// change the state, so once everyone stops it can run again on each later tick until
-		// TurnProc sets a new state. Any change here must keep that loop from firing it twice.
+		// This loop exits when the state leaves WaitPlayerStop, or once DoTurnWait has run.
+		// DoTurnWait itself does not change the state, so the loop stops after calling it once.
+		// Any change here must keep that loop from firing it twice.
 		while(turnStatus.GetCurrentStatus() == TurnState.WaitPlayerStop)
 		{
 			yield return new WaitForSeconds(wait);
 			if(IsPlayerAllStop())
 			{
 				DoTurnWait();
+				break;
 			}
 
 			logger.Log("移動中キャラの監視中");
