@@ -4,8 +4,8 @@ namespace User
 	{
 		public UserDeck ()
 		{
-			Deck[] deckList = new Deck[6];
-			// Builds slots 0 to 5 from DeckId.Deck1 onward, indexed by the deck's own number.
+			Deck[] deckList = new Deck[5];
+			// Builds slots 0 to 4 from DeckId.Deck1 onward, indexed by deckId-1 as the server's list is.
 			for (DeckId deckId=DeckId.Deck1; (int)deckId<6; deckId++) {
 				Deck deck = new Deck ();
 				deck.DeckId = deckId;
@@ -19,7 +19,7 @@ namespace User
 					deck.SlotId2 = 0;
 					deck.SlotId3 = 0;
 				}
-				deckList [(int)deckId] = deck;
+				deckList [(int)deckId - 1] = deck;
 			}
 
 			DeckList = deckList;
@@ -40,7 +40,7 @@ namespace User
 		}
 		
 		/// <summary>
-		/// Indexes by deckId-1, which is not the index the constructor used to store the decks.
+		/// Indexes by deckId-1, the same index the constructor and the server's list use for the decks.
 		/// </summary>
 		public void set (DeckId deckId, int slotId_1, int slotId_2, int slotId_3)
 		{
