@@ -250,8 +250,10 @@ public class WarpController
     private int     GetNextPointId(int currentId)
     {
         int destId  = WARP_POINT_ID_NONE;
+        int tries   = 0;
         // Reads entries in order, skips any equal to currentId, and wraps after 128. Example: with
-        // entries 2,0,1 and currentId 2 it returns 0 and moves the counter forward by two.
+        // entries 2,0,1 and currentId 2 it returns 0 and moves the counter forward by two. After
+        // 128 reads all equal to currentId (a single point) it returns currentId itself.
         do
         {
             // 配列から取る
@@ -266,7 +268,7 @@ public class WarpController
             }
         }
         // 現在と同じポイントでないことをチェック
-        while(destId == currentId);
+        while(destId == currentId && ++tries < NEXT_POINT_ARRAY_SIZE);
         // Marks the arrival point so that standing on it does not trigger another warp.
         lastExitId  = destId;
 
