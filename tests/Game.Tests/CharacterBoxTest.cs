@@ -272,4 +272,17 @@ public class CharacterBoxTest
 		Assert.Equal(1, Data.UserStatus.PartsItemList[1].Num);
 		session.Refused("partsevolve/parts_evolve", "parts_id", PartsId.ID1.ToString());
 	}
+
+	[Fact]
+	public void ACharacterIsLockedFromItsDetailPanelAfterACatalogDetail()
+	{
+		using (var run = new GameRun())
+		{
+			// A catalog detail first, then the box's: the lock icon is there to tap.
+			Assert.Equal(0, run.Start(Taps("characterList_1/ListBoard", "slotId_10", "ScreenCollider1", "600,100:0.5", "BackButton", "600,100:0.5",
+				"characterList_2/ListBoard", "slotId_4", "lockIconOff", "ScreenCollider1")));
+
+			Assert.True((bool)run.Ask(() => Data.UserCharacter.getSlotId(4).IsLock));
+		}
+	}
 }
