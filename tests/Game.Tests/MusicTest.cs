@@ -28,4 +28,14 @@ public class MusicTest
 			Assert.Equal("Bgm02", run.Ask(() => { GameRun.Frames(60); return Playing(); }));
 		}
 	}
+
+	[Fact]
+	public void MusicTurnedOffAndOnInTheDebugMenuPlaysAgain()
+	{
+		using (var run = new GameRun())
+		{
+			Assert.Equal(0, run.Start(GameRun.FromHome(300, null, "10,1130:1", "Option", "EnableAudio", "600,100:0.5", "EnableAudio")));
+			Assert.Equal("Bgm02", run.Ask(() => { GameRun.Frames(60); return Playing(); }));
+		}
+	}
 }
