@@ -96,4 +96,15 @@ public class GachaShopTest
 			Assert.Equal(0, run.Ask(() => Data.UserStatus.GetOrbNum()));
 		}
 	}
+
+	[Fact]
+	public void TheShopsBackButtonLeadsHomeAfterTheStaminaWindowIsCancelled()
+	{
+		using (var run = new GameRun())
+		{
+			// The stamina row's window, cancelled (its first button), gives the back button its way home again.
+			run.Start(GameRun.FromHome(300, null, "HomeBtnShop", "ShopTopList_2/ListBoard", "button1", "600,100:0.5", "BackButton", "600,100:1"));
+			Assert.Equal("ScreenHome", run.Ask(() => Toolbox.UIManager.ScreenName));
+		}
+	}
 }
