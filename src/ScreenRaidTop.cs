@@ -469,8 +469,12 @@ public class ScreenRaidTop : ScreenControllerBase
                 return;
             }
 
-            // This indexes the dictionary directly with no ContainsKey check. If the RaidTop parts
-            // root was not registered, it throws inside the load callback instead of returning.
+            // The screen may have been left before the load finished; its parts are gone then and
+            // nothing is applied.
+            if (!PartsRootDictionary.ContainsKey(textParent))
+            {
+                return;
+            }
             GarbezaUIParts part = PartsRootDictionary[textParent].GetUIParts("eventBanner");
             if (part == null)
             {
