@@ -1213,6 +1213,12 @@ public class ScreenEventQuestList : ScreenControllerBase
                 return;
             }
 
+            // The screen may have been left before the load finished; its parts are gone then.
+            if ( !PartsRootDictionary.ContainsKey(prefabKey) )
+            {
+                return;
+            }
+
             var parts = PartsRootDictionary[prefabKey].GetUIParts("banner");
             if ( parts == null )
             {
