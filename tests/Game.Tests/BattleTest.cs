@@ -222,4 +222,28 @@ public class BattleTest
 			Assert.Equal(new[] { 0, 1, got[3] }, got.Take(3));
 		}
 	}
+
+	/// <summary>A pull whose finger the device loses before it is let go (the touch cancelled, then gone, no Ended seen): the
+	/// shot still fires from the pull, with no exception on the way (TouchController's Out state).</summary>
+	[Fact]
+	public void AShotFiresWhenThePullsFingerIsLost()
+	{
+		using (var run = new GameRun())
+		{
+			Assert.Equal(0, run.Start(Battle(400)));
+			Assert.Equal("0 True", run.Ask(() =>
+			{
+				int logged = Exceptions();
+				float[] before = FirstCharacter();
+				Vector2 from = new Vector2(320, 800), to = new Vector2(320, 600);
+				EngineHost.FeedTouch(TouchPhase.Began, from);
+				Frames(1);
+				for (int i = 0; i <= 5; i++) { EngineHost.FeedTouch(TouchPhase.Moved, from + (to - from) * (i / 5f)); Frames(1); }
+				EngineHost.FeedTouch(TouchPhase.Canceled, to);
+				Frames(6);
+				float[] after = FirstCharacter();
+				return (Exceptions() - logged) + " " + (Math.Abs(after[0] - before[0]) + Math.Abs(after[1] - before[1]) > 0.3f);
+			}));
+		}
+	}
 }
