@@ -339,6 +339,13 @@ public class ScreenGacha : ScreenControllerBase
 				return;
 			}
 
+			// The screen may have been left before the load finished; its parts are gone then and
+			// nothing is applied.
+			if (!PartsRootDictionary.ContainsKey(prefabName))
+			{
+				return;
+			}
+
 			GarbezaUIParts targetParts = PartsRootDictionary[prefabName].GetUIParts("banner");
 			if (targetParts == null)
 			{
