@@ -432,9 +432,9 @@ public class NetworkMultiPlayManager : MonoBehaviour {
 				Vector3 enemyScale = enemy.transform.localScale;
 				Vector3 headScale = head.transform.localScale;
 				Vector3 debugScale = Toolbox.DebugManager.BattleCharacterScale;
-				// This uses the head scale set just above, so the head scale is applied twice:
-				// body 2 and head 1.5 give 0.75 first, then 1/2*(1.5*0.75) = 0.5625.
-				temp = 1.0f / md.BodyScale * (md.HeadScale * headScale.x);
+				// Keeps the head scale set just above, so HeadScale and the inverse BodyScale apply
+				// once: body 2 and head 1.5 stay at 0.75.
+				temp = headScale.x;
 				enemy.transform.localScale = new Vector3(enemyScale.x * debugScale.x, enemyScale.y * debugScale.y, enemyScale.z * debugScale.z);
 				head.transform.localScale = new Vector3(temp, temp, temp);
 
