@@ -112,7 +112,7 @@ public class EnemyMaker : MonoBehaviour
 			Vector3 BattleCharacterScale	= Toolbox.DebugManager.BattleCharacterScale;
 			
 			// character battle scale
-			useModelItemHeadScale = 1 / monsterData.BodyScale * (monsterData.HeadScale * tempHeadScale.x);
+			useModelItemHeadScale = tempHeadScale.x;
 			body.transform.localScale = new Vector3(tempBodyScale.x * BattleCharacterScale.x, tempBodyScale.y * BattleCharacterScale.y, tempBodyScale.z * BattleCharacterScale.z);
 			head.transform.localScale = new Vector3(useModelItemHeadScale, useModelItemHeadScale, useModelItemHeadScale);
 			
@@ -201,7 +201,7 @@ public class EnemyMaker : MonoBehaviour
 			Vector3 BattleCharacterScale	= Toolbox.DebugManager.BattleCharacterScale;
 			
 			// character battle scale
-			useModelItemHeadScale = 1 / monsterData.BodyScale * (monsterData.HeadScale * tempHeadScale.x);
+			useModelItemHeadScale = tempHeadScale.x;
 			body.transform.localScale = new Vector3(tempBodyScale.x * BattleCharacterScale.x, tempBodyScale.y * BattleCharacterScale.y, tempBodyScale.z * BattleCharacterScale.z);
 			head.transform.localScale = new Vector3(useModelItemHeadScale, useModelItemHeadScale, useModelItemHeadScale);
 			
