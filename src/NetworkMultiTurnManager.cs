@@ -92,7 +92,7 @@ public class NetworkMultiTurnManager : ATurnManagerBase {
 	/// </summary>
 	public override GameObject GetAttackPlayer() {
 		List<CharacterModelBean> playerModelBeanList = UserModelManager.GetInstance().GetPlayerModelList();
-		CharacterModelBean model = playerModelBeanList[GetCurrentCharacterIndex()];
+		CharacterModelBean model = playerModelBeanList[GetCurrentPlayerIndex()];
 		return model.Body;
 	}
 
