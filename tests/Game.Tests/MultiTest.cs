@@ -321,6 +321,42 @@ public class MultiTest : IDisposable
 		Assert.True(guest.Tap(Room));
 		GuestSearchesAgain();
 	}
+
+	[Fact]
+	public void AnAdditionalAttackHitsTheEnemiesWithTheCoopAttackersAttack()
+	{
+		HostRecruits();
+		GuestSearches();
+		GuestJoins();
+		HostStarts();
+
+		// Enemies that outlast the shots; a shot by each player, to the third turn: the host's second character's.
+		foreach (Player player in new[] { host, guest })
+			player.Ask(() =>
+			{
+				foreach (EnemyModelBean enemy in MonsterModelManager.GetInstance().GetEnemyModelDictionary().Values) enemy.MonsterData.CurrentHp = 100000;
+				return null;
+			});
+		host.Pull(320, 800, 320, 600, guest);
+		Assert.True(Until(() => guest.Turn == "SyncTouchData mine", host, guest), "the guest's turn: " + host.Turn + " | " + guest.Turn);
+		guest.Pull(320, 800, 320, 600, host);
+		// The enemies attack first.
+		Assert.True(Until(() => host.Turn == "SyncTouchData mine", host, guest) || Until(() => host.Turn == "SyncTouchData mine", host, guest),
+			"the host's second turn: " + host.Turn + " | " + guest.Turn);
+
+		// An additional attack of 50 on each player, as a character's skill of that kind gives it (PlayerControllerBase): at the end
+		// of the turn each enemy takes half the attack of the character whose turn it is.
+		foreach (Player player in new[] { host, guest })
+			player.Ask(() => { GlobalStatusManager.Instance.Add(new GlobalStatus(GlobalStatusType.AdditionalAttack, 50, 3)); return null; });
+		string expected = (string)host.Ask(() => ":" + (int)(50 / 100f * NetworkMultiTurnManager.GetInstance().GetAttackPlayerData().Attack));
+		host.Pull(320, 800, 320, 600, guest);
+		// The additional attack takes its 5 s before the turn goes on.
+		Assert.True(Until(() => guest.Turn == "SyncTouchData mine", host, guest) || Until(() => guest.Turn == "SyncTouchData mine", host, guest),
+			"the guest's second turn: " + host.Turn + " | " + guest.Turn);
+		string[] log = ((string)host.Ask(() => GameRun.Player.Printed.ToString())).Split('\n');
+		Assert.Contains(log, line => line.StartsWith("Zako0:"));
+		Assert.All(log.Where(line => line.StartsWith("Zako")), line => Assert.EndsWith(expected, line.TrimEnd('\r')));
+	}
 }
 
 /// <summary>The seats of a co-op room: four characters, whoever of the players is short of one plays a second (slot 2).</summary>
