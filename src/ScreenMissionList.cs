@@ -711,7 +711,7 @@ public class ScreenMissionList : ScreenControllerBase
 
 			scrollBar.transform.localPosition = new Vector3(308, 320, 0);
 			
-			scrollBar.SetBarSize(Mathf.FloorToInt(scrollBarSize), (int)0);
+			scrollBar.SetBarSize(Mathf.FloorToInt(scrollBarSize), 0);
 
 			this.slideManager.scrollRate = ((float pos )=>{
 				// scrollRange is assigned after this lambda is created but before any scroll

@@ -113,7 +113,7 @@ public class ScreenRaidHelpList : ScreenControllerBase
 
 				foreach (KeyValuePair<string, GameObject> objList in garbezaSceneConfig.objLists) {
 
-					Transform partsRootTransform = GarbezaUIUtility.FindChildRecursively( objList.Value.transform, (string)"PartsRoot");
+					Transform partsRootTransform = GarbezaUIUtility.FindChildRecursively( objList.Value.transform, "PartsRoot");
 					if( partsRootTransform != null)
 					{
 						MirabexUIPartsRootManager component = partsRootTransform.GetComponent<MirabexUIPartsRootManager>();

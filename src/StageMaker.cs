@@ -334,7 +334,7 @@ public class StageMaker : MonoBehaviour
 		testAreaEnemyList1.Add(testStageEnemyBean1);
 		// Test data only: builds a fixed two-area stage, with the second area holding a boss,
 		// without reading DataConverter.
-		AreaBean testAreaBean = new AreaBean((int)2,(int)99,testAreaEnemyList1);
+		AreaBean testAreaBean = new AreaBean(2,99,testAreaEnemyList1);
 		
 		
 		////////// 第２エリアの敵
@@ -348,7 +348,7 @@ public class StageMaker : MonoBehaviour
 		StageEnemyBean testStageEnemyBean2 = new StageEnemyBean(testEnemyInfo2, new Vector3(0, 0, -1.7f), Vector3.zero);
 		List<StageEnemyBean> testAreaEnemyList2 = new List<StageEnemyBean>();
 		testAreaEnemyList2.Add(testStageEnemyBean2);
-		AreaBean testAreaBean2 = new AreaBean((int)2,(int)70,testAreaEnemyList2);
+		AreaBean testAreaBean2 = new AreaBean(2,70,testAreaEnemyList2);
 		
 		
 		////////// ステージ情報 
@@ -392,7 +392,7 @@ public class StageMaker : MonoBehaviour
 				testAreaEnemyList1.Add(testStageEnemyBean1);
 			}
 		}
-		AreaBean testAreaBean = new AreaBean((int)1,99,testAreaEnemyList1);
+		AreaBean testAreaBean = new AreaBean(1,99,testAreaEnemyList1);
 
 
 		////////// 第２エリアの敵
@@ -403,7 +403,7 @@ public class StageMaker : MonoBehaviour
 		testAreaEnemyList2.Add(testStageRightEnemyBean);
 		testAreaEnemyList2.Add(testStageEnemyBean2);
 		testAreaEnemyList2.Add(testStageLeftEnemyBean);
-		AreaBean testAreaBean2 = new AreaBean((int)2,70,testAreaEnemyList2);
+		AreaBean testAreaBean2 = new AreaBean(2,70,testAreaEnemyList2);
 		
 
 		
@@ -419,7 +419,7 @@ public class StageMaker : MonoBehaviour
 		testAreaEnemyList3.Add(testStageEnemyBean13);
 		testAreaEnemyList3.Add(testStageEnemyBean14);
 		testAreaEnemyList3.Add(testStageEnemyBean5);
-		AreaBean testAreaBean3 = new AreaBean((int)3,80,testAreaEnemyList3);
+		AreaBean testAreaBean3 = new AreaBean(3,80,testAreaEnemyList3);
 		
 
 		////////// ステージ情報 
