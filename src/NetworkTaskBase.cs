@@ -383,8 +383,7 @@ public class NetworkTaskBase
 			if (dic_statusHeader.Contains(key) && (dic_statusHeader[key] != null))
 			{
 				var dic_errorInfo = (System.Collections.IDictionary)dic_statusHeader[key];
-				string message = (string)dic_errorInfo["message"];
-				return message;
+				return (string)dic_errorInfo["message"];
 			}
 		}
 
@@ -504,8 +503,7 @@ public class NetworkTaskBase
 		string key = PlayerPreference.AuthKey;
 		BlowFishCS.BlowFish algorithm = new BlowFishCS.BlowFish(key);
 		byte[] encryptedStringBytes = algorithm.Encrypt_ECB(System.Text.Encoding.UTF8.GetBytes(plain));
-		string baseString = System.Convert.ToBase64String(encryptedStringBytes);
-		return baseString;
+		return System.Convert.ToBase64String(encryptedStringBytes);
 	}
 
 	private string ByteToHex(byte[] bytes) {
@@ -518,13 +516,11 @@ public class NetworkTaskBase
 
     public static string GetCountryCode()
 	{
-		string countryCode = "japan";
-		return countryCode;
+		return "japan";
 	}
 
 	public static string GetPlatformCode() {
-		string platformCode = "Android";
-		return platformCode;
+		return "Android";
 	}
 
 	private string ErrorDialogCode(ErrorDrawCode errorType, string httpCode = "0") {

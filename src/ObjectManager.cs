@@ -54,8 +54,7 @@ public class ObjectManager : MonoBehaviour {
 	/// </summary>
 	public GameObject LoadAndTextureChange(string objName, string headColorTexture)
 	{
-		GameObject	p = (GameObject)Instance.CreateObject(objName);
-		return p;
+		return (GameObject)Instance.CreateObject(objName);
 	}
 
 	public GameObject MapLoad(string mapName){

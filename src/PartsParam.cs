@@ -82,19 +82,16 @@ public class PartsParamUnit
 		int picidint = GetPicIdInt();
 
 		// Two-digit zero padding, so 1 becomes "01" and 14 stays "14".
-		string picid = picidint.ToString("00");
-		return picid;
+		return picidint.ToString("00");
 	}
 
 	public PartsId GetEvolvePartsId()
 	{
-		PartsId id = this.EvolvePartsId;
-		return id;
+		return this.EvolvePartsId;
 	}
 
 	public int GetEvolvePartsNum()
 	{
-		int num = this.EvolvePartsNum;
-		return num;
+		return this.EvolvePartsNum;
 	}
 }

@@ -165,8 +165,7 @@ public class ResourceTable {
 		// Takes the first 7 characters of the name, so a name shorter than 7 throws.
 		string _weaponName = weaponObject.name.Substring(0, 7);
 		// For index 0 this gives "<prefix>_l/<prefix>_l_a", a child path under the left part.
-		string _cestaWeaponName = _weaponName + weaponCestaSeparateNameLR[index] + "/" + _weaponName + weaponCestaSeparateNameAB[index];
-		return _cestaWeaponName;
+		return _weaponName + weaponCestaSeparateNameLR[index] + "/" + _weaponName + weaponCestaSeparateNameAB[index];
 	}
 	
 	/// <summary>

@@ -60,8 +60,7 @@ public class SaveLoadManager : MonoBehaviour, IManager {
 				streamReader.Close();
 				
 				string decryptedJson = Toolbox.CryptManager.DecryptAES256(readObj);
-				LocalSave obj = JsonReader.Deserialize<LocalSave>(decryptedJson);
-				return obj;
+				return JsonReader.Deserialize<LocalSave>(decryptedJson);
 			}
 		}
 		catch(FileNotFoundException)

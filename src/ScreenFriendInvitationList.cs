@@ -584,8 +584,7 @@ public class ScreenFriendInvitationList : ScreenControllerBase
 
             // The address is read before RemoveAt, because the address manager deletes the entry
             // by address, not by index.
-            string pttt = inviteAddressList[num];
-            FriendInvitationMessage.DeleteIndex(pttt);
+            FriendInvitationMessage.DeleteIndex(inviteAddressList[num]);
             // Names and addresses are removed at the same index to keep the two lists paired.
             inviteNameList.RemoveAt(num);
             inviteAddressList.RemoveAt(num);       

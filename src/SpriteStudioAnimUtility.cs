@@ -27,8 +27,7 @@ public class SpriteStudioAnimUtility {
         // The prefab is given as the template, so the SsSprite is expected to come from it;
         // GetComponent returns null if it is absent.
         GameObject obj = GarbezaUIUtility.CreateGameObject(name, parent, animPrefab);
-        SsSprite ss = obj.GetComponent<SsSprite>();
-        return ss;
+        return obj.GetComponent<SsSprite>();
     }
 
     //--------------------------------------------------

@@ -524,8 +524,7 @@ public class TestScreen4 : ScreenControllerBase
 	
 	object GetButtonParam()
 	{
-		System.DateTime param = System.DateTime.Now;
-		return param;
+		return System.DateTime.Now;
 	}
 	
 		/// <summary>
