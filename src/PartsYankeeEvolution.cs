@@ -339,12 +339,12 @@ public class PartsYankeeEvolution : MonoBehaviour {
 	/// </summary>
 	private IEnumerator SendComposeData(System.Action callback)
 	{
-		int source_slot_id = (int)Mirabex.Data.UserStatus.SelectedIconSlotId;
-		int material_slot_id_1 = (int)Mirabex.Data.UserStatus.SelectedComposeMaterialSlotId[0];
-		int material_slot_id_2 = (int)Mirabex.Data.UserStatus.SelectedComposeMaterialSlotId[1];
-		int material_slot_id_3 = (int)Mirabex.Data.UserStatus.SelectedComposeMaterialSlotId[2];
-		int material_slot_id_4 = (int)Mirabex.Data.UserStatus.SelectedComposeMaterialSlotId[3];
-		int material_slot_id_5 = (int)Mirabex.Data.UserStatus.SelectedComposeMaterialSlotId[4];
+		int source_slot_id = Mirabex.Data.UserStatus.SelectedIconSlotId;
+		int material_slot_id_1 = Mirabex.Data.UserStatus.SelectedComposeMaterialSlotId[0];
+		int material_slot_id_2 = Mirabex.Data.UserStatus.SelectedComposeMaterialSlotId[1];
+		int material_slot_id_3 = Mirabex.Data.UserStatus.SelectedComposeMaterialSlotId[2];
+		int material_slot_id_4 = Mirabex.Data.UserStatus.SelectedComposeMaterialSlotId[3];
+		int material_slot_id_5 = Mirabex.Data.UserStatus.SelectedComposeMaterialSlotId[4];
 
 		Toolbox.NetworkManager.Setup(NetworkManager.Type.StrongCompose);
 

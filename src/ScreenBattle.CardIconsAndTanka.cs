@@ -112,8 +112,8 @@ public partial class ScreenBattle : ScreenControllerBase
 		// Switches the icon from the one-shot grow (frames 56 to 174) into an endless blink
 		// between frames 87 and 174. PlayCount 0 loops, and clearing AnimationFinished stops this
 		// callback from firing again.
-		sprite._startAnimeFrame = (int)Mathf.CeilToInt(startFrame);
-		sprite._endAnimeFrame = (int)Mathf.CeilToInt(endFrame);
+		sprite._startAnimeFrame = Mathf.CeilToInt(startFrame);
+		sprite._endAnimeFrame = Mathf.CeilToInt(endFrame);
 		sprite._animeFrame = startFrame; // 開始フレーム
 		sprite.AnimationFinished = null;
 		sprite.PlayCount = playCount; // ループアニメーション
@@ -159,8 +159,8 @@ public partial class ScreenBattle : ScreenControllerBase
 
 		// Switches the icon from the one-shot Lambent grow (frames 0 to 50) into a loop over
 		// frames 6 to 50, so the opening frames 0 to 5 play only once.
-		sprite._startAnimeFrame = (int)Mathf.CeilToInt(startFrame);
-		sprite._endAnimeFrame = (int)Mathf.CeilToInt(endFrame);
+		sprite._startAnimeFrame = Mathf.CeilToInt(startFrame);
+		sprite._endAnimeFrame = Mathf.CeilToInt(endFrame);
 		sprite._animeFrame = startFrame; // 開始フレーム
 		sprite.AnimationFinished = null;
 		sprite.PlayCount = playCount; // ループアニメーション

@@ -92,8 +92,8 @@ public partial class ScreenBattle : ScreenControllerBase
        // as opposed to the 1 used for single plays.
        int loop				= 0;
 
-        sprite._startAnimeFrame		= (int)Mathf.CeilToInt( startFrame );
-        sprite._endAnimeFrame		= (int)Mathf.CeilToInt( endFrame );
+        sprite._startAnimeFrame		= Mathf.CeilToInt( startFrame );
+        sprite._endAnimeFrame		= Mathf.CeilToInt( endFrame );
         sprite._animeFrame			= startFrame;
         // Clearing the callback stops the chain here, so the loop does not restart itself on every
         // pass.

@@ -457,8 +457,8 @@ public class ScreenComposeConfirm : ScreenControllerBase {
 		ChangeCardIconGraphic(icon_root, "iconBase", chara);
 
 		//次回レベルまでの経験値を計算
-		var nextExpParam = Static.CharacterLevelupExpParam.GetParam(chara_param.RarityId, (int)chara.Level);
-		int currentExp = (int)chara.Exp;
+		var nextExpParam = Static.CharacterLevelupExpParam.GetParam(chara_param.RarityId, chara.Level);
+		int currentExp = chara.Exp;
 		int nextExp = nextExpParam.NextExp;
 
 		int max_level = Static.GetMaxLevel(chara_param.RarityId);

@@ -397,7 +397,7 @@ public class ScreenHelperList : ScreenControllerBase{
 		
 			// Entry names carry a 1-based number, so "HelperList_3" maps to helperList[2]; a name
 			// without a number would index out of range.
-			HelperUserInfo item = (HelperUserInfo)helperList[i-1];
+			HelperUserInfo item = helperList[i-1];
 			
 			Mirabex.Data.UserStatus.SelectHelper = item;
 			Toolbox.UIManager.SetNextScreen("ScreenQuestDeck", DestroyUIPrefabInstance, null, true, true);
@@ -420,7 +420,7 @@ public class ScreenHelperList : ScreenControllerBase{
 			
 			if (Parent != null) {
 				int i = Parent.GetName().ExtractNameToInt();
-				HelperUserInfo item = (HelperUserInfo)helperList[i-1];
+				HelperUserInfo item = helperList[i-1];
 				
 				if (item != null) {
 					//ボタンを押せないようにして押す

@@ -534,7 +534,7 @@ public class ScreenMultiSearchList : ScreenControllerBase
 					// event tables rather than the normal ones.
 					if (0.5 < server.EventFlag)
 					{
-						QuestId id = (QuestId) ((int) server.QuestNum);
+						QuestId id = (QuestId) server.QuestNum;
 						QuestParamUnit paramUnit = Static.EventQuestParam.getQuestParam(id);
 						ChapterId cid = paramUnit.ChapterId;
 						chapterName = Static.EventQuestChapterParam.getChapterParam( (int) cid ).ChapterName;
@@ -542,7 +542,7 @@ public class ScreenMultiSearchList : ScreenControllerBase
 					}
 					else
 					{
-						QuestId id = (QuestId) ((int) server.QuestNum);
+						QuestId id = (QuestId) server.QuestNum;
 						QuestParamUnit paramUnit = Static.QuestParam.getQuestParam(id);
 						ChapterId cid = paramUnit.ChapterId;
 						chapterName = Static.QuestChapterParam.getChapterParam( (int) cid ).ChapterName;

@@ -339,7 +339,7 @@ public class ScreenNtMultiRecruitList : ScreenControllerBase
             if (PartsRootDictionary.ContainsKey(PrefabName))
             {
                 // Rows step down from y = 220 by 125 each, so slot 4 sits at 220 - 375 = -155.
-                PartsRootDictionary[PrefabName].transform.localPosition = (Vector2)new Vector2(0.0f, LIST_START_POSITION - LIST_OFFSET * (i - 1));
+                PartsRootDictionary[PrefabName].transform.localPosition = new Vector2(0.0f, LIST_START_POSITION - LIST_OFFSET * (i - 1));
                 GarbezaUICommonButton Button = PartsRootDictionary[PrefabName].GetButtonComponent("ListBoard");
                 if (Button != null)
                 {
@@ -717,7 +717,7 @@ public class ScreenNtMultiRecruitList : ScreenControllerBase
                 questErrorMesBox.SetMessageBoxMessageFromText(text);
                 questErrorMesBox.SetMessageBoxButtonFromID(ButtonInfoList.ToArray());
                 // This assignment passes the current x and y back unchanged.
-                questErrorMesBox.TransformRoot.transform.localPosition = (Vector2)new Vector2(questErrorMesBox.TransformRoot.transform.localPosition.x, questErrorMesBox.TransformRoot.transform.localPosition.y);
+                questErrorMesBox.TransformRoot.transform.localPosition = new Vector2(questErrorMesBox.TransformRoot.transform.localPosition.x, questErrorMesBox.TransformRoot.transform.localPosition.y);
             }
         }
         else

@@ -280,7 +280,7 @@ public class ScreenQuestDeck : ScreenControllerBase
         {
             // Replaces any earlier delegate, so only this screen's cleanup runs when a global menu
             // button is tapped.
-            gmf.ButtonTappedDelegate = (System.Action)DestroyUIPrefabInstance;
+            gmf.ButtonTappedDelegate = DestroyUIPrefabInstance;
         }
     }
 
@@ -379,7 +379,7 @@ public class ScreenQuestDeck : ScreenControllerBase
     }
 
     public void TappedTopMenuBackButton(GameObject gameObject) {
-        Toolbox.UIManager.SetBackScreen((System.Action)this.DestroyUIPrefabInstance);
+        Toolbox.UIManager.SetBackScreen(this.DestroyUIPrefabInstance);
     }
 
     public void DisableTopMenuBackButton() {

@@ -264,7 +264,7 @@ public class ScreenResult1 : ScreenControllerBase
 					// same key CardGetAnimationFinishCallBack looks up with characterPointer.
 					if( !IconDictionary.ContainsKey( ICON_NAME + iconId ) )
 					{
-						GameObject iconParent	=	((GameObject)PartsRootDictionary[ screenName ].transform.parent.gameObject ).AddChild();
+						GameObject iconParent	=	PartsRootDictionary[ screenName ].transform.parent.gameObject.AddChild();
 						iconParent.name			=	ICON_NAME + iconId;
 					
 						MirabexBundleIconSprite bundleIcon	=	MirabexBundleIconSprite.CreateBundleIconParts( "icon", iconRoot.localPosition, iconRoot.localScale, iconParent );
@@ -301,7 +301,7 @@ public class ScreenResult1 : ScreenControllerBase
 		{
 			if( !IconDictionary.ContainsKey( name ) )
 			{
-				GameObject iconParent	=	((GameObject)PartsRootDictionary[ screenName ].gameObject ).AddChild();
+				GameObject iconParent	=	PartsRootDictionary[ screenName ].gameObject.AddChild();
 				iconParent.name			=	name;
 				
 				MirabexBundleIconSprite bundleIconSprite	=	MirabexBundleIconSprite.CreateBundleIconParts( "icon", pos, scale , iconParent );
@@ -1412,7 +1412,7 @@ public class ScreenResult1 : ScreenControllerBase
 		string screenName		=	PrefabName.Result3.ToString();
 		if( PartsRootDictionary.ContainsKey( screenName ) )
 		{
-			((GameObject)PartsRootDictionary[ screenName ].transform.parent.parent.parent.gameObject ).SetActive( false );
+			PartsRootDictionary[ screenName ].transform.parent.parent.parent.gameObject.SetActive( false );
 		}
 		
 		//	新規カード獲得の演出を作り直す
@@ -1643,7 +1643,7 @@ public class ScreenResult1 : ScreenControllerBase
 				{
 					PartsRootDictionary[ screenName ].SetActive( true );
 					//	カード表示枠の親を非表示にする
-					((GameObject)PartsRootDictionary[ screenName ].transform.parent.parent.parent.gameObject).SetActive( false );
+					PartsRootDictionary[ screenName ].transform.parent.parent.parent.gameObject.SetActive( false );
 				}
 				
 				//	獲得カードのアイコンを表示する
