@@ -1,6 +1,6 @@
 /// <summary>
-/// Ability ids that the bounce checks of a player look for. They are the ids that the network
-/// multiplay controller checks as numbers: 2 keeps gravity barriers off, 151 blocks warps.
+/// Ability ids that the bounce checks of a player look for: 2 keeps gravity barriers off, 151
+/// blocks warps.
 /// </summary>
 public static class AbilityManager
 {

@@ -156,8 +156,8 @@ public class MonsterDataManager
             {
                 NetworkMultiMonsterController controller = entry.Value;
 
-                // State 1 is taken as idle; any other value makes the whole check false at once.
-                if (controller.GetMyState() != 1)
+                // Any state other than Idle makes the whole check false at once.
+                if (controller.GetMyState() != MultiMonsterState.Idle)
                 {
                     return false;
                 }
@@ -169,7 +169,7 @@ public class MonsterDataManager
             {
                 MultiMonsterController controller = entry.Value;
 
-                if (controller.GetMyState() != 1)
+                if (controller.GetMyState() != EnemyState.Idle)
                 {
                     return false;
                 }
@@ -180,7 +180,7 @@ public class MonsterDataManager
             {
                 MonsterController controller = entry.Value;
 
-                if (controller.GetMyState() != 1)
+                if (controller.GetMyState() != EnemyState.Idle)
                 {
                     return false;
                 }

@@ -274,7 +274,7 @@ public class NetworkMultiPlayManager : MonoBehaviour {
 				if(emb.MonsterData is BossData) {//ボスが間違っていたら死
 					NetworkMultiMonsterController mc = MonsterDataManager.GetInstance().GetNtMultiMonsterController(kvp.Key);
 					if(hostDict.BattleCharacters.ContainsKey(kvp.Key) && hostDict.BattleCharacters[kvp.Key].HP > 0) {//ホストのリストに居て死んでいないのに.
-						if(mc.GetMyState() == 8 || mc.GetMyState() == 23) {//死んでいる
+						if(mc.GetMyState() == MultiMonsterState.WaitDead || mc.GetMyState() == MultiMonsterState.EndForceRun) {//死んでいる
 							MonsterModelManager.GetInstance().RemoveEnemyModelBean(kvp.Key);
 							// The dictionary is fetched again after the removal so the later
 							// ContainsKey checks see the boss as missing.

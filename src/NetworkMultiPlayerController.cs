@@ -32,46 +32,46 @@ public class NetworkMultiPlayerController : PlayerControllerBase
 		double delta = GameConst.Delta;
 		int currentStatus = myStatus.GetCurrentStatus ();
 		switch (currentStatus) {
-		case 0:
+		case MultiPlayerState.Begin:
 			/// 滑走開始
 			myStatus.ChangeStatus ((int)States.Race);
 
 			animPlayer.CrossFade (AnimationNamePlayer.Run, 0.1f);
 			break;
-		case 1:
+		case MultiPlayerState.StartRun:
 			/// 滑走中
 			break;
-		case 2:
+		case MultiPlayerState.Run:
 			/// 飛行開始
 			animPlayer.CrossFade (AnimationNamePlayer.Run, 0.1f);
 			break;
-		case 18:
+		case MultiPlayerState.WaitTurn:
 			///ダメージ演出終了/先行フラグ立て
 			animPlayer.CrossFade (AnimationNamePlayer.Idle, 0.3f);
 
             // しゃぼん玉系を齧れていた場合に備えて、一応aura系もクリアする
             HideActiveCircle();
 			break;
-		case 20:
+		case MultiPlayerState.Damage:
 			///ダメージ演出
 			if (!animPlayer.IsPlaying (AnimationNamePlayer.Damage)) {
 				myStatus.ChangeStatus ((int)States.Idle);
 			}
 			break;
-		case 3:
+		case MultiPlayerState.Idle:
 			///溜め待ち
 			animPlayer.CrossFade (AnimationNamePlayer.Idle, 0.3f);
 			break;
-		case 4:
+		case MultiPlayerState.Pull:
 			/// 溜め開始
 			animPlayer.CrossFade (AnimationNamePlayer.Pull, 0.3f);
 			break;
-		case 11:
+		case MultiPlayerState.FriendlyFireReady:
 			myStatus.ChangeStatus ((int)States.RaceReflect);
             // Gravityの効果を受けている可能性も無くはないので、発射時にDownforceをスタートさせる
             downForceController.StartDownForce(downForceSpanFrame);
 			break;
-        case 21:
+        case MultiPlayerState.ItemUseReady:
             /// 攻撃開始（追加攻撃の表示を行う）
             // 追加攻撃アイテムの取込み
             BattleAudioManager.Play(BattleAudioManager.BattleSE.ItemUse);
@@ -100,10 +100,10 @@ public class NetworkMultiPlayerController : PlayerControllerBase
                 bounce.ClearTemporaryCapturedItem();
 			});
 			break;
-        case 22:
+        case MultiPlayerState.ItemUse:
             /// 追加攻撃処理開始ウェイト
             break;
-        case 6:
+        case MultiPlayerState.Move:
 			/// レース攻撃開始
 			animPlayer.CrossFade (AnimationNamePlayer.Attack1, 0.3f);
 
@@ -128,7 +128,7 @@ public class NetworkMultiPlayerController : PlayerControllerBase
                 bool isLiner = false;
                 for (int i = 0; i < myParameter.AbilityIds.Length; i++)
                 {
-                    if (myParameter.AbilityIds[i] == 2)
+                    if (myParameter.AbilityIds[i] == AbilityManager.CONST_ABILITY_GRAVITY_DISABLE)
                     {
                         isLiner = true;
                         break;
@@ -140,7 +140,7 @@ public class NetworkMultiPlayerController : PlayerControllerBase
                     isSwitchedDownForceGravity = true;
                 }
             }
-            else if (!isFireInGravity && !isSwitchedDownForceGravity && myParameter.AbilityId != 2 && gravity)
+            else if (!isFireInGravity && !isSwitchedDownForceGravity && myParameter.AbilityId != AbilityManager.CONST_ABILITY_GRAVITY_DISABLE && gravity)
             { // VSと挙動の合わせ
                 SwitchDownForceGravity();
                 isSwitchedDownForceGravity = true;
@@ -225,7 +225,7 @@ public class NetworkMultiPlayerController : PlayerControllerBase
 				{
 					foreach (var abilityId in myParameter.AbilityIds)
 					{
-						if (abilityId == 151)
+						if (abilityId == AbilityManager.CONST_ABILITY_WARP_DISABLE)
 						{
 							antiWarpBlock = true;
 							ShowAntiWarpEffect();
@@ -235,7 +235,7 @@ public class NetworkMultiPlayerController : PlayerControllerBase
 				}
 				else
 				{
-					if (myParameter.AbilityId == 151)
+					if (myParameter.AbilityId == AbilityManager.CONST_ABILITY_WARP_DISABLE)
 					{
 						antiWarpBlock = true;
 						ShowAntiWarpEffect();
@@ -260,7 +260,7 @@ public class NetworkMultiPlayerController : PlayerControllerBase
 
 			SetPosition (bouncedPos);
 			break;
-		case 15:
+		case MultiPlayerState.FriendlyFireMove:
 			/// 反射滑走
 			animPlayer.CrossFade (AnimationNamePlayer.Run, 0.3f);
 			// 滑走先の座標を取得
@@ -278,7 +278,7 @@ public class NetworkMultiPlayerController : PlayerControllerBase
 				SetPosition (nextPosition1);
 			}
 			break;
-		case 12:
+		case MultiPlayerState.FriendlyFire:
 			animPlayer.CrossFade (AnimationNamePlayer.Run, 0.3f);
 			/// 反射滑走/衝突待ち
 			UnityEngine.Vector3d nextPosition2 = new UnityEngine.Vector3d (transform.position) + new UnityEngine.Vector3d (transform.forward) * speed * delta;
@@ -292,7 +292,7 @@ public class NetworkMultiPlayerController : PlayerControllerBase
 				SetPosition (nextPosition2);
 			}
 			break;
-		case 13:
+		case MultiPlayerState.FriendlyFireTurnReady:
 			/// 反射滑走開始
 			myStatus.ChangeStatus ((int)States.Slider);
 			// The character faces the reflected direction before the next reflection is worked out
@@ -301,15 +301,15 @@ public class NetworkMultiPlayerController : PlayerControllerBase
 			transform.LookAt ((UnityEngine.Vector3)(bounceBean.Intersection + bounceBean.Refraction));
 			bounceBean = bounce.GetReflection (new UnityEngine.Vector3d (transform.position), new UnityEngine.Vector3d (transform.forward), GetEnemyBeanList ());
 			break;
-		case 8:
+		case MultiPlayerState.Turn:
 			/// レース攻撃
 			myStatus.ChangeStatus ((int)States.Attack);
 			break;
-		case 10:
+		case MultiPlayerState.Attack:
 			/// 反射レース攻撃
 			myStatus.ChangeStatus ((int)States.SliderRace);
 			break;
-		case 28:
+		case MultiPlayerState.SpecialMove:
 			// With the special skill locked, the normal attack animation plays while the special
 			// movement logic still runs.
 			if (isLockSpecialSkill) {
@@ -334,7 +334,7 @@ public class NetworkMultiPlayerController : PlayerControllerBase
 	                bool isLiner = false;
 	                for (int i = 0; i < myParameter.AbilityIds.Length; i++)
 	                {
-	                    if (myParameter.AbilityIds[i] == 2)
+	                    if (myParameter.AbilityIds[i] == AbilityManager.CONST_ABILITY_GRAVITY_DISABLE)
 	                    {
 	                        isLiner = true;
 	                        break;
@@ -346,7 +346,7 @@ public class NetworkMultiPlayerController : PlayerControllerBase
 	                    isSwitchedDownForceGravity = true;
 	                }
 	            }
-	            else if (!isFireInGravity && !isSwitchedDownForceGravity && myParameter.AbilityId != 2 && gravity3)
+	            else if (!isFireInGravity && !isSwitchedDownForceGravity && myParameter.AbilityId != AbilityManager.CONST_ABILITY_GRAVITY_DISABLE && gravity3)
 	            { // VSと挙動の合わせ
 	                SwitchDownForceGravity();
 	                isSwitchedDownForceGravity = true;
@@ -430,7 +430,7 @@ public class NetworkMultiPlayerController : PlayerControllerBase
 					{
 						foreach (var abilityId in myParameter.AbilityIds)
 						{
-							if (abilityId == 151)
+							if (abilityId == AbilityManager.CONST_ABILITY_WARP_DISABLE)
 							{
 								antiWarpBlock = true;
 								ShowAntiWarpEffect();
@@ -440,7 +440,7 @@ public class NetworkMultiPlayerController : PlayerControllerBase
 					}
 					else
 					{
-						if (myParameter.AbilityId == 151)
+						if (myParameter.AbilityId == AbilityManager.CONST_ABILITY_WARP_DISABLE)
 						{
 							antiWarpBlock = true;
 							ShowAntiWarpEffect();
@@ -466,7 +466,7 @@ public class NetworkMultiPlayerController : PlayerControllerBase
 			SetPosition (bouncedPos3);
 			auraController.ShowAura (bouncedPos3, transform.forward);
 			break;
-        case 38:
+        case MultiPlayerState.SpecialAttackLock:
             /// 攻撃開始（追加攻撃の表示を行う）
             if (isShakeEffect)
             {
@@ -484,30 +484,30 @@ public class NetworkMultiPlayerController : PlayerControllerBase
                 }
             }
 			break;
-		case 39:
+		case MultiPlayerState.SpecialAttackLockWait:
             animPlayer.CrossFade(AnimationNamePlayer.Idle, 0.3f);
             break;
-		case 31:
+		case MultiPlayerState.Win:
 			if (!animPlayer.IsPlaying(AnimationNamePlayer.Win)) {
 				animPlayer.CrossFade (AnimationNamePlayer.WinIdle, 0.3f);
 			}
 			break;
-		case 32:
+		case MultiPlayerState.LoseReady:
 			myStatus.ChangeStatus ((int)States.Lose);
 			// 倒しに行くほう
 			animPlayer.CrossFade (AnimationNamePlayer.LoseIdle, 0.3f);
             break;
-		case 33:
+		case MultiPlayerState.Lose:
 			break;
-		case 34:
+		case MultiPlayerState.Menchi:
 			animPlayer.CrossFade (AnimationNamePlayer.Menchi, 0.1f);
 			break;
-		case 35:
+		case MultiPlayerState.HitBackReady:
 			myStatus.ChangeStatus ((int)States.Hitback);
 			animPlayer.CrossFade (AnimationNamePlayer.Dead, 0.3f);
             StartCoroutine(ReversalHitBack());
 			break;
-		case 36:
+		case MultiPlayerState.HitBack:
 			///ぶっ飛んで背中着くまで
 			if (animPlayer.IsPlaying (AnimationNamePlayer.Dead)) {
 				// The knock-back moves along the flat forward direction only, backwards at 3 units
@@ -517,7 +517,7 @@ public class NetworkMultiPlayerController : PlayerControllerBase
 				transform.localPosition -= vec * 3 * Time.deltaTime;
 			}
 			break;
-		case 37:
+		case MultiPlayerState.Reversal:
 			///ぶっ飛んで背中着いて起き上がるまで
 			if (!animPlayer.IsPlaying (AnimationNamePlayer.Reversal)) {
 				myStatus.ChangeStatus ((int)States.Idle);
@@ -534,9 +534,9 @@ public class NetworkMultiPlayerController : PlayerControllerBase
 				}
 			}
 			break;
-        case 40:
+        case MultiPlayerState.WaitFrame:
             break;
-        case 41:
+        case MultiPlayerState.BondsAction:
             break;
 		}
 	}

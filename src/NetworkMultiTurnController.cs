@@ -858,7 +858,7 @@ public class NetworkMultiTurnController : MonoBehaviour {
                 NetworkMultiMonsterController controllerGotRun = MonsterDataManager.GetInstance().GetNtMultiControllerDictionary()[boss.Body.name];
 
                 //ボスが逃走してない
-                if (controllerGotRun.GetMyState() != 6 && controllerGotRun.GetMyState() != 7 && controllerGotRun.GetMyState() != 8 && controllerGotRun.GetMyState() != 46)
+                if (controllerGotRun.GetMyState() != MultiMonsterState.CommitDead && controllerGotRun.GetMyState() != MultiMonsterState.Dead && controllerGotRun.GetMyState() != MultiMonsterState.WaitDead && controllerGotRun.GetMyState() != MultiMonsterState.NoOperation)
                 {
                     BossData bossdata = (BossData)boss.MonsterData;
                     // Integer halving, so with MaxHp 999 the threshold is 499. The Anger flag is
@@ -900,7 +900,7 @@ public class NetworkMultiTurnController : MonoBehaviour {
                 = MonsterDataManager.GetInstance().GetNtMultiControllerDictionary() [boss.Body.name];
 
                 //ボス逃走時
-                if (bossController.GetMyState() == 6) 
+                if (bossController.GetMyState() == MultiMonsterState.CommitDead) 
                 {
                     turnStatus.ChangeStatus (MultiTurnState.WaitBossRun);
                     StartCoroutine (this.WaitBossDeadReadyToDeadWait (boss));
@@ -914,7 +914,7 @@ public class NetworkMultiTurnController : MonoBehaviour {
                     // caller left. The boss's own escape handling has to drive it onward.
                     return;
                 }
-                else if (boss.MonsterData.ForceDead && bossController.GetMyState() == 7) 
+                else if (boss.MonsterData.ForceDead && bossController.GetMyState() == MultiMonsterState.Dead) 
                 {
                     turnStatus.ChangeStatus (MultiTurnState.WaitBossRun);
                     StartCoroutine (this.WaitBossDeadReadyToDeadWait (boss));
@@ -951,8 +951,8 @@ public class NetworkMultiTurnController : MonoBehaviour {
 
     IEnumerator WaitBossDeadReadyToDeadWait(EnemyModelBean boss) 
     {
-        // The loop polls every frame until the boss controller reaches state 8.
-        while (MonsterDataManager.GetInstance().GetNtMultiControllerDictionary()[boss.Body.name].GetMyState() != 8) 
+        // The loop polls every frame until the boss controller reaches WaitDead.
+        while (MonsterDataManager.GetInstance().GetNtMultiControllerDictionary()[boss.Body.name].GetMyState() != MultiMonsterState.WaitDead) 
         {
             yield return 0;
         }
@@ -1173,9 +1173,9 @@ public class NetworkMultiTurnController : MonoBehaviour {
 			foreach (var kvp in controllerDic) 
 			{
 				var controller = kvp.Value;
-				// The loop keeps yielding while any monster controller is in state 6 or 7. It
+				// The loop keeps yielding while any monster controller is in CommitDead or Dead. It
 				// always yields at least one frame before the first check.
-				if (controller.GetMyState() == 6 || controller.GetMyState() == 7) 
+				if (controller.GetMyState() == MultiMonsterState.CommitDead || controller.GetMyState() == MultiMonsterState.Dead) 
 				{
 					isDeadOrRunAway = false;
 				}
@@ -1220,10 +1220,10 @@ public class NetworkMultiTurnController : MonoBehaviour {
 		foreach (KeyValuePair<string, NetworkMultiPlayerController> kvp in dic) {
 			var controller = kvp.Value;
 			logger.Log("  >> モデル名:"+UserModelManager.GetInstance().GetCharacterModelBean(kvp.Key).Body.name +" 状態:"+ controller.GetMyState() + " 速度:" + controller.GetMySpeed());
-			// A player counts as stopped if either the state equals 18 or the speed is zero. Only
+			// A player counts as stopped if either the state is WaitTurn or the speed is zero. Only
 			// a controller that fails both tests holds up the wait. An empty dictionary returns
 			// true at once.
-			if(controller.GetMyState() != 18 && controller.GetMySpeed() != 0) 
+			if(controller.GetMyState() != MultiPlayerState.WaitTurn && controller.GetMySpeed() != 0) 
 			{
 				return false;
 			}

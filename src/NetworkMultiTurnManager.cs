@@ -67,11 +67,11 @@ public class NetworkMultiTurnManager : ATurnManagerBase {
 				NetworkMultiMonsterController mc = monsterControllerDictionary[kvp.Key];
 
 				if(mc != null) {
-					// States 6, 7 and 8 count as not alive; a monster with no controller is
+					// CommitDead, Dead and WaitDead count as not alive; a monster with no controller is
 					// skipped, and so are shields.
-					if(mc.GetMyState() != 6 &&
-							mc.GetMyState() != 7 &&
-							mc.GetMyState() != 8) {
+					if(mc.GetMyState() != MultiMonsterState.CommitDead &&
+							mc.GetMyState() != MultiMonsterState.Dead &&
+							mc.GetMyState() != MultiMonsterState.WaitDead) {
 						return true;
 					}
 				}

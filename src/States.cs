@@ -1,6 +1,5 @@
 /// <summary>
-/// Player states as NetworkMultiPlayerController names them, in CharacterState's numbering that
-/// its switch tests as numbers.
+/// Player states as NetworkMultiPlayerController names them, in CharacterState's numbering.
 /// </summary>
 public static class States
 {

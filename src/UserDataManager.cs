@@ -187,7 +187,7 @@ public class UserDataManager
     {
         foreach (KeyValuePair<string, PlayerController> pair in controllerDict)
         {
-            if (pair.Value.GetMyState() == 1)
+            if (pair.Value.GetMyState() == SinglePlayerState.StartRun)
             {
                 return false;
             }
