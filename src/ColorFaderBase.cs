@@ -20,7 +20,7 @@ public class ColorFaderBase
 		nBrink,
 	}
 
-	private float		mTargetSec = (float)(1.0f);
+	private float		mTargetSec = 1.0f;
 	private float		mTimer;
 	private UnityEngine.Color	mStartColor;
 	private UnityEngine.Color	mEndColor;

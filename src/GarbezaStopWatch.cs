@@ -13,7 +13,7 @@ public class GarbezaStopWatch : MonoBehaviour
 	}
 	public int Seconds
 	{
-		get{return (int)0;}
+		get{return 0;}
 	}
 
 
