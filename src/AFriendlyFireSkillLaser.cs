@@ -45,7 +45,7 @@ public abstract class AFriendlyFireSkillLaser : AFriendlyFireSkill {
 
         // The shared config asset supplies the animation settings for every line renderer in the
         // effect.
-        LineRendererController originalConfigAsset = (LineRendererController)Resources.Load<LineRendererController>("Prefabs/Effect/EffectPrefabs/LineRendererConfig");
+        LineRendererController originalConfigAsset = Resources.Load<LineRendererController>("Prefabs/Effect/EffectPrefabs/LineRendererConfig");
 
         LineRenderer[] lines = laserFX.GetComponentsInChildren<LineRenderer>();
         foreach (LineRenderer line in lines)

@@ -148,7 +148,7 @@ public abstract class ATurnManagerBase
 		// every player.
 		for(int j = 0; j < UserModelManager.GetInstance().GetPlayerModelList().Count; j++) {
 			CharacterModelBean characterModelBean = UserModelManager.GetInstance().GetPlayerModelList()[j];
-			BasicCharacterData userdata = ((BasicCharacterData) characterModelBean.CharacterData);
+			BasicCharacterData userdata = characterModelBean.CharacterData;
 			userdata.Turn++;
 
 			OnAddSpecialTurn();
@@ -164,7 +164,7 @@ public abstract class ATurnManagerBase
 	{
 		for(int j = 0; j < UserModelManager.GetInstance().GetPlayerModelList().Count; j++) {
 			CharacterModelBean characterModelBean = UserModelManager.GetInstance().GetPlayerModelList()[j];
-			BasicCharacterData userdata = ((BasicCharacterData) characterModelBean.CharacterData);
+			BasicCharacterData userdata = characterModelBean.CharacterData;
 
 			if(ScreenBattle.Instance)
 				ScreenBattle.Instance.SetMainMenuSSTurn(j + 1, userdata.SpecialTurn - userdata.Turn);
@@ -246,7 +246,7 @@ public abstract class ATurnManagerBase
 		BasicCharacterData nextPlayerData = null;
 		if(currentData == null){
 			int no = GetNextIconNo();
-			nextPlayerData = (BasicCharacterData) UserModelManager.GetInstance().GetPlayerModelList()[no-1].CharacterData;
+			nextPlayerData = UserModelManager.GetInstance().GetPlayerModelList()[no-1].CharacterData;
 		}else{
 			nextPlayerData = currentData;
 		}
@@ -282,7 +282,7 @@ public abstract class ATurnManagerBase
 				characterIndex = 0;
 			}
 			
-			playerData = (BasicCharacterData) UserModelManager.GetInstance().GetPlayerModelList()[characterIndex].CharacterData;
+			playerData = UserModelManager.GetInstance().GetPlayerModelList()[characterIndex].CharacterData;
 		}
 
 		int turn = playerData.Turn;

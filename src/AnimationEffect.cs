@@ -52,7 +52,7 @@ public class AnimationEffect : MonoBehaviour {
     void RndBattleSpEffect(string e)
     {
         string[] eArray = e.Split(',');
-        string EffectName = (string)eArray[Random.Range(0, 3)];
+        string EffectName = eArray[Random.Range(0, 3)];
         Vector3 position = new Vector3(PaseFloat(eArray[3]), PaseFloat(eArray[4]), PaseFloat(eArray[5]));
         Vector3 rotation = new Vector3(PaseFloat(eArray[6]), PaseFloat(eArray[7]), PaseFloat(eArray[8]));
         float eTime = PaseFloat(eArray[9]);
@@ -68,7 +68,7 @@ public class AnimationEffect : MonoBehaviour {
     void BattleSpEffectElement(string e)
     {
         string[] eArray = e.Split(',');
-        string EffectName = (string)eArray[0] + Element.ToString();
+        string EffectName = eArray[0] + Element.ToString();
         Vector3 position = new Vector3(PaseFloat(eArray[1]), PaseFloat(eArray[2]), PaseFloat(eArray[3]));
         Vector3 rotation = new Vector3(PaseFloat(eArray[4]), PaseFloat(eArray[5]), PaseFloat(eArray[6]));
         float eTime = PaseFloat(eArray[7]);
@@ -80,7 +80,7 @@ public class AnimationEffect : MonoBehaviour {
     void BattleSpEffect(string e)
     {
         string[] eArray = e.Split(',');
-        string EffectName = (string)eArray[0];
+        string EffectName = eArray[0];
         Vector3 position = new Vector3(PaseFloat(eArray[1]), PaseFloat(eArray[2]), PaseFloat(eArray[3]));
         Vector3 rotation = new Vector3(PaseFloat(eArray[4]), PaseFloat(eArray[5]), PaseFloat(eArray[6]));
         float eTime = PaseFloat(eArray[7]);

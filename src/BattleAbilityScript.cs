@@ -64,12 +64,12 @@ public class BattleAbilityScript : ScriptSheet
         // script is read.
         output.prefabname = StringParse(array, 0, output.prefabname);
         output.attachname = StringParse(array, 1, output.attachname);
-        output.attachteam = (int)IntParse(array, 2, output.attachteam);
+        output.attachteam = IntParse(array, 2, output.attachteam);
         output.lifetime = FloatParse(array, 3, output.lifetime);
         output.offset = Vector3Parse(array, 4, 5, 6, output.offset);
         output.offsetrot = Vector3Parse(array, 7, 8, 9, output.offsetrot);
         output.delay = FloatParse(array, 10, output.delay);
-        output.attachmember = (int)IntParse(array, 11, output.attachmember);
+        output.attachmember = IntParse(array, 11, output.attachmember);
         return (output);
     }
 
@@ -88,12 +88,12 @@ public class BattleAbilityScript : ScriptSheet
             return output;
         }
 
-        output.motionnumber = (int)IntParse(array, 0, output.motionnumber);
-        output.attachteam = (int)IntParse(array, 1, output.attachteam);
-        output.category = (int)IntParse(array, 2, output.category);
+        output.motionnumber = IntParse(array, 0, output.motionnumber);
+        output.attachteam = IntParse(array, 1, output.attachteam);
+        output.category = IntParse(array, 2, output.category);
         output.motionname = StringParse(array, 3, output.motionname);
-        output.wait = (float)FloatParse(array, 4, output.wait);
-        output.attachmember = (int)IntParse(array, 5, output.attachmember);
+        output.wait = FloatParse(array, 4, output.wait);
+        output.attachmember = IntParse(array, 5, output.attachmember);
         output.is_blow = BoolParse(array, 6, output.is_blow);
         output.is_frontup = BoolParse(array, 7, output.is_frontup);
         output.is_damagemotion = BoolParse(array, 8, output.is_damagemotion);
@@ -114,7 +114,7 @@ public class BattleAbilityScript : ScriptSheet
         {
             return output;
         }
-        output.attachteam = (int)IntParse(array, 0, output.attachteam);
+        output.attachteam = IntParse(array, 0, output.attachteam);
         return (output);
     }
 
@@ -216,9 +216,9 @@ public class BattleAbilityScript : ScriptSheet
         output.offset = Vector3Parse(array, 3, 4, 5, output.offset);
         output.offsetrot = Vector3Parse(array, 6, 7, 8, output.offsetrot);
         output.from_attachname = StringParse(array, 9, output.from_attachname);
-        output.from_attachteam = (int)IntParse(array, 10, output.from_attachteam);
+        output.from_attachteam = IntParse(array, 10, output.from_attachteam);
         output.to_attachname = StringParse(array, 11, output.to_attachname);
-        output.to_attachteam = (int)IntParse(array, 12, output.to_attachteam);
+        output.to_attachteam = IntParse(array, 12, output.to_attachteam);
         output.delay = FloatParse(array, 13, output.delay);
 
         return (output);
@@ -235,7 +235,7 @@ public class BattleAbilityScript : ScriptSheet
             return output;
         }
 
-        output.scriptnumber = (int)IntParse(array, 0, output.scriptnumber);
+        output.scriptnumber = IntParse(array, 0, output.scriptnumber);
         return (output);
 
     }

@@ -77,7 +77,7 @@ public class ColorFaderBase
 				return true;
 			}
 			mTimer += UnityEngine.Time.deltaTime;
-			float ang = (float)(2 * (float)Mathf.PI) * mTimer / mTargetSec;
+			float ang = (float)(2 * Mathf.PI) * mTimer / mTargetSec;
 			// Brink maps timer to a cosine wave: p is 0 at timer 0, 1 at half of aSec, 0 again at
 			// aSec. With aSec = 2, timer 0.5 gives p = 0.5.
 			float p = (Mathf.Cos(ang) + (float)1.0f) / (float)2.0f;
@@ -100,7 +100,7 @@ public class ColorFaderBase
 
 			// aSec of zero is safe here because the branch above has already ended the fade; t
 			// stays in 0..1 for positive aSec.
-			float t = (float)mTimer / mTargetSec;
+			float t = mTimer / mTargetSec;
 
 			mNowColor.r = Mathf.Lerp(mStartColor.r, mEndColor.r, t);
 			mNowColor.g = Mathf.Lerp(mStartColor.g, mEndColor.g, t);

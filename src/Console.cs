@@ -49,7 +49,7 @@ public static class Console {
 		// システム予約で1フレーム30個のログが溜まるので30行以上出すには溜める必要がある.
 		// ついでに1ケタError出たりとかもあるのでただの表示用増やすのやめとく
 		if (30 < logTextList.Count) {
-			(logTextList as System.Collections.Generic.List<string>).RemoveAt(0);
+			logTextList.RemoveAt(0);
 		}
 	}
 

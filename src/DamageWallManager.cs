@@ -169,7 +169,7 @@ public class DamageWallManager : MonoBehaviour
 	public void ClearDamageWall()
 	{
 		foreach(KeyValuePair<int ,GameObject> pair in damageWallGoDict){
-			StartCoroutine(DestoryWall(pair.Value,damageWallTurnDict[(int)pair.Key]));
+			StartCoroutine(DestoryWall(pair.Value,damageWallTurnDict[pair.Key]));
 		}
 		damageWallTurnDict = new Dictionary<int, DamageWallLifeBean>();
 		damageWallGoDict = new Dictionary<int, GameObject>();

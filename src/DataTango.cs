@@ -68,7 +68,7 @@ public class DataTango
 				if (mora.Length == 0) {
 					break;
 				}
-				words.Add (j, (string)mora);
+				words.Add (j, mora);
 			}
 
 			string failWord = (string)sentece ["failWord"];

@@ -93,7 +93,7 @@ public class EnemyHpGaugeManager : MonoBehaviour
     /// </summary>
     public void DecisionDamage() {
         foreach (KeyValuePair<int, DamageBean> data in damageDict) {
-            DamageBean bean = data.Value as DamageBean;
+            DamageBean bean = data.Value;
             if (ScreenBattle.Instance) ScreenBattle.Instance.ChangeEnemyHpGauge(bean.MaxHp, bean.CurrentHp + bean.Damage, bean.CurrentHp, bean.No, false);
         }
     }

@@ -49,7 +49,7 @@ public class EnemyTurnTextManager
             dictionary = TurnManager.GetInstance().GetEnemyTurnDictionary();
         }
         foreach (KeyValuePair<string, EnemyAttackTurn> data in dictionary) {
-            EnemyAttackTurn enemyAttackTurn = data.Value as EnemyAttackTurn;
+            EnemyAttackTurn enemyAttackTurn = data.Value;
             // The +1 counts the coming turn. For example, an attack turn of 3 with 1 turn spent
             // shows 3.
             int turnNum = enemyAttackTurn.GetCurrentAttackTurn() - enemyAttackTurn.GetCurrentSpendTurn() + 1;

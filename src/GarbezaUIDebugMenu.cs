@@ -4036,7 +4036,7 @@ public class GarbezaUIDebugMenu : MonoBehaviour
             MirabexBundleCardSprite icon = go.GetComponentInChildren<MirabexBundleCardSprite>();
             if (icon != null)
             {
-                int attrID = (int)icon.AttrID;
+                int attrID = icon.AttrID;
                 AttributeId useAttr = (AttributeId)attrID;
                 // The attribute advances by one and wraps from Max back to none.
                 useAttr = (AttributeId)((int)useAttr + 1);

@@ -92,7 +92,7 @@ public class InterruptionManager
 	/// </summary>
 	public void SaveLocalData()
 	{
-		LocalSave localSave = (LocalSave) this.MakeLocalSaveData ();
+		LocalSave localSave = this.MakeLocalSaveData ();
         Toolbox.SaveLoadManager.WriteSaveData (localSave);
 	}
 
@@ -102,7 +102,7 @@ public class InterruptionManager
     /// </summary>
     public void SaveStartLocalData()
     {
-        LocalSave localSave = (LocalSave)this.MakeStartLocalSaveData();
+        LocalSave localSave = this.MakeStartLocalSaveData();
         Toolbox.SaveLoadManager.WriteSaveData(localSave);
     }
 

@@ -155,7 +155,7 @@ public class MinnowYankee : BasicMinnowData
 		advanceType = (AdvanceType)param.ReflectType;
 		gravityRadius = param.GravityBarrierSize;	//重力フィールドで使用する
 		attribute = (int)param.AttributeId;
-		attributeId = (AttributeId)param.AttributeId;
+		attributeId = param.AttributeId;
 
 		//攻撃モーション
 		attackMotion = param.AttackMotion;

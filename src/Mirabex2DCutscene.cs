@@ -282,7 +282,7 @@ public class Mirabex2DCutscene : MonoBehaviour
 
 		InitCharaset();
 
-        GameObject BGAtlasPrefab = (GameObject)Resources.Load("Story/BG/MirabexCutsceneBgAtlas") as GameObject;
+        GameObject BGAtlasPrefab = (GameObject)Resources.Load("Story/BG/MirabexCutsceneBgAtlas");
 		if (BGAtlasPrefab != null)
 		{
 			GameObject cloneBG = GarbezaUIUtility.AddChild(null, BGAtlasPrefab);
@@ -296,7 +296,7 @@ public class Mirabex2DCutscene : MonoBehaviour
 			}
 		}
 
-        GameObject STORY_SKIP_PREFAB = (GameObject)Resources.Load("Story/StorySkipButton") as GameObject;
+        GameObject STORY_SKIP_PREFAB = (GameObject)Resources.Load("Story/StorySkipButton");
         if (STORY_SKIP_PREFAB != null)
         {
             goSkipRoot = GarbezaUIUtility.AddChild(goUIRoot, STORY_SKIP_PREFAB);
@@ -395,8 +395,8 @@ public class Mirabex2DCutscene : MonoBehaviour
 
 	void InitCharaset()
 	{
-		GameObject MIRABEX_CARD_ATLAS = (GameObject)Resources.Load("UI/Atlas/MirabexCardAtlas") as GameObject;
-		Material MIRABEX_CARD_ATLAS_MAT = (Material)Resources.Load("UI/Atlas/MirabexCardAtlasMaterial") as Material;
+		GameObject MIRABEX_CARD_ATLAS = (GameObject)Resources.Load("UI/Atlas/MirabexCardAtlas");
+		Material MIRABEX_CARD_ATLAS_MAT = (Material)Resources.Load("UI/Atlas/MirabexCardAtlasMaterial");
 		GameObject cloneChara = GarbezaUIUtility.AddChild(this.gameObject, MIRABEX_CARD_ATLAS);
 		currentCharaAtlas = cloneChara.GetComponent<UIAtlas>();
 
@@ -863,7 +863,7 @@ public class Mirabex2DCutscene : MonoBehaviour
                 if (bundleHanlde != null)
                 {
                     AssetBundle bundle = bundleHanlde.AssetBundle;
-                    bgMaterial.mainTexture = (Texture2D)(bundle.Load(current.currentEvent.charaID) as Texture2D);
+                    bgMaterial.mainTexture = bundle.Load(current.currentEvent.charaID) as Texture2D;
 
                     if (cutParts[(int)cutsceneParts.Bg].UseSpecialRenderQueue)
                     {
@@ -996,7 +996,7 @@ public class Mirabex2DCutscene : MonoBehaviour
                 if (bundleHanlde != null )
                 {
                     AssetBundle bundle = bundleHanlde.AssetBundle;
-                    currentCharaTexture = (Texture2D)(bundle.Load(current.currentEvent.charaID) as Texture2D);
+                    currentCharaTexture = bundle.Load(current.currentEvent.charaID) as Texture2D;
                 }
 			}
 

@@ -370,7 +370,7 @@ public static class MirabexUIUtility {
 			TapBlocker.transform.parent = obj.gameObject.transform;
 			TapBlocker.transform.localPosition = new Vector3(0.0f,0.0f,1.0f);
 			TapBlocker.transform.localScale = Vector3.one;
-        	BoxCollider bc = TapBlocker.AddComponent<BoxCollider>() as BoxCollider;
+        	BoxCollider bc = TapBlocker.AddComponent<BoxCollider>();
         	bc.size = new Vector3((float)Screen.width, (float)Screen.height, 1.0f);
 			// The UIWidget makes NGUI treat the collider as a widget, so it takes part in touch
 			// handling.

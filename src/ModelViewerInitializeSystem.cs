@@ -143,7 +143,7 @@ public class ModelViewerInitializeSystem : MonoBehaviour
 		}
 		
 		for (int j =0; j < animations.Length; ++j) {
-			go.animation.AddClip((AnimationClip)animations[j], "" + ((Object)animations[j]).name);
+			go.animation.AddClip((AnimationClip)animations[j], "" + animations[j].name);
 		}
 		
 		go.animation.clip = (AnimationClip)animations [0];
@@ -166,7 +166,7 @@ public class ModelViewerInitializeSystem : MonoBehaviour
 		}
 
 		for (int j =0; j < animationsHead.Length; ++j) {
-			go.animation.AddClip((AnimationClip)animationsHead[j], "" + ((Object)animationsHead[j]).name);
+			go.animation.AddClip((AnimationClip)animationsHead[j], "" + animationsHead[j].name);
 		}
 		
 		go.animation.clip = (AnimationClip)animationsHead [0];

@@ -101,7 +101,7 @@ public class MonsterModelManager
             return null;
         }
 
-        return (EnemyModelBean)dictionary[name];
+        return dictionary[name];
     }
 
     public void RemoveEnemyModelBean(string name)
@@ -155,7 +155,7 @@ public class MonsterModelManager
 
             for (int i = 0; i < enemyBeanList.Count; i++)
             {
-                EnemyBean bean = (EnemyBean)enemyBeanList[i];
+                EnemyBean bean = enemyBeanList[i];
 
                 if (bean.ModelName.Equals(name))
                 {

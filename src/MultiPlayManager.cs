@@ -335,7 +335,7 @@ public class MultiPlayManager : UnityEngine.MonoBehaviour
                     {
                         if (hostDict.BattleCharacters[pair.Key].HP > 0)//hostのキャラがしんでいないなら
                         {
-                            if(cont.GetMyState()==(int)MultiEnemyState.Dead || cont.GetMyState() == (int)MONSTER_STATUS.REST)
+                            if(cont.GetMyState()==MultiEnemyState.Dead || cont.GetMyState() == MONSTER_STATUS.REST)
                             //攻撃後のDelay中用と防御形態のReturnWaitTimeの時の処理
                             {
                                 MonsterModelManager.GetInstance().RemoveEnemyModelBean(pair.Key);
@@ -516,7 +516,7 @@ public class MultiPlayManager : UnityEngine.MonoBehaviour
                 {
                     UnityEngine.GameObject model_accessory = Toolbox.ObjectManager.CreateObject(string.Format("ModelAccessory{0:00}", DataCharacterUtility.DownloadAccessory(monsterData.ModelAccessory))) as UnityEngine.GameObject;
 
-                    UnityEngine.Transform acs = (UnityEngine.Transform)head.transform.FindChild("acs");
+                    UnityEngine.Transform acs = head.transform.FindChild("acs");
 
                     if (acs != null)
                     {
@@ -529,7 +529,7 @@ public class MultiPlayManager : UnityEngine.MonoBehaviour
                     }
                 }
 
-                UnityEngine.Transform neck = (UnityEngine.Transform)body.transform.FindChild("reference/root/spine/head");
+                UnityEngine.Transform neck = body.transform.FindChild("reference/root/spine/head");
                 head.transform.parent = neck;
                 head.transform.localPosition = UnityEngine.Vector3.zero;
                 body.name = bean.Name;

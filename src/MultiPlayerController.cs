@@ -53,43 +53,43 @@ public class MultiPlayerController : PlayerControllerBase
         switch( status )
         {
             // NONE moves to RUN in a single frame. RUN itself does nothing.
-            case (int)MultiPlayerState.Begin:
+            case MultiPlayerState.Begin:
                 //走り状態にする
                 myStatus.ChangeStatus( MultiPlayerState.StartRun );
                 animPlayer.CrossFade( AnimationNamePlayer.Run, 0.1f );
                 break;
 
-            case (int)MultiPlayerState.StartRun:
+            case MultiPlayerState.StartRun:
                 //生成時は特に何もしない
                 break;
 
-            case (int)MultiPlayerState.Run:
+            case MultiPlayerState.Run:
                 //映像変更
                 animPlayer.CrossFade( AnimationNamePlayer.Run, 0.1f );
                 break;
 
-            case (int)MultiPlayerState.WaitTurn:
+            case MultiPlayerState.WaitTurn:
                 animPlayer.CrossFade( AnimationNamePlayer.Idle, 0.3f );
                 this.HideActiveCircle();
                 break;
 
-            case (int)MultiPlayerState.Damage:
+            case MultiPlayerState.Damage:
                 if( !animPlayer.IsPlaying( AnimationNamePlayer.Damage ) )
                 {
                     myStatus.ChangeStatus( MultiPlayerState.WaitTurn );
                 }
                 break;
 
-            case (int)MultiPlayerState.Idle:
+            case MultiPlayerState.Idle:
                 animPlayer.CrossFade( AnimationNamePlayer.Idle, 0.3f );
                 break;
 
-            case (int)MultiPlayerState.Pull:
+            case MultiPlayerState.Pull:
                 animPlayer.CrossFade( AnimationNamePlayer.Pull, 0.3f );
                 break;
 
             //スキル溜め回収の開始
-            case (int)MultiPlayerState.FriendlyFireReady:
+            case MultiPlayerState.FriendlyFireReady:
                 // A storage retrieval start turns straight into the start of an end bounce and
                 // restarts down force for downForceSpanFrame frames.
                 myStatus.ChangeStatus( MultiPlayerState.FriendlyFire );
@@ -99,7 +99,7 @@ public class MultiPlayerController : PlayerControllerBase
                 break;
 
             //アイテム使用処理
-            case (int)MultiPlayerState.ItemUseReady:
+            case MultiPlayerState.ItemUseReady:
                 BattleAudioManager.Play( BattleAudioManager.BattleSE.ItemUse );
                 // Switches to the waiting state at once, so this case runs only once per item. The
                 // state set by tempItemUseState comes back after itemUseWaitFrame.
@@ -129,11 +129,11 @@ public class MultiPlayerController : PlayerControllerBase
                 } );
                 break;
 
-            case (int)MultiPlayerState.ItemUse:
+            case MultiPlayerState.ItemUse:
                 //何もしない
                 break;
 
-            case (int)MultiPlayerState.Move:
+            case MultiPlayerState.Move:
                 animPlayer.CrossFade( AnimationNamePlayer.Attack1, 0.3f );
 
                 //自身の跳ね返りの移動する位置を計算
@@ -326,7 +326,7 @@ public class MultiPlayerController : PlayerControllerBase
 
                 break;
                 
-            case (int)MultiPlayerState.FriendlyFireMove:
+            case MultiPlayerState.FriendlyFireMove:
                 //映像変更
                 animPlayer.CrossFade( AnimationNamePlayer.Run, 0.3f );
 
@@ -356,7 +356,7 @@ public class MultiPlayerController : PlayerControllerBase
 
                 break;
                 
-            case (int)MultiPlayerState.FriendlyFire:
+            case MultiPlayerState.FriendlyFire:
                 //映像変更
                 animPlayer.CrossFade( AnimationNamePlayer.Run, 0.3f );
 
@@ -381,7 +381,7 @@ public class MultiPlayerController : PlayerControllerBase
 
                 break;
                 
-            case (int)MultiPlayerState.FriendlyFireTurnReady:
+            case MultiPlayerState.FriendlyFireTurnReady:
                 //状態変更
                 myStatus.ChangeStatus( MultiPlayerState.FriendlyFireMove );
 
@@ -392,15 +392,15 @@ public class MultiPlayerController : PlayerControllerBase
                 bounceBean = bounce.GetReflection( new Vector3d( base.transform.position ), new Vector3d( base.transform.forward ), GetEnemyBeanList() );
                 break;
                 
-            case (int)MultiPlayerState.Turn:
+            case MultiPlayerState.Turn:
                 myStatus.ChangeStatus( MultiPlayerState.Move );
                 break;
                 
-            case (int)MultiPlayerState.Attack:
+            case MultiPlayerState.Attack:
                 myStatus.ChangeStatus( MultiPlayerState.FriendlyFireMove );
                 break;
                 
-            case (int)MultiPlayerState.SpecialMove:
+            case MultiPlayerState.SpecialMove:
                 // When special is locked the normal attack animation plays, but movement still
                 // follows the special path.
                 if( this.isLockSpecialSkill )
@@ -620,7 +620,7 @@ public class MultiPlayerController : PlayerControllerBase
                 break;
 
             //必殺追加移動状態
-            case (int)MultiPlayerState.SpecialAttackLock:
+            case MultiPlayerState.SpecialAttackLock:
 
                 //シェイク中
                 if( this.isShakeEffect )
@@ -642,12 +642,12 @@ public class MultiPlayerController : PlayerControllerBase
                 break;
 
             //必殺追加移動待機状態
-            case (int)MultiPlayerState.SpecialAttackLockWait:
+            case MultiPlayerState.SpecialAttackLockWait:
 
                 animPlayer.CrossFade( AnimationNamePlayer.Idle, 0.3f );
                 break;
                 
-            case (int)MultiPlayerState.Win:
+            case MultiPlayerState.Win:
                 //勝利アニメ
                 if( !animPlayer.IsPlaying( AnimationNamePlayer.Win ) )
                 {
@@ -655,7 +655,7 @@ public class MultiPlayerController : PlayerControllerBase
                 }
                 break;
 
-            case (int)MultiPlayerState.LoseReady:
+            case MultiPlayerState.LoseReady:
                 //次の状態で敗北アニメ再生
                 myStatus.ChangeStatus( MultiPlayerState.Lose );
 
@@ -663,15 +663,15 @@ public class MultiPlayerController : PlayerControllerBase
                 animPlayer.CrossFade( AnimationNamePlayer.LoseIdle, 0.3f );
                 break;
 
-            case (int)MultiPlayerState.Lose:
+            case MultiPlayerState.Lose:
                 //何もしない
                 break;
                 
-            case (int)MultiPlayerState.Menchi:
+            case MultiPlayerState.Menchi:
                 animPlayer.CrossFade( AnimationNamePlayer.Menchi, 0.1f );
                 break;
                 
-            case (int)MultiPlayerState.HitBackReady:
+            case MultiPlayerState.HitBackReady:
                 //ここで待機
                 myStatus.ChangeStatus( MultiPlayerState.HitBack );
                 animPlayer.CrossFade( AnimationNamePlayer.Dead, 0.3f );
@@ -679,7 +679,7 @@ public class MultiPlayerController : PlayerControllerBase
 
                 break;
 
-            case (int)MultiPlayerState.HitBack:
+            case MultiPlayerState.HitBack:
                 //倒れている間は後ろへ下がる
                 if( this.animPlayer.IsPlaying( AnimationNamePlayer.Dead ) )
                 {
@@ -691,7 +691,7 @@ public class MultiPlayerController : PlayerControllerBase
                 }
                 break;
 
-            case (int)MultiPlayerState.Reversal:
+            case MultiPlayerState.Reversal:
                 if( !animPlayer.IsPlaying( AnimationNamePlayer.Reversal ) )
                 {
                     myStatus.ChangeStatus( MultiPlayerState.WaitTurn );
@@ -711,11 +711,11 @@ public class MultiPlayerController : PlayerControllerBase
             //---------------------------------------------------
             //以下は呼ばれていないため
             //---------------------------------------------------
-            case (int)MultiPlayerState.WaitFrame:
+            case MultiPlayerState.WaitFrame:
                 //プレイヤーは待機
                 break;
 
-            case (int)MultiPlayerState.BondsAction:
+            case MultiPlayerState.BondsAction:
                 //何もしない
                 break;
                 

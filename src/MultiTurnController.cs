@@ -771,7 +771,7 @@ public class MultiTurnController : MonoBehaviour {
 
 				// A boss that is knocked out, hit, running or running-attacking does not get angry
 				// this turn.
-				if(state != (int)MultiEnemyState.DeadReady && state != (int)MultiEnemyState.Dead && state != (int)MONSTER_STATUS.REST && state != (int)MultiEnemyState.WaitCommitDead) {
+				if(state != MultiEnemyState.DeadReady && state != MultiEnemyState.Dead && state != MONSTER_STATUS.REST && state != MultiEnemyState.WaitCommitDead) {
 					BossData data = (BossData)bean.MonsterData;
 					// Anger fires once, when the boss is at half HP or below. With MaxHp 1000,
 					// integer division gives 500, so CurrentHp 500 triggers it and 501 does not.
@@ -803,17 +803,17 @@ public class MultiTurnController : MonoBehaviour {
 				EnemyModelBean bean = list[0];
 				// A stunned boss is first waited on until its state becomes STOP_RUN, and only
 				// then is it sent away.
-				if(MonsterDataManager.GetInstance().GetMultiControllerDictionary()[bean.Body.name].GetMyState() == (int)MultiEnemyState.Dead) {
+				if(MonsterDataManager.GetInstance().GetMultiControllerDictionary()[bean.Body.name].GetMyState() == MultiEnemyState.Dead) {
 					turnStatus.ChangeStatus(MultiTurnState.WaitBossRun);
 					StartCoroutine(WaitBossDeadReadyToDeadWait(bean));
 					return;
 				}
-				else if(MonsterDataManager.GetInstance().GetMultiControllerDictionary()[bean.Body.name].GetMyState() == (int)MONSTER_STATUS.REST) {
+				else if(MonsterDataManager.GetInstance().GetMultiControllerDictionary()[bean.Body.name].GetMyState() == MONSTER_STATUS.REST) {
 					BattleAudioManager.Play (BattleAudioManager.BattleSE.BossEscape);
 					bean.Body.SendMessage("BossRunAway");
  					return;
 				}	
-				else if(bean.MonsterData.ForceDead && MonsterDataManager.GetInstance().GetMultiControllerDictionary()[bean.Body.name].GetMyState() == (int)MultiEnemyState.DeadReady) {
+				else if(bean.MonsterData.ForceDead && MonsterDataManager.GetInstance().GetMultiControllerDictionary()[bean.Body.name].GetMyState() == MultiEnemyState.DeadReady) {
 					turnStatus.ChangeStatus(MultiTurnState.WaitBossRun);
 					StartCoroutine(WaitBossDeadReadyToDeadWait(bean));
  					return;
@@ -847,7 +847,7 @@ public class MultiTurnController : MonoBehaviour {
 
 	private IEnumerator WaitBossDeadReadyToDeadWait(EnemyModelBean boss) {
 		// Polls each frame until the boss reaches STOP_RUN, then sends it away.
-		while(MonsterDataManager.GetInstance().GetMultiControllerDictionary()[boss.Body.name].GetMyState() != (int)MONSTER_STATUS.REST) {
+		while(MonsterDataManager.GetInstance().GetMultiControllerDictionary()[boss.Body.name].GetMyState() != MONSTER_STATUS.REST) {
 			yield return 0;
 		}
 		BattleAudioManager.Play (BattleAudioManager.BattleSE.BossEscape);
@@ -1016,7 +1016,7 @@ public class MultiTurnController : MonoBehaviour {
 			bool goNext = true;
 			foreach(KeyValuePair<string,MultiMonsterController> pair in dict) {
 				// Any enemy that is still knocked out or hit keeps the wait running.
-				if(pair.Value.GetMyState() == (int)MultiEnemyState.DeadReady || pair.Value.GetMyState() == (int)MultiEnemyState.Dead) {
+				if(pair.Value.GetMyState() == MultiEnemyState.DeadReady || pair.Value.GetMyState() == MultiEnemyState.Dead) {
 					goNext = false;
 				}
 			}
@@ -1055,7 +1055,7 @@ public class MultiTurnController : MonoBehaviour {
 			logger.Log("  >> モデル名:" + UserModelManager.GetInstance().GetCharacterModelBean(pair.Key).Body.name + " 状態:" + c.GetMyState() + " 速度:" + c.GetMySpeed());
 			// A player counts as stopped when its state is MENCHI_END or its speed is 0. Any other
 			// player blocks the wait.
-			if(c.GetMyState() != (int)MultiPlayerState.WaitTurn && c.GetMySpeed() != 0) {
+			if(c.GetMyState() != MultiPlayerState.WaitTurn && c.GetMySpeed() != 0) {
 				return false;
 			}
 		}

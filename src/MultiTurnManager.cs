@@ -60,9 +60,9 @@ public class MultiTurnManager : ATurnManagerBase
             {
                 MultiMonsterController monster = cont[item.Key];
 
-                if (monster.GetMyState() != (int)MultiEnemyState.Dead &&
-                    monster.GetMyState() != (int)MultiEnemyState.DeadReady &&
-                    monster.GetMyState() != (int)MONSTER_STATUS.REST)
+                if (monster.GetMyState() != MultiEnemyState.Dead &&
+                    monster.GetMyState() != MultiEnemyState.DeadReady &&
+                    monster.GetMyState() != MONSTER_STATUS.REST)
                 {
                     return true;
                 }
