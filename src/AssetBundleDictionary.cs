@@ -48,8 +48,7 @@ public class AssetBundleDictionary
     /// </summary>
     public string MakeHashFilename(string name)
     {
-        string hashName = "!" + new string(ezCrypt.Encode(name.ToCharArray()));
-        return hashName;
+        return "!" + new string(ezCrypt.Encode(name.ToCharArray()));
     }
 
     private AssetBundleHandle Register(string path_, int version, bool mark, int format)
@@ -247,8 +246,7 @@ public class AssetBundleDictionary
     {
         get
         {
-            AssetBundleHandle _handle = Find(name);
-            return _handle;
+            return Find(name);
         }
     }
 
@@ -551,8 +549,7 @@ public class AssetBundleDictionary
 
     private static string WildcardToRegexPattern(string wildcard)
     {
-        string result = Regex.Replace(wildcard, @".", qw);
-        return result;
+        return Regex.Replace(wildcard, @".", qw);
     }
 
     //

@@ -111,9 +111,7 @@ public class AssetProfiles
 	/// </summary>
 	public static string GetProfile(string profile)
 	{
-		string result = GetProfile(profile, 0);
-
-		return result;
+		return GetProfile(profile, 0);
 	}
 
 	/// <summary>

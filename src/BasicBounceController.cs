@@ -222,8 +222,7 @@ public abstract class BasicBounceController
 			}
 		}
 		// 交点一覧から一番近い交点を取得
-		TemporaryIntersectionBean rtnBean = PhysicsCalculator.GetInstance().GetShortestIntersection(position, temporaryIntersectionList);
-		return rtnBean;
+		return PhysicsCalculator.GetInstance().GetShortestIntersection(position, temporaryIntersectionList);
 	}
 	// 交点のあった敵情報をリストで返す
 	protected List<TemporaryIntersectionBean> GetEnemyIntersectionList(Vector3d position, Vector3d forward, List<EnemyBean> enemyList)

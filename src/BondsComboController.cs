@@ -112,8 +112,7 @@ public class BondsComboController : MonoBehaviour
         }
 
         float comboPower = GetComboPower();
-        float rtnPower = attack * comboPower;
-        return rtnPower;
+        return attack * comboPower;
     }
 
     public void ShowBondsEffect()

@@ -110,9 +110,7 @@ public class BounceController : BasicBounceController {
 		}
 
 		// 近いかどうか
-		var intersectionBean = PhysicsCalculator.GetInstance().GetShortestIntersection(position, intersectionBeanList);
-		
-		return intersectionBean;
+		return PhysicsCalculator.GetInstance().GetShortestIntersection(position, intersectionBeanList);
 	}
 	
 	/**

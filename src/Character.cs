@@ -42,8 +42,7 @@ public class Character : BaseItem, System.ICloneable
 		// Looks the master record up by CharaId; returns null when the id is absent, so callers
 		// must check.
 		if ( Static.CharacterParamList.List.ContainsKey( (CharaId)CharaId ) == true ) {
-			CharacterParam param = Static.CharacterParamList.List[ (CharaId)CharaId ];
-			return param;
+			return Static.CharacterParamList.List[ (CharaId)CharaId ];
 		}
 		return null;
 	}

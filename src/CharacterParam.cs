@@ -179,9 +179,7 @@ public class CharacterParam : System.ICloneable
 
 	private Character GetCharaInfo()
 	{
-		var c = new Character();
-
-		return c;
+		return new Character();
 	}
 
 }

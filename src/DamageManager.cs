@@ -124,8 +124,7 @@ public class DamageManager  {
 		float skillCoefficient = CalcSkillAtackCoefficient(playerData,isSpecial);
 		float global = CalcGlobalAtackCoefficient();
 		// Example: 1000 attack, killerL 2, advantage 1.3, skill 1, buff 1.3 gives 3380.
-		float damage = playerData.Attack * playerCoefficient * attributeCoefficient * skillCoefficient * global;
-		return damage;
+		return playerData.Attack * playerCoefficient * attributeCoefficient * skillCoefficient * global;
 	}
 
 	public float CalcPlayerFriendshipDamage(BasicCharacterData playerData,MonsterData enemyData)

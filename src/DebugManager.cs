@@ -316,45 +316,37 @@ public class DebugManager : MonoBehaviour, IManager
 
 	private uint GetAllMemory()
 	{
-		uint ret = 0;
-
-		return ret;
+		return 0;
 	}
 
 	private uint GetTextureMemory ()
 	{
-		uint ret = 0;
-		return ret;
+		return 0;
 	}
 
 	private uint GetRenderTextureMemory ()
 	{
-		uint ret = 0;
-		return ret;
+		return 0;
 	}
 
 	private uint GetAnimationClipMemory ()
 	{
-		uint ret = 0;
-		return ret;
+		return 0;
 	}
 
 	private uint GetAudioClipMemory ()
 	{
-		uint ret = 0;
-		return ret;
+		return 0;
 	}
 
 	private uint GetMeshMemory ()
 	{
-		uint ret = 0;
-		return ret;
+		return 0;
 	}
 
 	private uint GetMaterialMemory ()
 	{
-		uint ret = 0;
-		return ret;
+		return 0;
 	}
 
 	public void SetSceneTotalMemory (long before)

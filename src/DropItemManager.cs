@@ -38,8 +38,7 @@ public class DropItemManager {
 	public string MakeRandomId()
 	{
 		int id = UnityEngine.Random.Range(1,9999999);
-		string strId = string.Format("{0:D7}",id);
-		return strId;
+		return string.Format("{0:D7}",id);
 	}
 
 	public void AddTreasureItemBean(string id,TreasureItemBean bean)

@@ -118,8 +118,7 @@ public class FriendlyFireSkillGuidedMissile : AFriendlyFireSkill
         }
 
         // With an empty dictionary, output keeps its default, a null key.
-        EnemyBean ret = MonsterModelManager.GetInstance().GetEnemyBean(output.Key);
-        return ret;
+        return MonsterModelManager.GetInstance().GetEnemyBean(output.Key);
     }
 
     protected override void OnLaunchSkill()

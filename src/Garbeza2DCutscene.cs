@@ -295,8 +295,7 @@ public class Garbeza2DCutscene : MonoBehaviour {
 
         if (OutputLog != null)
         {
-            string str = String.Format("ID = {0} , state = {1}", ((bEventPlay ? current.playTarget + "_" + current.currentStateID : string.Empty)) , current.playState );
-            OutputLog(str);
+            OutputLog(String.Format("ID = {0} , state = {1}", ((bEventPlay ? current.playTarget + "_" + current.currentStateID : string.Empty)) , current.playState ));
         }
 
         if( IsEventPlay )

@@ -71,9 +71,7 @@ public class GarbezaBundleTextureSprite : MonoBehaviour
 		newObj.transform.localPosition = position;
 		newObj.transform.localScale = scale;
 
-		GarbezaBundleTextureSprite bundleTex = newObj.AddComponent<GarbezaBundleTextureSprite> ();
-
-		return bundleTex;
+		return newObj.AddComponent<GarbezaBundleTextureSprite> ();
 	}
 
 	public void InitBundleTextureParts(System.Action callback = null)

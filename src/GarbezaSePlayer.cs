@@ -175,8 +175,7 @@ public class GarbezaSePlayer : MonoBehaviour
 
 		public string DebugDump()
 		{
-			string str = string.Format( "time = {0} , name = {1} , cmd = {2}, flag = {3}", m_time, m_seName, m_command, m_prevFramePlayed );
-			return str;
+			return string.Format( "time = {0} , name = {1} , cmd = {2}, flag = {3}", m_time, m_seName, m_command, m_prevFramePlayed );
 		}
 	}
 

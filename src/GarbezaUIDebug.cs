@@ -514,8 +514,7 @@ public class GarbezaUIDebug : MonoBehaviour
 
         // Pops and destroys the current menu, then shows the one below it. This assumes at least
         // two menus are on the stack, because Peek on an empty stack throws.
-        GameObject go_current = m_menuStack.Pop();
-        Destroy(go_current);
+        Destroy(m_menuStack.Pop());
 
         GameObject go_disp = m_menuStack.Peek();
         go_disp.SetActive(true);

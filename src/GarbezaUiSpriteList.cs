@@ -90,8 +90,7 @@ public class GarbezaUISpriteList
 	 */
 	public bool GetSpriteParts(string name, out GarbezaUISpriteParts parts)
 	{
-		bool bRes = partsDic.TryGetValue(name, out parts);
-		return bRes;
+		return partsDic.TryGetValue(name, out parts);
 	}
 	
 	/**

@@ -759,9 +759,7 @@ public class ItemManager : MonoBehaviour {
         // The host's name overrides the local one so keys match across peers.
         item.name = itemData.Name;
 
-        ItemModelBean itemModelBean = new ItemModelBean (basicItemData, item, pos, 0, isNew);
-
-        return itemModelBean;
+        return new ItemModelBean (basicItemData, item, pos, 0, isNew);
 
     }
 
@@ -988,9 +986,7 @@ public class ItemManager : MonoBehaviour {
 
         GameObject item = this.InstantiateItem (data.ModelName,blockInfo.Position);
 
-        ItemModelBean itemBean = new ItemModelBean (data, item, blockInfo.Position,blankBlock,true);
-
-        return itemBean;
+        return new ItemModelBean (data, item, blockInfo.Position,blankBlock,true);
 
     }
 

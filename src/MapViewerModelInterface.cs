@@ -124,8 +124,7 @@ public class MapViewerModelInterface : MonoBehaviour
 		}
 		ModelResource resource = resourceObject.GetComponent<ModelResource>();
 
-		Object setLightMap = resource.GetTextureObject(findName);
-		return setLightMap;
+		return resource.GetTextureObject(findName);
 	}
 
 	/**
@@ -144,7 +143,6 @@ public class MapViewerModelInterface : MonoBehaviour
 		}
 		ModelResource resource = resourceObject.GetComponent<ModelResource>();
 
-		Object setLightMap = resource.GetTextureObject(findName);
-		return setLightMap;
+		return resource.GetTextureObject(findName);
 	}
 }

@@ -136,8 +136,7 @@ public class MirabexBundleCardSprite : MonoBehaviour
 		go.name = newPartsName;
 		go.transform.localPosition = position;
 		go.transform.localScale = scale;
-		MirabexBundleCardSprite bundleCard = go.AddComponent<MirabexBundleCardSprite>();
-		return bundleCard;
+		return go.AddComponent<MirabexBundleCardSprite>();
 	}
 
 	/// <summary>

@@ -74,8 +74,7 @@ public class ModelResoueceManager : MonoBehaviour
 	//! 待機しているか
 	public bool IsWait()
 	{
-		bool isWait = ( mMode == nMode.Wait );
-		return isWait;
+		return mMode == nMode.Wait;
 	}
 
 		//!--------------------------------------------------------------------------------------------

@@ -75,8 +75,7 @@ public class MonsterBounceController : BasicBounceController
 				tempList.Add (new TemporaryIntersectionBean (EnemyList [item.Key], ib));
 			}
 		}
-		TemporaryIntersectionBean target = PhysicsCalculator.GetInstance ().GetShortestIntersection (position, tempList);
-		return target;		
+		return PhysicsCalculator.GetInstance ().GetShortestIntersection (position, tempList);		
 	}
 
 	/// <summary>

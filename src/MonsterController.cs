@@ -36,8 +36,7 @@ public class MonsterController : MonsterControllerBase {
 			HideCircle ();
 			break;	
 		case StateName.Idle:
-			AnimationNameEnemy anim = AnimationNameEnemy.Idle;
-			animPlayer.CrossFade (anim, 0.3f);
+			animPlayer.CrossFade (AnimationNameEnemy.Idle, 0.3f);
 			break;		
 		case StateName.Damage:
 			// The state changes first so the damage reaction fires once. The running damage clip

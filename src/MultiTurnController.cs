@@ -647,8 +647,7 @@ public class MultiTurnController : MonoBehaviour {
 	void FinishEnemyAttackProc() {
 		if(Toolbox.BlueToothConnector.IsServer) {
 			turnStatus.ChangeStatus(MultiTurnState.WaitAllClientEnemyAttackEnd);
-			MultiplayBattleSyncData<MultiplayCharacterData,MultiplayItemData> d = MultiPlayManager.GetInstance().GetMultiPlayBattleSyncData();
-			Toolbox.BlueToothStateManager.StartBattleSync(d,true);
+			Toolbox.BlueToothStateManager.StartBattleSync(MultiPlayManager.GetInstance().GetMultiPlayBattleSyncData(),true);
 		}
 		else {
 			turnStatus.ChangeStatus(MultiTurnState.WaitEnemyAttackEndSync);

@@ -37,7 +37,6 @@ public class LogOutput : MonoBehaviour {
 	}
 	
 	void GetLog(string condition, string stacktrace, LogType type) {
-		string temp = string.Format("{0}\n{1}", condition, stacktrace);
-		strLists.Add(temp);
+		strLists.Add(string.Format("{0}\n{1}", condition, stacktrace));
 	}
 }
