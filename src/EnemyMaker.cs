@@ -56,9 +56,9 @@ public class EnemyMaker : MonoBehaviour
 		var enemyModelList = new List<EnemyModelBean>();
 		for (int i = 0; i < list.Count; ++i)
 		{
-			var enemyModelBean = list[i];
+			var stageEnemyBean = list[i];
 			//エネミーの種類別・IDからDataクラスを作成する。
-			var monsterData = DataConverter.GetInstance().MakeMonster(enemyModelBean.EnemyId,enemyModelBean.EnemyInfo.Type);
+			var monsterData = DataConverter.GetInstance().MakeMonster(stageEnemyBean.EnemyId,stageEnemyBean.EnemyInfo.Type);
             // Entries whose data cannot be built are skipped, but i still advances, so the name
             // numbers can have gaps.
             if (monsterData == null) { continue; }
@@ -97,8 +97,8 @@ public class EnemyMaker : MonoBehaviour
 			
 			
 			body.name = "zako"+i.ToString();
-			body.transform.position = enemyModelBean.EnemyPosition;
-			body.transform.eulerAngles = enemyModelBean.EnemyRotation;
+			body.transform.position = stageEnemyBean.EnemyPosition;
+			body.transform.eulerAngles = stageEnemyBean.EnemyRotation;
 			body.tag = TagManager.GetInstance().GetTagName(Tag.Enemy);
 			
 			
@@ -121,9 +121,9 @@ public class EnemyMaker : MonoBehaviour
 			
 			body.transform.parent = Container.ScreenBattle.transform;
 			
-			var enemyModelBeanffffff = new EnemyModelBean(monsterData,body,head);
-			enemyModelList.Add(enemyModelBeanffffff);
-            MonsterDataManager.GetInstance().AddMapEnemyInfo(body.name, enemyModelBean.EnemyInfo);
+			var enemyModelBean = new EnemyModelBean(monsterData,body,head);
+			enemyModelList.Add(enemyModelBean);
+            MonsterDataManager.GetInstance().AddMapEnemyInfo(body.name, stageEnemyBean.EnemyInfo);
 		}
 		return enemyModelList;	
 	}	

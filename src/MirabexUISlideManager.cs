@@ -467,25 +467,25 @@ public class MirabexUISlideManager : MonoBehaviour {
 
 	private float CalculateMoveJammingHorizontal(float moveValue){
 		
-		float getSSS = SlideObject [0].transform.localPosition.x + moveValue;
-		float getLLL = SlideObject [SlideObject.Count - 1].transform.localPosition.x + moveValue;
+		float firstPosition = SlideObject [0].transform.localPosition.x + moveValue;
+		float lastPosition = SlideObject [SlideObject.Count - 1].transform.localPosition.x + moveValue;
 
 		float position = 0;
 		float current = 0;
-		bool isMoveVertical = false;
+		bool isPastEdge = false;
 
-		if (ListStartPosition < getSSS && 0 < moveValue) {
+		if (ListStartPosition < firstPosition && 0 < moveValue) {
 			position = ListStartPosition;
-			current = getSSS;
-			isMoveVertical = true;
+			current = firstPosition;
+			isPastEdge = true;
 
-		} else if (getLLL < ListEndPosition && moveValue < 0) {
+		} else if (lastPosition < ListEndPosition && moveValue < 0) {
 			position = ListEndPosition;
-			current = getLLL;
-			isMoveVertical = true;
+			current = lastPosition;
+			isPastEdge = true;
 		}
 
-		if (isMoveVertical) {
+		if (isPastEdge) {
 			// Four nested square roots give the sixteenth root of the overshoot, so resistance
 			// rises slowly: 16 units past the edge divides the step by 2, 81 units by 3. An
 			// overshoot below 1 gives a divisor below 1 and enlarges the step, and an overshoot of
@@ -502,25 +502,25 @@ public class MirabexUISlideManager : MonoBehaviour {
 
 	private float CalculateMoveJammingVertical(float moveValue){
 		
-		float getSSS = SlideObject [0].transform.localPosition.y + moveValue;
-		float getLLL = SlideObject [SlideObject.Count - 1].transform.localPosition.y + moveValue;
+		float firstPosition = SlideObject [0].transform.localPosition.y + moveValue;
+		float lastPosition = SlideObject [SlideObject.Count - 1].transform.localPosition.y + moveValue;
 
 		float position = 0;
 		float current = 0;
-		bool isMoveVertical = false;
+		bool isPastEdge = false;
 
-		if (getSSS < ListStartPosition && moveValue < 0) {
+		if (firstPosition < ListStartPosition && moveValue < 0) {
 			position = ListStartPosition;
-			current = getSSS;
-			isMoveVertical = true;
+			current = firstPosition;
+			isPastEdge = true;
 
-		} else if (ListEndPosition < getLLL && 0 < moveValue) {
+		} else if (ListEndPosition < lastPosition && 0 < moveValue) {
 			position = ListEndPosition;
-			current = getLLL;
-			isMoveVertical = true;
+			current = lastPosition;
+			isPastEdge = true;
 		}
 
-		if (isMoveVertical) {
+		if (isPastEdge) {
 			// Two nested square roots give the fourth root of the overshoot, so vertical lists
 			// brake harder than horizontal ones: 16 units past the edge halves the step and 81
 			// units divides it by 3.
@@ -538,21 +538,21 @@ public class MirabexUISlideManager : MonoBehaviour {
 
 		float position = 0;
 		float current = 0;
-		bool isMoveVertical = false;
+		bool isPastEdge = false;
 
 		// The lower edge for this mode is fixed at 0 and does not depend on ListStartPosition.
 		if (objposition < 0 && moveValue < 0) {
 			position = 0;
 			current = objposition;
-			isMoveVertical = true;
+			isPastEdge = true;
 
 		} else if (ListEndPosition < objposition && 0 < moveValue) {
 			position = ListEndPosition;
 			current = objposition;
-			isMoveVertical = true;
+			isPastEdge = true;
 		}
 
-		if (isMoveVertical) {
+		if (isPastEdge) {
 			float value = Mathf.Sqrt (Mathf.Sqrt (Mathf.Abs (Mathf.Abs (position) - Mathf.Abs (current))));
 			moveValue /= value;
 			return moveValue;
