@@ -63,7 +63,7 @@ public abstract class BasicCharacterData : System.ICloneable
 		// Body clips use the "m01" prefix only when bodyType is 1 and "m02" for every other value.
 		// For example, bodyType 2 with idleMotion "0001_000" gives "m02_0001_000".
 		string bodyStr = "m01";
-		if (bodyType != 1)
+		if (bodyType != (int)CharacterBodyType.Type_A)
 		{
 			bodyStr = "m02";
 		}

@@ -173,7 +173,7 @@ public class EnemyMaker : MonoBehaviour
 
             Transform headPos = body.transform.FindChild("reference/root/spine/head");
 			// 胴ボスは生首
-			if (monsterData.BodyType == 4) {
+			if (monsterData.BodyType == EnemyParam.DesignBody_ZakoKemono) {
 				headPos = body.transform.FindChild("reference/root");
 			}
 			 head.transform.parent = headPos; // attach head to body
@@ -191,7 +191,7 @@ public class EnemyMaker : MonoBehaviour
 			body.transform.localScale = new Vector3(monsterData.BodyScale, monsterData.BodyScale, monsterData.BodyScale);
 			head.transform.localScale = new Vector3(useModelItemHeadScale, useModelItemHeadScale, useModelItemHeadScale);
 			// 胴ボスは生首
-			if (monsterData.BodyType == 4) {
+			if (monsterData.BodyType == EnemyParam.DesignBody_ZakoKemono) {
 				head.SetActive(false);
 			}
 			

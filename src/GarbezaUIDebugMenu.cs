@@ -1715,98 +1715,98 @@ public class GarbezaUIDebugMenu : MonoBehaviour
     /// </summary>
     private void OnTapPartsEvolve1()
     {
-        StartCoroutine(PartsEvolveConnect((PartsId)1));
+        StartCoroutine(PartsEvolveConnect(PartsId.ID1));
     }
     /// <summary>
     /// パーツ進化2
     /// </summary>
     private void OnTapPartsEvolve2()
     {
-        StartCoroutine(PartsEvolveConnect((PartsId)2));
+        StartCoroutine(PartsEvolveConnect(PartsId.ID2));
     }
     /// <summary>
     /// パーツ進化3
     /// </summary>
     private void OnTapPartsEvolve3()
     {
-        StartCoroutine(PartsEvolveConnect((PartsId)3));
+        StartCoroutine(PartsEvolveConnect(PartsId.ID3));
     }
     /// <summary>
     /// パーツ進化4
     /// </summary>
     private void OnTapPartsEvolve4()
     {
-        StartCoroutine(PartsEvolveConnect((PartsId)4));
+        StartCoroutine(PartsEvolveConnect(PartsId.ID4));
     }
     /// <summary>
     /// パーツ進化5
     /// </summary>
     private void OnTapPartsEvolve5()
     {
-        StartCoroutine(PartsEvolveConnect((PartsId)5));
+        StartCoroutine(PartsEvolveConnect(PartsId.ID5));
     }
     /// <summary>
     /// パーツ進化6
     /// </summary>
     private void OnTapPartsEvolve6()
     {
-        StartCoroutine(PartsEvolveConnect((PartsId)6));
+        StartCoroutine(PartsEvolveConnect(PartsId.ID6));
     }
     /// <summary>
     /// パーツ進化7
     /// </summary>
     private void OnTapPartsEvolve7()
     {
-        StartCoroutine(PartsEvolveConnect((PartsId)7));
+        StartCoroutine(PartsEvolveConnect(PartsId.ID7));
     }
     /// <summary>
     /// パーツ進化8
     /// </summary>
     private void OnTapPartsEvolve8()
     {
-        StartCoroutine(PartsEvolveConnect((PartsId)8));
+        StartCoroutine(PartsEvolveConnect(PartsId.ID8));
     }
     /// <summary>
     /// パーツ進化9
     /// </summary>
     private void OnTapPartsEvolve9()
     {
-        StartCoroutine(PartsEvolveConnect((PartsId)9));
+        StartCoroutine(PartsEvolveConnect(PartsId.ID9));
     }
     /// <summary>
     /// パーツ進化10
     /// </summary>
     private void OnTapPartsEvolve10()
     {
-        StartCoroutine(PartsEvolveConnect((PartsId)10));
+        StartCoroutine(PartsEvolveConnect(PartsId.ID10));
     }
     /// <summary>
     /// パーツ進化11
     /// </summary>
     private void OnTapPartsEvolve11()
     {
-        StartCoroutine(PartsEvolveConnect((PartsId)11));
+        StartCoroutine(PartsEvolveConnect(PartsId.ID11));
     }
     /// <summary>
     /// パーツ進化12
     /// </summary>
     private void OnTapPartsEvolve12()
     {
-        StartCoroutine(PartsEvolveConnect((PartsId)12));
+        StartCoroutine(PartsEvolveConnect(PartsId.ID12));
     }
     /// <summary>
     /// パーツ進化13
     /// </summary>
     private void OnTapPartsEvolve13()
     {
-        StartCoroutine(PartsEvolveConnect((PartsId)13));
+        StartCoroutine(PartsEvolveConnect(PartsId.ID13));
     }
     /// <summary>
     /// パーツ進化14
     /// </summary>
     private void OnTapPartsEvolve14()
     {
-        StartCoroutine(PartsEvolveConnect((PartsId)14));
+        StartCoroutine(PartsEvolveConnect(PartsId.ID14));
     }
 
     /// <summary>

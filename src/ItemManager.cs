@@ -1112,7 +1112,7 @@ public class ItemManager : MonoBehaviour {
         case ItemType.TimeReduction:
             int value = (int)bean.ItemData.Value;
             // 0 は自分へ発動
-            if ((int)bean.ItemData.ItemEffectiveRange == 0) {
+            if (bean.ItemData.ItemEffectiveRange == ItemEffectiveRange.Own) {
                 BasicCharacterData data = null;
                 if (Toolbox.PhotonConnector.IsMultiplay) {
                     data = NetworkMultiTurnManager.GetInstance ().GetAttackPlayerData ();
@@ -1162,7 +1162,7 @@ public class ItemManager : MonoBehaviour {
                 num += TurnManager.GetInstance ().GetCurrentTurn ();
             }
             //0は自分
-            if ((int)bean.ItemData.ItemEffectiveRange == 0f) {
+            if (bean.ItemData.ItemEffectiveRange == ItemEffectiveRange.Own) {
 
                 player.SendMessage ("SetGuideTurn", num);
                 CharacterGuide guide = player.GetComponent<CharacterGuide> ();

@@ -263,7 +263,7 @@ public class MenchiController : MenchiControllerBase {
 			bean.Head.SetActive(true);
 
 			// 弾速遅を使用中なら
-			if (bean.MonsterData.BodyType == 4){
+			if (bean.MonsterData.BodyType == EnemyParam.DesignBody_ZakoKemono){
 				bean.Head.SetActive(false);
 			}
 		}

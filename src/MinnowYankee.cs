@@ -38,7 +38,7 @@ public class MinnowYankee : BasicMinnowData
 		{
 			baseNum = "m02";		//体の種類の基本値
 		}
-		else if (bodyType == 4)
+		else if (bodyType == EnemyParam.DesignBody_ZakoKemono)
 		{
 			baseNum = "m04";		//体の種類の基本値
 

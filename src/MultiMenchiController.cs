@@ -367,7 +367,7 @@ public class MultiMenchiController : MenchiControllerBase
             emb.Body.SetActive(true);
             emb.Head.SetActive(true);
             // Models of body type 4 never show their head, even after being made active above.
-            if (emb.MonsterData.BodyType == 4)
+            if (emb.MonsterData.BodyType == EnemyParam.DesignBody_ZakoKemono)
             {
                 emb.Head.SetActive(false);
             }

@@ -642,7 +642,7 @@ public class MultiPlayManager : UnityEngine.MonoBehaviour
                 // components are added from the one-entry map.
                 MonsterModelManager.GetInstance().AddEnemyModel(revivedEnemyName, enemyDataBean);
 
-                if (monsterData.BodyType == 4)//ラッコ ラッコ以外では使われないので強制炎柱
+                if (monsterData.BodyType == EnemyParam.DesignBody_ZakoKemono)//ラッコ ラッコ以外では使われないので強制炎柱
                 {
                     head.SetActive(false);
                 }
