@@ -128,7 +128,6 @@ public class GarbezaAssetBundleLoader : MonoBehaviour
 
 	private IEnumerator LoadBundleFromListStart(string[] strBundleNames, System.Action delegate_func, string fileExt)
 	{
-		int counter = 0;
 		int finished = 0;
 		foreach (var name in strBundleNames)
 		{
@@ -141,10 +140,6 @@ public class GarbezaAssetBundleLoader : MonoBehaviour
 			                 delegate(AssetBundleHandle handle)
 			{
 				finished++;
-				if (handle != null)
-				{
-					counter++;
-				}
 			},
 			fileExt);
 		}
