@@ -139,10 +139,15 @@ public class MultiTest : IDisposable
 
 	static string Resources { get { return Path.Combine(GameRun.Repository(), "Resources"); } }
 
-	/// <summary>Runs the players' frames until done, for at most 20 seconds of the game's time (the win's screens take some 10).</summary>
+	/// <summary>Runs the players' frames until done, for at most 20 seconds of the game's time (the win's screens take some 10), or for the frames given.</summary>
 	static bool Until(Func<bool> done, params Player[] players)
 	{
-		for (int i = 0; i < 600; i++)
+		return Until(600, done, players);
+	}
+
+	static bool Until(int frames, Func<bool> done, params Player[] players)
+	{
+		for (int i = 0; i < frames; i++)
 		{
 			if (done()) return true;
 			foreach (Player player in players) player.Frames(1);
@@ -341,7 +346,7 @@ public class MultiTest : IDisposable
 		Assert.True(Until(() => guest.Turn == "SyncTouchData mine", host, guest), "the guest's turn: " + host.Turn + " | " + guest.Turn);
 		guest.Pull(320, 800, 320, 600, host);
 		// The enemies attack first.
-		Assert.True(Until(() => host.Turn == "SyncTouchData mine", host, guest) || Until(() => host.Turn == "SyncTouchData mine", host, guest),
+		Assert.True(Until(1200, () => host.Turn == "SyncTouchData mine", host, guest),
 			"the host's second turn: " + host.Turn + " | " + guest.Turn);
 
 		// An additional attack of 50 on each player, as a character's skill of that kind gives it (PlayerControllerBase): at the end
@@ -351,7 +356,7 @@ public class MultiTest : IDisposable
 		string expected = (string)host.Ask(() => ":" + (int)(50 / 100f * NetworkMultiTurnManager.GetInstance().GetAttackPlayerData().Attack));
 		host.Pull(320, 800, 320, 600, guest);
 		// The additional attack takes its 5 s before the turn goes on.
-		Assert.True(Until(() => guest.Turn == "SyncTouchData mine", host, guest) || Until(() => guest.Turn == "SyncTouchData mine", host, guest),
+		Assert.True(Until(1200, () => guest.Turn == "SyncTouchData mine", host, guest),
 			"the guest's second turn: " + host.Turn + " | " + guest.Turn);
 		string[] log = ((string)host.Ask(() => GameRun.Player.Printed.ToString())).Split('\n');
 		Assert.Contains(log, line => line.StartsWith("Zako0:"));
