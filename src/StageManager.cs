@@ -43,8 +43,9 @@ public class StageManager {
     /// areas get colours from colorList by how many areas remain. The first boss area at index i
     /// uses index size-i-1, and each later boss area moves one step lower. For example, with 5
     /// areas and bosses in areas 3 and 4, area 3 gets colorList[1] Green and area 4 gets
-    /// colorList[0] Yellow. An index outside 0 to 3 throws. The counter steps down once per boss
-    /// area, not once per entry.
+    /// colorList[0] Yellow. The index is held within the list: the first boss area uses at most
+    /// the last entry, and later boss areas no lower than the first. The counter steps down once
+    /// per boss area, not once per entry.
     /// </summary>
     private void InitColorDict() {
         // ボスエリア、中ボスエリアを抜き出し、赤と黄色を設定する
@@ -76,11 +77,11 @@ public class StageManager {
                 if (data is BossData) {
                     if (firstIndex == -1) {
                         firstIndex = i;
-                        int intData = size - i - 1;
+                        int intData = Mathf.Min(size - i - 1, colorList.Count - 1);
                         colorListCount = intData;
                         bossHpColorDict[i] = colorList[intData];
                     } else {
-                        colorListCount--;
+                        colorListCount = Mathf.Max(colorListCount - 1, 0);
                         bossHpColorDict[i] = colorList[colorListCount];
                     }
                     break;
