@@ -13,6 +13,7 @@ public class WarpPointManager : MonoBehaviour
 
     void Awake()
     {
+        this.map.Init((int)System.DateTime.Now.Ticks);
         this.InitWarpPoints();
     }
 
