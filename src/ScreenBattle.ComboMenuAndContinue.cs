@@ -264,6 +264,8 @@ public partial class ScreenBattle : ScreenControllerBase
         HidePrefab(PrefabName.BattleDialog);
         MenuAudioManager.Play(MenuAudioManager.MenuSE.OK);
         isMainMenuButtonOpen = false;
+        // The warp point objects go only once Yes is tapped; No leaves them to the battle.
+        WarpController.Instance.DestroyWarpPointObjects();
 
         ///ギブアップ処理
         string prefabName = PrefabName.BattleGiveUp.ToString();

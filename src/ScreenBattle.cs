@@ -841,9 +841,6 @@ public partial class ScreenBattle : ScreenControllerBase
             if (button != null)
             {
                 Debug.Log("Surrendered...");
-                // Warp point objects are destroyed while the dialog is being set up, as soon as
-                // Button1 exists, not when Yes is tapped.
-                WarpController.Instance.DestroyWarpPointObjects();
                 button.OnTapDelegate = TappedDialogYesButton;
                 // Tap animation and sound are turned off on both buttons.
                 button.TapAnimation = false;
