@@ -108,4 +108,47 @@ public class QuestTest
 			Assert.Equal(21, run.Ask(() => Data.UserStatus.Stamina));
 		}
 	}
+
+	/// <summary>The first quest's taps to its battle (its story skipped), then the given taps and pulls.</summary>
+	static string[] ToBattle(int frames, string until, params string[] taps)
+	{
+		return GameRun.FromHome(frames, until, new[] { "HomeBottomBtnQuestL", "QuestButton1", "QuestChapterList_1/ListBoard", "QuestList_1/ListBoard",
+			"HelperList_1/ListBoard", "mainButton", "CutsceneTap", "SkipButton" }.Concat(taps).ToArray());
+	}
+
+	/// <summary>A stage whose boss (the first quest's Dragon) stands in its first area, four areas before its end: the stage starts,
+	/// the boss's gauge in the colour list's last entry (StageManager, as StageMaker starts a stage).</summary>
+	[Fact]
+	public void AStageWithItsBossFourAreasBeforeItsEndStarts()
+	{
+		using (var run = new GameRun())
+		{
+			Assert.Equal(0, run.Start(ToBattle(300, null)));
+			Assert.Equal(ScreenBattle.GaugeColor.Purple, run.Ask(() =>
+			{
+				StageBean stage = DataConverter.GetInstance().GetStageInfo();
+				var areas = new List<AreaBean> { stage.AreaList.Last() };
+				for (int i = 0; i < 4; i++) areas.Add(stage.AreaList[0]);
+				StageManager.GetInstance().Init(new StageBean(stage.Id, stage.MapId, areas));
+				return StageManager.GetInstance().GetCurrentBossHpGaugeColor();
+			}));
+		}
+	}
+
+	/// <summary>The battle menu's give-up dialog answered No (the README's give-up row): the battle goes on with its warp points,
+	/// which the boss's throw then places (WarpController).</summary>
+	[Fact]
+	public void AGiveUpAnsweredNoKeepsTheWarpPoints()
+	{
+		using (var run = new GameRun())
+		{
+			Assert.Equal(0, run.Start(ToBattle(600, null, "320,800>320,600:10", "MenuButton", "Button2")));
+			Assert.Equal(true, run.Ask(() =>
+			{
+				WarpController.Instance.GenerateWarpPoints();
+				GameObject point = GameObject.Find("WarpPoint0");
+				return point != null && point.activeSelf;
+			}));
+		}
+	}
 }
