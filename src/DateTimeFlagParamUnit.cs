@@ -5,6 +5,7 @@ public class DateTimeFlagParamUnit
 {
 	private bool initialized;
     private DateTime CalcStartDate;
+    private DateTime CalcDay;
 
 	public string time_flag_id {	get; set; }
 	public bool flag { get; set; }
@@ -30,17 +31,17 @@ public class DateTimeFlagParamUnit
 	}
 	
 	/// <summary>
-	/// The start day is worked out once and cached, so a weekday unit keeps the week it first saw
-	/// even after that week ends.
+	/// The start day is worked out from the day of now and cached for that day, so a daily or
+	/// weekday unit moves on to the next day or week once now passes midnight.
 	/// </summary>
-	private DateTime GetStartDate ()
+	private DateTime GetStartDate (DateTime now)
 	{
-		if (initialized) {
+		if (initialized && CalcDay == now.Date) {
 			return CalcStartDate;
 		}
 
-	    // Uses the device's local date, not the server time passed to IsEnable.
-	    DateTime start_day = DateTime.Today;
+	    // Uses the date of the server time passed to IsEnable.
+	    DateTime start_day = now.Date;
 
 	    switch (CheckType) {
 	    case nType.everyday:
@@ -62,6 +63,7 @@ public class DateTimeFlagParamUnit
 
 		// Drops any time of day, so StartTime is always counted from midnight.
 		CalcStartDate = new DateTime (start_day.Year, start_day.Month, start_day.Day, 0, 0, 0);
+		CalcDay = now.Date;
 		initialized = true;
 	
 		return CalcStartDate;
@@ -69,7 +71,7 @@ public class DateTimeFlagParamUnit
     
     public bool IsEnable (DateTime now)
     {
-		DateTime start_date = GetStartDate ();
+		DateTime start_date = GetStartDate (now);
 		DateTime effective_start = start_date + StartTime;
 		DateTime effective_end = effective_start + EffectiveTime;
 
@@ -83,7 +85,7 @@ public class DateTimeFlagParamUnit
     
     public TimeSpan GetRemainingTimeSpan (DateTime now)
     {
-		DateTime start_date = GetStartDate ();
+		DateTime start_date = GetStartDate (now);
 		DateTime effective_start = start_date + StartTime;
 		DateTime effective_end = effective_start + EffectiveTime;
 
