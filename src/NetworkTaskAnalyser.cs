@@ -747,11 +747,12 @@ public static class NetworkTaskAnalyser
 				data.FriendshipCombo.FriendshipComboId = getValue_int(dict, "friendship_combo");
 				
 				#region リポジトリからｺﾝﾎﾞデータを取得
-				// The combo lookup is skipped when the combo list is empty; otherwise an id not in
-				// the list throws KeyNotFoundException rather than reaching the null check.
+				// The combo lookup is skipped when the combo list is empty; an id not in the list
+				// (0: no combo) gives null and leaves the combo's texts and damage unset.
 				if(0 < Static.FriendshipComboParamList.DataList.Count)
 				{
-					var friendshipCombo = Static.FriendshipComboParamList.DataList[data.FriendshipCombo.FriendshipComboId];
+					FriendshipComboParam friendshipCombo;
+					Static.FriendshipComboParamList.DataList.TryGetValue(data.FriendshipCombo.FriendshipComboId, out friendshipCombo);
 					
 					if(friendshipCombo !=null)
 					{
