@@ -2764,9 +2764,11 @@ public static class NetworkTaskAnalyser
 		
 		DataTakeoverInformation.Code = getValue_string(dictionary, "code");
 		string date_str = getValue_string(dictionary, "limit_date");
-		// A missing limit_date throws before Resut is set, so an empty code with no date never
-		// reaches the error branch.
-		DataTakeoverInformation.LimitDate = System.DateTime.Parse(date_str);
+		// A failed issue sends no limit_date: the date is kept and the empty code gives the error.
+		if( date_str != string.Empty )
+		{
+			DataTakeoverInformation.LimitDate = System.DateTime.Parse(date_str);
+		}
 
 		if( DataTakeoverInformation.Code == string.Empty )
 		{
