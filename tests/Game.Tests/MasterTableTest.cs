@@ -47,4 +47,26 @@ public class MasterTableTest
 		string withoutBoxMax = MasterTable.Replace(@"""id"":""characterbox_max""", @"""id"":""other""");
 		Assert.ThrowsAny<System.Exception>(() => Analyse(withoutBoxMax));
 	}
+
+	[Fact]
+	public void ACharacterWithoutAFriendshipComboIsReadBesideTheComboTable()
+	{
+		string withCombo = MasterTable.Replace(@"""abilityparam"":{},", @"""abilityparam"":{},
+		""friendshipcomboparam"":{""list"":{""0"":{""id"":1,""friendshipcombo_id"":""1"",""name"":""Explosion"",""power"":100,""field1"":10}}},");
+		Analyse(withCombo);
+
+		Assert.Equal("Taro", Data.Static.CharacterParamList.List[(CharaId)10].CharaName);
+		Assert.Null(Data.Static.CharacterParamList.List[(CharaId)10].FriendshipCombo.FriendshipComboName);
+	}
+
+	[Fact]
+	public void AFailedTakeoverIssueWithNoCodeNorLimitDateIsAnError()
+	{
+		Analyse(MasterTable);
+		NetworkTaskAnalyser.analyse(NetworkTaskAnalyser.BlockType.takeover_issue, (IDictionary)JsonReader.Deserialize(@"{""takeover_issue"":{""code"":""43749718"",""limit_date"":""2030-12-24 15:08:00""}}"));
+		Assert.Equal(DataTakeoverInformation.ResultType.ok, Data.DataTakeoverInformation.Resut);
+
+		NetworkTaskAnalyser.analyse(NetworkTaskAnalyser.BlockType.takeover_issue, (IDictionary)JsonReader.Deserialize(@"{""takeover_issue"":{""code"":""""}}"));
+		Assert.Equal(DataTakeoverInformation.ResultType.error, Data.DataTakeoverInformation.Resut);
+	}
 }

@@ -151,4 +151,23 @@ public class QuestTest
 			}));
 		}
 	}
+
+	/// <summary>A daily time flag of the master (an event chapter's window, 10:00 for two hours each day), read by the game's own
+	/// analyser: while the app runs on into the next day, the window opens again at that day's 10:00 with its time left.</summary>
+	[Fact]
+	public void ADailyTimeFlagOpensAgainTheNextDayWhileTheAppRuns()
+	{
+		EngineHost.Reset();
+		new GameObject("GameSystem");
+		Data.Initialize();
+		DateTime today = DateTime.Today;
+		NetworkTaskAnalyser.master_timeflagparam((System.Collections.IDictionary)JsonFx.Json.JsonReader.Deserialize(
+			@"{""server_date"":""" + today.AddHours(11).ToString("yyyy-MM-dd HH:mm:ss") + @""",""list"":{""0"":{""id"":1,""time_flag_id"":""daily"",""flag"":1,""start_date"":""毎日"",""start_time_minutes"":600,""effective_time_minutes"":120}}}"));
+		var flags = Data.Static.TimeFlagParam;
+		Func<string> shown = () => flags.IsEnable("daily") + " " + flags.GetRemainingTimeSpan("daily");
+		Assert.Equal("True 01:00:00", shown());
+		// The clock moves on (as the server time and the time since it came do) to 11:00 the next day.
+		flags.Init(today.AddDays(1).AddHours(11));
+		Assert.Equal("True 01:00:00", shown());
+	}
 }
