@@ -21,10 +21,9 @@ public static class GarbezaUIUtility
 	{
 		if(go != null)
 		{
-			// These build the quaternion straight from raw components with w = 0; the arguments
-			// are quaternion components, not angles.
-			float z = go.transform.localRotation.z;
-			go.transform.localRotation = new Quaternion(0f, y, z, 0f);
+			// These set one local Euler angle, in degrees, and keep the other two.
+			Vector3 angles = go.transform.localEulerAngles;
+			go.transform.localEulerAngles = new Vector3(angles.x, y, angles.z);
 		}
 	}
 	
@@ -32,8 +31,8 @@ public static class GarbezaUIUtility
 	{
 		if(go != null)
 		{
-			float y = go.transform.localRotation.y;
-			go.transform.localRotation = new Quaternion(0f, y, z, 0f);
+			Vector3 angles = go.transform.localEulerAngles;
+			go.transform.localEulerAngles = new Vector3(angles.x, angles.y, z);
 		}
 	}
 	
