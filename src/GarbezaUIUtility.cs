@@ -369,9 +369,7 @@ public static class GarbezaUIUtility
 	{
 		if(go != null)
 		{
-			// Sends OnDestroy to every component in the tree before DestroyImmediate, so those
-			// handlers can run twice.
-			go.BroadcastMessage("OnDestroy", null, SendMessageOptions.DontRequireReceiver);
+			// DestroyImmediate itself runs each component's OnDestroy, once.
 			UnityEngine.Object.DestroyImmediate(go);
 		}
 	}
