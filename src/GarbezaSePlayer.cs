@@ -56,7 +56,7 @@ public class GarbezaSePlayer : MonoBehaviour
 			if( m_targetSprite.IsPlaying() == false ) return;
 
 			// Commands whose frame lies between the previous and current frame fire, with both
-			// ends included.
+			// ends included; across a forward loop's wrap the window runs on through the end and the start.
 			foreach( GarbezaSeData dat in m_commandList )
 			{
 				bool direction = GetDirection();
@@ -123,7 +123,8 @@ public class GarbezaSePlayer : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Forward window example: prev 3, current 5, time 5 fires. GarbezaSeData is a struct, so the
+	/// Forward window example: prev 3, current 5, time 5 fires; a loop that wrapped (prev 29,
+	/// current 1) fires times from 29 on and up to 1. GarbezaSeData is a struct, so the
 	/// m_prevFramePlayed change only alters a local copy.
 	/// </summary>
 	private bool IsPlaySe( GarbezaSeData dat, bool direction )
@@ -132,7 +133,7 @@ public class GarbezaSePlayer : MonoBehaviour
 
 		if( direction )
 		{
-			if( dat.m_time >= m_prevFrame && dat.m_time <= m_targetSprite._animeFrame && dat.m_prevFramePlayed == false )
+			if( ( m_prevFrame <= m_targetSprite._animeFrame ? dat.m_time >= m_prevFrame && dat.m_time <= m_targetSprite._animeFrame : dat.m_time >= m_prevFrame || dat.m_time <= m_targetSprite._animeFrame ) && dat.m_prevFramePlayed == false )
 			{
 				play = true;
 				dat.m_prevFramePlayed = true;
