@@ -383,14 +383,13 @@ public class MirabexBundleCardSprite : MonoBehaviour
 		SsPart ssPart1 = cardSprite.GetPart("Attr");
 		if( ssPart1 != null )
 		{
-			// A missing atlas entry for this attribute sets the fixed-hide flag to false instead
-			// of applying a UV rect.
+			// A missing atlas entry for this attribute hides the bar; a found one is applied and shown.
 			if( useFrameRect == null ) {
-				ssPart1.SetPartsFixedHide( false );
+				ssPart1.SetPartsFixedHide( true );
 			}
 			else{
 				SpriteStudioAnimUtility.SetSSUVRect( ssPart1, useFrameRect[0], useFrameRect[1], useFrameRect[2], useFrameRect[3], true );
-				ssPart1.SetPartsFixedHide( true );
+				ssPart1.SetPartsFixedHide( false );
 			}
 
 			cardSprite.UpdateAlways( true );
