@@ -23,15 +23,12 @@ public class ShaderDepending
 	
 	public void Init()
 	{
-		// Clear restores int.MaxValue whatever the LOD was before Init, because globalMaximumLOD
-		// is overwritten here.
+		// Clear restores the LOD that was in effect before Init.
 		globalMaximumLOD = Shader.globalMaximumLOD;
 		
 		if(globalMaximumLOD != InfinityShaderLOD)
 		{
 			Shader.globalMaximumLOD = InfinityShaderLOD;
-			
-			globalMaximumLOD = InfinityShaderLOD;
 		}
 	}
 	
