@@ -48,7 +48,7 @@ public static class HTMLScreenURL {
 		, "action_ranking_eventtop"
 		, "action_help_small"
 		, "action_friendcode_top"
-		, "svn st"
+		, "action_beta_end"
 		, "action_help_raidhelp"
 	};
 
