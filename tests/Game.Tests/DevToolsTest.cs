@@ -68,4 +68,29 @@ public class DevToolsTest
 			Assert.Equal("ModelBody01A", run.Ask(() => { GameRun.Frames(30); return GameObject.Find("ModelViewerGUI(Clone)").GetComponent<ModelViewerGUI>().ModelName; }));
 		}
 	}
+
+	/// <summary>Counts its OnDestroy calls, as a handler that unregisters itself would act on each.</summary>
+	public class DestroyCount : MonoBehaviour
+	{
+		public static int Calls;
+		void OnDestroy() { Calls++; }
+	}
+
+	[Fact]
+	public void SafeDestroyRunsEachOnDestroyOnce()
+	{
+		using (var run = new GameRun())
+		{
+			Assert.Equal(0, run.Start("--frames", "100", "--until", "ScreenTitle"));
+			// The way the debug menu's back button and the screens drop their objects.
+			Assert.Equal(2, run.Ask(() =>
+			{
+				var go = new GameObject("Counted");
+				go.AddComponent<DestroyCount>();
+				GarbezaUIUtility.AddChild(go).AddComponent<DestroyCount>();
+				GarbezaUIUtility.SafeDestroy(go);
+				return DestroyCount.Calls;
+			}));
+		}
+	}
 }
