@@ -193,8 +193,8 @@ public class ScreenGachaEffect : ScreenControllerBase {
             /* GlobalMenu表示時 or showMenu()時にコールされるDelegateに代入 */
             //プレハブの解放処理
             globalMenu.ButtonTappedDelegate = this.DestroyUIPrefabInstance;
+            globalMenu.HideGlobalMenu();
         }
-        globalMenu.HideGlobalMenu();
     }
 
     /// <summary>
