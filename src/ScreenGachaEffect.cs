@@ -389,7 +389,7 @@ public class ScreenGachaEffect : ScreenControllerBase {
             Transform target = cardObjcts.transform.FindChild("Item15_" + cardCount.ToString("00"));
             // Cards of GOLD rarity or higher get the gold texture. It is loaded once and cached in
             // goldTex, and later gold cards reuse it.
-            if (result.GetCharacter.getCharacterParam().RarityId >= RarityId.Rp) {
+            if (target != null && result.GetCharacter.getCharacterParam().RarityId >= RarityId.Rp) {
                 if (goldTex == null) {
                     goldTex = Toolbox.ObjectManager.CreateObject("i15_02") as Texture;
                 }
