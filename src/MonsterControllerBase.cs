@@ -889,6 +889,9 @@ public abstract class MonsterControllerBase : MonoBehaviour {
             damageEffect = damageNormalEffect;
             damageScaler = normalScaler;
         }
+        // Each effect has its own hide timer, so a hit of the other kind within 0.5 s neither
+        // hides this one early nor leaves the other showing.
+        string hideProc = isKiller ? "HideKillerEffectProc" : "HideDamageEffectProc";
         damageEffect.transform.position = effectPoint;
 
         //スケールをモンスターエフェクトに渡す
@@ -900,13 +903,13 @@ public abstract class MonsterControllerBase : MonoBehaviour {
             damageEffect.SetActive(true);
             // These coroutines are started by string name so StopCoroutine can cancel them by the
             // same name.
-            StartCoroutine("HideDamageEffectProc");
+            StartCoroutine(hideProc);
         }
         else {//既に再生中だったらいったん止めて最初から再生し直す
-            StopCoroutine("HideDamageEffectProc");
+            StopCoroutine(hideProc);
             damageEffect.SetActive(false);
             damageEffect.SetActive(true);
-            StartCoroutine("HideDamageEffectProc");
+            StartCoroutine(hideProc);
         }
 
 
@@ -975,8 +978,15 @@ public abstract class MonsterControllerBase : MonoBehaviour {
 
     private IEnumerator HideDamageEffectProc() {
         yield return new WaitForSeconds(0.5f);
-        if (damageEffect.activeSelf) {
-            damageEffect.SetActive(false);
+        if (damageNormalEffect.activeSelf) {
+            damageNormalEffect.SetActive(false);
+        }
+    }
+
+    private IEnumerator HideKillerEffectProc() {
+        yield return new WaitForSeconds(0.5f);
+        if (damageKillerEffect.activeSelf) {
+            damageKillerEffect.SetActive(false);
         }
     }
 
