@@ -223,6 +223,39 @@ public class BattleTest
 		}
 	}
 
+	/// <summary>An effect object of a monster's controller (the e0300 of a normal hit, the e0301 of a killer hit) (on the player's side).</summary>
+	static GameObject Effect(MonsterControllerBase monster, string field)
+	{
+		return (GameObject)typeof(MonsterControllerBase).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(monster);
+	}
+
+	/// <summary>A Slime hit twice 0.2 s apart: first a normal hit, then a killer hit (the attacker's ability by then
+	/// aimed at the Slime's attach, MonsterControllerBase.IsKillerEffect): a second later neither hit's effect is still showing.</summary>
+	[Fact]
+	public void AKillerHitSoonAfterANormalHitLeavesNoEffectShowing()
+	{
+		using (var run = new GameRun())
+		{
+			Assert.Equal(0, run.Start(Battle(300)));
+			Assert.Equal("True True False False", run.Ask(() =>
+			{
+				EnemyModelBean slime = MonsterModelManager.GetInstance().GetEnemyModelBean(MonsterModelManager.GetInstance().GetEnemyBeanList()[0].ModelName);
+				MonsterControllerBase monster = slime.Body.GetComponent<MonsterControllerBase>();
+				BasicCharacterData attacker = TurnManager.GetInstance().GetAttackPlayerData();
+				slime.Body.SendMessage("Damage", 1);
+				bool normal = Effect(monster, "damageNormalEffect").activeSelf;
+				Frames(6);
+				slime.MonsterData.Attach = 1;
+				attacker.Ability = new Ability { TargetAttach = (Attach)1 };
+				slime.Body.SendMessage("Damage", 1);
+				attacker.Ability = null;
+				bool killer = Effect(monster, "damageKillerEffect").activeSelf;
+				Frames(30);
+				return normal + " " + killer + " " + Effect(monster, "damageNormalEffect").activeSelf + " " + Effect(monster, "damageKillerEffect").activeSelf;
+			}));
+		}
+	}
+
 	/// <summary>A pull whose finger the device loses before it is let go (the touch cancelled, then gone, no Ended seen): the
 	/// shot still fires from the pull, with no exception on the way (TouchController's Out state).</summary>
 	[Fact]
