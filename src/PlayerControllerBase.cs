@@ -693,8 +693,9 @@ public abstract class PlayerControllerBase : MonoBehaviour {
 		word2Effect.transform.localScale = basevec;
 		word3Effect.transform.localScale = basevec;
 
-		// Killer hits and normal hits use separate pooled effect objects. damageEffect points to
-		// the one used last, and HideDamageEffectProc hides that one.
+		// Killer hits and normal hits use separate pooled effect objects, each with its own hide
+		// timer, so a hit of the other kind within 0.5 s neither hides this one early nor leaves
+		// the other showing.
 		if (isKiller) {
 			damageEffect = damageKillerEffect;
 			damageScaler = killerScaler;
@@ -702,20 +703,21 @@ public abstract class PlayerControllerBase : MonoBehaviour {
 			damageEffect = damageNormalEffect;
 			damageScaler = normalScaler;
 		}
+		string hideProc = isKiller ? "HideKillerEffectProc" : "HideDamageEffectProc";
 		damageEffect.transform.position	= pos;
 		damageScaler.SetParticleScale(speed);	// パーティクルのスケールを設定
 	
 		// コルーチン再生
 		if (!damageEffect.activeSelf) {
 			damageEffect.SetActive(true);
-			StartCoroutine("HideDamageEffectProc");
+			StartCoroutine(hideProc);
 		} else {
 			// Restart an effect that is already active: stop the pending hide, toggle it off and
 			// on to replay the particles, and start a fresh 0.5 second timer.
-			StopCoroutine("HideDamageEffectProc");
+			StopCoroutine(hideProc);
 			damageEffect.SetActive(false);
 			damageEffect.SetActive(true);
-			StartCoroutine("HideDamageEffectProc");
+			StartCoroutine(hideProc);
 		}
 
 		// アニメーションをストップしてからのダメージWord演出表示（演出種類はランダム）
@@ -773,8 +775,15 @@ public abstract class PlayerControllerBase : MonoBehaviour {
 	// ダメージ演出の非表示（特攻用以外）
 	private IEnumerator HideDamageEffectProc() {
 		yield return new WaitForSeconds(0.5f);
-		if (damageEffect.activeSelf) {
-			damageEffect.SetActive(false);
+		if (damageNormalEffect.activeSelf) {
+			damageNormalEffect.SetActive(false);
+		}
+	}
+
+	private IEnumerator HideKillerEffectProc() {
+		yield return new WaitForSeconds(0.5f);
+		if (damageKillerEffect.activeSelf) {
+			damageKillerEffect.SetActive(false);
 		}
 	}
 	
