@@ -223,14 +223,15 @@ public class BattleTest
 		}
 	}
 
-	/// <summary>An effect object of a monster's controller (the e0300 of a normal hit, the e0301 of a killer hit) (on the player's side).</summary>
-	static GameObject Effect(MonsterControllerBase monster, string field)
+	/// <summary>An effect object of a monster's or a character's controller (the e0300 of a normal hit, the e0301 of a killer hit) (on the player's side).</summary>
+	static GameObject Effect(object controller, string field)
 	{
-		return (GameObject)typeof(MonsterControllerBase).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(monster);
+		return (GameObject)controller.GetType().BaseType.GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(controller);
 	}
 
 	/// <summary>A Slime hit twice 0.2 s apart: first a normal hit, then a killer hit (the attacker's ability by then
-	/// aimed at the Slime's attach, MonsterControllerBase.IsKillerEffect): a second later neither hit's effect is still showing.</summary>
+	/// aimed at the Slime's attach, MonsterControllerBase.IsKillerEffect): a second later neither hit's effect is still showing.
+	/// The same for the first character, hit by a normal, then a killer damage (PlayerControllerBase.Damage).</summary>
 	[Fact]
 	public void AKillerHitSoonAfterANormalHitLeavesNoEffectShowing()
 	{
@@ -252,6 +253,19 @@ public class BattleTest
 				bool killer = Effect(monster, "damageKillerEffect").activeSelf;
 				Frames(30);
 				return normal + " " + killer + " " + Effect(monster, "damageNormalEffect").activeSelf + " " + Effect(monster, "damageKillerEffect").activeSelf;
+			}));
+			Assert.Equal("True True False False", run.Ask(() =>
+			{
+				CharacterModelBean character = UserModelManager.GetInstance().GetPlayerModelList()[0];
+				PlayerControllerBase player = character.Body.GetComponent<PlayerControllerBase>();
+				character.CharacterData.Attach = 1;
+				character.Body.SendMessage("Damage", new SendDamageBean(1, 0));
+				bool normal = Effect(player, "damageNormalEffect").activeSelf;
+				Frames(6);
+				character.Body.SendMessage("Damage", new SendDamageBean(1, 1));
+				bool killer = Effect(player, "damageKillerEffect").activeSelf;
+				Frames(30);
+				return normal + " " + killer + " " + Effect(player, "damageNormalEffect").activeSelf + " " + Effect(player, "damageKillerEffect").activeSelf;
 			}));
 		}
 	}
