@@ -133,7 +133,9 @@ public class GarbezaSePlayer : MonoBehaviour
 
 		if( direction )
 		{
-			if( ( m_prevFrame <= m_targetSprite._animeFrame ? dat.m_time >= m_prevFrame && dat.m_time <= m_targetSprite._animeFrame : dat.m_time >= m_prevFrame || dat.m_time <= m_targetSprite._animeFrame ) && dat.m_prevFramePlayed == false )
+			bool wrapped = m_prevFrame > m_targetSprite._animeFrame;
+			bool fromPrev = dat.m_time >= m_prevFrame, toCurrent = dat.m_time <= m_targetSprite._animeFrame;
+			if( ( wrapped ? fromPrev || toCurrent : fromPrev && toCurrent ) && dat.m_prevFramePlayed == false )
 			{
 				play = true;
 				dat.m_prevFramePlayed = true;
