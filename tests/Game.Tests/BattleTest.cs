@@ -11,7 +11,7 @@ using static GameRun;
 public class BattleTest
 {
 	/// <summary>From the home screen into the first quest's battle with the first helper (its story skipped), then the given taps and pulls.</summary>
-	static string[] Battle(int frames, params string[] taps)
+	internal static string[] Battle(int frames, params string[] taps)
 	{
 		return FromHome(frames, null, new[] { "HomeBottomBtnQuestL", "QuestButton1", "QuestChapterList_1/ListBoard", "QuestList_1/ListBoard", "HelperList_1/ListBoard",
 			"mainButton", "CutsceneTap", "SkipButton" }.Concat(taps).ToArray());

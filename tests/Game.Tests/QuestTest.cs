@@ -109,13 +109,6 @@ public class QuestTest
 		}
 	}
 
-	/// <summary>The first quest's taps to its battle (its story skipped), then the given taps and pulls.</summary>
-	static string[] ToBattle(int frames, string until, params string[] taps)
-	{
-		return GameRun.FromHome(frames, until, new[] { "HomeBottomBtnQuestL", "QuestButton1", "QuestChapterList_1/ListBoard", "QuestList_1/ListBoard",
-			"HelperList_1/ListBoard", "mainButton", "CutsceneTap", "SkipButton" }.Concat(taps).ToArray());
-	}
-
 	/// <summary>A stage whose boss (the first quest's Dragon) stands in its first area, four areas before its end: the stage starts,
 	/// the boss's gauge in the colour list's last entry (StageManager, as StageMaker starts a stage).</summary>
 	[Fact]
@@ -123,7 +116,7 @@ public class QuestTest
 	{
 		using (var run = new GameRun())
 		{
-			Assert.Equal(0, run.Start(ToBattle(300, null)));
+			Assert.Equal(0, run.Start(BattleTest.Battle(300)));
 			Assert.Equal(ScreenBattle.GaugeColor.Purple, run.Ask(() =>
 			{
 				StageBean stage = DataConverter.GetInstance().GetStageInfo();
@@ -142,7 +135,7 @@ public class QuestTest
 	{
 		using (var run = new GameRun())
 		{
-			Assert.Equal(0, run.Start(ToBattle(600, null, "320,800>320,600:10", "MenuButton", "Button2")));
+			Assert.Equal(0, run.Start(BattleTest.Battle(600, "320,800>320,600:10", "MenuButton", "Button2")));
 			Assert.Equal(true, run.Ask(() =>
 			{
 				WarpController.Instance.GenerateWarpPoints();
